@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no behaviour beyond EnemyBlock.
+/// </summary>
+public class DeathBlock : EnemyBlock
+{
+    public DeathBlock()
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using GameEngine_Pet.Entity;
+using GameEngine_Pet.GameData.Skill;
+
+namespace GameEngine_Pet.Skill
+{
+    /// <summary>
+    /// All limiting behaviour is inherited from StatusLimit; this adds nothing.
+    /// </summary>
+    public class Buff160 : StatusLimit
+    {
+        public Buff160()
+        {
+        }
+    }
+}

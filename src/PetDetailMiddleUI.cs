@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PetDetailMiddleUI : DetailMiddleUI
+{
+	public PetDetailPage_v2 detail;
+}
