@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Holoville.HOTween;
 
 /// <summary>
 /// Shows which social account is linked; binding is offered only to guest accounts.

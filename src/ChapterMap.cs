@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Beebyte.Obfuscator;
 using SimpleJSON;
-using UnityEngine.UI;
 using Newtonsoft.Json;
 using System;
 

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System;
 using UnityEngine;
 
-using OneSignalPush.MiniJSON;
 using SimpleJSON;
 
 using System.IO;
 using System.Security.Cryptography;
 
 using System.Text;
-using Boomlagoon.JSON;
 
 public class LoginManager : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using cn.sharesdk.unity3d;
 
 public  class NavBackButton : NavTweenSlide
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Members take values from their position starting at 0, so inserting or reordering a page changes

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using cn.sharesdk.unity3d;
 
 /// <summary>
 /// Seven-day event page. Quests with eventCat 0 form the header (final reward); eventCat 1..N are

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using cn.sharesdk.unity3d;
 using System.Collections.Generic;
 using System;
 

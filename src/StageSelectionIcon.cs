@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameEngine_Pet;
-using Boomlagoon.JSON;
 
 public class StageSelectionIconBase : MonoBehaviour
 {
