@@ -509,8 +509,8 @@ public class ChapterMap : PageControllerBase
                 {
                     // Without coop, both tutorial steps are marked done in sequence, skipping this
                     // guide.
-                    TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.UnlockCooperation, true.ToString(), delegate (bool success) {
-                        TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.NavigationIntro, true.ToString(), delegate (bool success2) {
+                    TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.Stage3EliteBattle, true.ToString(), delegate (bool success) {
+                        TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.CoopIntro, true.ToString(), delegate (bool success2) {
                             
                         });
                     });

@@ -311,7 +311,7 @@ public class MainSceneController : MonoBehaviour
         // With no restore pending and a tutorial step active, the loading screen is closed here,
         // since restorePageCheck is not called in that case.
         if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.NoRedirect &&
-            TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.NONE) {
+            TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.Ended) {
             SceneLoading.Close();
         }
 
@@ -1233,7 +1233,7 @@ public class MainSceneController : MonoBehaviour
     private bool isFunctionLocked(GameObject sender) {
         bool result = false;
         if (sender == _mainBtn.gameObject) {
-            if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.NONE) {
+            if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Ended) {
                 return true;
             }
         }
@@ -1259,7 +1259,7 @@ public class MainSceneController : MonoBehaviour
     private bool isFunctionLocked(MenuPageEnum page) {
         switch (page) {
             case MenuPageEnum.Main:
-                if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.NONE) {
+                if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Ended) {
                     return true;
                 } else if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Stage3EliteBattle) {
                     return true;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using PlayerData;
-using PlayerData.Timeslot;
 
 /// <summary>
 /// Built from one subscription entry of the server's shop data; optional keys keep their defaults

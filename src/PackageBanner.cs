@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using PlayerData;
-using PlayerData.Timeslot;
 
 public class PackageBanner : MonoBehaviour {
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using SimpleJSON;
-using PlayerData;
-using PlayerData.Timeslot;
 
 public class PackageDetailPopup : PopupPageContainer {
 

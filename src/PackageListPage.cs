@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using PlayerData;
 
 using System.Collections.Generic;
 

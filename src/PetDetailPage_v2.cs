@@ -319,7 +319,7 @@ public class PetDetailPage_v2 : PageControllerBase
 		}
 		this.bottomUI.panel.sortingOrder = 10;
 		GameEngine_Pet.PetSerializedData_v2 serialData = this.myPet as GameEngine_Pet.PetSerializedData_v2;
-		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStepID.FirstTimeManageCharacter)
+		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStepID.PetLevelUp)
 		{
 			this.ButtonEnable(this.btnL, false);
 			this.ButtonEnable(this.btnM, false);
@@ -494,7 +494,7 @@ public class PetDetailPage_v2 : PageControllerBase
 	/// </summary>
 	public bool ClickCheck(GameSystemBlocker.BlockedSystemType which, BlockSysGuide block = null)
 	{
-		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStepID.FirstTimeManageCharacter && block != null)
+		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStepID.PetLevelUp && block != null)
 		{
 			SoundManger.PlaySound(SoundManger.SoundEffectType.btn_blocked);
 			string label = block.Tips;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PlayerData;
 using System;
 
 public class ShopCellGroup : MonoBehaviour 

@@ -46,7 +46,7 @@ public class StageSelectionIcon : StageSelectionIconBase
 				// Locked stages get no collider so they cannot be tapped.
 				GetComponent<BoxCollider>().enabled = false;
 			}
-			else if (value == StageSelectionStatus.StatusEnabled)
+			else if (value == StageSelectionStatus.StatusCurrent)
 			{
 				// Enabled keeps the cursor and leader markers as they are; only Cleared hides
 				// them.

@@ -12,7 +12,8 @@ public class TutorialManager {
 	//新手教學的模式
 	public enum TutorialMode {
 		Freely,
-		Forcibly
+		Forcibly,
+		AfterStep
 	}
     //ui指標的資訊
 	public Dictionary<int,TutorialRundown> TutorialSettingDict = new Dictionary<int,TutorialRundown>();
