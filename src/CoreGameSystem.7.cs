@@ -6,7 +6,6 @@ using System.Linq;
 using PuzzleMatch;
 using UniRx;
 using SocketIO;
-using UnityEngine.Rendering;
 using Spine;
 using GameEngine_Pet;
 using Spine.Unity;

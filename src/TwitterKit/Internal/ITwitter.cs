@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using TwitterKit.Unity;
 
 namespace TwitterKit.Internal
