@@ -4,7 +4,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using SimpleJSON;
-using Spine;
 using Battle.Scripts.Core;
 using Block = Battle.Scripts.GameScene.GameSystem.Block;
 using BlockMDL = Battle.Scripts.Game.Model.Block;

@@ -1,0 +1,37 @@
+// Stand-in for NGUI's TweenPosition: moves its object's local position from `from` to `to`.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Vector3 value
+	{
+		get { return transform.localPosition; }
+		set { transform.localPosition = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+
+	// Moves go from where it is to pos.
+	static public TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+	{
+		TweenPosition comp = Begin<TweenPosition>(go, duration);
+		comp.from = comp.value;
+		comp.to = pos;
+		comp.BeginDone();
+		return comp;
+	}
+
+	// Moves go from pos back to where it is now, starting at pos.
+	static public TweenPosition BeginFrom(GameObject go, float duration, Vector3 pos)
+	{
+		TweenPosition comp = Begin<TweenPosition>(go, duration);
+		comp.to = comp.value;
+		comp.from = pos;
+		comp.value = pos;
+		comp.BeginDone();
+		return comp;
+	}
+}
