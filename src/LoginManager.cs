@@ -1461,7 +1461,7 @@ public class LoginManager : MonoBehaviour
                     Config.saveCurrentSetting();
                     Config.LanguageLast = Config.Language;
                     // This is a chained assignment, so every listed guide flag is set to true.
-                    Config.PetTeamEdited = true     // 主力上陣引導
+                    Config.PetTeamEdited            // 主力上陣引導
                     = Config.PetLevelUped           // 養成引導
                     = Config.PVPIntroduced          // PVP引導
                     = Config.ResonanceSkillPlayed   // 反應技引導

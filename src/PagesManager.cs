@@ -76,3 +76,11 @@ public enum PagesManagerLayerMaskColor
     Black,
     White
 }
+
+/// <summary>
+/// The main scene's page stack (the main scene's issue writes it); the login passes it along
+/// when a character is registered from a page.
+/// </summary>
+public partial class PagesManager : MonoBehaviour
+{
+}

@@ -42,9 +42,8 @@ namespace UnityEngine
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (o == null && other != null) return false;
-			return this == o;
+			// identity, so that a destroyed object is still found in the lists that hold it
+			return ReferenceEquals(this, other);
 		}
 
 		// A destroyed object compares equal to null, as in Unity.

@@ -1,0 +1,92 @@
+// The host's scenes of the game's start: what the login scene ("RegisterScene", the name the game loads it by)
+// holds, and the main scene's name (its root is empty until the main scene's controller joins). Scene files are
+// not rebuilt: the login scene is LoginManager created as the host creates components (its missing references
+// become placeholders named after its fields), then set as the scene would have it: prefabs as assets, the
+// panels that start hidden, the widgets under their groups, and the buttons wired to their handlers.
+using UnityEngine;
+
+public static class LoginScenes
+{
+	public const string Login = "RegisterScene";
+	public const string Main = "MainGameScene";
+
+	public static void Register()
+	{
+		Engine.RegisterScene(Login, BuildLogin);
+		Engine.RegisterScene(Main, () => new GameObject("MainScene"));
+	}
+
+	static void BuildLogin()
+	{
+		new GameObject("UI Root").AddComponent<UIRoot>();
+		GameObject go = Engine.CreateObject("LoginManager", typeof(LoginManager));
+		LoginManager lm = go.GetComponent<LoginManager>();
+
+		// prefabs are assets, not objects of the scene (the placeholders made for them are left out of sight)
+		lm.serverListPrefab = Prefab(lm.serverListPrefab, "Prefabs/ServerListPopup");
+		lm.announcementPagePrefab = Prefab(lm.announcementPagePrefab, "Prefabs/AnnouncementPage");
+		lm.guestRegisterNoticePopupPrefab = Prefab(lm.guestRegisterNoticePopupPrefab, "Prefabs/GuestRegisterNoticePopup");
+		lm.r2dSDKPrefab = Prefab(lm.r2dSDKPrefab, "Prefabs/QuasaRiaDK");
+		lm.doubleConfirmPopup = Prefab(lm.doubleConfirmPopup, "Prefabs/DoubleConfirmPopup");
+
+		// the account form holds its inputs and buttons
+		lm.loginAccount.gameObject.SetActive(false);
+		lm.loginAccount = lm.AccLoginObj.AddComponent<LoginAccount>();
+		Under(lm.AccLoginObj, lm.AccInput.gameObject, lm.PwInput.gameObject);
+		Button(Child(lm.AccLoginObj, "LoginButton"), g => lm.OnTryToLoginAcc());
+		Button(Child(lm.AccLoginObj, "CancelButton"), g => lm.OnAccLoginCancelled());
+
+		Under(lm.LoginButtons, lm.guestLoginButton, lm.facebookLoginButton, lm.twitterLoginButton, lm.googleLoginButton,
+			lm.gameCenterLoginButton, lm.oldAcLoginButton, lm.newAcLoginButton);
+		Under(lm.uiGroup, lm.TaptoStartObj, lm.QuickLoginObj, lm.ResetObj, lm.LoginButtons, lm.AccLoginObj, lm.serverNameLabel.gameObject,
+			lm.announcementBtn, lm.customerServiceBtn, lm.userCenterBtn);
+		Under(lm.announcementBtn, lm.announcementNews);
+
+		foreach (GameObject hidden in new[] { lm.AccLoginObj, lm.languageSelect.gameObject, lm.dlCover, lm.downloadBar,
+			lm.TaptoStartObj, lm.QuickLoginObj, lm.ResetObj, lm.announcementBtn, lm.customerServiceBtn, lm.userCenterBtn })
+			hidden.SetActive(false);
+		foreach (DownloadDisplay display in new[] { lm.displayOnLogin, lm.displayOnCover })
+		{
+			display.enabled = false;
+			display.gameObject.SetActive(false);
+		}
+
+		Button(lm.TaptoStartObj, g => lm.ShowLoginButtons());
+		Button(lm.guestLoginButton, lm.GuestLoginDidTap);
+		Button(lm.facebookLoginButton, lm.FacebookLoginDidTap);
+		Button(lm.googleLoginButton, lm.GoogleLoginDidTap);
+		Button(lm.twitterLoginButton, lm.TwitterLoginDidTap);
+		Button(lm.gameCenterLoginButton, lm.GameCenterLoginDidTap);
+		Button(lm.oldAcLoginButton, lm.OldLoginDidTap);
+		Button(lm.newAcLoginButton, lm.AccLoginDidTap);
+		Button(lm.QuickLoginObj, g => lm.OnQuickLoginTapped());
+		Button(lm.ResetObj, lm.resetDidTap);
+		Button(lm.serverNameLabel.gameObject, g => lm.ShowServerList());
+		Button(lm.announcementBtn, lm.OnAnnouncementClick);
+		Button(lm.customerServiceBtn, g => lm.onCSClicked());
+		Button(lm.userCenterBtn, g => lm.onUserCenterClicked());
+	}
+
+	static GameObject Prefab(GameObject placeholder, string path)
+	{
+		placeholder.SetActive(false);
+		return Resources.Load<GameObject>(path);
+	}
+
+	static void Under(GameObject parent, params GameObject[] children)
+	{
+		foreach (GameObject c in children) c.transform.SetParent(parent.transform, false);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static void Button(GameObject go, UIEventListener.VoidDelegate onClick)
+	{
+		UIEventListener.Get(go).onClick = onClick;
+	}
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SimpleJSON;
+using UnityEngine;
+
+/// <summary>
+/// Local settings and user data, each a JSON file under the persistent data path, plus the
+/// client's fixed switches. A file that cannot be read as a JSON object makes its getter throw
+/// (LoginManager deletes both files then); a missing file reads as the defaults. The cache follows
+/// the data folder, so another folder reads its own files.
+/// </summary>
+public static partial class Config
+{
+    public const string AppVersion = "1.0.0";
+    public const string BuildVersion = "100";
+
+    public static string PersistentConfigPath { get { return Application.persistentDataPath + "/LocalSetting.json"; } }
+    public static string PersistentUserDataPath { get { return Application.persistentDataPath + "/UserData.json"; } }
+    public static string PersistentAssetsDirectory { get { return Application.persistentDataPath + "/Assets"; } }
+
+    // Download switches: all files at landing, one at a time, no cover, every zip unpacked.
+    public static bool dlAllInLanding = true;
+    public static bool dlDisable = false;
+    public static int dlMulti = 1;
+    public static bool dlTwoBar = true;
+    public static bool dlOneBarOneFile = false;
+    public static bool dlWithCover = false;
+    public static int dlZipGroup = 0;
+    public static bool dlAllUnzip = true;
+
+    // Language: the player may change it, is asked only when none is known.
+    public static bool LangAbleChange = true;
+    public static string LangDefault = "en";
+    public static bool LangEveryStart = false;
+    public static Dictionary<string, string> Languages = new Dictionary<string, string>();
+
+    const string kLanguageLast = "language_last";
+
+    static string loadedFrom;
+    static JSONNode setting;
+    static JSONNode userData;
+    static string language;
+
+    // Drops what was read from another data folder.
+    static void Follow()
+    {
+        string folder = Application.persistentDataPath;
+        if (loadedFrom == folder) return;
+        loadedFrom = folder;
+        setting = null;
+        userData = null;
+        language = null;
+    }
+
+    static JSONNode Read(string path, Func<JSONNode> defaults)
+    {
+        if (!File.Exists(path)) return defaults();
+        JSONNode node = JSON.Parse(File.ReadAllText(path));
+        if (node == null || node.AsObject == null) throw new FormatException("Broken file " + path);
+        return node;
+    }
+
+    public static JSONNode CurrentSetting
+    {
+        get
+        {
+            Follow();
+            if (setting == null) setting = Read(PersistentConfigPath, DefaultSetting);
+            return setting;
+        }
+    }
+
+    public static JSONNode CurrentUserData
+    {
+        get
+        {
+            Follow();
+            if (userData == null) userData = Read(PersistentUserDataPath, () => new JSONClass());
+            return userData;
+        }
+    }
+
+    static JSONNode DefaultSetting()
+    {
+        JSONNode node = new JSONClass();
+        node[ConfigKey.kAssetVersion] = new JSONData(0);
+        SetVolumes(node);
+        return node;
+    }
+
+    static void SetVolumes(JSONNode node)
+    {
+        node[ConfigKey.kLocalSettingBGM] = new JSONData(0.8f);
+        node[ConfigKey.kLocalSettingSFX] = new JSONData(1f);
+        node[ConfigKey.kLocalSettingVoice] = new JSONData(1f);
+    }
+
+    public static void saveCurrentSetting()
+    {
+        File.WriteAllText(PersistentConfigPath, CurrentSetting.ToString());
+    }
+
+    public static void UpdateCurrentUserData()
+    {
+        File.WriteAllText(PersistentUserDataPath, CurrentUserData.ToString());
+    }
+
+    /// <summary>The stored sign-in (username, password, account type).</summary>
+    public static JSONNode loadLoginData()
+    {
+        return CurrentUserData;
+    }
+
+    /// <summary>Puts the three volumes back to their defaults and answers the settings node.</summary>
+    public static JSONNode ResetVolumn()
+    {
+        SetVolumes(CurrentSetting);
+        return CurrentSetting;
+    }
+
+    /// <summary>
+    /// Forgets the signed-in account (the user data file); with clearPrefs the player prefs go
+    /// too, except the language.
+    /// </summary>
+    public static void ResetAccount(bool clearPrefs)
+    {
+        Follow();
+        userData = new JSONClass();
+        if (File.Exists(PersistentUserDataPath)) File.Delete(PersistentUserDataPath);
+        if (clearPrefs)
+        {
+            string lang = PlayerPrefs.GetString("Language");
+            PlayerPrefs.DeleteAll();
+            if (!string.IsNullOrEmpty(lang)) PlayerPrefs.SetString("Language", lang);
+            PlayerPrefs.Save();
+        }
+    }
+
+    /// <summary>
+    /// The language in use: empty until chosen. Before it is set in this run it is the one saved
+    /// at the last login; setting it keeps it in the player prefs.
+    /// </summary>
+    public static string Language
+    {
+        get
+        {
+            Follow();
+            if (language == null) language = CurrentSetting[ConfigKey.kLanguage].Value;
+            return language;
+        }
+        set
+        {
+            Follow();
+            language = value ?? string.Empty;
+            if (language.Length > 0)
+            {
+                PlayerPrefs.SetString("Language", language);
+                PlayerPrefs.Save();
+            }
+        }
+    }
+
+    /// <summary>The language of the last login (its assets are the downloaded ones).</summary>
+    public static string LanguageLast
+    {
+        get { return CurrentSetting[kLanguageLast].Value; }
+        set
+        {
+            CurrentSetting[kLanguageLast] = value;
+            saveCurrentSetting();
+        }
+    }
+
+    // ----- per-user guide flags (true once the guide was seen) -----
+
+    static bool UserFlag(string key) { return CurrentUserData[key].AsBool; }
+
+    static void SetUserFlag(string key, bool value)
+    {
+        CurrentUserData[key] = new JSONData(value);
+        UpdateCurrentUserData();
+    }
+
+    public static bool PetTeamEdited { get { return UserFlag(ConfigKey.kEditedGuide); } set { SetUserFlag(ConfigKey.kEditedGuide, value); } }
+    public static bool PetLevelUped { get { return UserFlag(ConfigKey.kLevelUpedGuide); } set { SetUserFlag(ConfigKey.kLevelUpedGuide, value); } }
+    public static bool PVPIntroduced { get { return UserFlag(ConfigKey.kPVPGuide); } set { SetUserFlag(ConfigKey.kPVPGuide, value); } }
+    public static bool ResonanceSkillPlayed { get { return UserFlag(ConfigKey.kResonanceSkillPlayGuide); } set { SetUserFlag(ConfigKey.kResonanceSkillPlayGuide, value); } }
+    public static bool PetGodSkillUpped { get { return UserFlag(ConfigKey.kPetGodSkillUpGuide); } set { SetUserFlag(ConfigKey.kPetGodSkillUpGuide, value); } }
+    public static bool MainGodPetTeamUped { get { return UserFlag(ConfigKey.kMainGodPetTeamUpGuide); } set { SetUserFlag(ConfigKey.kMainGodPetTeamUpGuide, value); } }
+    public static bool GodPetSkillPlayed { get { return UserFlag(ConfigKey.kGodPetSkillPlayGuide); } set { SetUserFlag(ConfigKey.kGodPetSkillPlayGuide, value); } }
+    public static bool SecondaryGodPetTeamUped { get { return UserFlag(ConfigKey.kSecondaryGodPetTeamUpGuide); } set { SetUserFlag(ConfigKey.kSecondaryGodPetTeamUpGuide, value); } }
+    public static bool MaterialStageIntroduced { get { return UserFlag(ConfigKey.kMaterialStagesGuide); } set { SetUserFlag(ConfigKey.kMaterialStagesGuide, value); } }
+    public static bool GuildIntroduced { get { return UserFlag(ConfigKey.kGuildIntroduceGuide); } set { SetUserFlag(ConfigKey.kGuildIntroduceGuide, value); } }
+    public static bool NormalCoopIntroduced { get { return UserFlag(ConfigKey.kNormalCoopGuide); } set { SetUserFlag(ConfigKey.kNormalCoopGuide, value); } }
+    public static bool CoopRewardIntroduced { get { return UserFlag(ConfigKey.kCoopRewardGuide); } set { SetUserFlag(ConfigKey.kCoopRewardGuide, value); } }
+
+    // ----- toggles in the settings file (on unless turned off; the caller saves) -----
+
+    static bool Toggle(string key) { JSONNode n = CurrentSetting[key]; return n == null || n.AsBool; }
+    static void SetToggle(string key, bool value) { CurrentSetting[key] = new JSONData(value); }
+
+    public static bool Notification_PLAY_STORY { get { return Toggle("notification_play_story"); } set { SetToggle("notification_play_story", value); } }
+    public static bool Notification_SKILL_CONFIRM { get { return Toggle("notification_skill_confirm"); } set { SetToggle("notification_skill_confirm", value); } }
+    public static bool Notification_SHOW_PET_SKILL_ANI { get { return Toggle("notification_show_pet_skill_ani"); } set { SetToggle("notification_show_pet_skill_ani", value); } }
+    public static bool Notification_SHOW_GOD_SKILL_ANI { get { return Toggle("notification_show_god_skill_ani"); } set { SetToggle("notification_show_god_skill_ani", value); } }
+    public static bool Notification_AUTO_NORMAL_SPEED { get { return Toggle("notification_auto_normal_speed"); } set { SetToggle("notification_auto_normal_speed", value); } }
+}

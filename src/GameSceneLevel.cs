@@ -1,0 +1,5 @@
+/// <summary>The scenes the game switches to, by their names.</summary>
+public enum GameSceneLevel
+{
+    MainGameScene,
+}
