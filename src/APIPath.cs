@@ -93,4 +93,14 @@ public static partial class APIPath
     public const string GetConsecutiveEventProgress = "consecutive_event/progress";
     public const string GetExpeditionRecord = "expedition/record";
     public const string GetCarnivalPurchaseRecord = "carnival/purchase_record";
+
+	// real-money purchases: open an order, then collect it once paid or cancel it
+	public const string PurchaseGem = "mall/purchase_gem";
+	public const string PurchasePackage = "mall/purchase_package";
+	public const string PurchaseSubscribe = "mall/purchase_subscribe";
+	public const string CollectTransaction = "transaction/collect";
+	public const string CancelTransaction = "transaction/cancel";
+
+    // where each reward can be earned (the redirect data)
+    public const string GetRederictData = "setting/item_source";
 }

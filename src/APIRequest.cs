@@ -36,4 +36,10 @@ public partial class APIRequest
         param["app_version"] = Config.AppVersion;
         param["build"] = Config.BuildVersion;
     }
+
+	/// <summary>
+	/// When set, an answer that the player's data is out of sync (one that carries "modified") is
+	/// left to the caller's onModified: no alert is shown for it.
+	/// </summary>
+	public bool dontShowDataOutOfSync;
 }

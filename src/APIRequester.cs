@@ -136,4 +136,11 @@ public partial class APIRequester : MonoBehaviour
         }
         if (onFail != null) onFail(www, error);
     }
+
+    /// <summary>As the five-argument call; showErrorDlg false keeps a failure from showing the error alert.</summary>
+    public void SendAPIRequestWithResponse(APIRequest req, OnAPISuccessResponse onSuccess, OnAPIFailedResponse onFail, OnAPIModifiedResponse onModified, float timeout, bool showErrorDlg)
+    {
+        if (!showErrorDlg) req.dontShowError = true;
+        SendAPIRequestWithResponse(req, onSuccess, onFail, onModified, timeout);
+    }
 }

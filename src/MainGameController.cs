@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System;
 using System.Collections;
 using SimpleJSON;
@@ -120,4 +122,32 @@ public partial class MainGameController : MonoBehaviour
     {
         SceneManager.LoadSceneAsync(GameSceneLevel.MainGameScene.ToString());
     }
+
+	/// <summary>
+	/// The player's package purchases by package id (as a string), one table per reset cycle of
+	/// MallPackageSetting.PackageType: Normal and FristPurchase share packageNormal.
+	/// </summary>
+	public Dictionary<string, PurchasedPackage> packageNormal = new Dictionary<string, PurchasedPackage>();
+	public Dictionary<string, PurchasedPackage> packageDaily = new Dictionary<string, PurchasedPackage>();
+	public Dictionary<string, PurchasedPackage> packageWeekly = new Dictionary<string, PurchasedPackage>();
+	public Dictionary<string, PurchasedPackage> packageMonthly = new Dictionary<string, PurchasedPackage>();
+
+	/// <summary>
+	/// The running top-up event (the welfare page's daily top-up): its setting and the player's
+	/// record ("current_score": what was paid so far). Never null; empty when none runs.
+	/// </summary>
+	public WelfareEventData currentTopupEvent = new WelfareEventData();
+
+	/// <summary>
+	/// Counts a real-money purchase of that price in the single-consumer event's record: its
+	/// "record" holds the number of purchases at each price ({"4.99":2}). Nothing when no such
+	/// event runs (no record).
+	/// </summary>
+	public static void UpdateSingleSingleConsumerEventRecord(float price)
+	{
+		JSONNode record = RunningGame.singleConsumerEventRecord;
+		if (record == null || record["record"] == null) return;
+		string key = price.ToString(CultureInfo.InvariantCulture);
+		record["record"][key].AsInt = record["record"][key].AsInt + 1;
+	}
 }

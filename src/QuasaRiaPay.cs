@@ -219,10 +219,10 @@ public class QuasaRiaPay : PayKit
                 // Any response without retry = "1" is treated as final. The score update and the
                 // success callback then run exactly once.
                 needRetry = response["retry"] != null && response["retry"].Value.Equals("1");
+                wait = false;
                 if (!needRetry)
                 {
                     node = response;
-                    wait = false;
                     WelfareEventData topupEvent = MainGameController.RunningGame.currentTopupEvent;
                     if (topupEvent.record != null && topupEvent.record["current_score"] != null)
                     {

@@ -43,4 +43,9 @@ public partial class ServerSettingManager
     {
         return !string.IsNullOrEmpty(latestId) && PlayerPrefs.GetString("AnnouncementRead_" + kind) != latestId;
     }
+
+	/// <summary>The mall's settings by id: gem offers, packages and subscriptions.</summary>
+	public Dictionary<int, MallItemSetting> dict_MallItemSetting = new Dictionary<int, MallItemSetting>();
+	public Dictionary<int, MallPackageSetting> dict_MallPackageSetting = new Dictionary<int, MallPackageSetting>();
+	public Dictionary<int, MallSubscribeSetting> dict_MallSubscribeSetting = new Dictionary<int, MallSubscribeSetting>();
 }

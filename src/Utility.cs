@@ -75,4 +75,29 @@ public static partial class Utility
     {
         if (halfLoading != null) halfLoading.SetActive(false);
     }
+
+	/// <summary>
+	/// Shows an alert with one button, its message set as alignment says (NGUI's label stand-in
+	/// draws no text, so the alignment is not kept), its panel raised depthOffset above the
+	/// others.
+	/// </summary>
+	public static UIAlert ShowAlertMessageBox(string title, string message, string buttonText, Action onOK, NGUIText.Alignment alignment, int depthOffset = 0)
+	{
+		UIAlert alert = ShowAlertMessageBox(title, message, buttonText, onOK);
+		if (alert.panel != null) alert.panel.depth += depthOffset;
+		return alert;
+	}
+
+	/// <summary>Time from now (the server's count-down clock) until the given time; negative once it is past.</summary>
+	public static TimeSpan GetTimeRemain(DateTime end)
+	{
+		DateTime now = UnixtimeToDateTime(GameTime.ServerUnixForCountDown, end.Kind == DateTimeKind.Local);
+		return end - now;
+	}
+
+    /// <summary>Writes a debug trace of any value (a string, a JSON node...) to the log.</summary>
+    public static void Trace(object message)
+    {
+        Debug.Log(message == null ? "null" : message.ToString());
+    }
 }

@@ -1,0 +1,29 @@
+using SimpleJSON;
+
+/// <summary>
+/// Another player as the game shows them beside the signed-in one (a friend or guild member to
+/// battle with): who they are, read from their profile node.
+/// </summary>
+public partial class TeamateData
+{
+	public string UserID = string.Empty;
+	public string PlayerName = string.Empty;
+	public int Level;
+	/// <summary>The profile as the server sent it last.</summary>
+	public JSONNode ProfileNode;
+
+	public TeamateData(JSONNode node)
+	{
+		SetUserProfile(node);
+	}
+
+	/// <summary>Reads the profile; keys the node lacks keep their value.</summary>
+	public void SetUserProfile(JSONNode node)
+	{
+		if (node == null) return;
+		ProfileNode = node;
+		if (node["user_id"] != null) UserID = node["user_id"].Value;
+		if (node["display_name"] != null) PlayerName = node["display_name"].Value;
+		if (node["level"] != null) Level = node["level"].AsInt;
+	}
+}
