@@ -18,6 +18,7 @@ static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
+		ServerHost.Start();
 		Scenes.Register();
 		Engine.LoadScene(Scenes.First);
 

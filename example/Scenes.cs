@@ -4,19 +4,12 @@ using UnityEngine;
 
 static class Scenes
 {
-	// The scene the program starts with.
-	public const string First = "Login";
+	// The scene the program starts with: the login scene.
+	public const string First = LoginScenes.Login;
 
+	// Each scene is registered by name with what it holds; further scenes join as their controllers compile.
 	public static void Register()
 	{
-		// Login scene. The game's LoginManager does not compile yet; when it does, the scene is created as:
-		//   Engine.CreateObject("LoginManager", typeof(LoginManager));
-		Engine.RegisterScene("Login", () =>
-		{
-			new GameObject("UI Root");
-		});
-
-		// Further scenes (the main scene, the battle scene, "RegisterScene" that BattleMode_Guide loads, ...)
-		// are registered here by name as their controllers compile.
+		LoginScenes.Register();
 	}
 }

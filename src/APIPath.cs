@@ -103,4 +103,7 @@ public static partial class APIPath
 
     // where each reward can be earned (the redirect data)
     public const string GetRederictData = "setting/item_source";
+
+    // guild chat room
+    public const string GuildChatRoom_SendMessage = "guild/chat/send";
 }

@@ -143,4 +143,11 @@ public partial class APIRequester : MonoBehaviour
         if (!showErrorDlg) req.dontShowError = true;
         SendAPIRequestWithResponse(req, onSuccess, onFail, onModified, timeout);
     }
+
+    /// <summary>Sends a call; with showErrorDlg false a failure shows no alert and is left to onFail.</summary>
+    public void SendAPIRequestWithResponse(APIRequest req, OnAPISuccessResponse onSuccess, OnAPIFailedResponse onFail, bool showErrorDlg)
+    {
+        if (!showErrorDlg) req.dontShowError = true;
+        SendAPIRequestWithResponse(req, onSuccess, onFail, null, 10f);
+    }
 }

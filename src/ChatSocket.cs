@@ -1,5 +1,128 @@
+using System.Collections.Generic;
+using SocketIO;
+using UnityEngine;
+
 /// <summary>The chat connection; the login clears its new-message mark.</summary>
-public partial class ChatSocket
+public partial class ChatSocket : MonoBehaviour
 {
     public static bool hadNewGlobalMessage;
+
+    public enum ChatType
+    {
+        Battle,
+        LobbyChat,
+        GlobalChat,
+        GuildChat,
+        FriendChat
+    }
+
+    /// <summary>One message of a channel: who sent it (user id, name, seat in a co-op battle) and its text.</summary>
+    public class ChatMessage
+    {
+        public ChatType type;
+        public string uid = string.Empty;
+        public string who = string.Empty;
+        public string message = string.Empty;
+        public string iconPetId = string.Empty;
+        public int seat;
+        public long time;
+
+        public static ChatMessage FromJson(JSONObject data)
+        {
+            ChatMessage msg = new ChatMessage();
+            ChatType type;
+            if (data["type"] != null && System.Enum.TryParse(data["type"].str, out type)) msg.type = type;
+            if (data["user_id"] != null) msg.uid = data["user_id"].str ?? string.Empty;
+            if (data["name"] != null) msg.who = data["name"].str ?? string.Empty;
+            if (data["message"] != null) msg.message = data["message"].str ?? string.Empty;
+            if (data["icon"] != null) msg.iconPetId = data["icon"].str ?? string.Empty;
+            if (data["seat"] != null) msg.seat = (int)data["seat"].i;
+            if (data["time"] != null) msg.time = data["time"].i;
+            return msg;
+        }
+    }
+
+    public const int MaxMessages = 50;
+
+    static ChatSocket instance;
+
+    /// <summary>The chat connection, made (and connected) on first use.</summary>
+    public static ChatSocket Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                GameObject go = new GameObject("ChatSocket");
+                DontDestroyOnLoad(go);
+                SocketIOComponent socket = go.AddComponent<SocketIOComponent>();
+                socket.autoConnect = false;
+                socket.url = SocketUrl();
+                instance = go.AddComponent<ChatSocket>();
+                instance.socket = socket;
+                socket.On("talk", instance.OnTalk);
+                socket.Connect();
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>The friend a private message goes to; empty while none is chosen.</summary>
+    public string targetFriendUserId = string.Empty;
+
+    SocketIOComponent socket;
+    readonly Dictionary<ChatType, List<ChatMessage>> messages = new Dictionary<ChatType, List<ChatMessage>>();
+
+    /// <summary>The messages received on a channel, oldest first.</summary>
+    public List<ChatMessage> this[ChatType type]
+    {
+        get
+        {
+            List<ChatMessage> list;
+            if (!messages.TryGetValue(type, out list)) messages[type] = list = new List<ChatMessage>();
+            return list;
+        }
+    }
+
+    /// <summary>
+    /// The chosen server's socket address: its API address (http://HOST/PREFIX/) as ws://HOST/PREFIX/socket.io/
+    /// (before a server is chosen, the system-property server's).
+    /// </summary>
+    static string SocketUrl()
+    {
+        string domain = APIRequester.Instance.apiDomain;
+        if (string.IsNullOrEmpty(domain)) domain = APIPath.API_SYS_PROPERTY;
+        if (!domain.EndsWith("/")) domain += "/";
+        if (domain.StartsWith("https://")) domain = "wss://" + domain.Substring(8);
+        else if (domain.StartsWith("http://")) domain = "ws://" + domain.Substring(7);
+        return domain + "socket.io/";
+    }
+
+    /// <summary>
+    /// Sends a message on a channel as the signed-in player, with the pet icon shown beside it; a
+    /// private message goes to targetFriendUserId.
+    /// </summary>
+    public static void Talk(string message, ChatType type, string iconPetId)
+    {
+        ChatSocket chat = Instance;
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        JSONObject data = new JSONObject();
+        data.AddField("type", type.ToString());
+        data.AddField("user_id", player.UserID);
+        data.AddField("name", player.PlayerName);
+        data.AddField("message", message ?? string.Empty);
+        data.AddField("icon", iconPetId ?? string.Empty);
+        if (type == ChatType.FriendChat) data.AddField("target", chat.targetFriendUserId);
+        chat.socket.Emit("talk", data);
+    }
+
+    void OnTalk(SocketIOEvent e)
+    {
+        if (e.data == null) return;
+        ChatMessage msg = ChatMessage.FromJson(e.data);
+        List<ChatMessage> list = this[msg.type];
+        list.Add(msg);
+        if (list.Count > MaxMessages) list.RemoveAt(0);
+        if (msg.type == ChatType.GlobalChat && msg.uid != MainGameController.RunningGame.playerInfo.UserID) hadNewGlobalMessage = true;
+    }
 }

@@ -13,4 +13,25 @@ public static partial class CommonMethod
         page.SetActive(true);
         return page;
     }
+
+    /// <summary>Moves the object to the local position pos over the duration (after delay seconds).</summary>
+    public static TweenPosition moveTo(GameObject go, Vector3 pos, float duration, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear)
+    {
+        TweenPosition tween = TweenPosition.Begin(go, duration, pos);
+        tween.delay = delay;
+        tween.style = style;
+        tween.method = method;
+        return tween;
+    }
+
+    /// <summary>Fades the object's widgets to alpha over the duration (after delay seconds); onFinished runs at the end.</summary>
+    public static TweenAlpha faldInOut(GameObject go, float alpha, float duration = 0.3f, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback onFinished = null)
+    {
+        TweenAlpha tween = TweenAlpha.Begin(go, duration, alpha);
+        tween.delay = delay;
+        tween.style = style;
+        tween.method = method;
+        if (onFinished != null) tween.SetOnFinished(onFinished);
+        return tween;
+    }
 }

@@ -1,3 +1,4 @@
+using System.Text;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -205,4 +206,33 @@ public static partial class Config
     public static bool Notification_SHOW_PET_SKILL_ANI { get { return Toggle("notification_show_pet_skill_ani"); } set { SetToggle("notification_show_pet_skill_ani", value); } }
     public static bool Notification_SHOW_GOD_SKILL_ANI { get { return Toggle("notification_show_god_skill_ani"); } set { SetToggle("notification_show_god_skill_ani", value); } }
     public static bool Notification_AUTO_NORMAL_SPEED { get { return Toggle("notification_auto_normal_speed"); } set { SetToggle("notification_auto_normal_speed", value); } }
+
+    /// <summary>The most characters a chat message holds (the hint "chat_limit50").</summary>
+    public const int ChatMessageLimit = 50;
+
+    /// <summary>
+    /// The text without emoji: characters outside the basic plane (surrogate pairs), the symbol and
+    /// dingbat blocks U+2600..U+27BF, variation selectors and the zero-width joiner.
+    /// </summary>
+    public static string RemoveEmoji(string text)
+    {
+        if (string.IsNullOrEmpty(text)) return text;
+        StringBuilder sb = new StringBuilder(text.Length);
+        foreach (char c in text)
+        {
+            if (char.IsSurrogate(c)) continue;
+            if (c >= '\u2600' && c <= '\u27BF') continue;
+            if (c >= '\uFE00' && c <= '\uFE0F') continue;
+            if (c == '\u200D') continue;
+            sb.Append(c);
+        }
+        return sb.ToString();
+    }
+
+    /// <summary>A chat message as it is sent: without emoji, trimmed, at most ChatMessageLimit characters.</summary>
+    public static string MessageRule(string message)
+    {
+        string text = RemoveEmoji(message ?? string.Empty).Trim();
+        return text.Length > ChatMessageLimit ? text.Substring(0, ChatMessageLimit) : text;
+    }
 }

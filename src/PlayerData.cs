@@ -22,6 +22,7 @@ public partial class PlayerData
         PlayerName = user["display_name"].Value;
         if (user["meta"] != null) MetaNode = user["meta"];
         IsExpedition = user["is_expedition"].AsBool;
+        Level = user["level"].AsInt;
     }
 
     public bool IsUserGuideFinished()
@@ -193,4 +194,7 @@ public partial class PlayerData
 			return null;
 		}
 	}
+
+    /// <summary>The player's level (the profile's "level"); world chat needs 10.</summary>
+    public int Level;
 }

@@ -10,6 +10,8 @@ public partial class SoundManger : MonoBehaviour
         btn_cancel,
         btn_back,
         btn_nonFooter,
+        btn_blocked,
+        btn_valueChange,
     }
 
     public AudioSource _bgmAudioSource;

@@ -148,6 +148,7 @@ public partial class GameServer : IDisposable
 			HttpListenerContext ctx;
 			try { ctx = listener.GetContext(); }
 			catch (Exception) { return; }
+			if (ctx.Request.IsWebSocketRequest) { AcceptWebSocket(ctx); continue; }
 			try { Answer(ctx); }
 			catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); }
 			finally { ctx.Response.Close(); }
