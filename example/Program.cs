@@ -1,5 +1,5 @@
 // The host's part (what Unity and the device do): sets the data folder, fills the scene registry, loads the first
-// scene, runs the player loop and reads typed commands from standard input, one a line:
+// scene (or the scene named as the first argument), runs the player loop and reads typed commands from standard input, one a line:
 //   tap NAME | call Type.Method [args] | type NAME TEXT | back | wait SECONDS | screen | quit
 using System;
 using System.Collections;
@@ -20,7 +20,8 @@ static class Program
 
 		ServerHost.Start();
 		Scenes.Register();
-		Engine.LoadScene(Scenes.First);
+		// the first scene, or the one named on the command line
+		Engine.LoadScene(args.Length > 0 ? args[0] : Scenes.First);
 
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null)

@@ -11,5 +11,6 @@ static class Scenes
 	public static void Register()
 	{
 		LoginScenes.Register();
+		ToolScenes.Register();
 	}
 }

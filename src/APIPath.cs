@@ -106,4 +106,10 @@ public static partial class APIPath
 
     // guild chat room
     public const string GuildChatRoom_SendMessage = "guild/chat/send";
+
+    // what the API load test (Bob_ServerTestWork) offers besides the login's paths
+    public const string PVP_Init = "pvp/init";
+    public const string GetGuildDetail = "guild/detail";
+    public const string GetNewMails = "mail/new";
+    public const string GetTopupEventSettings = "setting/topup_event";
 }

@@ -25,7 +25,7 @@ public class Bob_ServerTestWork : MonoBehaviour {
 	/// </summary>
 	public static string userID = "0000000005";
 	public static string serverPrefix = "SVA";
-	public static string serverDomain = "pzg-dev.symenia.net/";
+	public static string serverDomain = APIPath.VERSION_DOMAIN + "/";
 	public static string api = string.Empty;
 
 	public UIInput serverInput;
@@ -216,12 +216,12 @@ public class Bob_ServerTestWork : MonoBehaviour {
 	}
 
 	private void DomainOptionSetUp () {
-		domainComboBox.AddItem("DEV", "pzg-dev.symenia.net");
-		domainComboBox.AddItem("SZ_TEST", "pzg-sea-test.symenia.hk");
-		domainComboBox.AddItem("R2_TEST", "tw-test.zenvano.cc");
+		domainComboBox.AddItem("DEV", APIPath.VERSION_DOMAIN);
+		domainComboBox.AddItem("SZ_TEST", APIPath.VERSION_DOMAIN);
+		domainComboBox.AddItem("R2_TEST", APIPath.VERSION_DOMAIN);
 
-		domainComboBox.AddItem("SZ_Pro", "pzg-sea.symenia.hk");
-		domainComboBox.AddItem("R2_Pro", "tw.zenvano.cc");
+		domainComboBox.AddItem("SZ_Pro", APIPath.VERSION_DOMAIN);
+		domainComboBox.AddItem("R2_Pro", APIPath.VERSION_DOMAIN);
 
 		domainComboBox.value = "DEV";
 	}

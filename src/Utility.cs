@@ -100,4 +100,17 @@ public static partial class Utility
     {
         Debug.Log(message == null ? "null" : message.ToString());
     }
+
+    /// <summary>Shows an alert with OK and cancel: onConfirmed runs on OK, onCancelled on cancel (either may be null).</summary>
+    public static UIAlert ShowConfirmDialog(string title, string message, Action onConfirmed, Action onCancelled)
+    {
+        UIAlert alert = UIAlert.Create(Resources.Load("Prefabs/UIAlert") as GameObject);
+        alert.Setup(title, message, string.Empty, onConfirmed, true);
+        UIEventListener.Get(alert.cancelButton).onClick = (go) =>
+        {
+            alert.Close(false);
+            if (onCancelled != null) onCancelled();
+        };
+        return alert;
+    }
 }
