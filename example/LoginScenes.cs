@@ -1,5 +1,5 @@
 // The host's scenes of the game's start: what the login scene ("RegisterScene", the name the game loads it by)
-// holds, and the main scene's name (its root is empty until the main scene's controller joins). Scene files are
+// holds, and the main scene (example/MainScenes.cs). Scene files are
 // not rebuilt: the login scene is LoginManager created as the host creates components (its missing references
 // become placeholders named after its fields), then set as the scene would have it: prefabs as assets, the
 // panels that start hidden, the widgets under their groups, and the buttons wired to their handlers.
@@ -13,7 +13,7 @@ public static class LoginScenes
 	public static void Register()
 	{
 		Engine.RegisterScene(Login, BuildLogin);
-		Engine.RegisterScene(Main, () => new GameObject("MainScene"));
+		MainScenes.Register();
 	}
 
 	static void BuildLogin()

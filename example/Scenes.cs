@@ -11,6 +11,7 @@ static class Scenes
 	public static void Register()
 	{
 		LoginScenes.Register();
+		BattleScenes.Register();
 		ToolScenes.Register();
 	}
 }

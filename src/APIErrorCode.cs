@@ -12,4 +12,6 @@ public enum APIErrorCode
     ACCOUNT_EXISTS = 2004,
     USER_NOT_FOUND = 2101,
     USER_EXISTS = 2102,
+    /// <summary>The store (or its slot) is not open any more.</summary>
+    _OPENING_TIME_EXPIRED = 11024,
 }

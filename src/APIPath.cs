@@ -112,4 +112,104 @@ public static partial class APIPath
     public const string GetGuildDetail = "guild/detail";
     public const string GetNewMails = "mail/new";
     public const string GetTopupEventSettings = "setting/topup_event";
+
+	public const string UpdateUserMeta = "user/update_meta";
+	public const string UpdatePushNotification = "user/push_token";
+	public const string LoginComplete = "user/login_complete";
+	public const string CalimGift = "user/gift_code";
+	public const string AddedFdList = "friend/added_list";
+	public const string GuildBuildingDetail = "guild/building_detail";
+
+	public const string GetBattleFriends = "friend/battle_list";
+	public const string ChangeNickname = "user/rename";
+	public const string GetUserProgressionRecord = "user/progression_record";
+
+	// a battle's end, by kind of battle (the body carries battle_log_id, win and the action log)
+	public const string BattleEnd = "battle/end";
+	public const string CoopBattleEnd = "coop/battle_end";
+	public const string PVP_BattleEnd = "pvp/battle_end";
+	public const string PVPTower_BattleEnd = "pvp_tower/battle_end";
+	/// <summary>Keeps one record of the player's game (key, value): max_combo, highest_dmg.</summary>
+	public const string UpdateGameMeta = "user/update_game_meta";
+
+	// pets: the setting and the player's pets, gods, items and teams
+	public const string GetPetSetting = "setting/pet";
+	public const string GetUserPetData = "pet/user";
+	public const string SummonPet = "pet/summon";
+	public const string PetStarUp = "pet/star_up";
+	public const string UseItem = "item/use";
+	public const string UpdateTeam = "team/update";
+	public const string UpdateGodTeam = "team/update_god";
+	public const string RecyclePetSpirit = "spirit/recycle_pet";
+	public const string RecycleGodSpirit = "spirit/recycle_god";
+	public const string SetLeaderPet = "pet/set_leader";
+
+	// the chapter map and its stages (the id goes in the query)
+	public const string Chapter = "chapter/info?chapter_id=%CHAPTER_ID%";
+	public const string Stage = "stage/info?stage_id=%STAGE_ID%";
+	public const string GetBattleObj = "battle/info";
+	public const string UnlockBattle = "battle/unlock";
+	public const string BattleRaid = "battle/raid";
+	public const string PurchaseSweepTicket = "battle/purchase_sweep_ticket";
+	// expeditions (their record is GetExpeditionRecord)
+	public const string StartExpedition = "expedition/start";
+	public const string ClaimExpedition = "expedition/claim";
+	// the guild raid's battles
+	public const string GetGuildBossBattle = "guild/boss_battle";
+
+	/// <summary>The shop's settings: the mall (gem offers, packages, subscriptions), the rotating stores, the event currencies.</summary>
+	public const string GetShopSetting = "setting/shop";
+	public const string CollectSubscriptionReward = "subscription/collect";
+	public const string GetStoreData = "store/data";
+	public const string StorePurchaseItem = "store/purchase";
+	public const string StoreRefreshItem = "store/refresh";
+	public const string GetCarnivalSetting = "carnival/setting";
+	public const string CarnivalPurchase = "carnival/purchase";
+
+	// welfare: settings and records, first-week sign-in, pack buyers' rewards, exchange
+	public const string GetWelfareSetting = "setting/welfare";
+	public const string SiginGetReward = "sign_in/get_reward";
+	public const string GetGlobalRewardCount = "global_reward/count";
+	public const string ClaimGlobalReward = "global_reward/claim";
+	public const string ExchangeItem = "exchange/exchangeItem";
+	// quest events (seven-day mission) and the consecutive (daily top-up) event
+	public const string GetEventQuestData = "event_quest/data";
+	public const string ClaimEventQuest = "event_quest/claim";
+	public const string ClaimConsecutiveQuest = "consecutive_event/claim";
+	// wheel of fortune
+	public const string WheelPurchaseRecrod = "wheel/purchase_record";
+	public const string QueryUserWheelRecord = "wheel/user_record";
+	public const string PurchaseWheelToken = "wheel/purchase_token";
+	public const string SpinWheel = "wheel/spin";
+
+	// the arena (PVP_Init = "pvp/init" is the tools helper's)
+	public const string PVP_OpponentList = "pvp/opponent_list";
+	public const string PVP_RefreshOpponent = "pvp/refresh_opponent";
+	public const string PVP_Refill = "pvp/refill";
+	public const string PVP_CDReduce = "pvp/cd_reduce";
+	public const string PVP_battle_record = "pvp/battle_record";
+	public const string PVP_SeasonReward = "pvp/season_reward";
+	public const string PVP_GiftList = "pvp/gift_list";
+	public const string PVP_purchase_gift = "pvp/purchase_gift";
+
+	// the tower
+	public const string PVPTower_GetDetail = "pvp_tower/detail";
+	public const string PVPTower_InitTower = "pvp_tower/init";
+	public const string PVPTower_ResetBattle = "pvp_tower/reset";
+	public const string PVPTower_CardDraw = "pvp_tower/card_draw";
+	public const string PVPTower_ShopList = "pvp_tower/shop";
+	public const string PVPTower_ShopPurchase = "pvp_tower/shop_purchase";
+
+	// the death match
+	public const string DeathMatchInfo = "death_match/info";
+	public const string DeathMatchRankingList = "death_match/ranking";
+	public const string DeathMatchRankingPlayerDetail = "death_match/player_detail";
+	public const string DeathMatchRankingFinalsPlayerDetail = "death_match/finals_player_detail";
+	public const string DeathMatchRecordDetail = "death_match/record_detail";
+	public const string DeathMatchChallenge = "death_match/challenge";
+	public const string GetDeathMatchShopData = "death_match/shop";
+	public const string DeathMatchShopPurchaseItem = "death_match/shop_purchase";
+
+    public const string CoopBattleList = "coop/battle_list";
+    public const string GuildChatRoom_GetMessage = "guild/chat/list";
 }

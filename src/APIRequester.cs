@@ -118,8 +118,17 @@ public partial class APIRequester : MonoBehaviour
             else if (body["code"].AsInt != 0) error = new APIError((APIErrorCode)body["code"].AsInt, body["message"].Value);
         }
 
+        // every answer carries the server's clock
+        if (body != null && body["server_time"] != null) GameTime.ServerUnix = body["server_time"].AsLong;
+
         if (error == null)
         {
+            JSONNode data = body["data"];
+            // an answer that changed the user's meta data, pets or items carries them
+            if (data["user_meta"] != null) player.MetaNode = data["user_meta"];
+            if (data["updated"] != null) player.UpdatePlayerData(data["updated"]);
+            // an answer that changed the player's currencies carries them
+            player.SyncAssets(data);
             if (onSuccess != null) onSuccess(body["data"]);
             yield break;
         }

@@ -2,24 +2,11 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LitJson;
-using GameStruct;
 using SimpleJSON;
-using StarSoulConversion;
 using GameEngine_Pet;
 
 public partial class CharacterBackpackPage : PageControllerBase 
 {
-	public enum CharacterBackpackMode
-	{
-		PetBackpack_summoned,
-		PetBackpack_nonSummoned,
-		GodOneShootSelection,
-		BattleTeamSelection,
-		AllGodBackpack,
-		PetSelectOne,
-		PVPTowerPetPoolSelection,
-	}
 	
 	protected int teamID = -1;
 	public List<string> initialPets = new List<string>();
@@ -64,7 +51,7 @@ public partial class CharacterBackpackPage : PageControllerBase
 			
 			switch(mode)
 			{
-			case CharacterBackpackMode.PetBackpack_summoned:
+			case CharacterBackpackMode.PetBackpack:
 				title = Localization.Get("summonedPet");
 				break;
 			case CharacterBackpackMode.PetBackpack_nonSummoned:
@@ -440,7 +427,7 @@ public partial class CharacterBackpackPage : PageControllerBase
 		}
 		
 		// Plain backpack modes open details on click, while all other modes use selection instead.
-		if (mode == CharacterBackpackMode.PetBackpack_summoned || mode == CharacterBackpackMode.PetBackpack_nonSummoned)
+		if (mode == CharacterBackpackMode.PetBackpack || mode == CharacterBackpackMode.PetBackpack_nonSummoned)
 		{
 			CurrentSelectedPetIcon.selected=null;
 			CurrentSelectedPetIcon._iconClicked=petClicked;
@@ -533,7 +520,7 @@ public partial class CharacterBackpackPage : PageControllerBase
         NavBar.shardedNavBar.navBackButton.Visible(true, true);
 		string defaultSortName = string.Empty;
 
-		if (mode == CharacterBackpackMode.PetBackpack_summoned || mode == CharacterBackpackMode.BattleTeamSelection || mode == CharacterBackpackMode.PetSelectOne || mode == CharacterBackpackMode.PVPTowerPetPoolSelection)
+		if (mode == CharacterBackpackMode.PetBackpack || mode == CharacterBackpackMode.BattleTeamSelection || mode == CharacterBackpackMode.PetSelectOne || mode == CharacterBackpackMode.PVPTowerPetPoolSelection)
 		{
 			current_filterList.Clear();
 			current_sortList.Clear();
@@ -608,7 +595,7 @@ public partial class CharacterBackpackPage : PageControllerBase
 			titleBar.StartCoroutine( titleBar.playSortFilter( tmpTitle, true ) );
 		}
 		
-		if (mode == CharacterBackpackMode.PetBackpack_summoned || mode == CharacterBackpackMode.BattleTeamSelection || mode == CharacterBackpackMode.PetSelectOne || mode == CharacterBackpackMode.PVPTowerPetPoolSelection)
+		if (mode == CharacterBackpackMode.PetBackpack || mode == CharacterBackpackMode.BattleTeamSelection || mode == CharacterBackpackMode.PetSelectOne || mode == CharacterBackpackMode.PVPTowerPetPoolSelection)
 	    {
 		    setupPetListWithSortFilter(current_filterList, current_sortList);
 	    }
@@ -724,7 +711,7 @@ public partial class CharacterBackpackPage : PageControllerBase
 		_targetPetIcon = null;
 		// Points at a summonable pet until the PetSummon tutorial step is done. Sorting the ids
 		// picks the lowest id in string order, not the newest pet.
-		if (TutorialManager.CurrentTutorial.GetTutorialStep(TutorialStepID.PetSummon).AsBool() == false && mode == CharacterBackpackMode.PetBackpack_summoned)
+		if (TutorialManager.CurrentTutorial.GetTutorialStep(TutorialStepID.PetSummon).AsBool() == false && mode == CharacterBackpackMode.PetBackpack)
 		{
 			List<string> lstIds = new List<string>();
 			foreach (KeyValuePair<string, PetIconController_v2> pair in dict_tableIcons)

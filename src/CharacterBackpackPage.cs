@@ -1,5 +1,4 @@
 using UnityEngine;
-using ProtocolTool.GetRuneList;
 
 public partial class CharacterBackpackPage : PageControllerBase
 {

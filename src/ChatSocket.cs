@@ -1,3 +1,6 @@
+using System.Linq;
+using System;
+using UniRx;
 using System.Collections.Generic;
 using SocketIO;
 using UnityEngine;
@@ -124,5 +127,102 @@ public partial class ChatSocket : MonoBehaviour
         list.Add(msg);
         if (list.Count > MaxMessages) list.RemoveAt(0);
         if (msg.type == ChatType.GlobalChat && msg.uid != MainGameController.RunningGame.playerInfo.UserID) hadNewGlobalMessage = true;
+    }
+
+	/// <summary>The server's verdict on the last round record sent (verify_request): true when it is valid. A new stream each record; it ends with the verdict.</summary>
+	public Subject<bool> verifyResultStream = new Subject<bool>();
+
+	/// <summary>
+	/// Sends a round record (Base64 of the LZ4 MessagePack of its JSON) to the server to check, as
+	/// "verify" with the battle id; the answer goes on verifyResultStream.
+	/// </summary>
+	public static void verify_request(CoreGameSystem core, string record)
+	{
+		ChatSocket chat = Instance;
+		Subject<bool> stream = new Subject<bool>();
+		chat.verifyResultStream = stream;
+		JSONObject data = new JSONObject();
+		data.AddField("battle_id", core != null && core._currentBattle != null ? core._currentBattle.BattleId : string.Empty);
+		data.AddField("record", record ?? string.Empty);
+		chat.socket.Emit("verify", data, (answer) =>
+		{
+			bool valid = answer != null && answer["valid"] != null && answer["valid"].b;
+			stream.OnNext(valid);
+			stream.OnCompleted();
+		});
+	}
+
+	/// <summary>
+	/// Claims an online-time reward step on the socket ("online_bonus_claim"); the server's answer
+	/// (the steps now done and the rewards) goes to OnlineRewardManager.OnGetCliamReward.
+	/// </summary>
+	public void ClaimOnlineBonus(string eventId, int step)
+	{
+		JSONObject data = new JSONObject();
+		data.AddField("user_id", MainGameController.RunningGame.playerInfo.UserID);
+		data.AddField("event_id", eventId);
+		data.AddField("step", step);
+		socket.Emit("online_bonus_claim", data, (ack) =>
+		{
+			SimpleJSON.JSONNode answer = SimpleJSON.JSON.Parse(ack.ToString());
+			if (answer == null || answer["completed_step"] == null) return;
+			RewardData[] rewards = answer["reward_list"].AsArray.Childs.Select(r => new RewardData(r)).ToArray();
+			OnlineRewardManager.instance.OnGetCliamReward(eventId, answer["completed_step"].AsInt, rewards);
+		});
+	}
+
+    /// <summary>A private message came from someone else while the private room was not read.</summary>
+    public static bool hadNewPrivateMessage;
+
+    /// <summary>The address of the game's node server (the chat socket's; the global socket uses it too).</summary>
+    public static string NodeServerUrl { get { return SocketUrl(); } }
+
+    bool registered;
+
+    /// <summary>The messages received on a channel, oldest first.</summary>
+    public static List<ChatMessage> Get(ChatType type)
+    {
+        return Instance[type];
+    }
+
+    /// <summary>{user_id, name, level} of the signed-in player, as the sockets register it.</summary>
+    public static JSONObject PlayerNode()
+    {
+        PlayerData player = MainGameController.RunningGame.playerInfo;
+        JSONObject data = new JSONObject();
+        data.AddField("user_id", player.UserID);
+        data.AddField("name", player.PlayerName);
+        data.AddField("level", player.Level);
+        return data;
+    }
+
+    /// <summary>
+    /// Names the signed-in player on the chat socket, so that private messages reach it; from then
+    /// on each message received runs the main scene's receive callbacks, and a private one from
+    /// someone else raises the private unread mark.
+    /// </summary>
+    public void Register()
+    {
+        if (!registered)
+        {
+            registered = true;
+            socket.On("talk", OnTalkReceived);
+        }
+        socket.Emit("register", PlayerNode());
+    }
+
+    void OnTalkReceived(SocketIOEvent e)
+    {
+        if (e.data == null) return;
+        ChatMessage msg = ChatMessage.FromJson(e.data);
+        bool mine = msg.uid == MainGameController.RunningGame.playerInfo.UserID;
+        if (msg.type == ChatType.FriendChat && !mine) hadNewPrivateMessage = true;
+        MainSceneController main = MainSceneController.Instance;
+        if (main == null) return;
+        if (msg.type == ChatType.FriendChat)
+        {
+            if (main.ReceviceFriendChatCallBack != null) main.ReceviceFriendChatCallBack(msg.uid, msg.message);
+        }
+        else if (main.ReceviceCallBack != null) main.ReceviceCallBack();
     }
 }

@@ -34,4 +34,28 @@ public static partial class CommonMethod
         if (onFinished != null) tween.SetOnFinished(onFinished);
         return tween;
     }
+
+	/// <summary>Shows the popup prefab over the screen (as ShowPopUpPage(prefab)); with animation it scales in.</summary>
+	public static GameObject ShowPopUpPage(GameObject prefab, bool withAnimation)
+	{
+		GameObject page = ShowPopUpPage(prefab);
+		if (withAnimation)
+		{
+			Vector3 scale = page.transform.localScale;
+			page.transform.localScale = scale * 0.8f;
+			TweenScale.Begin(page, 0.15f, scale);
+		}
+		return page;
+	}
+
+    /// <summary>Scales the object to the scale over the duration (after the delay).</summary>
+    public static TweenScale scaleTo(GameObject go, Vector3 scale, float duration, float delay = 0f, UITweener.Style style = UITweener.Style.Once, UITweener.Method method = UITweener.Method.Linear, EventDelegate.Callback onFinished = null)
+    {
+        TweenScale tween = TweenScale.Begin(go, duration, scale);
+        tween.delay = delay;
+        tween.style = style;
+        tween.method = method;
+        if (onFinished != null) EventDelegate.Add(tween.onFinished, onFinished);
+        return tween;
+    }
 }

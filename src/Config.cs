@@ -235,4 +235,117 @@ public static partial class Config
         string text = RemoveEmoji(message ?? string.Empty).Trim();
         return text.Length > ChatMessageLimit ? text.Substring(0, ChatMessageLimit) : text;
     }
+
+	// local reminders (on unless turned off; the caller saves)
+	public static bool Notification_FULL_AP { get { return Toggle("notification_full_ap"); } set { SetToggle("notification_full_ap", value); } }
+	public static bool Notification_DAILY_LOGIN { get { return Toggle("notification_daily_login"); } set { SetToggle("notification_daily_login", value); } }
+	public static bool Notification_GUILD_BOSS { get { return Toggle("notification_guild_boss"); } set { SetToggle("notification_guild_boss", value); } }
+	public static bool Notification_FREE_GACHA { get { return Toggle("notification_free_gacha"); } set { SetToggle("notification_free_gacha", value); } }
+	public static bool Notification_COOP_FD { get { return Toggle("notification_coop_fd"); } set { SetToggle("notification_coop_fd", value); } }
+	public static bool Notification_END_EXPEDITION { get { return Toggle("notification_end_expedition"); } set { SetToggle("notification_end_expedition", value); } }
+	public static bool Notification_END_EXPLORE { get { return Toggle("notification_end_explore"); } set { SetToggle("notification_end_explore", value); } }
+
+	/// <summary>How many days ahead the daily reminders are scheduled.</summary>
+	public static int noticeDays = 3;
+
+	/// <summary>60 fps when set, else 30 (the settings key kLocalSettingFPS: 1 or 0).</summary>
+	public static bool targetFPS60 = true;
+
+	/// <summary>The store SDK (product list, billing) is there.</summary>
+	public static bool IsPlayServicesAvailable()
+	{
+		return QuasaRiaDK.instance != null;
+	}
+
+	/// <summary>Gems a rename costs.</summary>
+	public static int renameCost = 100;
+
+	/// <summary>The widest name allowed: a full-width character counts two, others one.</summary>
+	public static int nameMaxWidth = 16;
+
+	/// <summary>A name as typed, less what a name may not hold: spaces, line breaks and NGUI's markup brackets.</summary>
+	public static string NameRule(string name)
+	{
+		if (string.IsNullOrEmpty(name)) return string.Empty;
+		StringBuilder sb = new StringBuilder(name.Length);
+		foreach (char c in name)
+		{
+			if (char.IsWhiteSpace(c) || char.IsControl(c) || c == '[' || c == ']') continue;
+			sb.Append(c);
+		}
+		return sb.ToString();
+	}
+
+	/// <summary>The name is wider than nameMaxWidth.</summary>
+	public static bool isOverSize(string name)
+	{
+		int width = 0;
+		foreach (char c in name ?? string.Empty) width += c > 0xff ? 2 : 1;
+		return width > nameMaxWidth;
+	}
+
+	/// <summary>The board's timing: seconds between two refill drops, and the drop speed at each combo level (CoreGameSystem.drowDownSpeedMultiple).</summary>
+	public class BattleData
+	{
+		public float dropInterval = 0.03f;
+		public float comboSpeedLv1 = 1f;
+		public float comboSpeedLv2 = 1.5f;
+		public float comboSpeedLv3 = 2f;
+	}
+
+	public static BattleData Data = new BattleData();
+
+	/// <summary>The player's pets walk in at a battle's start (over battlePetMoveInTime seconds).</summary>
+	public static bool battlePetMoveIn = true;
+	public static float battlePetMoveInTime = 0.5f;
+	/// <summary>Warn (the dead-warning effect) when the next enemy attack would kill the player.</summary>
+	public static bool showWarningIfWillDead = true;
+	/// <summary>The player may mark more than one enemy as the target.</summary>
+	public static bool battleMultiTargeting = false;
+	/// <summary>One special block per this many combos beyond the first (0: none).</summary>
+	public static int specialPerCombo = 5;
+	/// <summary>PvP: a critical hit deals this many times the damage, plus the attacker's crit damage / 100.</summary>
+	public static float pvpCritMultiplier = 1.5f;
+	/// <summary>PvP: a blocked hit loses this part of the damage, plus the victim's block percent / 100.</summary>
+	public static float pvpBlockDamageReduction = 0.3f;
+	/// <summary>PvP: the rounds a battle lasts when the battle names no limit.</summary>
+	public static int pvpRoundLimit = 30;
+
+	/// <summary>The player level that opens the pets' bonds.</summary>
+	public static int kizunaOpenRank = 15;
+
+	/// <summary>True: a pet with no way to earn its fragments offers the summon page in its redirect popup.</summary>
+	public static bool redirectShowSummonIfNoWay = true;
+
+	/// <summary>Co-op battles are on (off: they show and play as elite battles alone).</summary>
+	public static bool coopEnable = true;
+
+	/// <summary>A quick join that finds no room creates one instead of saying so.</summary>
+	public static bool coopFailJoinAndCreate = true;
+
+	/// <summary>The guild raid is open.</summary>
+	public static bool bossBattleOpened = true;
+
+	/// <summary>The battle number of an arena battle.</summary>
+	public const string PVPBattleNumber = "9999";
+
+	/// <summary>PvP battles multiply the teams' hit points by this.</summary>
+	public static float pvpHpMultiple = 3f;
+
+	/// <summary>The share of a god's hit points its team gets, growing with its level (10% at 1, 1% more a level, 50% at most).</summary>
+	public static float godInTeamPercent(int level)
+	{
+		float p = 0.1f + 0.01f * (level - 1);
+		return p < 0.1f ? 0.1f : (p > 0.5f ? 0.5f : p);
+	}
+
+    /// <summary>A co-op room made for players near the owner's rank takes players at most this many levels below it.</summary>
+    public static int coopRoomRankNear = 5;
+
+    /// <summary>A message as MessageRule makes it, at most limit characters.</summary>
+    public static string MessageRule(string message, int limit)
+    {
+        string text = RemoveEmoji(message ?? string.Empty).Trim();
+        return text.Length > limit ? text.Substring(0, limit) : text;
+    }
 }

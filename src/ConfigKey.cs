@@ -42,4 +42,16 @@ public static partial class ConfigKey
     public const string kShowTipsLog = "guide_show_tips_log";
     public const string kTutorialStoryStage = "guide_tutorial_story_stage";
 
+	/// <summary>The frame rate setting: 1 for 60 fps, 0 for 30.</summary>
+	public const string kLocalSettingFPS = "fps";
+
+	// the pet and skill tables kept in the settings (the detail page reads skills of kinds not summoned from them)
+	public const string kPetSetting = "pet_setting";
+	public const string kSkillSetting = "skill_setting";
+
+	/// <summary>The system config of the settings (Config.CurrentSetting): battle_mission_setting and the like.</summary>
+	public const string kSysConfig = "sys_config";
+
+	/// <summary>The reward settings the server sends (the growing pack's levels and rewards among them).</summary>
+	public const string kRewardSetting = "reward_setting";
 }

@@ -1,7 +1,8 @@
+using Skill = GameEngine_Pet.Skill;
+using GameEngine_Pet.Skill;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using TALMEVEXKizunaAffectCode;
 using GameEngine_Pet;
 
 public partial class CoreGameSystem : MonoBehaviour

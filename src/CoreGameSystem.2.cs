@@ -8,7 +8,6 @@ using UniRx;
 
 using SimpleJSON;
 
-using EngineElement = GameEngine_Pet.ElementType;
 using EngineBuff = GameEngine_Pet.Skill.Status_Buff;
 using EngineMove = GameEngine_Pet.Skill.Status_Move;
 
@@ -716,7 +715,7 @@ public partial class CoreGameSystem : MonoBehaviour
         hpStatusCheck();
     }
 
-    public void healOnEnemyTeam(float healf, Pet pet)
+    public void healOnEnemyTeam(float healf, Pet pet = null)
     {
         // Heals round down. Heals that come to zero or less, or any heal while the enemy team is
         // dead, do nothing.
@@ -753,7 +752,7 @@ public partial class CoreGameSystem : MonoBehaviour
         }
     }
 
-    public void healOnPlayer(float healf, Pet pet)
+    public void healOnPlayer(float healf, Pet pet = null)
     {
         int heal = Mathf.FloorToInt(healf);
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public partial class CoreGameSystem : MonoBehaviour {
@@ -570,7 +571,7 @@ public partial class CoreGameSystem : MonoBehaviour {
             d.damage = damage;
             return d;
         }
-        return new DamageContainer(damage);
+        return new DamageContainer(damage, false, 0, false, 0);
     }
 
     protected void DamageOnUndead(Pet Sender, Pet Target, bool isSkill, ref int damageOnTarget) {

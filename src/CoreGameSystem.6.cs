@@ -4,18 +4,7 @@ using System.Linq;
 using System;
 using UnityEngine;
 using SimpleJSON;
-using Battle.Scripts.Core;
-using Block = Battle.Scripts.GameScene.GameSystem.Block;
-using BlockMDL = Battle.Scripts.Game.Model.Block;
-using Battle.Scripts.GameScene.GameSystem.block.appendage;
-using GameScene.GameSystem.Pet;
-using GameScene.GameSystem.Pet.ActionRunner;
 using GameEngine_Pet.Skill;
-using com.quarilix.log;
-using GameEngineCore;
-using PlayerLevelSettings;
-using GameplaySettings;
-using Battle.Scripts.Core.Helper;
 
 public partial class CoreGameSystem : MonoBehaviour
 {

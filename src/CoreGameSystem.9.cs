@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DataManager;
 using GameEngine_Pet.Skill;
 using Newtonsoft.Json.Linq;
 

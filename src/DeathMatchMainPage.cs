@@ -37,7 +37,7 @@ public class DeathMatchMainPage : PageControllerBase
 
     public override void pageSignature()
     {
-        signature = PageManager.PageSignature.DeathMatchMainPage;
+        signature = PageSignature.DeathMatchMainPage;
     }
     
     #endregion

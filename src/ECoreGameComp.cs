@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using NLS = Language;
 using Random = UnityEngine.Random;
 
 public class ECoreGameComp

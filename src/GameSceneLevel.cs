@@ -2,4 +2,8 @@
 public enum GameSceneLevel
 {
     MainGameScene,
+    MainGame_UserGuideScene,
+    Game_LinkMatch_UserGuide_v2,
+    Game_PVP,
+    Game_LinkMatch,
 }

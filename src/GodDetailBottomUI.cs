@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using Utility = GameEngine_Pet.Utility;
 
 public class GodDetailBottomUI : DetailBottomUI{
 	public GodDetailPage_v2 detail;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Utility = GameEngine_Pet.Utility;
 
 /// <summary>
 /// Middle part of the detail screen: rarity, zoom, book and voice sprites.

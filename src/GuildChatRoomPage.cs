@@ -8,7 +8,7 @@ using UnityEngine;
 /// socket); each has a log id, and currentChatID is the newest one shown, so that a send asks
 /// only for what came after it.
 /// </summary>
-public class GuildChatRoomPage : MonoBehaviour
+public partial class GuildChatRoomPage : MonoBehaviour
 {
     public int currentChatID = -1;
 
@@ -31,5 +31,29 @@ public class GuildChatRoomPage : MonoBehaviour
             currentChatID = id;
         }
         yield return null;
+    }
+
+    /// <summary>Set while another channel is shown: a history answer that comes then is not shown.</summary>
+    public bool forceStopSetup;
+
+    /// <summary>Loads the guild's chat log from the start and shows it.</summary>
+    public void Loading()
+    {
+        ClearBubbleList();
+        gameObject.SetActive(true);
+        Hashtable param = new Hashtable();
+        param.Add("log_id", currentChatID);
+        APIRequest req = new APIRequest(APIPath.GuildChatRoom_GetMessage, NetworkHandler.HTTP_METHOD_GET, param);
+        APIRequester.Instance.SendAPIRequestWithResponse(req, (json) =>
+        {
+            if (!forceStopSetup && json["message"] != null) StartCoroutine(setupHistory(json["message"]));
+        }, null, true);
+    }
+
+    /// <summary>Forgets the messages shown (the next load starts from the first).</summary>
+    public void ClearBubbleList()
+    {
+        messages.Clear();
+        currentChatID = -1;
     }
 }

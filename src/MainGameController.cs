@@ -47,9 +47,10 @@ public partial class MainGameController : MonoBehaviour
     public JSONNode guildRaidSkillSetting;
     public JSONNode playerExploreData;
     public JSONNode eventShopSetting;
-    public JSONNode userEventShopData;
+    public UserEventShopData userEventShopData = new UserEventShopData();
     public JSONNode packageRecord;
-    public JSONNode subscribeRecord;
+    /// <summary>The player's subscriptions by subscription id (as a string).</summary>
+    public Dictionary<string, SubscribeRecord> subscribeRecord = new Dictionary<string, SubscribeRecord>();
     public JSONNode userPackageGrowthRecord;
     public JSONNode topupEventRecord;
     public JSONNode spendingEventRecord;
@@ -96,9 +97,10 @@ public partial class MainGameController : MonoBehaviour
     public static void GetGuilldRaidSkillSetting() { Load(APIPath.GetGuildRaidSkillSetting, (json) => RunningGame.guildRaidSkillSetting = json); }
     public static void GetPlayerExploreData() { Load(APIPath.GetPlayerExploreData, (json) => RunningGame.playerExploreData = json); }
     public static void GetEventShopSettings() { Load(APIPath.GetEventShopSetting, (json) => RunningGame.eventShopSetting = json); }
-    public static void GetUserEventShopData() { Load(APIPath.GetUserEventShopData, (json) => RunningGame.userEventShopData = json); }
-    public static void GetUserPackageRecord() { Load(APIPath.GetUserPackageRecord, (json) => RunningGame.packageRecord = json); }
-    public static void GetUserSubscriptionRecord() { Load(APIPath.GetUserSubscriptionRecord, (json) => RunningGame.subscribeRecord = json); }
+    public static void GetUserEventShopData() { Load(APIPath.GetUserEventShopData, (json) => RunningGame.userEventShopData = new UserEventShopData(json)); }
+    /// <summary>Loads the shop's settings and the package records (read against the mall's packages).</summary>
+    public static void GetUserPackageRecord() { GetShopSetting(); Load(APIPath.GetUserPackageRecord, GetUserPackageRecordCallBack); }
+    public static void GetUserSubscriptionRecord() { Load(APIPath.GetUserSubscriptionRecord, GetUserSubscriptionRecordCallBack); }
     public static void GetUserPackageGrowthRecord() { Load(APIPath.GetUserPackageGrowthRecord, (json) => RunningGame.userPackageGrowthRecord = json["user_package_growth_record"]); }
     public static void GetUserTopupEventRecord() { Load(APIPath.GetUserTopupEventRecord, (json) => RunningGame.topupEventRecord = json); }
     public static void GetUserSpendingEventRecord() { Load(APIPath.GetUserSpendingEventRecord, (json) => RunningGame.spendingEventRecord = json); }
@@ -150,4 +152,244 @@ public partial class MainGameController : MonoBehaviour
 		string key = price.ToString(CultureInfo.InvariantCulture);
 		record["record"][key].AsInt = record["record"][key].AsInt + 1;
 	}
+
+	/// <summary>The main scene's page manager (null outside the main scene).</summary>
+	public PagesManager pageManager { get; set; }
+
+	/// <summary>The systems still locked for the player (GameSystemBlocker.checkSystemIsBlock).</summary>
+	public Dictionary<GameSystemBlocker.BlockedSystemType, BlockSysGuide> dict_blockSysGuide = new Dictionary<GameSystemBlocker.BlockedSystemType, BlockSysGuide>();
+
+	/// <summary>The battle-gated systems locked at the first check of this login (null until then).</summary>
+	public Dictionary<GameSystemBlocker.BlockedSystemType, BlockSysGuide> dict_oriBlockSysGuide;
+
+	/// <summary>The player's explorations by quest id.</summary>
+	public Dictionary<string, ExploreQuestData> dict_PlayerExploreQuest = new Dictionary<string, ExploreQuestData>();
+
+	/// <summary>The restore is done: the next return goes to the main page (RestorePageAction's PageId None).</summary>
+	public void RestorePageActionEnd()
+	{
+		RestorePageAction = new RestorePageAction();
+	}
+
+	/// <summary>A mail came that the player has not opened the mailbox for.</summary>
+	public bool m_HasNewMail;
+
+	/// <summary>
+	/// Logs in again: back to the login scene (the main scene's pages go), which logs straight on
+	/// when autoLogin and else waits at its start.
+	/// </summary>
+	public static void ReloginUser(bool autoLogin)
+	{
+		LoginManager.AUTO_LOGIN = autoLogin;
+		RunningGame.RestorePageActionEnd();
+		Utility.hideHalfLoadingIndicator();
+		Application.LoadLevel("RegisterScene");
+	}
+
+	/// <summary>Where the main scene opens when the player comes back to it (from a battle): the page and what it needs.</summary>
+	public RestorePageAction RestorePageAction;
+
+	/// <summary>The chapters loaded so far, by chapter id.</summary>
+	public Dictionary<string, ChapterData> dict_Chapters = new Dictionary<string, ChapterData>();
+
+	/// <summary>True from the start of a battle until the game is back at the main scene (the back key waits).</summary>
+	public static bool enterBattle;
+
+	/// <summary>Starts the prepared battle (BattleManager's current one): it is marked started and its scene (PvP ones Game_PVP) loads.</summary>
+	public static void StartBattle()
+	{
+		GameEngine_Battle.BattleObject battle = GameEngine_Battle.BattleManager.GetCurrentBattle();
+		if (battle == null) return;
+		enterBattle = true;
+		GameEngine_Battle.BattleManager.StartBattle();
+		RunningGame.SwitchToLevelAsyncly(battle.IsPVPBattle ? GameSceneLevel.Game_PVP : GameSceneLevel.Game_LinkMatch);
+	}
+
+	/// <summary>Loads the scene of that level (a battle scene, the tutorial's scenes, the main scene).</summary>
+	public AsyncOperation SwitchToLevelAsyncly(GameSceneLevel level)
+	{
+		if (level == GameSceneLevel.MainGameScene) enterBattle = false;
+		return SceneManager.LoadSceneAsync(level.ToString());
+	}
+
+	/// <summary>Loads the player's game again (initMainGameScene()); with backToMainScene the main scene follows once it came.</summary>
+	public static void initMainGameScene(bool backToMainScene)
+	{
+		initMainGameScene();
+		if (backToMainScene) RunningGame.StartCoroutine(RunningGame.SwitchToMainSceneWhenInited());
+	}
+
+	IEnumerator SwitchToMainSceneWhenInited()
+	{
+		while (_isInitingMainGameScene) yield return null;
+		SwitchToLevelAsyncly(GameSceneLevel.MainGameScene);
+	}
+
+	PromptInspector _godInspector;
+	/// <summary>Tells which gods have something to do.</summary>
+	public PromptInspector godInspector { get { return _godInspector ?? (_godInspector = new PromptInspector()); } }
+
+	PromptInspector _petInspector;
+	/// <summary>Tells which pets have something to do (a star-up they can afford).</summary>
+	public PromptInspector petInspector { get { return _petInspector ?? (_petInspector = new PromptInspector()); } }
+
+	/// <summary>Loads the pet setting (kinds, rarities, draw machines, ...) into ServerSettingManager.</summary>
+	public static void GetPetSetting(Action done = null)
+	{
+		APIRequest.APICall(APIPath.GetPetSetting, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), (json) =>
+		{
+			ServerSettingManager.SharedManager.SetPetSetting(json);
+			if (done != null) done();
+		});
+	}
+
+	/// <summary>Loads the player's pets, gods, items, currencies and teams (after the pet setting).</summary>
+	public static void GetUserPetData(Action done = null)
+	{
+		APIRequest.APICall(APIPath.GetUserPetData, NetworkHandler.HTTP_METHOD_GET, new Hashtable(), (json) =>
+		{
+			RunningGame.playerInfo.SetPetData(json);
+			if (done != null) done();
+		});
+	}
+
+	/// <summary>Set when the player comes back from a battle to the menus; the chapter map clears it on its first appearance.</summary>
+	public bool gameplayBackToMenu;
+
+	/// <summary>The story to show on the chapter map after the battle that just ended (null when none).</summary>
+	public static JSONNode postBattleStory;
+
+	/// <summary>The main scene's controller (null outside the main scene).</summary>
+	public MainSceneController GetMainScene()
+	{
+		return MainSceneController.Instance;
+	}
+
+	/// <summary>Loads the shop's settings (ServerSettingManager.SetShopSetting).</summary>
+	public static void GetShopSetting()
+	{
+		APIRequest.APICall(APIPath.GetShopSetting, NetworkHandler.HTTP_METHOD_GET, new System.Collections.Hashtable(),
+			(json) => ServerSettingManager.SharedManager.SetShopSetting(json));
+	}
+
+	/// <summary>
+	/// Reads the package/record answer into the tables of each reset cycle: {"normal"|"daily"|
+	/// "weekly"|"monthly": {"ID": {"purchase_count": N, "expiry_time": T}}}. A cycle absent from the
+	/// answer is emptied.
+	/// </summary>
+	public static void GetUserPackageRecordCallBack(JSONNode json)
+	{
+		MainGameController game = RunningGame;
+		game.packageRecord = json;
+		ReadPackageTable(json["normal"], game.packageNormal);
+		ReadPackageTable(json["daily"], game.packageDaily);
+		ReadPackageTable(json["weekly"], game.packageWeekly);
+		ReadPackageTable(json["monthly"], game.packageMonthly);
+	}
+
+	static void ReadPackageTable(JSONNode node, Dictionary<string, PurchasedPackage> table)
+	{
+		table.Clear();
+		if (node == null) return;
+		foreach (KeyValuePair<string, JSONNode> p in node.JSONDict)
+			table[p.Key] = new PurchasedPackage { purchaseCount = p.Value["purchase_count"].AsInt, expiryTime = p.Value["expiry_time"].AsLong };
+	}
+
+	/// <summary>Loads the package records; onSuccess runs after they are read, onFail on a failure.</summary>
+	public static void GetUserPackageRecord(Action onSuccess, Action onFail)
+	{
+		APIRequest.APICall(APIPath.GetUserPackageRecord, NetworkHandler.HTTP_METHOD_GET, new System.Collections.Hashtable(), (json) =>
+		{
+			GetUserPackageRecordCallBack(json);
+			if (onSuccess != null) onSuccess();
+		}, onFail);
+	}
+
+	/// <summary>Reads the subscription/record answer ({"ID": SubscribeRecord's fields}) into subscribeRecord.</summary>
+	public static void GetUserSubscriptionRecordCallBack(JSONNode json)
+	{
+		Dictionary<string, SubscribeRecord> records = RunningGame.subscribeRecord;
+		records.Clear();
+		foreach (KeyValuePair<string, JSONNode> p in json.JSONDict) records[p.Key] = new SubscribeRecord(p.Value);
+	}
+
+	/// <summary>Loads the subscription records; onDone runs after they are read.</summary>
+	public static void GetUserSubscriptionRecord(Action onDone)
+	{
+		APIRequest.APICall(APIPath.GetUserSubscriptionRecord, NetworkHandler.HTTP_METHOD_GET, new System.Collections.Hashtable(), (json) =>
+		{
+			GetUserSubscriptionRecordCallBack(json);
+			if (onDone != null) onDone();
+		});
+	}
+
+	/// <summary>
+	/// The packages the player can buy now: open (a package with time slots only while one is
+	/// open), unlocked (by level and by the package it needs bought first), and under its purchase
+	/// limit (a triggered one only while its trigger lasts).
+	/// </summary>
+	public static List<MallPackageSetting> GetCanBuyPackage()
+	{
+		List<MallPackageSetting> result = new List<MallPackageSetting>();
+		int level = RunningGame.playerInfo.Level;
+		foreach (MallPackageSetting p in ServerSettingManager.SharedManager.dict_MallPackageSetting.Values)
+		{
+			if (level < p.levelRequirement || !p.UnlockByPackage() || !p.CouldBuy()) continue;
+			bool open = p.timeslot.Count == 0;
+			foreach (PlayerData.Timeslot t in p.timeslot) open |= t.inTime();
+			if (open) result.Add(p);
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// True when every first-purchase package is bought by the records held (the first purchase
+	/// has nothing left to grant); false while one is not, so a purchase should reload the records.
+	/// </summary>
+	public static bool CheckFirstPurchasePackageRecord()
+	{
+		foreach (MallPackageSetting p in ServerSettingManager.SharedManager.dict_MallPackageSetting.Values)
+			if (p.packageType == MallPackageSetting.PackageType.FristPurchase && !p.Bought()) return false;
+		return true;
+	}
+
+	/// <summary>The running spending and single-consumer events (the top-up one is currentTopupEvent); never null.</summary>
+	public WelfareEventData currentSpendingEvent = new WelfareEventData();
+	public WelfareEventData currentSingleConsumerEvent = new WelfareEventData();
+
+	/// <summary>Loads the welfare settings and the player's records of them (ServerSettingManager.SetWelfareSettings).</summary>
+	public static void GetWelfareSettings()
+	{
+		Load(APIPath.GetWelfareSetting, (json) => ServerSettingManager.SharedManager.SetWelfareSettings(json));
+	}
+
+	// A loaded event record {"event_id","setting":{...},"record":{...}} into the event's data.
+	static void UpdateEventID(WelfareEventData data, JSONNode loaded)
+	{
+		if (loaded == null || loaded["event_id"] == null)
+		{
+			data.eventId = string.Empty;
+			data.setting = null;
+			data.record = null;
+			return;
+		}
+		data.eventId = loaded["event_id"].Value;
+		data.setting = loaded["setting"];
+		data.rewardSetting = loaded["reward_setting"];
+		data.record = loaded["record"];
+	}
+
+	/// <summary>Sets the running top-up event from its loaded record (before the welfare page opens).</summary>
+	public static void UpdateTopupEventID() { UpdateEventID(RunningGame.currentTopupEvent, RunningGame.topupEventRecord); }
+	public static void UpdateSpendingEventID() { UpdateEventID(RunningGame.currentSpendingEvent, RunningGame.spendingEventRecord); }
+	public static void UpdateSingleConsumerEventID() { UpdateEventID(RunningGame.currentSingleConsumerEvent, RunningGame.singleConsumerEventRecord); }
+
+    /// <summary>
+    /// Logs a co-op room entry: owner or member, whether it worked, the room kind ("1" password,
+    /// "2" near rank, "3" open), the battle and the room (written to the log).
+    /// </summary>
+    public static void SendCoopRoomLog(bool owner, bool success, string roomKind, string battleId, int lobbyId)
+    {
+        Debug.Log(string.Format("coop room log: owner={0} success={1} kind={2} battle={3} room={4}", owner, success, roomKind, battleId, lobbyId));
+    }
 }

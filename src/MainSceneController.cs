@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using Beebyte.Obfuscator;
 using System.Collections.Generic;
+using System.Linq;
 using SimpleJSON;
 
 public class MainSceneController : MonoBehaviour
@@ -246,7 +247,7 @@ public class MainSceneController : MonoBehaviour
         }
 
         // A pending page restore keeps the loading screen up until the restore finishes.
-        if (MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.NoRedirect) {
+        if (MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.None) {
             SceneLoading.Show();
         }
         
@@ -310,7 +311,7 @@ public class MainSceneController : MonoBehaviour
 
         // With no restore pending and a tutorial step active, the loading screen is closed here,
         // since restorePageCheck is not called in that case.
-        if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.NoRedirect &&
+        if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None &&
             TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.Ended) {
             SceneLoading.Close();
         }
@@ -350,7 +351,7 @@ public class MainSceneController : MonoBehaviour
             }
         }, null, 10f, false, false, false, null);
 
-        if (MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.NoRedirect)
+        if (MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.None)
             restorePageCheck();
 
         // Until this is set, OnBottomBarItemClicked ignores the locks, so taps during setup are
@@ -608,7 +609,7 @@ public class MainSceneController : MonoBehaviour
         bool needCheckFinger = true;
         TutorialStepID tutorialStep = TutorialManager.CurrentTutorial.CurrentTutorialStep();
 
-        if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.NoRedirect &&
+        if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None &&
             !MainGameController.RunningGame.dict_blockSysGuide.ContainsKey(GameSystemBlocker.BlockedSystemType.DailySignin)) {
             SignInRecord signInRecord = MainGameController.RunningGame.playerInfo.playerDailySignInRecord;
             if (signInRecord != null && signInRecord.canSign(GameTime.ServerTime) && MainGameController.RunningGame.playerInfo.HasSignInToday()) {
@@ -742,7 +743,7 @@ public class MainSceneController : MonoBehaviour
                 
                 if (isFill) {
                     Utility.showLoadingIndicator();
-                    TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.ConfirmPetGod, true.ToString(), delegate(bool success) {
+                    TutorialManager.CurrentTutorial.SetTutorialStep(TutorialStepID.GodPetAddTeam, true.ToString(), delegate(bool success) {
                         Utility.hideHalfLoadingIndicator();
                     });
                 } else {
@@ -1058,7 +1059,7 @@ public class MainSceneController : MonoBehaviour
         PagesManager pm = MainGameController.RunningGame.pageManager;
         // The back key is handled only when nothing else owns input: no touch blocker, no request
         // in flight, no loading, no battle entry, no tutorial, and no pending page restore.
-        if (!blockBackButton && Input.GetKeyDown(KeyCode.Escape) && !pm._touchBlocker.activeInHierarchy && !APIRequester.Instance.isCalling && !Utility.IsLoading && !MainGameController.enterBattle  && !TutorialManager.DoingTutorial && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.NoRedirect) {
+        if (!blockBackButton && Input.GetKeyDown(KeyCode.Escape) && !pm._touchBlocker.activeInHierarchy && !APIRequester.Instance.isCalling && !Utility.IsLoading && !MainGameController.enterBattle  && !TutorialManager.DoingTutorial && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None) {
             
             
             // Back-key priority: skip a playing story, then close the last alert, then the

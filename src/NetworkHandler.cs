@@ -64,6 +64,13 @@ public static partial class NetworkHandler
     {
         if (value == null) return string.Empty;
         if (value is bool) return (bool)value ? "true" : "false";
+        if (value is System.Collections.IEnumerable && !(value is string) && !(value is SimpleJSON.JSONNode))
+        {
+            // a list goes as a JSON array of its items
+            SimpleJSON.JSONArray a = new SimpleJSON.JSONArray();
+            foreach (object o in (System.Collections.IEnumerable)value) a.Add(new SimpleJSON.JSONData(Text(o)));
+            return a.ToString();
+        }
         if (value is IFormattable) return ((IFormattable)value).ToString(null, System.Globalization.CultureInfo.InvariantCulture);
         return value.ToString();
     }

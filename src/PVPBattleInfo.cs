@@ -2,6 +2,7 @@ using LitJson;
 using SimpleJSON;
 using System.Collections.Generic;
 using System.Linq;
+using GameEngine_Battle;
 
 /// <summary>
 /// Opponent data for one tower stage, parsed from a server JSON node.

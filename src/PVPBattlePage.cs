@@ -1,4 +1,3 @@
-using PvPPlayerData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -13,8 +13,11 @@ public partial class PopupAlert : MonoBehaviour
         PopupAlert popup = go.AddComponent<PopupAlert>();
         popup.label = go.AddComponent<UILabel>();
         popup.label.text = message;
-        int rgb = System.Convert.ToInt32(colorHex, 16);
-        popup.label.color = new Color(((rgb >> 16) & 255) / 255f, ((rgb >> 8) & 255) / 255f, (rgb & 255) / 255f);
+        // "rrggbb", or "rrggbbaa" with its alpha
+        uint rgb = System.Convert.ToUInt32(colorHex, 16);
+        float alpha = 1f;
+        if (colorHex.Length == 8) { alpha = (rgb & 255) / 255f; rgb >>= 8; }
+        popup.label.color = new Color(((rgb >> 16) & 255) / 255f, ((rgb >> 8) & 255) / 255f, (rgb & 255) / 255f, alpha);
         popup.label.depth = depth;
         if (playSound) SoundManger.PlaySound(SoundManger.SoundEffectType.btn_cancel);
         Destroy(go, duration);

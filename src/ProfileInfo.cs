@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using GameEngine_Pet;
-using GameEngine_Buff;
 using SimpleJSON;
 
 public class ProfileInfo : MonoBehaviour {
@@ -434,7 +433,7 @@ public class ProfileInfo : MonoBehaviour {
 		
 		// Leader change stays locked until the tutorial reaches the change-leader step. Before
 		// that, only a tip is shown.
-		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStep.ChangeLeaderToEcaworm) {
+		if (TutorialManager.CurrentTutorial.CurrentTutorialStep() < TutorialStepID.SetRepresent) {
 			string message = string.Format(Localization.Get("tipsStringFormat_battle"), "《斯萊恩村落》第1話");
 			Utility.ShwoErrorHUD(message);
 		}

@@ -970,7 +970,7 @@ public class RedirectCell : MonoBehaviour {
 							redirectPackageID = (redirectInfo["item_data"] as ItemData).Item_id;
 						}
 
-						MallPackageSetting[] availablePackage = MainGameController.GetCanBuyPackage();
+						MallPackageSetting[] availablePackage = MainGameController.GetCanBuyPackage().ToArray();
 						foreach (MallPackageSetting package in availablePackage) {
 							foreach (RewardData reward in package.rewards) {
 								if (redirectPackageID == reward.AssetId) {

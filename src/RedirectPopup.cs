@@ -6,7 +6,6 @@ using UnityEngine;
 
 using GameEngine_Pet;
 using GameEngine_Battle;
-using Conditions;
 
 /// <summary>
 /// Lists where the given reward can be obtained, one cell per source, and can resume a battle after

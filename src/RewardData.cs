@@ -1,3 +1,4 @@
+using GameEngine_Pet;
 using SimpleJSON;
 
 /// <summary>
@@ -27,5 +28,40 @@ public partial class RewardData
 		RewardType = (RewardType)node["asset_type"].AsInt;
 		AssetId = node["asset_id"].Value;
 		Value = node["value"].AsInt;
+	}
+
+	/// <summary>The setting of what the reward is: the item's, the pet's or the god's (null for currencies or an unknown id).</summary>
+	public object Setting
+	{
+		get
+		{
+			switch (RewardType)
+			{
+				case RewardType.Item: return FindItemDataByRewardData(this);
+				case RewardType.Pet:
+				case RewardType.PetFragment: return FindPetDataByRewardData(this);
+				case RewardType.GodPet:
+				case RewardType.GodFragment: return FindGodDataByRewardData(this);
+				default: return null;
+			}
+		}
+	}
+
+	public static ItemData FindItemDataByRewardData(RewardData reward)
+	{
+		ItemData item;
+		return ServerSettingManager.SharedManager.dict_AllItemBaseInfo.TryGetValue(reward.AssetId, out item) ? item : null;
+	}
+
+	public static CharacterBaseInfo_v2 FindPetDataByRewardData(RewardData reward)
+	{
+		CharacterBaseInfo_v2 pet;
+		return ServerSettingManager.SharedManager.dict_AllPetBaseInfo.TryGetValue(reward.AssetId, out pet) ? pet : null;
+	}
+
+	public static GodBaseInfo FindGodDataByRewardData(RewardData reward)
+	{
+		GodBaseInfo god;
+		return ServerSettingManager.SharedManager.dict_AllGodBaseInfo.TryGetValue(reward.AssetId, out god) ? god : null;
 	}
 }

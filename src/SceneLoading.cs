@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Collections;
 using UnityEngine;
 
@@ -48,4 +50,41 @@ public partial class SceneLoading : MonoBehaviour
         downloader.downloading = false;
         yield return StartCoroutine(downloader.UnZip());
     }
+
+	/// <summary>
+	/// The pets whose big picture was downloaded (Assets/pets/PetID/PetID_Big.png), by pet id, with
+	/// their names.
+	/// </summary>
+	public static Dictionary<string, string> WhichPetsExist()
+	{
+		Dictionary<string, string> pets = new Dictionary<string, string>();
+		string root = Path.Combine(Application.persistentDataPath, "Assets", "pets");
+		if (!Directory.Exists(root)) return pets;
+		List<string> dirs = new List<string>(Directory.GetDirectories(root));
+		dirs.Sort(System.StringComparer.Ordinal);
+		foreach (string dir in dirs)
+		{
+			string folder = Path.GetFileName(dir);
+			if (!folder.StartsWith("Pet")) continue;
+			string id = folder.Substring(3);
+			if (File.Exists(Path.Combine(dir, folder + "_Big.png")))
+				pets[id] = Localization.Get("pet_name_" + id);
+		}
+		return pets;
+	}
+
+	/// <summary>The loading screen is up.</summary>
+	public static bool isShowLoading
+	{
+		get { return instance != null && instance.gameObject.activeSelf; }
+	}
+
+	/// <summary>The loading screen, fully black, before a scene switch (the tutorial's first battle).</summary>
+	public static SceneLoading ShowFullBlack()
+	{
+		SceneLoading loading = Show();
+		UIWidget widget = loading.GetComponent<UIWidget>();
+		if (widget != null) widget.color = UnityEngine.Color.black;
+		return loading;
+	}
 }

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
-using RubyExtensions;
-using ActiveSkillRecord = SkillRecord;
-using ActiveSkillSetting = SkillSetting;
-using ActivationConditionData = SkillRecord.ActivationConditionData;
 
 /// <summary>
 /// Shop landing page that slides between the shop menu and the gem shop, and opens the package,

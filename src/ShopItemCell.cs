@@ -1,6 +1,5 @@
 using UnityEngine;
 using SimpleJSON;
-using RubyExtensions;
 
 public class ShopItemCell : MonoBehaviour 
 {

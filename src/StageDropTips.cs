@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using GameEngine_Pet;
 
 public class StageDropTips : MonoBehaviour {

@@ -1,3 +1,4 @@
+using GameEngine_Pet;
 using SimpleJSON;
 
 /// <summary>
@@ -26,4 +27,10 @@ public partial class TeamateData
 		if (node["display_name"] != null) PlayerName = node["display_name"].Value;
 		if (node["level"] != null) Level = node["level"].AsInt;
 	}
+
+	/// <summary>The teammate's standing in the guild (a guild member's).</summary>
+	public GuildMemberData DataGuildMember = new GuildMemberData();
+
+	/// <summary>The leader pet the teammate lends to the battle.</summary>
+	public PetSerializedData_v2 LeaderPetData;
 }

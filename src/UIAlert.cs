@@ -40,4 +40,7 @@ public partial class UIAlert : MonoBehaviour
         if (panel != null && panel.transform.parent != transform) Destroy(panel.gameObject);
         if (ok && onOK != null) onOK();
     }
+
+	/// <summary>The reward icon an alert shows (the exchange's confirm), null when none.</summary>
+	public RewardIconController rewardIcon;
 }

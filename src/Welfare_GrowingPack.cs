@@ -19,7 +19,7 @@ public class Welfare_GrowingPack : WelfareSub
     public DateTime from = DateTime.MinValue;
     public DateTime to = DateTime.MaxValue;
     public TimeSpan duration = TimeSpan.MaxValue;
-    GlobalRewardSetting globalRewardSetting = null;
+    GlobalRewardSetting globalRewardSetting;
     public bool hasAllGot = false;
     public bool hasPurchase = false;
     public bool isPurchase = false;
@@ -286,6 +286,7 @@ public class Welfare_GrowingPack : WelfareSub
             resultData =>
             {
                 //for alert
+                MainGameController.RunningGame.playerInfo.globalRewardProgress[eventId] = new GlobalRewardProgress(resultData["global_reward_progress"]);
                 Utility.ShowRewardListPopup(resultData["reward_list"].AsArray.Childs.Select(x => new RewardData(x)).ToArray());
                 wait = false;
                 claimSuccess = true;
@@ -398,7 +399,7 @@ public class Welfare_GrowingPack : WelfareSub
                             (s.timeSlot.GetNext() == null || s.timeSlot.GetNext().inTime(0))                    // no current nexttime
                       select s;
         globalRewardSetting = rewards.FirstOrDefault();
-        if (globalRewardSetting != null && globalRewardSetting.eventId != 0)
+        if (globalRewardSetting.eventId != 0)
         {
             // The handle is kept so PageOut can stop the query. The tab group appears only if this
             // page is still the one shown when the count comes back.

@@ -137,7 +137,7 @@ public class WheelService {
 			false,
 			false,
 			false,
-			() => {
+			(modified) => {
 				promise.OnError( new Exception( "Data Update" ) );
 				promise.OnCompleted();
 			}

@@ -283,6 +283,7 @@ public partial class GameServer
 				["level"] = user["level"],
 				["meta"] = user["meta"],
 				["is_expedition"] = user["is_expedition"],
+				["gems"] = (int?)user["gems"] ?? 0,
 			},
 			["carnival"] = new JObject { ["end_time"] = State["carnival_end_time"] },
 		};

@@ -1,10 +1,10 @@
-// Stands in for the game's server: real-money purchases. An order is opened for a gem offer, a package
-// or a subscription of the mall ("mall" in the state: "items", "packages", "subscriptions", in the shape
-// the game's MallItemSetting, MallPackageSetting and MallSubscribeSetting read); the game then has the
-// store bill it and either collects the order (the grant: gems, the package's rewards and its purchase
-// record, or the subscription's bonus and its record) or cancels it. Orders are kept in "orders". The
-// store's paid notice reaches this server after "mall"."collect_polls" collects (0: at once); until
-// then a collect answers retry "1".
+// Stands in for the game's server: real-money purchases, and packages priced in gems (bought at once). An
+// order is opened for a gem offer, a package or a subscription of the mall ("mall" in the state: "items",
+// "packages", "subscriptions", in the shape the game's MallItemSetting, MallPackageSetting and
+// MallSubscribeSetting read); the game then has the store bill it and either collects the order (the
+// grant: gems, the package's rewards and its purchase record, or the subscription's bonus and its record)
+// or cancels it. Orders are kept in "orders". The store's paid notice reaches this server after
+// "mall"."collect_polls" collects (0: at once); until then a collect answers retry "1".
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -33,16 +33,18 @@ public partial class GameServer
 		}
 	}
 
-	/// <summary>The mall when the seed has none: one gem offer, one package, one subscription.</summary>
+	/// <summary>The mall when the seed has none: one gem offer, a real-money and a gem-priced package, one subscription (subscription ids are the shop's banner slots, from 1).</summary>
 	static JObject DefaultMall()
 	{
 		return JObject.Parse(@"{
 			""collect_polls"": 0,
 			""items"": [ { ""id"": 1, ""price"": 0.99, ""gems"": 60, ""bonus"": 0, ""item_code"": ""gem_60"", ""track_code"": ""trk_gem"", ""usd"": 0.99 } ],
-			""packages"": [ { ""id"": 11, ""name"": ""starter_pack"", ""price"": 4.99, ""item_code"": ""pack_starter"", ""track_code"": ""trk_pack"", ""usd"": 4.99,
+			""packages"": [ { ""id"": 11, ""name"": ""starter_pack"", ""price"": 4.99, ""asset_type"": 15, ""item_code"": ""pack_starter"", ""track_code"": ""trk_pack"", ""usd"": 4.99,
 				""package_type"": 0, ""purchase_limit"": 1,
-				""reward_list"": [ { ""asset_type"": 1, ""asset_id"": ""gem"", ""value"": 300 }, { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] } ],
-			""subscriptions"": [ { ""id"": 21, ""name"": ""monthly_card"", ""price"": 4.99, ""item_code"": ""sub_month"", ""track_code"": ""trk_sub"", ""usd"": 4.99,
+				""reward_list"": [ { ""asset_type"": 1, ""asset_id"": ""gem"", ""value"": 300 }, { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] },
+				{ ""id"": 12, ""name"": ""daily_gem_pack"", ""price"": 100, ""asset_type"": 1, ""package_type"": 1, ""purchase_limit"": 1,
+				""reward_list"": [ { ""asset_type"": 5, ""asset_id"": ""1"", ""value"": 5 } ] } ],
+			""subscriptions"": [ { ""id"": 1, ""name"": ""monthly_card"", ""price"": 4.99, ""item_code"": ""sub_month"", ""track_code"": ""trk_sub"", ""usd"": 4.99,
 				""duration_days"": 30, ""bonus_assets"": [ { ""asset_type"": 1, ""asset_id"": ""gem"", ""value"": 300 } ],
 				""daily_assets"": [ { ""asset_type"": 1, ""asset_id"": ""gem"", ""value"": 100 } ] } ]
 		}");
@@ -53,8 +55,26 @@ public partial class GameServer
 	[Api("mall/purchase_gem")]
 	JToken PurchaseGem(Request req) { return OpenOrder(req, "items", 1); }
 
+	/// <summary>
+	/// A package priced in gems ("asset_type" 1, "price" gems) is bought at once: the gems taken, the
+	/// rewards and the purchase record granted. Any other package opens an order for the store.
+	/// </summary>
 	[Api("mall/purchase_package")]
-	JToken PurchasePackage(Request req) { return OpenOrder(req, "packages", 2); }
+	JToken PurchasePackage(Request req)
+	{
+		JToken package = MallEntry("packages", req.Need("id"));
+		if (((int?)package["asset_type"] ?? 0) != 1) return OpenOrder(req, "packages", 2);
+		JObject user = SignedUser(req);
+		CheckPackageLimit(user, package);
+		int price = (int)Math.Ceiling((double?)package["price"] ?? 0);
+		if (Gems(user) < price) throw new ApiError(NotEnoughGems, "Not enough gems");
+		user["gems"] = Gems(user) - price;
+		JArray rewards = new JArray(package["reward_list"].Select(r => r.DeepClone()));
+		foreach (JToken r in rewards) AddAsset(user, r);
+		JObject record = PackageRecord(user, package, true);
+		record["purchase_count"] = ((int?)record["purchase_count"] ?? 0) + 1;
+		return new JObject { ["gems"] = Gems(user), ["reward_list"] = rewards };
+	}
 
 	[Api("mall/purchase_subscribe")]
 	JToken PurchaseSubscribe(Request req) { return OpenOrder(req, "subscriptions", 5); }

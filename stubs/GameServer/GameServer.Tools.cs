@@ -1,12 +1,12 @@
 // Stands in for the game's server: the paths that the API load test (Bob_ServerTestWork) calls beyond the login's:
-// the development server's test of the game's init ("system/bobbob"), and the PvP, guild, mail and top-up-event
+// the development server's test of the game's init ("system/bobbob"), and the guild, mail and top-up-event
 // loads, which answer the signed user's section of that path as the login's loads do.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
 public partial class GameServer
 {
-	[Api("pvp/init"), Api("guild/detail"), Api("mail/new"), Api("setting/topup_event")]
+	[Api("guild/detail"), Api("mail/new"), Api("setting/topup_event")]
 	JToken ToolSection(Request req)
 	{
 		return Section(req);

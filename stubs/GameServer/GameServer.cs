@@ -40,6 +40,8 @@ public partial class GameServer : IDisposable
 	public class ApiError : Exception
 	{
 		public readonly int Code;
+		/// <summary>The fresh data a call that found it changed answers with (sent as "modified").</summary>
+		public JToken Modified;
 		public ApiError(int code, string message) : base(message) { Code = code; }
 	}
 
@@ -178,11 +180,13 @@ public partial class GameServer : IDisposable
 		{
 			Func<Request, JToken> api;
 			if (!apis.TryGetValue(req.Path, out api)) throw new ApiError(UnknownPath, "Unknown API " + req.Path);
-			return new JObject { ["code"] = 0, ["data"] = api(req) ?? new JObject() };
+			return new JObject { ["code"] = 0, ["data"] = api(req) ?? new JObject(), ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
 		}
 		catch (ApiError e)
 		{
-			return new JObject { ["code"] = e.Code, ["message"] = e.Message };
+			JObject body = new JObject { ["code"] = e.Code, ["message"] = e.Message, ["server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+			if (e.Modified != null) body["modified"] = e.Modified;
+			return body;
 		}
 	}
 

@@ -24,6 +24,7 @@ public class UIScrollView : MonoBehaviour
 	public OnDragNotification onStoppedMoving;
 
 	[SerializeField] UIProgressBar mHorizontalScrollBar;
+	[SerializeField] UIProgressBar mVerticalScrollBar;
 	UIPanel mPanel;
 	bool mStartKept = false;
 	Vector3 mStartPosition;
@@ -59,6 +60,22 @@ public class UIScrollView : MonoBehaviour
 			return mHorizontalScrollBar;
 		}
 		set { mHorizontalScrollBar = value; }
+	}
+
+	// The bar that shows the vertical scroll position (made under the scroll view when it has none).
+	public UIProgressBar verticalScrollBar
+	{
+		get
+		{
+			if (mVerticalScrollBar == null)
+			{
+				GameObject go = new GameObject("Vertical Scroll Bar");
+				go.transform.SetParent(transform, false);
+				mVerticalScrollBar = go.AddComponent<UIScrollBar>();
+			}
+			return mVerticalScrollBar;
+		}
+		set { mVerticalScrollBar = value; }
 	}
 
 	void Awake() { KeepStart(); }

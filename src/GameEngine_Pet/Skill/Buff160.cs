@@ -1,5 +1,3 @@
-using GameEngine_Pet.Entity;
-using GameEngine_Pet.GameData.Skill;
 
 namespace GameEngine_Pet.Skill
 {

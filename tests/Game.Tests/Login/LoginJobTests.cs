@@ -154,7 +154,8 @@ public class LoginJobTests : LoginTestBase
 		Assert.True(game.playerInfo.IsUserGuideFinished());
 		Assert.Equal(42, game.pvpLastSeasonRank);
 		Assert.False(MainGameController.apiIsFail);
-		Assert.True(MainGameController.shouldAPI_LoginComplete);
+		// the main scene tells the server the login is complete
+		Until(() => (int?)Server.State["users"][0]["login_complete_count"] == 1);
 		Assert.True(GA.started);
 		Assert.Equal("1001", Config.CurrentUserData["user_id"].Value);
 	}

@@ -1,0 +1,139 @@
+// The host's main scene ("MainGameScene", the name the game loads it by): the scene file is not rebuilt; its
+// root is made as the host creates components (Engine.CreateObject: missing references become placeholders
+// named after their fields), then set as the scene has it: the page manager with its container and store,
+// the nav bar with its bottom tabs (each wired to its MainSceneController handler and marked with its page),
+// the back button, the top bar's settings and profile buttons, the tab pages as root pages, and the
+// settings and profile prefabs. A tab page whose class is not in the build yet is a plain root page.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static class MainScenes
+{
+
+	public static void Register()
+	{
+		Engine.RegisterScene(LoginScenes.Main, BuildMain);
+	}
+
+	static void BuildMain()
+	{
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+
+		PagesManager pm = Engine.CreateObject("PagesManager", typeof(PagesManager)).GetComponent<PagesManager>();
+		pm.transform.SetParent(root.transform, false);
+		GameObject container = new GameObject("ControllerContainer");
+		container.transform.SetParent(pm.transform, false);
+		GameObject store = new GameObject("PageStore");
+		store.transform.SetParent(pm.transform, false);
+		store.SetActive(false);
+		pm.pageContainer = container.transform;
+		pm.pageStore = store.transform;
+
+		NavBar nav = Engine.CreateObject("NavBar", typeof(NavBar)).GetComponent<NavBar>();
+		nav.transform.SetParent(root.transform, false);
+
+		GameObject go = Engine.CreateObject("MainSceneController", typeof(MainSceneController));
+		go.transform.SetParent(root.transform, false);
+		MainSceneController msc = go.GetComponent<MainSceneController>();
+		msc._controllerContainer = container;
+		msc._navBarObject = nav.gameObject;
+		msc.pageStore = store.transform;
+		msc.uiRoot = root.GetComponent<UIRoot>();
+
+		// the bottom tabs: under the nav bar's bottom bar, each a MenuButton of its page
+		Tab(msc, nav, "_mainBtn", "MainTab", MenuPageEnum.Main, g => msc.OnClick_PageMain());
+		Tab(msc, nav, "_characterBtn", "TeamTab", MenuPageEnum.Team, g => msc.OnClick_PageTeam());
+		Tab(msc, nav, "_summonBtn", "SummonTab", MenuPageEnum.Summon, g => msc.OnClick_PageSummon());
+		Tab(msc, nav, "_storeBtn", "ShopTab", MenuPageEnum.Shop, g => msc.OnClick_PageShop());
+		Tab(msc, nav, "_GuildBtn", "GuildTab", MenuPageEnum.Guild, g => msc.OnClick_PageGuild(false));
+		Tab(msc, nav, "_FriendBtn", "FriendTab", MenuPageEnum.Friend, g => msc.OnClick_PageFriend());
+		msc.NewUnlockGuildIcon.gameObject.SetActive(false);
+		msc.NewUnlockFriendIcon.gameObject.SetActive(false);
+
+		// the tab pages, kept in the page store until their tab opens them
+		msc.pageMain = RootPage(msc, "MainPage", "MainPageController");
+		msc.pageTeam = RootPage(msc, "TeamPage", "CharacterMenuControllerPage");
+		msc.pageSummon = RootPage(msc, "SummonPage", "SummonPageController");
+		msc.pageShop = RootPage(msc, "ShopPage", "ShopController");
+		msc.pageFriend = RootPage(msc, "FriendPage", "FriendPage");
+		// the main page's PvP prefabs, and the welfare page its event banners load
+		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
+		WelfareScenes.WelfarePage();
+		foreach (GameObject placeholder in new[] { msc.pageGuild, msc.pageCreateGuild, msc.pageProfile })
+			if (placeholder != null) UnityEngine.Object.Destroy(placeholder);
+		msc.pageGuild = null;
+		msc.pageCreateGuild = null;
+		msc.pageProfile = null;
+
+		// prefabs are assets (the placeholders made for them are left out of sight)
+		msc.prefabGuild = Prefab(msc.prefabGuild, "Prefabs/Pages UI/Guild/GuildPage");
+		msc.prefabCreateGuild = Prefab(msc.prefabCreateGuild, "Prefabs/Pages UI/Guild/CreateGuildPage");
+		msc.prefabProfile = Prefab(msc.prefabProfile, "Prefabs/Pages UI/Profile/PlayerProfile");
+		SetPrivate(msc, "_settingPagePrefab", Prefab(Get<GameObject>(msc, "_settingPagePrefab"), "Prefabs/Pages UI/Setting/SettingPage"));
+		SetPrivate(msc, "_DailySigninPrefab", Prefab(Get<GameObject>(msc, "_DailySigninPrefab"), "Prefabs/Pages UI/DailySignIn"));
+		foreach (string field in new[] { "prefabTeamEditor", "prefabExploreTeamEditor", "prefabDeathMatchTeamEditor", "prefabBackPack",
+			"prefabPetBackPack", "prefabFriends", "prefabGodDetail", "prefabPetDetail", "prefabItemPack", "prefabMultiSummonResult" })
+		{
+			FieldInfo f = typeof(MainSceneController).GetField(field);
+			f.SetValue(msc, Prefab((GameObject)f.GetValue(msc), "Prefabs/Pages UI/" + field.Substring(6)));
+		}
+		GameObject tapFinger = Get<GameObject>(msc, "_tapFinger");
+		if (tapFinger != null) tapFinger.SetActive(false);
+		msc._GuideMask.SetActive(false);
+		msc.storyPlayer.gameObject.SetActive(false);
+
+		// the back button pops the page on screen; the top bar's buttons open the settings and the profile
+		UIEventListener.Get(nav.navBackButton.gameObject).onClick = g => PagesManager.TapBackButton();
+		Button(nav.navTopBar.gameObject, "SettingButton", g => msc.ShowSettingPage());
+		Button(nav.navTopBar.gameObject, "ProfileButton", g => msc.ShowProfile());
+	}
+
+	static void Tab(MainSceneController msc, NavBar nav, string field, string name, MenuPageEnum page, UIEventListener.VoidDelegate onClick)
+	{
+		UIButton button = Get<UIButton>(msc, field);
+		button.name = name;
+		button.transform.SetParent(nav.navBottomBar.transform, false);
+		MenuButton menu = button.gameObject.AddComponent<MenuButton>();
+		menu.pageFlag = page;
+		UIEventListener.Get(button.gameObject).onClick = onClick;
+	}
+
+	// a tab's page: the game's page class of that name when it is in the build, as a root page kept in the store
+	static GameObject RootPage(MainSceneController msc, string name, string typeName)
+	{
+		GameObject placeholder = (GameObject)typeof(MainSceneController).GetField("page" + name.Replace("Page", "")).GetValue(msc);
+		if (placeholder != null) UnityEngine.Object.Destroy(placeholder);
+		Type type = typeof(PageControllerBase).Assembly.GetType(typeName);
+		if (type == null || !typeof(PageControllerBase).IsAssignableFrom(type)) type = typeof(PageControllerBase);
+		GameObject go = Engine.CreateObject(name, type);
+		go.GetComponent<PageControllerBase>().isRootPage = true;
+		go.transform.SetParent(msc.pageStore, false);
+		go.SetActive(false);
+		return go;
+	}
+
+	static GameObject Prefab(GameObject placeholder, string path)
+	{
+		if (placeholder != null) placeholder.SetActive(false);
+		return Resources.Load<GameObject>(path);
+	}
+
+	static void Button(GameObject parent, string name, UIEventListener.VoidDelegate onClick)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		UIEventListener.Get(go).onClick = onClick;
+	}
+
+	static T Get<T>(object o, string field) where T : class
+	{
+		return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+	}
+
+	static void SetPrivate(object o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+	}
+}

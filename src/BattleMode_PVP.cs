@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>A PvP battle: each side has an HP pool, the teams act in turns by speed, and it ends in a round limit.</summary>
+public class BattleMode_PVP : BattleMode
+{
+    protected SecretInt enemyHP;
+    protected SecretInt enemyHPMax;
+
+    public override System.Collections.IEnumerator StartBattle()
+    {
+        yield return StartCoroutine(base.StartBattle());
+        int max = 0;
+        foreach (var e in core._enemyPets) if (e != null) max += Mathf.FloorToInt(e.GetMaxHP(true));
+        enemyHPMax = max;
+        enemyHP = max;
+        ehpDisplay = max;
+        if (roundLimit <= 0) roundLimit = Config.pvpRoundLimit;
+    }
+
+    public override int GetEnemyHP() { return enemyHP; }
+    public override int GetEnemyHPMax(bool withBuff = true) { return enemyHPMax; }
+
+    public override void SetEnemyHP(int hp, bool show = true)
+    {
+        enemyHP = Mathf.Clamp(hp, 0, (int)enemyHPMax);
+        ehpDisplay = enemyHP;
+        if (show && ui != null && ui.enemyHpBar != null) ui.enemyHpBar.Set(enemyHP, enemyHPMax);
+    }
+
+    /// <summary>Sets the pools directly (the simulated battles and the tests set their teams this way).</summary>
+    public void SetPools(int player, int enemy)
+    {
+        playerHPMax = player;
+        playerHP = player;
+        enemyHPMax = enemy;
+        enemyHP = enemy;
+    }
+
+    public override bool IsEnemyDead { get { return (int)enemyHP <= 0; } }
+    public override bool IsEnemyAlive { get { return (int)enemyHP > 0; } }
+}

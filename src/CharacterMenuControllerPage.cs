@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// The team tab's page: its buttons open the list of the summoned pets and the list of the gods
+/// (each pushed over it as a page of the main scene).
+/// </summary>
+public class CharacterMenuControllerPage : PageControllerBase
+{
+	/// <summary>Opens the summoned pets' list.</summary>
+	public void OnClick_Summon()
+	{
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		push(MainSceneController.Instance.GetSummonList());
+	}
+
+	/// <summary>Opens the gods' list.</summary>
+	public void OnClick_God()
+	{
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		push(MainSceneController.Instance.GetGodList());
+	}
+
+	void push(GameObject page)
+	{
+		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page.GetComponent<PageControllerBase>(), MainSceneController.Instance._controllerContainer.transform, true);
+	}
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using GameEngine_Battle;
+using SimpleJSON;
+using UnityEngine;
+
+/// <summary>
+/// The last step before a battle: a helper to bring along (one of the bots the battle offers, or
+/// none), then the battle scene. PushPage puts the page over the stack for the battle prepared
+/// with BattleManager.PrepareBattle.
+/// </summary>
+public class FriendSelectionPage : PageControllerBase
+{
+	public UILabel battleLabel;
+	public UIGrid helperGrid;
+	public GameObject helperCellPrefab;
+	public GameObject startButton;
+
+	public BattleObject battle;
+	public List<JSONNode> bots = new List<JSONNode>();
+	public JSONNode chosenHelper;
+
+	public override void pageSignature() { signature = PageSignature.FriendSelectionPage; }
+
+	public static FriendSelectionPage PushPage(BattleObject battle)
+	{
+		GameObject go = Object.Instantiate(Resources.Load("Prefabs/Pages UI/FriendSelectionPage") as GameObject);
+		FriendSelectionPage page = go.GetComponent<FriendSelectionPage>();
+		page.battle = battle;
+		page.destroyWhenPop = true;
+		page.battleLabel.text = battle.BattleNumber + " " + Localization.Get(battle.BattleName);
+		UIEventListener.Get(page.startButton).onClick = g => page.OnStartBattle();
+		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
+		return page;
+	}
+
+	/// <summary>Lists the bots as helpers to choose (a tap on one chooses it).</summary>
+	public void SetBotList(List<JSONNode> botList)
+	{
+		bots = botList ?? new List<JSONNode>();
+		foreach (Transform child in new List<Transform>(helperGrid.GetChildList())) Destroy(child.gameObject);
+		foreach (JSONNode bot in bots)
+		{
+			GameObject cell = Object.Instantiate(helperCellPrefab);
+			cell.name = "Helper_" + bot["user_id"].Value;
+			cell.transform.SetParent(helperGrid.transform, false);
+			cell.SetActive(true);
+			JSONNode chosen = bot;
+			UIEventListener.Get(cell).onClick = g => chosenHelper = chosen;
+		}
+		helperGrid.Reposition();
+	}
+
+	/// <summary>Goes to the battle scene with the prepared battle (and the helper chosen).</summary>
+	public void OnStartBattle()
+	{
+		if (BattleManager.CurrentBattle == null) BattleManager.PrepareBattle(battle, null);
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch);
+	}
+}

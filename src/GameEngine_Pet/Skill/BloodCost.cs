@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace GameEngine_Pet.Skill
+{
+    /// <summary>Costs its holder damageValue HP.</summary>
+    public class BloodCost : StatusLimit
+    {
+        public int damageValue;
+    }
+}

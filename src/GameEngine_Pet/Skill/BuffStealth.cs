@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace GameEngine_Pet.Skill
+{
+    /// <summary>Hides its holder from targeting.</summary>
+    public class BuffStealth : StatusLimit
+    {
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>A burning hole.</summary>
+public class HoleFlame : BlockHole
+{
+}

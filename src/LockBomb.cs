@@ -1,0 +1,4 @@
+/// <summary>A bomb lock on a block.</summary>
+public class LockBomb : BlockLock
+{
+}

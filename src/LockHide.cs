@@ -1,0 +1,4 @@
+/// <summary>A hide lock on a block.</summary>
+public class LockHide : BlockLock
+{
+}

@@ -1,0 +1,4 @@
+/// <summary>A rock lock on a block.</summary>
+public class LockRock : BlockLock
+{
+}

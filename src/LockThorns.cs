@@ -1,0 +1,4 @@
+/// <summary>A thorns lock on a block.</summary>
+public class LockThorns : BlockLock
+{
+}

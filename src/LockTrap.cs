@@ -1,0 +1,4 @@
+/// <summary>A trap lock on a block.</summary>
+public class LockTrap : BlockLock
+{
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+/// <summary>
+/// A popup over the pages: it joins the page manager's open popups when it shows and leaves them
+/// when it closes; closing (its close button, the back key on the main page, OnClose) runs
+/// onCloseDelegate and destroys it.
+/// </summary>
+public class PopupPageContainer : MonoBehaviour
+{
+	public delegate void OnCloseDelegate();
+
+	/// <summary>Runs once when the popup closes.</summary>
+	public OnCloseDelegate onCloseDelegate;
+
+	public UILabel TitleLabel;
+
+	/// <summary>Where the popup's content goes.</summary>
+	public GameObject ContentContainer;
+
+	/// <summary>The popup's close button.</summary>
+	public GameObject closeButton;
+
+	bool closed;
+
+	protected virtual void Awake()
+	{
+		register();
+	}
+
+	protected virtual void Start()
+	{
+		register();
+		if (closeButton != null) UIEventListener.Get(closeButton).onClick = (go) => OnClose();
+	}
+
+	protected virtual void Update()
+	{
+	}
+
+	void OnEnable()
+	{
+		register();
+	}
+
+	void OnDestroy()
+	{
+		PagesManager pm = MainGameController.RunningGame.pageManager;
+		if (pm != null) pm.removePopupPage(this);
+	}
+
+	void register()
+	{
+		PagesManager pm = MainGameController.RunningGame.pageManager;
+		if (pm != null && !closed) pm.addPopupPage(this);
+	}
+
+	/// <summary>Closes the popup: runs onCloseDelegate and destroys it.</summary>
+	public virtual void OnClose()
+	{
+		if (closed) return;
+		closed = true;
+		PagesManager pm = MainGameController.RunningGame.pageManager;
+		if (pm != null) pm.removePopupPage(this);
+		OnCloseDelegate close = onCloseDelegate;
+		onCloseDelegate = null;
+		if (close != null) close();
+		Destroy(gameObject);
+	}
+}

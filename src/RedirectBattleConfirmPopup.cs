@@ -1,0 +1,43 @@
+using System.Collections;
+using GameEngine_Battle;
+using UnityEngine;
+
+/// <summary>
+/// Asked before going from the "where to get it" list into a battle (the co-op list's variant is
+/// the same popup on its own prefab): the battle's number, name and AP cost; confirming checks AP,
+/// prepares the battle to come back to the redirect popup, and opens the helper choice.
+/// </summary>
+public class RedirectBattleConfirmPopup : PopupPageContainer
+{
+	public UILabel battleNameLabel;
+	public UILabel apCostLabel;
+	public GameObject confirmButton;
+
+	public BattleObject battle;
+	Hashtable redirectInfo;
+
+	public void setupBattle(BattleObject battle, Hashtable redirectInfo)
+	{
+		this.battle = battle;
+		this.redirectInfo = redirectInfo;
+		battleNameLabel.text = battle.BattleNumber + " " + Localization.Get(battle.BattleName);
+		apCostLabel.text = battle.Meta.ApCost.ToString();
+		UIEventListener.Get(confirmButton).onClick = g => OnConfirm();
+	}
+
+	public void OnConfirm()
+	{
+		int needAP = battle.Meta.ApCost;
+		CheckAPBeforeBattle check = NGUITools.AddMissingComponent<CheckAPBeforeBattle>(gameObject);
+		check.CheckAP(needAP, delegate
+		{
+			if (MainGameController.RunningGame.playerInfo.APAmount < needAP) return;
+			Hashtable info = redirectInfo != null ? (Hashtable)redirectInfo.Clone() : new Hashtable();
+			MainGameController.RunningGame.RestorePageAction.PageId = RestorePageId.Pet_QualityUp_RedirectPopup;
+			MainGameController.RunningGame.RestorePageAction.Info = info;
+			BattleManager.PrepareBattle(battle, info);
+			OnClose();
+			FriendSelectionPage.PushPage(battle);
+		});
+	}
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A day row of the first-week sign-in: the day's title and rewards, the claim button (enabled only
+/// on the next day to sign) and the mark of a claimed day.
+/// </summary>
+public class SignRewardElement : MonoBehaviour
+{
+	public class SignRewardData
+	{
+		public SecretInt day;
+		public SecretInt daySign;
+		public string title = string.Empty;
+		public bool isClaimed;
+		public bool isNext;
+		public List<RewardData> rewardList = new List<RewardData>();
+	}
+
+	public SignRewardData data;
+	public UILabel m_Title;
+	public UIGrid m_RewardGrid;
+	public UIButtonModule m_BtnModule;
+	public GameObject m_ClaimedMark;
+
+	public void UpdateCell()
+	{
+		m_Title.text = data.title;
+		Utility.DestroyChildren(m_RewardGrid.transform);
+		foreach (RewardData reward in data.rewardList)
+		{
+			RewardIconController icon = new GameObject("RewardIcon").AddComponent<RewardIconController>();
+			icon.transform.SetParent(m_RewardGrid.transform, false);
+			icon.SetupRewardData(reward);
+		}
+		m_RewardGrid.Reposition();
+		m_ClaimedMark.SetActive(data.isClaimed);
+		m_BtnModule.gameObject.SetActive(!data.isClaimed);
+		m_BtnModule.Btn.isEnabled = data.isNext;
+		m_BtnModule.LabelString = Localization.Get(data.isNext ? "claim_reward" : "welfare_notYet");
+	}
+}

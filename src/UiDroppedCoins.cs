@@ -1,0 +1,4 @@
+/// <summary>The coins a battle drops.</summary>
+public class UiDroppedCoins : UiDropped
+{
+}

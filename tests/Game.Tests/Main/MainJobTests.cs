@@ -1,0 +1,96 @@
+// The main scene's jobs, each from a login through MainSceneController as the example joins it.
+using System;
+using Newtonsoft.Json.Linq;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+public class MainJobTests : MainTestBase
+{
+	public MainJobTests(LoginHost host) : base(host) { }
+
+	JObject SeedUser { get { return (JObject)Server.State["users"][0]; } }
+
+	[Fact]
+	public void BottomTabsKeepTheirLocksAndARepeatTapGoesBackToTheRoot()
+	{
+		EnterMain();
+		Until(() => (int?)SeedUser["login_complete_count"] == 1);
+
+		// summon waits for the first battle: its tab tells why
+		Tap("SummonTab");
+		Assert.Equal(MenuPageEnum.Main, Msc.currentPage);
+		Assert.Equal(Msc.lockSummon.Tips, GameObject.Find("PopupAlert").GetComponent<UILabel>().text);
+
+		MainGameController.RunningGame.playerInfo.MetaNode["completed_battle"]["14"]["completed"] = "True";
+		Msc.UpdateBottomButton();
+		Tap("SummonTab");
+		Until(() => !Pm.isChanging);
+		Assert.Equal(MenuPageEnum.Summon, Msc.currentPage);
+		Assert.Same(Msc.pageSummon, Pm.RootContentLayer.gameObject);
+		Assert.False(Msc.pageMain.activeSelf);
+
+		// a page over the main page: the main tab again pops back to it
+		Tap("MainTab");
+		Until(() => !Pm.isChanging);
+		PageControllerBase over = new GameObject("Over").AddComponent<PageControllerBase>();
+		Pm.PushNewNavPageLayer(over);
+		Until(() => !Pm.isChanging);
+		Tap("MainTab");
+		Assert.IsType<MainPageController>(Pm._currentDisplayConetentLayer);
+		Assert.Single(Pm.navPagesList);
+	}
+
+	[Fact]
+	public void BackKeyClosesWhatIsOnTopThenAsksToQuit()
+	{
+		EnterMain();
+		PageControllerBase over = new GameObject("Over").AddComponent<PageControllerBase>();
+		Pm.PushNewNavPageLayer(over);
+		Until(() => !Pm.isChanging);
+
+		Engine.PressBack();
+		Engine.Step();
+		Assert.IsType<MainPageController>(Pm._currentDisplayConetentLayer);
+
+		Engine.PressBack();
+		Engine.Step();
+		Assert.NotNull(Utility.lastAlert);
+		Engine.PressBack();
+		Engine.Step();
+		Assert.Null(Utility.lastAlert);
+		Assert.False(Application.quitRequested);
+	}
+
+	[Fact]
+	public void MailPollAddsOnlyNewMails()
+	{
+		EnterMain();
+		JObject mail = new JObject { ["mail_id"] = 7, ["title"] = "Hello", ["attachment_list"] = new JArray(new JObject { ["asset_type"] = 1, ["asset_id"] = "gem", ["value"] = 50 }) };
+		lock (Server.Lock) SeedUser["sections"]["mail/new"] = new JObject { ["new_mail_list"] = new JArray(mail) };
+
+		Engine.Run(180f);
+		PlayerData me = MainGameController.RunningGame.playerInfo;
+		Until(() => me.MailList.ContainsKey(7));
+		Assert.True(MainGameController.RunningGame.m_HasNewMail);
+		Assert.Single(me.MailAttachments[7]);
+
+		MainSceneController.GetMails();
+		Engine.Run(2f);
+		Assert.Single(me.MailAttachments[7]);
+	}
+
+	[Fact]
+	public void DayChangeAsksToLogInAgain()
+	{
+		EnterMain();
+		GameTime.Instance.nextDayLogin = true;
+		Engine.Step();
+		Assert.True(MainSceneController.goRelogin);
+		Tap("okButton");
+		Until(() => ActiveScene == LoginScenes.Login);
+		Assert.False(MainSceneController.goRelogin);
+		Assert.True(LoginManager.AUTO_LOGIN);
+		LoginManager.AUTO_LOGIN = false;
+	}
+}

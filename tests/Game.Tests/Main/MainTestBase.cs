@@ -1,0 +1,32 @@
+// The main scene's tests: each logs in (the seed's account) to the main scene as the example builds it.
+using UnityEngine;
+using Xunit;
+
+public abstract class MainTestBase : LoginTestBase
+{
+	protected MainTestBase(LoginHost host) : base(host)
+	{
+		MainSceneController.goRelogin = false;
+		MainSceneController.goBattle = false;
+		Utility.lastAlert = null;
+		LoginManager.AUTO_LOGIN = false;
+		// the server's clock as the game last synced it: now (else the main scene sees a new day)
+		GameTime.Timezone = 0;
+		GameTime.ServerUnix = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	}
+
+	protected static MainSceneController Msc { get { return MainSceneController.Instance; } }
+
+	protected static PagesManager Pm { get { return MainGameController.RunningGame.pageManager; } }
+
+	/// <summary>Logs in to the main scene and waits for its main page.</summary>
+	protected void EnterMain()
+	{
+		FormToQuickLogin();
+		EnterGame();
+		Until(() => Msc != null && Pm != null && Pm._currentDisplayConetentLayer is MainPageController && !Pm.isChanging);
+		// the mail poll's wait is the scene's own (it carries over from scene to scene): it starts afresh here
+		Msc.ResetMailRefreshTime();
+		Until(() => !APIRequester.Instance.isCalling);
+	}
+}
