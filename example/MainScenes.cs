@@ -33,6 +33,16 @@ public static class MainScenes
 
 		NavBar nav = Engine.CreateObject("NavBar", typeof(NavBar)).GetComponent<NavBar>();
 		nav.transform.SetParent(root.transform, false);
+		// the title bar's function buttons, each with its label and button (its tap runs the page's listeners)
+		foreach (NavTitleButton b in new NavTitleButton[] { nav.navTitleBar.leftBtn, nav.navTitleBar.rightBtn, nav.navTitleBar.sortBtn, nav.navTitleBar.searchBtn })
+		{
+			if (b == null) continue;
+			if (b.btnLabel == null) b.btnLabel = b.gameObject.AddComponent<UILabel>();
+			if (b.button != null) continue;
+			b.button = b.gameObject.AddComponent<UIButton>();
+			EventDelegate.Add(b.button.onClick, b.OnClick_Button);
+		}
+		nav.navTitleBar.searchBtn.SetActive(false);   // the co-op lobby's, shown by the lobby
 
 		GameObject go = Engine.CreateObject("MainSceneController", typeof(MainSceneController));
 		go.transform.SetParent(root.transform, false);
@@ -60,6 +70,8 @@ public static class MainScenes
 		msc.pageFriend = RootPage(msc, "FriendPage", "FriendPage");
 		// the main page's PvP prefabs, and the welfare page its event banners load
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
+		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
+		BattleScenes.WireMap(msc);
 		WelfareScenes.WelfarePage();
 		foreach (GameObject placeholder in new[] { msc.pageGuild, msc.pageCreateGuild, msc.pageProfile })
 			if (placeholder != null) UnityEngine.Object.Destroy(placeholder);
@@ -71,7 +83,12 @@ public static class MainScenes
 		msc.prefabGuild = Prefab(msc.prefabGuild, "Prefabs/Pages UI/Guild/GuildPage");
 		msc.prefabCreateGuild = Prefab(msc.prefabCreateGuild, "Prefabs/Pages UI/Guild/CreateGuildPage");
 		msc.prefabProfile = Prefab(msc.prefabProfile, "Prefabs/Pages UI/Profile/PlayerProfile");
+		// the profile's leader icon is made by the info popup itself on its first show
+		ProfileInfo info = msc.prefabProfile.GetComponent<PlayerProfile>().info;
+		if (info.leaderIcon != null) UnityEngine.Object.DestroyImmediate(info.leaderIcon.gameObject);
+		info.leaderIcon = null;
 		SetPrivate(msc, "_settingPagePrefab", Prefab(Get<GameObject>(msc, "_settingPagePrefab"), "Prefabs/Pages UI/Setting/SettingPage"));
+		SettingPrefabs(Get<GameObject>(msc, "_settingPagePrefab"));
 		SetPrivate(msc, "_DailySigninPrefab", Prefab(Get<GameObject>(msc, "_DailySigninPrefab"), "Prefabs/Pages UI/DailySignIn"));
 		foreach (string field in new[] { "prefabTeamEditor", "prefabExploreTeamEditor", "prefabDeathMatchTeamEditor", "prefabBackPack",
 			"prefabPetBackPack", "prefabFriends", "prefabGodDetail", "prefabPetDetail", "prefabItemPack", "prefabMultiSummonResult" })
@@ -112,6 +129,42 @@ public static class MainScenes
 		go.transform.SetParent(msc.pageStore, false);
 		go.SetActive(false);
 		return go;
+	}
+
+	// the co-op lobby's page with its filter, create-room and waiting-room prefabs
+	static GameObject CoopLobby()
+	{
+		GameObject prefab = Resources.Load<GameObject>("Prefabs/Pages UI/CoopBattle/CoopLobbyNavPage");
+		CoopLobbyNavPage page = prefab.GetComponent<CoopLobbyNavPage>();
+		page.sortFilterPrefab = PrefabOf<CoopRoomFilterPopup>("Prefabs/Pages UI/CoopBattle/CoopRoomFilterPopup");
+		page.prefabPopupCreate = PrefabOf<CoopCreateRoomPopup>("Prefabs/Pages UI/CoopBattle/CoopCreateRoomPopup");
+		page.coopRoomPrefab = PrefabOf<CoopRoomWaitingNavPage>("Prefabs/Pages UI/CoopBattle/CoopRoomWaitingNavPage");
+		return prefab;
+	}
+
+	// the settings page's popups and pages, each prefab holding its class; the notification popup lists its switches
+	static void SettingPrefabs(GameObject prefab)
+	{
+		SettingPage page = prefab.GetComponent<SettingPage>();
+		foreach (string field in new[] { "accountBindingPrefab", "_battleConfigPrefab", "itemBackpackPrefab", "chatTemplateSettingPrefab", "_notificationSettingPrefab" })
+			Get<GameObject>(page, field).SetActive(false);
+		page.accountBindingPrefab = PrefabOf<AccountBindingPopupPage>("Prefabs/Pages UI/Setting/AccountBindingPopup");
+		SetPrivate(page, "_battleConfigPrefab", PrefabOf<BattleConfigurePopupPage>("Prefabs/Pages UI/Setting/BattleConfigurePopup"));
+		SetPrivate(page, "itemBackpackPrefab", PrefabOf<ItemBackpackPage>("Prefabs/Pages UI/Item/ItemBackpackPage"));
+		SetPrivate(page, "chatTemplateSettingPrefab", PrefabOf<ChatTemplatePage>("Prefabs/Pages UI/Chat/ChatTemplatePage"));
+		GameObject notifications = PrefabOf<PushNotificationPopupPage>("Prefabs/Pages UI/Setting/PushNotificationPopup");
+		PushNotificationPopupPage n = notifications.GetComponent<PushNotificationPopupPage>();
+		n.switchButtonList = new[] { n._apSwitch, n._dailyLoginSwitch, n._dailyBossSwitch, n._freeDrawSwitch, n._fdCoopRoomSwitch,
+			n._guildCoopRoomSwitch, n._skillConfirmSwitch, n._expeditonSwitch, n._exploreSwitch };
+		SetPrivate(page, "_notificationSettingPrefab", notifications);
+		((GameObject)Resources.Load("Prefabs/Pages UI/Setting/CreditPage")).GetComponent<CreditPage>();
+	}
+
+	static GameObject PrefabOf<T>(string path) where T : Component
+	{
+		GameObject prefab = Resources.Load<GameObject>(path);
+		prefab.GetComponent<T>();
+		return prefab;
 	}
 
 	static GameObject Prefab(GameObject placeholder, string path)

@@ -1,6 +1,6 @@
 // The host's part (what Unity and the device do): sets the data folder, fills the scene registry, loads the first
 // scene (or the scene named as the first argument), runs the player loop and reads typed commands from standard input, one a line:
-//   tap NAME | call Type.Method [args] | type NAME TEXT | back | wait SECONDS | screen | quit
+//   tap NAME | call Type.Method [args] | type NAME TEXT | drag A B C.. | back | wait SECONDS | screen | quit
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,6 +69,7 @@ static class Program
 				Engine.Run(seconds);
 				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "waited {0} s (frame {1}, time {2:0.###})", seconds, Time.frameCount, Time.time));
 				break;
+			case "drag": Drag(rest); break;
 			case "screen": PrintScreen(); break;
 			case "quit": return false;
 			default: Console.WriteLine("unknown command: " + command); break;
@@ -131,6 +132,32 @@ static class Program
 		}
 		Console.WriteLine("tapped " + PathOf(go));
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+	}
+
+	// A finger pressed on A, drawn over B, C, .. and lifted (NGUI's OnPress, OnDragOver, OnPress(false)).
+	static void Drag(string rest)
+	{
+		string[] names = rest.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (names.Length == 0)
+		{
+			Console.WriteLine("usage: drag A B C ..");
+			return;
+		}
+		GameObject[] path = new GameObject[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			path[i] = FindObject(names[i]);
+			if (path[i] == null)
+			{
+				Console.WriteLine("no such object: " + names[i]);
+				return;
+			}
+		}
+		path[0].SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		for (int i = 1; i < path.Length; i++) path[i].SendMessage("OnDragOver", path[0], SendMessageOptions.DontRequireReceiver);
+		path[0].SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		Console.WriteLine("dragged " + string.Join(" > ", Array.ConvertAll(path, PathOf)));
 		Engine.Step();
 	}
 

@@ -3,9 +3,9 @@
 // it by): its sub-pages under it in the bar's order (first week, growing pack, daily top-up, item exchange, double
 // exp), each pointing at the page; the time labels under their group; the lists' cell prefabs; the daily top-up's
 // five reward boxes and two target rows; the catalog button prefab. The seven-day mission page: its seven day
-// buttons (named 0..6, as SelectDay reads them) with their labels, masks and notices, the progress bar's seven
-// parts, the quest cell prefab and its claim popup. The main page's banner carousel: the wrap with its centring
-// inside the scroll view, the banner and dot prefabs.
+// buttons (named 0..6, as SelectDay reads them) with their labels, masks and notices, the quest grid's one
+// column, the progress bar's seven parts, the quest cell prefab and its claim popup. The main page's banner
+// carousel: the wrap with its centring inside the scroll view, the banner and dot prefabs.
 using System;
 using UnityEngine;
 
@@ -68,6 +68,7 @@ public static class WelfareScenes
 			page.DayNotice[i] = Child<UISprite>(day.transform, "Notice");
 		}
 		page.sevenDayProgressBar = Children<UISprite>(prefab.transform, "Progress", 7);
+		page.MissionGrid.maxPerLine = 1;	// a column of quest rows
 		page.SevenDayQuestCellPrefab = Asset("SevenDayQuestCell").GetComponent<SevenDayQuestCell_v2>();
 		page.SevenDayQuestCellPrefab.boxPopup = Asset("GachaBoxPopup");
 		return prefab;

@@ -137,6 +137,8 @@ public static partial class APIPath
 	public const string GetUserPetData = "pet/user";
 	public const string SummonPet = "pet/summon";
 	public const string PetStarUp = "pet/star_up";
+	public const string PetLevelUp = "pet/level_up";
+	public const string PetQualityUp = "pet/quality_up";
 	public const string UseItem = "item/use";
 	public const string UpdateTeam = "team/update";
 	public const string UpdateGodTeam = "team/update_god";

@@ -79,6 +79,9 @@ public partial class BattleMode : MonoBehaviour
         if (battle == null) battle = BattleManager.CurrentBattle;
         if (me == null && MainGameController.RunningGame != null) me = MainGameController.RunningGame.playerInfo;
         if (team == null && battle != null) team = battle.Team;
+        // a stage battle is fought by the player's selected team
+        if (team == null && me != null && me.battleTeams.Count > 0)
+            team = me.battleTeams[Mathf.Clamp(me.SelectedTeamIndex, 0, me.battleTeams.Count - 1)];
         if (ui == null) ui = core.ui;
         core._currentBattle = battle;
         core._myTeam = team;

@@ -54,6 +54,7 @@ public partial class Block : MonoBehaviour
         if (posGrid == null) posGrid = new GridPos(col, row);
         posGrid.x = col;
         posGrid.y = row;
+        gameObject.name = "Block_" + col + "_" + row;
     }
 
     /// <summary>Drops the block to height y (faster with a larger speed); OnDropDown fires when it lands.</summary>

@@ -84,8 +84,8 @@ public class CardReward : MonoBehaviour
 		drawing = true;
 		PVPTowerManager.instance.DrawCardReward(cost, controller.openCount + 1, drawn =>
 		{
+			// the answer's "gems" (applied by APIRequester) already took the price
 			drawing = false;
-			player.GemsAmount -= cost;
 			choosed = true;
 			RefreshReward(drawn);
 			RotateCard(true);

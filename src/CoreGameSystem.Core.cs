@@ -656,6 +656,9 @@ public partial class CoreGameSystem : MonoBehaviour
         go.AddComponent<UISprite>();
         var sk = go.AddComponent<SkeletonAnimation>();
         var pet = go.AddComponent<Pet>();
+        // the pet's HP bar (shown when it stands idle)
+        pet.HPBarObject = new GameObject("HPBarObject");
+        pet.HPBarObject.transform.parent = go.transform;
         pet.SkeletonAnim = sk;
         pet.targetMarker = go.AddComponent<TargetMarker>();
         pet.Setup(this, data, isEnemy);
@@ -775,11 +778,13 @@ public partial class CoreGameSystem : MonoBehaviour
 
     readonly HashSet<Pet> passiveApplied = new HashSet<Pet>();
 
-    /// <summary>Applies the passive skills of the pets of the side (both when none given) that have not applied them yet.</summary>
+    /// <summary>Applies the passive skills of the pets of the side (both when none given) that have not applied them yet.
+    /// Called as a round ends, it also counts that round for their delayed skills.</summary>
     protected void CheckPassiveSkills(bool? isPlayer = null)
     {
         foreach (var p in GetTeam(isPlayer != false, isPlayer != true, true))
         {
+            FireDelayedSkills(p, SkillConditionUnit.Round);
             if (passiveApplied.Contains(p) || !p.runtimeSkill.HasSkill) continue;
             if (p.runtimeSkill.skill.Type != SkillType.Passive) continue;
             passiveApplied.Add(p);
@@ -796,9 +801,10 @@ public partial class CoreGameSystem : MonoBehaviour
             checkAffectProperties(sender, pp, isPassive, (target, buff) =>
             {
                 if (target == null || buff == null) return;
-                buff.isPassive = isPassive;
+                // Only a passive skill's buffs are passive (kept); an active skill's cast times its buffs.
+                buff.isPassive = isPassive && (sender.skillUsing == null || sender.skillUsing.Type == SkillType.Passive);
                 if (buff.buffCaster == null) buff.buffCaster = sender;
-                buff.Setup(this, target, isPassive);
+                buff.Setup(this, target, buff.isPassive);
                 target.AddBuff(buff, true, true);
             });
     }

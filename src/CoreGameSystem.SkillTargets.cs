@@ -179,7 +179,7 @@ public partial class CoreGameSystem
 
     #region conditions and delays
 
-    /// <summary>The unit a one-condition property waits in (its first unit; Round when none).</summary>
+    /// <summary>The unit a one-condition property waits in (its first unit; Unknown when none).</summary>
     protected SkillConditionUnit SkillDelayTiming(EffectProperty_v2 condition)
     {
         return (SkillConditionUnit)PP_WhereU(condition, 0, (int)SkillConditionUnit.Unknown);
@@ -191,10 +191,65 @@ public partial class CoreGameSystem
         return Mathf.FloorToInt(PP_WhereV(condition, 0, 0f));
     }
 
-    /// <summary>Whether the sender meets every condition from index start (the conditions' own checks come with the skills; a delay condition holds).</summary>
+    /// <summary>Whether the sender meets every condition from index start.</summary>
     protected bool checkConditionProperties(Pet sender, List<EffectProperty_v2> conditions, int start)
     {
-        return sender != null;
+        if (sender == null) return false;
+        if (conditions == null) return true;
+        for (int i = Mathf.Max(0, start); i < conditions.Count; i++)
+            if (!ConditionHolds(sender, conditions[i])) return false;
+        return true;
+    }
+
+    /// <summary>
+    /// One condition: its first unit says what its first value is measured against, on the side
+    /// its first faction names (the other side for ENEMY, the sender alone for OWN, else its own
+    /// side). Percent: HP share at most the value; Round, Move, Wave: from that one on; PetCount:
+    /// at least that many pets in battle; BlockCount: the sender took at least that many blocks
+    /// this move; Count: a combo at least; Damage: at least that damage this move. A condition of
+    /// another unit (a timing, Battle, Passive) holds.
+    /// </summary>
+    protected bool ConditionHolds(Pet sender, EffectProperty_v2 c)
+    {
+        if (c == null || Mode == null) return true;
+        float v = PP_WhereV(c, 0);
+        int faction = PP_WhereF(c, 0, Faction.THEIR);
+        bool player = faction == Faction.ENEMY ? sender.IsEnemy : sender.IsPlayer;
+        switch ((SkillConditionUnit)PP_WhereU(c, 0))
+        {
+            case SkillConditionUnit.Percent:
+                float share = faction == Faction.OWN ? GetHPPercent(sender) : player ? Mode.GetPlayerPercent() : Mode.GetEnemyPercent();
+                return share * 100f <= v + 0.001f;
+            case SkillConditionUnit.Round: return (float)Mode.round >= v;
+            case SkillConditionUnit.Move: return (int)Mode.moveRound >= v;
+            case SkillConditionUnit.Wave: return (int)Mode.wave >= v;
+            case SkillConditionUnit.PetCount: return GetTeam(player, !player).Count(p => p.InBattle()) >= v;
+            case SkillConditionUnit.BlockCount: return SC_Devote(sender, 0, int.MaxValue) >= v;
+            case SkillConditionUnit.Count: return (int)Mode.combo >= v;
+            case SkillConditionUnit.Damage: return (int)Mode.damageInMove >= v;
+            default: return true;
+        }
+    }
+
+    /// <summary>
+    /// One unit of `when` passed for the pets' queued skills (newBuffStatusFromPet): each counts
+    /// down, and at none left its delayed properties (one condition in that unit) apply as the
+    /// skill's effects would have; one marked removeAfterActive is then dropped.
+    /// </summary>
+    protected void FireDelayedSkills(Pet pet, SkillConditionUnit when)
+    {
+        if (pet == null || pet.delaySkill.Count == 0) return;
+        foreach (var d in pet.delaySkill.ToList())
+        {
+            if (d.when != when || d.skill == null) continue;
+            d.remain = (int)d.remain - 1;
+            if ((int)d.remain > 0) continue;
+            if ((string)d.removeAfterActive == "true") pet.delaySkill.Remove(d);
+            if (!pet.IsAlive()) continue;
+            foreach (var p in d.skill.Properties)
+                if (p.Conditions.Count == 1 && SkillDelayTiming(p.Conditions[0]) == when)
+                    checkAffectProperties(pet, p.Affects, false);
+        }
     }
 
     #endregion

@@ -22,7 +22,7 @@ public class LevelRewardElement : MonoBehaviour
 		{
 			foreach (RewardData reward in mission.SettingData.rewardList)
 			{
-				RewardIconController icon = new GameObject("RewardIcon").AddComponent<RewardIconController>();
+				RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
 				icon.transform.SetParent(m_RewardGrid.transform, false);
 				icon.SetupRewardData(reward);
 			}

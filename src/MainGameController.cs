@@ -75,7 +75,7 @@ public partial class MainGameController : MonoBehaviour
             {
                 RunningGame.playerInfo.SetProfile(json["user"]);
                 CarnivalManager.instance.endTime = json["carnival"]["end_time"].AsLong;
-                _isInitingMainGameScene = false;
+                LoadProfileSettings();
             },
             (www, error) =>
             {
@@ -84,6 +84,38 @@ public partial class MainGameController : MonoBehaviour
                 apiErrorMessage = error.message;
                 _isInitingMainGameScene = false;
             });
+    }
+
+    // What the profile load needs beside the profile, one after the other: the welfare settings, the pet
+    // setting, then the player's pets; the load ends with the last of them (or with the first that fails).
+    static void LoadProfileSettings()
+    {
+        LoadForProfile(APIPath.GetWelfareSetting, (welfare) =>
+        {
+            ServerSettingManager.SharedManager.SetWelfareSettings(welfare);
+            LoadForProfile(APIPath.GetPetSetting, (pet) =>
+            {
+                ServerSettingManager.SharedManager.SetPetSetting(pet);
+                LoadForProfile(APIPath.GetUserPetData, (pets) =>
+                {
+                    RunningGame.playerInfo.SetPetData(pets);
+                    _isInitingMainGameScene = false;
+                });
+            });
+        });
+    }
+
+    static void LoadForProfile(string path, Action<JSONNode> then)
+    {
+        APIRequest req = new APIRequest(path, NetworkHandler.HTTP_METHOD_GET);
+        req.dontShowError = true;
+        APIRequester.Instance.SendAPIRequestWithResponse(req, (json) => then(json), (www, error) =>
+        {
+            apiIsFail = true;
+            apiErrorCode = error.code;
+            apiErrorMessage = error.message;
+            _isInitingMainGameScene = false;
+        });
     }
 
     static void Load(string path, Action<JSONNode> keep)

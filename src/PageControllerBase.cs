@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A page of the menu's navigation stack (PagesManager): a root page (a bottom tab's page, the
-/// chapter map) or a page pushed over another. The manager runs its steps: loading and willAppear
+/// chapter map) or a page pushed over another. The manager runs its steps: loading, then willAppear
 /// (coroutines), didAppear; willDisappear and didDisappear when it is covered or popped, WillBeBack
 /// when the page over it is popped. Its title and startup modes set the nav bar while it shows.
 /// </summary>
@@ -97,16 +97,22 @@ public class PageControllerBase : MonoBehaviour
 		this.signature = signature;
 	}
 
-	/// <summary>Loads what the page shows before it appears.</summary>
+	/// <summary>Loads what the page shows before it appears (the page manager runs it before willAppear).</summary>
 	protected virtual IEnumerator loading()
 	{
 		yield break;
 	}
 
-	/// <summary>Runs loading; the page is on screen once it ends.</summary>
+	/// <summary>The page's loading step, as the page manager runs it.</summary>
+	public IEnumerator RunLoading()
+	{
+		return loading();
+	}
+
+	/// <summary>The page is about to show (after loading); it is on screen once this ends.</summary>
 	public virtual IEnumerator willAppear()
 	{
-		yield return StartCoroutine(loading());
+		yield break;
 	}
 
 	public virtual void didAppear()

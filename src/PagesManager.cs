@@ -221,7 +221,11 @@ public partial class PagesManager : MonoBehaviour
 		_touchBlocker.SetActive(true);
 		// a frame for the page's Start
 		yield return null;
-		if (page != null) yield return StartCoroutine(page.willAppear());
+		if (page != null)
+		{
+			yield return StartCoroutine(page.RunLoading());
+			yield return StartCoroutine(page.willAppear());
+		}
 
 		foreach (PageControllerBase old in removed)
 		{

@@ -1,7 +1,11 @@
+using System.Collections;
 using GameEngine_Pet;
 using SimpleJSON;
 
-/// <summary>The pet quality-up popup: the items and coins the next quality step costs; onQualityUp gets the pet's new row when it changed.</summary>
+/// <summary>
+/// The pet quality-up popup: the items and coins the next quality step costs; a quality-up asks the
+/// server, and onQualityUp gets the pet's new row.
+/// </summary>
 public class PetQualityPage : PopupPageContainer
 {
     public delegate void ClosePetQualityPageDelegate(JSONNode petNode, bool hadUpdate);
@@ -23,6 +27,33 @@ public class PetQualityPage : PopupPageContainer
         Pet = pet;
         System.Collections.Generic.List<string> lines = pet.QualityData.MaterialList.ConvertAll(i => i.ItemName + " x" + i.ItemQTY);
         costLabel.text = string.Join("\n", lines.ToArray());
+    }
+
+    /// <summary>The next quality step: refused here when an item of its cost is short, else asked of the server.</summary>
+    public void OnClick_QualityUp()
+    {
+        PlayerData me = MainGameController.RunningGame.playerInfo;
+        foreach (ItemData need in Pet.QualityData.MaterialList)
+        {
+            ItemData held;
+            if (!me.itemDict.TryGetValue(need.Item_id, out held) || held.ItemQTY < need.ItemQTY)
+            {
+                PopupAlert.ShowAlertMessage(Localization.Get("item_not_enough"), 2f, "eb3b1e", 10002, false);
+                return;
+            }
+        }
+        Hashtable param = new Hashtable();
+        param.Add("pet_serial_id", Pet.SerialId);
+        param.Add("quality", Pet.QualityData.Id);
+        Utility.showLoadingIndicator(false, 0.5f);
+        APIRequest.APICall(APIPath.PetQualityUp, NetworkHandler.HTTP_METHOD_POST, param, (json) =>
+        {
+            Utility.hideHalfLoadingIndicator();
+            JSONNode row = json["pet"]["pet_serial"];
+            Pet.setupData(row);
+            setupPetData(Pet);
+            if (onQualityUp != null) onQualityUp(row, true);
+        }, () => Utility.hideHalfLoadingIndicator());
     }
 
     public void tutorialCheck() { }

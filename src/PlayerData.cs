@@ -382,6 +382,9 @@ public partial class PlayerData
 		if (data["spirit_point"] != null) SpiritPoint = data["spirit_point"].AsInt;
 		if (data["god_spirit_point"] != null) GodSpiritPoint = data["god_spirit_point"].AsInt;
 		if (data["leader_pet"] != null) leaderPetSerial = data["leader_pet"].Value;
+		// the leader is the pet of that serial once the player holds it
+		PetSerializedData_v2 leader;
+		if (PetList.TryGetValue(leaderPetSerial ?? string.Empty, out leader)) LeaderPetData = leader;
 		if (data["next_free_draw"] != null) NextFreeDraw = data["next_free_draw"].AsLong;
 	}
 
@@ -471,6 +474,7 @@ public partial class PlayerData
 	{
 		if (node == null) return;
 		if (node["gems"] != null) GemsAmount = node["gems"].AsInt;
+		if (node["ap"] != null) APAmount = node["ap"].AsInt;
 		if (node["guild_coin"] != null) GuildCoin = node["guild_coin"].AsInt;
 		if (node["pvp_tower_point"] != null) PVPTowerPoint = node["pvp_tower_point"].AsInt;
 	}

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A popup over the pages: it joins the page manager's open popups when it shows and leaves them
-/// when it closes; closing (its close button, the back key on the main page, OnClose) runs
-/// onCloseDelegate and destroys it.
+/// when it closes; closing (its close button, the back key on the main page, OnClose) destroys it,
+/// and onCloseDelegate runs when it is gone.
 /// </summary>
 public class PopupPageContainer : MonoBehaviour
 {
@@ -46,6 +46,11 @@ public class PopupPageContainer : MonoBehaviour
 	{
 		PagesManager pm = MainGameController.RunningGame.pageManager;
 		if (pm != null) pm.removePopupPage(this);
+		// the close ends when the popup is gone: then its delegate runs (one set after OnClose too)
+		if (!closed) return;
+		OnCloseDelegate close = onCloseDelegate;
+		onCloseDelegate = null;
+		if (close != null) close();
 	}
 
 	void register()
@@ -54,16 +59,13 @@ public class PopupPageContainer : MonoBehaviour
 		if (pm != null && !closed) pm.addPopupPage(this);
 	}
 
-	/// <summary>Closes the popup: runs onCloseDelegate and destroys it.</summary>
+	/// <summary>Closes the popup: destroys it, and once it is gone (the end of the frame) runs onCloseDelegate.</summary>
 	public virtual void OnClose()
 	{
 		if (closed) return;
 		closed = true;
 		PagesManager pm = MainGameController.RunningGame.pageManager;
 		if (pm != null) pm.removePopupPage(this);
-		OnCloseDelegate close = onCloseDelegate;
-		onCloseDelegate = null;
-		if (close != null) close();
 		Destroy(gameObject);
 	}
 }

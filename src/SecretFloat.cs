@@ -8,17 +8,20 @@ using System;
 public struct SecretFloat : IComparable<SecretFloat>
 {
     const int Mask = 0x2E7B14C9;
+    // the key is 0 in a default (never set) value, so that it reads 0 as a float field does
     int masked;
+    int key;
 
     public SecretFloat(float value)
     {
+        key = Mask;
         masked = BitConverter.SingleToInt32Bits(value) ^ Mask;
     }
 
     public float Value
     {
-        get { return BitConverter.Int32BitsToSingle(masked ^ Mask); }
-        set { masked = BitConverter.SingleToInt32Bits(value) ^ Mask; }
+        get { return BitConverter.Int32BitsToSingle(masked ^ key); }
+        set { key = Mask; masked = BitConverter.SingleToInt32Bits(value) ^ Mask; }
     }
 
     public static implicit operator float(SecretFloat s) { return s.Value; }

@@ -8,17 +8,20 @@ using System;
 public struct SecretInt : IComparable<SecretInt>
 {
     const int Mask = 0x5A3C96E1;
+    // the key is 0 in a default (never set) value, so that it reads 0 as an int field does
     int masked;
+    int key;
 
     public SecretInt(int value)
     {
+        key = Mask;
         masked = value ^ Mask;
     }
 
     public int Value
     {
-        get { return masked ^ Mask; }
-        set { masked = value ^ Mask; }
+        get { return masked ^ key; }
+        set { key = Mask; masked = value ^ Mask; }
     }
 
     public static implicit operator int(SecretInt s) { return s.Value; }

@@ -112,14 +112,20 @@ public partial class ServerSettingManager
 	/// <summary>
 	/// Reads the pet setting: "pets"/"gods" (kinds), "rarity" ({rarity: {star: {pet, god}}}),
 	/// "draw_machines", "select_box" ({item_id: [reward..]}), "recycle" ({"summon": {rarity: pts},
-	/// "event": {..}}), "skills", "guild_buildings", "limits", "quality" ({id: [item..]}), "items" (the item kinds).
+	/// "event": {..}}), "skills", "guild_buildings", "limits", "quality" ({id: [item..]}), "items" (the item kinds by item id).
 	/// </summary>
 	public void SetPetSetting(JSONNode s)
 	{
 		if (s["items"] != null)
 		{
 			dict_AllItemBaseInfo.Clear();
-			foreach (JSONNode i in s["items"].AsArray) dict_AllItemBaseInfo[i["item_id"].Value] = new ItemData(i);
+			// the item kinds by item id
+			foreach (KeyValuePair<string, JSONNode> i in s["items"].JSONDict)
+			{
+				ItemData item = new ItemData(i.Value);
+				item.Item_id = i.Key;
+				dict_AllItemBaseInfo[i.Key] = item;
+			}
 		}
 		dict_AllPetBaseInfo.Clear();
 		foreach (JSONNode p in s["pets"].AsArray) dict_AllPetBaseInfo[p["pet_id"].Value] = new CharacterBaseInfo_v2(p);

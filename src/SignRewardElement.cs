@@ -29,7 +29,7 @@ public class SignRewardElement : MonoBehaviour
 		Utility.DestroyChildren(m_RewardGrid.transform);
 		foreach (RewardData reward in data.rewardList)
 		{
-			RewardIconController icon = new GameObject("RewardIcon").AddComponent<RewardIconController>();
+			RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
 			icon.transform.SetParent(m_RewardGrid.transform, false);
 			icon.SetupRewardData(reward);
 		}

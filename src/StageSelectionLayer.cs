@@ -16,7 +16,8 @@ public class StageSelectionLayer : PageControllerBase
 	public const string ExpeditionPopupPath = "Prefabs/Pages UI/Expedition/ExpeditionPopupPage";
 	public const string SweepTicketId = "9004004";
 
-	public ChapterMap map;
+	/// <summary>The map that opened the stage (set when it opens; no prefab holds it).</summary>
+	[System.NonSerialized] public ChapterMap map;
 	public StageObject StageObj;
 	public UIGrid battleGrid;
 	public UILabel stageNameLabel;

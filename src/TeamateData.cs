@@ -26,11 +26,12 @@ public partial class TeamateData
 		if (node["user_id"] != null) UserID = node["user_id"].Value;
 		if (node["display_name"] != null) PlayerName = node["display_name"].Value;
 		if (node["level"] != null) Level = node["level"].AsInt;
+		if (node["leader_pet"] != null && node["leader_pet"]["serial"] != null) LeaderPetData = new PetSerializedData_v2(node["leader_pet"]);
 	}
 
 	/// <summary>The teammate's standing in the guild (a guild member's).</summary>
 	public GuildMemberData DataGuildMember = new GuildMemberData();
 
-	/// <summary>The leader pet the teammate lends to the battle.</summary>
+	/// <summary>The leader pet the teammate lends to the battle (the profile's "leader_pet" row; null when none came).</summary>
 	public PetSerializedData_v2 LeaderPetData;
 }

@@ -440,7 +440,7 @@ public static partial class Utility
 	/// </summary>
 	public static UIAlert ShowConfirmPurchaseDialog(string title, string message, RewardType type, int cost, string assetId, Action onConfirmed)
 	{
-		string price = cost <= 0 ? Localization.Get("free") : cost + " " + Converter.GetAssetName(type, assetId);
+		string price = cost <= 0 ? Localization.Get("free") : Converter.GetAssetName(type, assetId) + " x" + cost;
 		return ShowConfirmDialog(title, message + "\n" + price, () =>
 		{
 			if (cost > 0 && !MainGameController.RunningGame.playerInfo.HasEnoughAsset(type, assetId, cost))

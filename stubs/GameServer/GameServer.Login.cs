@@ -284,6 +284,7 @@ public partial class GameServer
 				["meta"] = user["meta"],
 				["is_expedition"] = user["is_expedition"],
 				["gems"] = (int?)user["gems"] ?? 0,
+				["ap"] = (int?)user["ap"] ?? 0,
 			},
 			["carnival"] = new JObject { ["end_time"] = State["carnival_end_time"] },
 		};

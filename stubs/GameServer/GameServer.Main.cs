@@ -111,12 +111,22 @@ public partial class GameServer
 		return new JObject { ["fd_list"] = list };
 	}
 
-	/// <summary>The other players of the user's server, offered as battle friends.</summary>
+	/// <summary>The other players of the user's server, offered as battle friends, each with its "leader_pet".</summary>
 	[Api("friend/battle_list")]
 	JToken BattleFriends(Request req)
 	{
 		JObject user = SignedUser(req);
-		JArray list = new JArray(Users.Where(u => u != user && (string)u["server_prefix"] == (string)user["server_prefix"]).Select(Profile));
+		JArray list = new JArray();
+		foreach (JObject other in Users.Where(u => u != user && (string)u["server_prefix"] == (string)user["server_prefix"]))
+		{
+			// with the leader pet the friend lends (its row as pet/user answers it)
+			JObject friend = Profile(other);
+			EnsurePetState(other);
+			string leader = (string)other["leader_pet"];
+			JToken pet = leader == null ? null : other["pets"].FirstOrDefault(p => (string)p["serial"] == leader);
+			if (pet != null) friend["leader_pet"] = PetRows(other, new[] { (string)pet["pet_id"] })[0];
+			list.Add(friend);
+		}
 		return new JObject { ["friend_list"] = list };
 	}
 

@@ -246,6 +246,7 @@ public partial class GameServer
 		}
 		JToken won = user["meta"]["completed_battle"]?[id];
 		battle["battle_count"] = won != null ? (int?)won["count"] ?? 1 : 0;
+		BattleSetup(battle, id);
 		return battle;
 	}
 

@@ -62,13 +62,18 @@ public partial class GameServer
 			""items"": {
 				""1"": { ""type"": 1, ""consumable"": 1, ""effect_value"": 10, ""name"": ""item_ap"" },
 				""7"": { ""type"": 2, ""name"": ""item_stone"" },
+				""9004004"": { ""type"": 2, ""name"": ""item_sweep_ticket"" },
+				""9004001"": { ""type"": 2, ""name"": ""item_key"" },
 				""9003004"": { ""type"": 3, ""name"": ""item_ticket"", ""machine"": 1 },
 				""9001001"": { ""type"": 4, ""name"": ""item_gacha_box"", ""box"": [ { ""asset_type"": 0, ""asset_id"": """", ""value"": 100 }, { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 1 } ] },
 				""9001002"": { ""type"": 6, ""effect_value"": 1, ""name"": ""item_select_box"" }
 			},
 			""select_box"": { ""9001002"": [ { ""asset_type"": 3, ""asset_id"": ""1001"", ""value"": 10 }, { ""asset_type"": 1, ""asset_id"": """", ""value"": 50 } ] },
 			""recycle"": { ""summon"": { ""1"": 1, ""2"": 2, ""3"": 5, ""4"": 10 }, ""event"": { ""1"": 2, ""2"": 4, ""3"": 10, ""4"": 20 } },
-			""skills"": [], ""guild_buildings"": {}, ""quality"": {}, ""kizuna"": [],
+			""skills"": [], ""guild_buildings"": {}, ""kizuna"": [],
+			""quality"": { ""0"": { ""items"": [ { ""item_id"": ""7"", ""count"": 1 } ], ""coins"": 200 }, ""1"": { ""items"": [ { ""item_id"": ""7"", ""count"": 2 } ], ""coins"": 500 },
+				""2"": { ""items"": [ { ""item_id"": ""7"", ""count"": 4 } ], ""coins"": 1000 }, ""3"": { ""items"": [ { ""item_id"": ""7"", ""count"": 8 } ], ""coins"": 2000 },
+				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 } },
 			""limits"": { ""pet_star"": 6, ""god_star"": 6, ""pet_quality"": 5, ""item_use"": 10, ""ap_item_use"": 5, ""pvp_tower_team_min"": 3 }
 		}");
 	}
@@ -351,6 +356,73 @@ public partial class GameServer
 		pet["update_time"] = Now();
 		JArray rows = PetRows(user, new[] { petId });
 		return new JObject { ["pet"] = new JObject { ["pet_serial"] = rows[0].DeepClone() }, ["updated"] = Updated(user, rows, new JArray(), new JArray()) };
+	}
+
+	/// <summary>Coins a pet's level-up costs from that level.</summary>
+	public static int LevelUpCoins(int level) { return 100 * level; }
+
+	/// <summary>
+	/// A level-up of pet "pet_serial_id" at level "level" (its current one): one level for LevelUpCoins of
+	/// "coin", up to the star's cap (10 a star). Answers the pet row as "pet"."pet_serial".
+	/// </summary>
+	[Api("pet/level_up")]
+	JToken PetLevelUp(Request req)
+	{
+		JObject user = SignedUser(req);
+		EnsurePetState(user);
+		JToken pet = OwnedPet(user, req.Need("pet_serial_id"));
+		int level = (int?)pet["level"] ?? 1;
+		if (req["level"] != null && int.Parse(req["level"]) != level) throw new ApiError(BadRequest, "Level changed");
+		if (level >= 10 * (Math.Max(0, (int)pet["star_id"]) + 1)) throw new ApiError(StarNotReady, "The level is at its cap");
+		int coins = (int?)user["coin"] ?? 0;
+		if (coins < LevelUpCoins(level)) throw new ApiError(NotEnoughAsset, "Not enough coins");
+		user["coin"] = coins - LevelUpCoins(level);
+		pet["level"] = level + 1;
+		return PetChanged(user, pet, new JArray());
+	}
+
+	/// <summary>
+	/// A quality step of pet "pet_serial_id" at quality "quality" (its current one): takes the items and
+	/// coins the setting's "quality" row of that quality lists, up to the quality limit.
+	/// </summary>
+	[Api("pet/quality_up")]
+	JToken PetQualityUp(Request req)
+	{
+		JObject user = SignedUser(req);
+		EnsurePetState(user);
+		JToken pet = OwnedPet(user, req.Need("pet_serial_id"));
+		int quality = (int?)pet["quality"] ?? 0;
+		if (req["quality"] != null && int.Parse(req["quality"]) != quality) throw new ApiError(BadRequest, "Quality changed");
+		JToken step = PetSetting["quality"][quality.ToString()];
+		if (step == null || quality >= (int)PetSetting["limits"]["pet_quality"]) throw new ApiError(StarNotReady, "The quality cannot rise");
+		int coins = (int?)user["coin"] ?? 0, needCoins = (int?)step["coins"] ?? 0;
+		if (coins < needCoins || step["items"].Any(i => ItemCount(user, (string)i["item_id"]) < (int)i["count"]))
+			throw new ApiError(NotEnoughAsset, "Not enough items or coins");
+		user["coin"] = coins - needCoins;
+		List<string> spent = new List<string>();
+		foreach (JToken i in step["items"])
+		{
+			JToken held = user["items"].First(x => (string)x["item_id"] == (string)i["item_id"]);
+			held["count"] = (int)held["count"] - (int)i["count"];
+			spent.Add((string)i["item_id"]);
+		}
+		pet["quality"] = quality + 1;
+		return PetChanged(user, pet, ItemRows(user, spent));
+	}
+
+	JToken OwnedPet(JObject user, string serial)
+	{
+		JToken pet = user["pets"].FirstOrDefault(p => (string)p["serial"] == serial && (int)p["star_id"] >= 0);
+		if (pet == null) throw new ApiError(PetNotFound, "No such pet");
+		return pet;
+	}
+
+	// the answer of a change to one pet: its row, and what changed
+	JObject PetChanged(JObject user, JToken pet, JArray items)
+	{
+		pet["update_time"] = Now();
+		JArray rows = PetRows(user, new[] { (string)pet["pet_id"] });
+		return new JObject { ["pet"] = new JObject { ["pet_serial"] = rows[0].DeepClone() }, ["updated"] = Updated(user, rows, new JArray(), items) };
 	}
 
 	/// <summary>Makes pet "serial" the player's leader.</summary>

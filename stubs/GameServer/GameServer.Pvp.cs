@@ -460,8 +460,8 @@ public partial class GameServer
 				new JObject { ["rank_min"] = 2, ["rank_max"] = 10, ["rewards"] = new JArray(Reward(1, "gem", 500), Reward(22, "", 200)) },
 				new JObject { ["rank_min"] = 11, ["rank_max"] = 100, ["rewards"] = new JArray(Reward(22, "", 100)) }),
 			["shop"] = new JArray(
-				new JObject { ["gift_id"] = "d1", ["asset_type"] = 3, ["asset_id"] = "1048", ["value"] = 5, ["price"] = 20, ["limit"] = 5, ["sort"] = 2 },
-				new JObject { ["gift_id"] = "d2", ["asset_type"] = 1, ["asset_id"] = "gem", ["value"] = 50, ["price"] = 100, ["limit"] = 1, ["sort"] = 1 }),
+				new JObject { ["gift_id"] = "d1", ["asset_type"] = 3, ["asset_id"] = "1048", ["value"] = 5, ["cost"] = 20, ["purchase_limit"] = 5, ["sort"] = 2 },
+				new JObject { ["gift_id"] = "d2", ["asset_type"] = 1, ["asset_id"] = "gem", ["value"] = 50, ["cost"] = 100, ["purchase_limit"] = 1, ["sort"] = 1 }),
 		};
 	}
 
@@ -674,8 +674,8 @@ public partial class GameServer
 		if (item == null) throw new ApiError(PvpRefused, "No such item");
 		int amount = Math.Max(1, Int(req, "amount"));
 		int bought = (int?)dm["shop_record"][(string)item["gift_id"]] ?? 0;
-		if (bought + amount > (int)item["limit"]) throw new ApiError(PvpRefused, "Sold out");
-		if (Int(req, "cost") != (int)item["price"] * amount) throw OutOfSync(new JObject { ["shop_record"] = dm["shop_record"].DeepClone() });
+		if (bought + amount > (int)item["purchase_limit"]) throw new ApiError(PvpRefused, "Sold out");
+		if (Int(req, "cost") != (int)item["cost"] * amount) throw OutOfSync(new JObject { ["shop_record"] = dm["shop_record"].DeepClone() });
 		if ((int)dm["point"] < Int(req, "cost")) throw new ApiError(PvpNotEnough, "Not enough points");
 		dm["point"] = (int)dm["point"] - Int(req, "cost");
 		dm["shop_record"][(string)item["gift_id"]] = bought + amount;

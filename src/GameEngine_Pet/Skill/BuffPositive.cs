@@ -61,6 +61,24 @@ namespace GameEngine_Pet.Skill
             public int u;
             public int every = 1;
             public SkillConditionUnit unit = SkillConditionUnit.Round;
+            int passed;
+
+            public float GetHeal()
+            {
+                return Mathf.Floor(u == Unit.PERCENT ? pet.GetMaxHP(true) * v / 100f : v);
+            }
+
+            void Tick(SkillConditionUnit which)
+            {
+                if (which != unit || pet == null || core == null || !Active() || isEnd || !pet.IsAlive()) return;
+                if (++passed < Mathf.Max(1, every)) return;
+                passed = 0;
+                if (pet.IsPlayer) core.healOnPlayer(GetHeal(), pet);
+                else core.healOnPet(GetHeal(), pet, true, true);
+            }
+
+            public override void WhenRoundEnd() { Tick(SkillConditionUnit.Round); base.WhenRoundEnd(); }
+            public override void WhenMoveEnd() { Tick(SkillConditionUnit.Move); base.WhenMoveEnd(); }
         }
 
         /// <summary>Heals the attacker by percent of the damage it deals.</summary>
@@ -93,8 +111,16 @@ namespace GameEngine_Pet.Skill
                 return 0;
             }
 
-            /// <summary>Absorbs hits while the player's combo is at least combo.</summary>
-            public class Combo : BuffShield { public int combo; }
+            /// <summary>Absorbs hits while its side's combo is at least combo.</summary>
+            public class Combo : BuffShield
+            {
+                public int combo;
+
+                public override int ReduceDamage(Pet attacker, Pet victim, int damage, int attackType, bool isSkill)
+                {
+                    return Active() && core != null && core.Mode != null && (int)core.Mode.combo >= combo ? damage : 0;
+                }
+            }
             public class Rune : BuffShield { }
             public class RunePlus : BuffShield { }
 

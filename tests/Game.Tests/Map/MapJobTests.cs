@@ -130,13 +130,44 @@ public class MapJobTests : MapTestBase
 		icon.UpdateFinishTime();
 		Assert.Equal("finish!", icon.TimeLabel.text);
 		icon.PopUpExpedition();
-		Until(() => MainSceneController.Instance.GetComponentInChildren<ExpeditonResultPage>() != null);
-		ExpeditonResultPage result = MainSceneController.Instance.GetComponentInChildren<ExpeditonResultPage>();
+		Transform beside = MainSceneController.Instance._controllerContainer.transform.parent;   // beside the page container
+		Until(() => beside.GetComponentInChildren<ExpeditonResultPage>() != null);
+		ExpeditonResultPage result = beside.GetComponentInChildren<ExpeditonResultPage>();
 		Engine.Step();
 		Assert.Equal(100, result.AddExpValue);
 		Assert.Equal(new[] { "7", "7" }, result.rewards.Select(r => r.AssetId));
 		Assert.False((bool)User["is_expedition"]);
 		result.OnConfirm();
 		Assert.Null(Me.ExpeditionRecord);
+	}
+
+	[Fact]
+	public void RedirectRoutesOpenTheirPagesAndAClosedSlotIsRefused()
+	{
+		LoggedIn();
+		Until(() => RedirectSetting.SharedSetting.Item.ContainsKey("7"));
+		foreach (string battle in new[] { "14", "1006" }) Me.MetaNode["completed_battle"][battle]["completed"] = "True";
+		Me.Level = 20;
+		MainSceneController.Instance.UpdateBottomButton();   // summon, shop and explore open
+		RedirectCell Route(RewardType type, string id, GameSystem system)
+		{
+			RedirectPopup popup = CommonMethod.ShowPopUpPage(Resources.Load<GameObject>("Prefabs/Pages UI/RedirectSys/ItemRedirectPopup"), false).GetComponent<RedirectPopup>();
+			popup.setupPopup(RedirectSetting.SharedSetting.getRedirectDataBy(type, id));
+			return popup.GetComponentsInChildren<RedirectCell>(true).Single(c => c.targetSystem == system);
+		}
+		Route(RewardType.PetFragment, "1048", GameSystem.Summon).clicked();
+		Until(() => Pages._currentDisplayConetentLayer is SummonPageController);
+		RedirectCell shop = Route(RewardType.GodFragment, "5001", GameSystem.EventShop);   // shut with the clock tower (battle 1012)
+		Assert.True(shop.transform.Find("blockedLayerContainer").gameObject.activeSelf);
+		Route(RewardType.Item, "7", GameSystem.Mall).clicked();
+		Until(() => Pages._currentDisplayConetentLayer is ShopController);
+		// the item's explore route is open at 10:00 (08:00-20:00); a slot closed since is refused on the tap
+		GameTime.ServerUnix = new System.DateTimeOffset(System.DateTime.Today.AddHours(10)).ToUnixTimeSeconds();
+		RedirectCell explore = Route(RewardType.Item, "7", GameSystem.Explore);
+		Assert.False(explore.transform.Find("blockedLayerContainer").gameObject.activeSelf);
+		explore.timeSlotList[0] = new RedirectTimeSlot(SimpleJSON.JSON.Parse("{\"type\":3,\"start_datetime\":\"2020-01-01 00:00:00\",\"end_datetime\":\"2020-01-02 00:00:00\"}"));
+		explore.clicked();
+		Engine.Run(0.3f);
+		Assert.True(explore.transform.Find("blockedLayerContainer").gameObject.activeSelf);
 	}
 }

@@ -92,8 +92,10 @@ public abstract class MapTestBase : LoginTestBase
 			GameObject icon = Engine.CreateObject("StageIcon" + i, typeof(StageSelectionIcon), typeof(BoxCollider));
 			icon.transform.SetParent(map._stageSelectionPanel.transform, false);
 			map._stageIcons.Add(icon.GetComponent<StageSelectionIcon>());
-			// the drop tip starts hidden
-			icon.GetComponent<StageSelectionIcon>().dropTips.gameObject.SetActive(false);
+			// the drop tip starts hidden, its reward icon made from its prefab when first shown
+			StageDropTips tips = icon.GetComponent<StageSelectionIcon>().dropTips;
+			tips.gameObject.SetActive(false);
+			tips.icon = null;
 		}
 		map.StartCoroutine(map.AskChapterData());
 		Until(() => MainGameController.RunningGame.dict_Chapters.ContainsKey("1") && map.chapterData != null);

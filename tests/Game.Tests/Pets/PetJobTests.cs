@@ -163,6 +163,8 @@ public class ItemAndRecycleJobTests : PetsTestBase
 	public void TheItemBackpackUsesOneChoosesARewardAndUsesManyUpToTheLimit()
 	{
 		SetServerItem("1", 8);
+		int ap;
+		lock (Server.Lock) ap = (int?)SeedUser["ap"] ?? 0;
 		SetServerItem("9001002", 2);
 		EnterWithPets();
 		Open<ItemBackpackPage>(p => p.setupItemBackPack());
@@ -185,7 +187,7 @@ public class ItemAndRecycleJobTests : PetsTestBase
 		multi.OnClick_ItemUse(multi.useLimitButton);
 		Idle();
 		Assert.Equal(3, ServerItem("1"));
-		lock (Server.Lock) Assert.Equal(50, (int)SeedUser["ap"]);
+		lock (Server.Lock) Assert.Equal(ap + 50, (int)SeedUser["ap"]);
 		Assert.Equal(3, Me.itemDict["1"].ItemQTY);
 	}
 

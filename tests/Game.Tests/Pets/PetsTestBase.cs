@@ -1,44 +1,23 @@
-// The pet screens' tests: each logs in (the seed's account) to the main scene, loads the pet setting and
-// the player's pets, and opens the page through the page manager (PagesManager.PushNewNavPageLayer) as the
-// main scene's tabs do; the main scene's own tab handlers join with MainSceneController.
+// The pet screens' tests: each logs in (the seed's account) to the main scene, whose profile load brings the
+// pet setting and the player's pets, and opens the page through the page manager (PagesManager.PushNewNavPageLayer)
+// as the main scene's tabs do.
 using System;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-public abstract class PetsTestBase : LoginTestBase
+public abstract class PetsTestBase : MainTestBase
 {
-	protected PetsTestBase(LoginHost host) : base(host)
-	{
-		Utility.lastAlert = null;
-	}
+	protected PetsTestBase(LoginHost host) : base(host) { }
 
 	protected JObject SeedUser { get { return (JObject)Server.State["users"][0]; } }
 	protected static PlayerData Me { get { return MainGameController.RunningGame.playerInfo; } }
-	protected static PagesManager Pm { get { return MainGameController.RunningGame.pageManager; } }
 
-	/// <summary>Logs in with the seed's account holding these gems, and loads the pets as the main scene does.</summary>
+	/// <summary>Logs in with the seed's account holding these gems to the main scene (the profile load brings the pets).</summary>
 	protected void EnterWithPets(int gems = 0)
 	{
 		lock (Server.Lock) SeedUser["gems"] = gems;
-		FormToQuickLogin();
-		EnterGame();
-		if (MainSceneController.Instance == null) Engine.CreateObject("MainSceneController", typeof(MainSceneController));
-		if (NavBar.shardedNavBar == null)
-		{
-			// the title bar's buttons hold their label and button as the scene's would
-			Engine.CreateObject("NavBar", typeof(NavBar));
-			NavTitleBar bar = NavBar.shardedNavBar.navTitleBar;
-			foreach (NavTitleButton b in new[] { bar.leftBtn, bar.rightBtn, bar.sortBtn })
-			{
-				if (b.btnLabel == null) b.btnLabel = b.gameObject.AddComponent<UILabel>();
-				if (b.button == null) b.button = b.gameObject.AddComponent<UIButton>();
-			}
-		}
-		if (Pm == null) Engine.CreateObject("PagesManager", typeof(PagesManager));
-		bool loaded = false;
-		MainGameController.GetPetSetting(() => MainGameController.GetUserPetData(() => loaded = true));
-		Until(() => loaded);
+		EnterMain();
 	}
 
 	/// <summary>Opens the page T made as the scene's prefab would be (its references placeholders).</summary>
@@ -62,6 +41,8 @@ public abstract class PetsTestBase : LoginTestBase
 
 	protected static void Idle()
 	{
+		// a frame first: a closed popup's delegate runs at the end of its frame
+		Engine.Step();
 		Until(() => !APIRequester.Instance.isCalling);
 		Engine.Step();
 	}

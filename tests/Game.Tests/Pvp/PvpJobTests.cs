@@ -99,9 +99,10 @@ public class PvpJobTests : PvpTestBase
 		slots[1].BtnChallenge.SendMessage("OnClick");
 		ConfirmAlert();
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_deff, TopAs<TeamArrangementPage>().mode);
+		// before the first PvP battle the defence page is left only with a pet on it
+		Me.battleTeams[Me.localSetting.PVP_DEF_TeamID].PetList.Add(Me.PetList["1"]);
 		PagesManager.TapBackButton();
 		Settle();
-		Me.battleTeams[Me.localSetting.PVP_DEF_TeamID].PetList.Add(Me.PetList["1"]);
 		slots[1].BtnChallenge.SendMessage("OnClick");
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_attack, TopAs<TeamArrangementPage>().mode);
 		Assert.Equal(slots[1].playerData.UserID, BattleManager.CurrentBattle.OpponentUserId);

@@ -76,7 +76,7 @@ public class RedirectDataTests
 		RedirectSetting first = RedirectSetting.SharedSetting;
 		Assert.Same(first, RedirectSetting.SharedSetting);
 		for (int i = 0; i < 600 && first.GodFragment.Count == 0; i++) Engine.Step();
-		Assert.Equal(new[] { GameSystem.BATTLE, GameSystem.EventShop }, first.getRedirectDataBy(RewardType.GodFragment, "2001").systemIDList);
+		Assert.Equal(new[] { GameSystem.BATTLE, GameSystem.EventShop }, first.getRedirectDataBy(RewardType.GodFragment, "5001").systemIDList);
 		Assert.Contains("1003", first.Battle.Keys);
 
 		RedirectSetting.clearRedirectData();

@@ -80,6 +80,8 @@ public class ShopJobTests : ShopTestBase
 		Assert.Equal("100", detail.priceLabel.text);
 		detail.PurchasePackage();
 		Ok();
+		Until(() => Popup<MailClaimAllPopup>() != null);	// the rewards show once the detail has closed
+		Popup<MailClaimAllPopup>().OnClose();
 		Until(() => Pages.popUpPageList.Count == 0);
 
 		Assert.Equal(50, ServerGems);

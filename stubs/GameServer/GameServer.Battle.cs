@@ -1,0 +1,129 @@
+// Stands in for the game's server: a battle's start data and its end. Each battle the map hands out carries its
+// enemy waves (the battle's "waves" in the map settings, else the default waves below) and a fresh battle log id,
+// kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e" (the JSON
+// body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends the
+// battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
+// coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" answers the
+// tower points. Each end is kept in the state's "battle_results".
+using System;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+
+public partial class GameServer
+{
+	public const int BattleLogUnknown = 3301;
+
+	const string DefaultWaves = @"[
+  { ""pets"": [ { ""pet_id"": ""2001"", ""property"": 1, ""attack"": 40, ""hp"": 120, ""cd"": 2 },
+                { ""pet_id"": ""2002"", ""property"": 2, ""attack"": 40, ""hp"": 120, ""cd"": 3 } ] },
+  { ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 60, ""hp"": 200, ""cd"": 2, ""is_boss"": true } ] }
+]";
+
+	/// <summary>Gives the battle (as the map hands it out) its waves and a new battle log id.</summary>
+	void BattleSetup(JObject battle, string battleId)
+	{
+		if (battle["waves"] == null) battle["waves"] = JArray.Parse(DefaultWaves);
+		if (State["battle_logs"] == null) State["battle_logs"] = new JObject();
+		string logId = "BL" + (((JObject)State["battle_logs"]).Count + 1) + "_" + battleId;
+		State["battle_logs"][logId] = battleId;
+		if (battle["meta"] == null) battle["meta"] = new JObject();
+		battle["meta"]["battle_log_id"] = logId;
+	}
+
+	/// <summary>The posted end ("e"), read back.</summary>
+	static JObject BattleEndBody(Request req)
+	{
+		byte[] bytes = Convert.FromBase64String(req.Need("e"));
+		byte[] key = Encoding.UTF8.GetBytes("ThreadSave");
+		for (int i = 0; i < bytes.Length; i++) bytes[i] ^= key[i % key.Length];
+		return JObject.Parse(Encoding.UTF8.GetString(bytes));
+	}
+
+	static bool BattleWin(JObject body)
+	{
+		JToken win = body["win"];
+		return win != null && (win.Type == JTokenType.Boolean ? (bool)win : string.Equals((string)win, "true", StringComparison.OrdinalIgnoreCase));
+	}
+
+	void BattleRecord(JObject user, string path, JObject body, bool win)
+	{
+		if (State["battle_results"] == null) State["battle_results"] = new JArray();
+		((JArray)State["battle_results"]).Add(new JObject
+		{
+			["user_id"] = user["user_id"], ["path"] = path, ["battle_log_id"] = body["battle_log_id"], ["win"] = win,
+			["reason_lose"] = body["reason_lose"], ["rounds"] = body["action_log"]?["log"]?.Count() ?? 0,
+		});
+	}
+
+	/// <summary>A stage battle's end: its AP is spent; a win clears it and grants its rewards, coins (10 an AP) and experience (10 an AP).</summary>
+	[Api("battle/end")]
+	JToken BattleEnd(Request req)
+	{
+		JObject user = SignedUser(req);
+		JObject body = BattleEndBody(req);
+		string logId = (string)body["battle_log_id"];
+		string battleId = logId != null ? (string)State["battle_logs"]?[logId] : null;
+		if (battleId == null) throw new ApiError(BattleLogUnknown, "No such battle log");
+		((JObject)State["battle_logs"]).Remove(logId);
+		bool win = BattleWin(body);
+		JObject battle = MapBattle(battleId);
+		int ap = (int?)battle["meta"]["ap_cost"] ?? 0;
+		user["ap"] = Math.Max(0, MapAP(user) - ap);
+		JObject answer = new JObject { ["win"] = win, ["ap"] = user["ap"], ["rewards"] = new JArray() };
+		if (win)
+		{
+			JObject completed = (JObject)(user["meta"]["completed_battle"] ?? (user["meta"]["completed_battle"] = new JObject()));
+			int count = (int?)completed[battleId]?["count"] ?? 0;
+			completed[battleId] = new JObject { ["completed"] = "True", ["count"] = count + 1 };
+			JObject rewards = MapRewards(user, battleId, 1);
+			int coins = ap * 10, exp = ap * 10;
+			user["coins"] = ((int?)user["coins"] ?? 0) + coins;
+			user["exp"] = ((int?)user["exp"] ?? 0) + exp;
+			answer["rewards"] = rewards["reward_list"]["1"];
+			answer["items"] = rewards["items"];
+			answer["reward_coin"] = coins;
+			answer["reward_exp"] = exp;
+			answer["pet_reward_exp"] = exp;
+			answer["user_add_exp"] = new JObject { ["exp"] = exp, ["level"] = user["level"] };
+			if (body["mission"] is JObject missions)
+				answer["completed_missions"] = new JArray(missions.Properties().Where(p => p.Value.Type == JTokenType.Boolean ? (bool)p.Value : (string)p.Value == "true").Select(p => p.Name));
+		}
+		answer["coins"] = (int?)user["coins"] ?? 0;
+		answer["gems"] = (int?)user["gems"] ?? 0;
+		BattleRecord(user, req.Path, body, win);
+		return answer;
+	}
+
+	/// <summary>An arena battle's end: a win adds 10 to the score and 20 honour, a loss takes 10 off the score.</summary>
+	[Api("pvp/battle_end")]
+	JToken PvpBattleEnd(Request req)
+	{
+		JObject user = SignedUser(req);
+		JObject body = BattleEndBody(req);
+		bool win = BattleWin(body);
+		JObject pvp = PvpOf(user);
+		double before = (double)pvp["elo_score"];
+		JObject detail = new JObject { ["elo_score"] = before, ["ranking"] = 50 };
+		pvp["elo_score"] = before + (win ? 10 : -10);
+		int honor = win ? 20 : 0;
+		pvp["honor"] = (int)pvp["honor"] + honor;
+		BattleRecord(user, req.Path, body, win);
+		return new JObject
+		{
+			["win"] = win, ["my_new_score"] = pvp["elo_score"], ["my_pvp_detail"] = detail,
+			["my_current_ranking"] = win ? 49 : 50, ["exploits_add"] = honor, ["rewards"] = new JArray(),
+		};
+	}
+
+	/// <summary>A tower battle's end: a win gives 10 tower points (the level itself is cleared by pvp_tower/battle_result).</summary>
+	[Api("pvp_tower/battle_end")]
+	JToken TowerBattleEnd(Request req)
+	{
+		JObject user = SignedUser(req);
+		JObject body = BattleEndBody(req);
+		bool win = BattleWin(body);
+		BattleRecord(user, req.Path, body, win);
+		return new JObject { ["win"] = win, ["pvp_tower_reward_currency"] = win ? 10 : 0, ["rewards"] = new JArray() };
+	}
+}

@@ -1,0 +1,230 @@
+// The skills and buffs of the battle engine, through CoreGameSystem: a skill's effect code turns into its buff on the
+// pets it names, damage-up and shield buffs change a hit by their values, a buff ends after its timing, a silence stops
+// a skill, and a delayed skill fires on its turn. The engine sits on its own object with the battle's mode.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using GameEngine_Battle;
+using GameEngine_Pet;
+using GameEngine_Pet.Skill;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+public class SkillTests : LoginTestBase
+{
+	public SkillTests(LoginHost host) : base(host) { }
+
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	static CoreGameSystem NewCore()
+	{
+		BattleObject battle = new BattleObject("1") { SType = BattleType.Story };
+		GameObject go = Engine.CreateObject("CoreGameSystem", typeof(CoreGameSystem));
+		CoreGameSystem core = go.GetComponent<CoreGameSystem>();
+		BattleMode mode = BattleMode.Create(go, battle);
+		mode.started = true;
+		core.Mode = mode;
+		typeof(CoreGameSystem).GetField("_currentBattle", Any).SetValue(core, battle);
+		Engine.Step();
+		return core;
+	}
+
+	static Pet AddPet(CoreGameSystem core, bool enemy, int hp = 1000, string skill = null)
+	{
+		JSONNode node = JSON.Parse("{}");
+		node["pet_id"] = "100" + (core._playerPets.Count + core._enemyPets.Count);
+		node["property"].AsInt = (int)BlockType.COLOR_RED;
+		node["hp"].AsInt = hp;
+		node["attack"].AsInt = 100;
+		if (skill != null) node["skill"] = JSON.Parse(skill);
+		Pet pet = core.CreatePet(new PetSerializedData_v2(node), enemy, null);
+		(enemy ? core._enemyPets : core._playerPets).Add(pet);
+		return pet;
+	}
+
+	static object Call(CoreGameSystem core, string method, params object[] args)
+	{
+		foreach (MethodInfo m in typeof(CoreGameSystem).GetMethods(Any))
+			if (m.Name == method && m.GetParameters().Length == args.Length)
+			{
+				ParameterInfo[] ps = m.GetParameters();
+				bool fits = true;
+				for (int i = 0; i < ps.Length; i++)
+					fits &= args[i] == null || ps[i].ParameterType.IsInstanceOfType(args[i]);
+				if (fits) return m.Invoke(core, args);
+			}
+		throw new MissingMethodException(method);
+	}
+
+	/// <summary>An effect: its code and parameter lists as the skill data gives them.</summary>
+	static EffectProperty_v2 Effect(string json) { return new EffectProperty_v2(JSON.Parse(json)); }
+
+	static void Apply(CoreGameSystem core, Pet sender, string effect)
+	{
+		Call(core, "checkAffectProperties", sender, new List<EffectProperty_v2> { Effect(effect) }, false);
+	}
+
+	/// <summary>Code 10 (a status for a while): the status of "buff", its amount in value slot 1, its timing in slot 2.</summary>
+	static string Status(int faction, int mode, int buff, float amount, int rounds)
+	{
+		return "{\"type\":\"10\",\"faction\":[" + faction + "],\"characteristic\":[" + mode + "],\"buff\":[" + buff
+			+ "],\"value\":[0," + amount + "," + rounds + "],\"unit\":[0,1," + (int)SkillConditionUnit.Round + "]}";
+	}
+
+	static CurrentRoundAttack Hit(Pet attacker, float damage)
+	{
+		CurrentRoundAttack atk = new CurrentRoundAttack();
+		atk.x = damage;
+		atk.y = 1f;
+		atk.z = (float)(int)attacker.GetProperty();
+		atk.z2 = -1f;
+		return atk;
+	}
+
+	static int Damage(CoreGameSystem core, Pet attacker, Pet victim, float hit)
+	{
+		return (int)((DamageContainer)Call(core, "PetAttack", attacker, victim, Hit(attacker, hit), false)).damage;
+	}
+
+	[Fact]
+	public void AnEffectCodeTurnsIntoItsBuffOnThePetsItNames()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet friend = AddPet(core, false);
+		Pet e1 = AddPet(core, true);
+		Pet e2 = AddPet(core, true);
+
+		// silence (status 7) on all enemies: both get it, the player's side does not
+		Apply(core, me, Status(Faction.ENEMY, Target.ALL, 7, 0, 2));
+		Assert.True(e1.negative.Silenced);
+		Assert.True(e2.negative.Silenced);
+		Assert.False(me.AnyBuff<BuffNegative.Silence>());
+		Assert.False(friend.AnyBuff<BuffNegative.Silence>());
+		BuffNegative.Silence s = e1.GetAllBuffs<BuffNegative.Silence>()[0];
+		Assert.Same(me, s.buffCaster);
+		Assert.Equal(7, s.affectId);
+		Assert.Equal(2, s.GetRemain());
+
+		// an immunity to silence (status 74) on one enemy keeps the next silence off it
+		e1.RemoveBuff(s);
+		e2.RemoveBuff(e2.GetAllBuffs<BuffNegative.Silence>()[0]);
+		Apply(core, e2, Status(Faction.OWN, Target.SELF, 74, 0, 2));
+		Apply(core, me, Status(Faction.ENEMY, Target.ALL, 7, 0, 2));
+		Assert.True(e1.negative.Silenced);
+		Assert.False(e2.negative.Silenced);
+
+		// the first one only, and the own side (code 126, damage up): the mode and faction pick the pets
+		Apply(core, me, Status(Faction.ENEMY, Target.FIRST_ONE, 64, 0, 1));
+		Assert.True(e1.negative.Darkening);
+		Assert.False(e2.negative.Darkening);
+		Apply(core, me, "{\"type\":\"126\",\"faction\":[1],\"characteristic\":[2],\"value\":[20,2],\"unit\":[1,4]}");
+		Assert.True(me.AnyBuff<BuffAttackDamage.Up>());
+		Assert.True(friend.AnyBuff<BuffAttackDamage.Up>());
+		Assert.False(e1.AnyBuff<BuffAttackDamage.Up>());
+
+		// code 9999 makes any status of the table: attack down (42) by 30% on the enemies
+		Apply(core, me, "{\"type\":\"9999\",\"faction\":[2],\"characteristic\":[2],\"buff\":[42],\"value\":[30,1],\"unit\":[1,4]}");
+		Assert.Equal(70f, e1.GetAttack(), 3);
+		Assert.Equal(100f, me.GetAttack(), 3);
+	}
+
+	[Fact]
+	public void ADamageUpAndAShieldChangeAHitByTheirValues()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet enemy = AddPet(core, true);
+		Assert.Equal(100, Damage(core, me, enemy, 100f));
+
+		// damage up 50% (code 126 on itself): the hit deals 150
+		Apply(core, me, "{\"type\":\"126\",\"faction\":[5],\"characteristic\":[5],\"value\":[50,2],\"unit\":[1,4]}");
+		Assert.Equal(150, Damage(core, me, enemy, 100f));
+
+		// a defence buff of 30% on the enemy (status 12) takes 30 of the 100 off: 120
+		Apply(core, enemy, Status(Faction.OWN, Target.SELF, 12, 30, 2));
+		Assert.Equal(120, Damage(core, me, enemy, 100f));
+
+		// a combo shield (status 87: from a combo of 3) takes the whole hit while the combo holds
+		Apply(core, enemy, Status(Faction.OWN, Target.SELF, 87, 0, 2));
+		core.Mode.combo = 2;
+		Assert.Equal(120, Damage(core, me, enemy, 100f));
+		core.Mode.combo = 3;
+		Assert.Equal(0, Damage(core, me, enemy, 100f));
+	}
+
+	[Fact]
+	public void ABuffFromACastEndsAfterItsRounds()
+	{
+		CoreGameSystem core = NewCore();
+		string skill = "{\"skill_id\":\"5\",\"cd\":3,\"properties\":[{\"conditions\":[],\"affects\":[" + Status(Faction.ENEMY, Target.ALL, 7, 0, 2) + "]}]}";
+		Pet me = AddPet(core, false, skill: skill);
+		Pet enemy = AddPet(core, true);
+
+		// the cast's effects apply after it (newBuffStatusFromPet): the silence is timed, not kept like a passive's
+		me.skillUsing = me.runtimeSkill.skill;
+		Call(core, "newBuffStatusFromPet", me);
+		BuffNegative.Silence s = enemy.GetAllBuffs<BuffNegative.Silence>()[0];
+		Assert.False(s.isPassive);
+
+		Call(core, "BuffRoundEnd");
+		Assert.True(enemy.negative.Silenced);
+		Assert.Equal(1, s.GetRemain());
+		Call(core, "BuffRoundEnd");
+		Assert.False(enemy.negative.Silenced);
+		Assert.Empty(enemy.GetAllBuffs<Status_Buff>());
+	}
+
+	[Fact]
+	public void ASilenceStopsASkillAndSpendsItsCooldown()
+	{
+		CoreGameSystem core = NewCore();
+		string skill = "{\"skill_id\":\"5\",\"cd\":3,\"properties\":[]}";
+		Pet me = AddPet(core, false);
+		Pet enemy = AddPet(core, true, skill: skill);
+		enemy.IncSkillCD(-3);
+		Assert.Equal(0, enemy.GetSkillCD());
+
+		Apply(core, me, Status(Faction.ENEMY, Target.ALL, 7, 0, 1));
+		Assert.False((bool)Call(core, "petSkillPlay", enemy));
+		Assert.Equal(3, enemy.GetSkillCD());
+		Assert.False(enemy.PerpareAttack);
+		Assert.Null(enemy.skillUsing);
+
+		// the silence over, the same skill plays
+		Call(core, "BuffRoundEnd");
+		Assert.False(enemy.negative.Silenced);
+		enemy.IncSkillCD(-3);
+		Assert.True((bool)Call(core, "petSkillPlayNoAnimation", enemy));
+		Assert.Same(enemy.runtimeSkill.skill, enemy.skillUsing);
+	}
+
+	[Fact]
+	public void ADelayedSkillFiresOnItsRound()
+	{
+		CoreGameSystem core = NewCore();
+		// one property waits two rounds (its one condition in rounds), the other applies at once
+		string skill = "{\"skill_id\":\"6\",\"cd\":3,\"properties\":["
+			+ "{\"conditions\":[{\"type\":\"1\",\"value\":[2],\"unit\":[" + (int)SkillConditionUnit.Round + "]}],\"affects\":[" + Status(Faction.ENEMY, Target.ALL, 7, 0, 1) + "]},"
+			+ "{\"conditions\":[],\"affects\":[" + Status(Faction.ENEMY, Target.ALL, 64, 0, 5) + "]}]}";
+		Pet me = AddPet(core, false, skill: skill);
+		Pet enemy = AddPet(core, true);
+		me.skillUsing = me.runtimeSkill.skill;
+		Call(core, "newBuffStatusFromPet", me);
+		me.skillUsing = null;
+
+		Assert.True(enemy.negative.Darkening);
+		Assert.False(enemy.negative.Silenced);
+		Assert.Single(me.delaySkill);
+
+		Call(core, "CheckPassiveSkills", new object[] { null });
+		Assert.False(enemy.negative.Silenced);
+		Call(core, "CheckPassiveSkills", new object[] { null });
+		Assert.True(enemy.negative.Silenced);
+		Assert.Empty(me.delaySkill);
+		// it fired once: a later round adds no second silence
+		Call(core, "CheckPassiveSkills", new object[] { null });
+		Assert.Single(enemy.GetAllBuffs<BuffNegative.Silence>());
+	}
+}
