@@ -17,6 +17,7 @@ public static class BattleScenes
 		GameSceneLevel.Game_PVP.ToString(),
 	};
 
+	public const string PrefabPath = "Prefabs/PuzzleGame/UI/";
 	public const string ChapterPath = "Prefabs/Pages UI/Chapter/ChapterMap_";
 
 	public static void Register()
@@ -31,9 +32,15 @@ public static class BattleScenes
 		new GameObject("UI Root").AddComponent<UIRoot>();
 		GameObject go = Engine.CreateObject("CoreGameSystem", engine);
 		CoreGameSystem core = go.GetComponent<CoreGameSystem>();
-		// the pause page and the result page are prefabs (their placeholders stay out of sight)
-		foreach (GameObject prefab in new[] { core.prefabPausePage, core.prefabResultPage, core.prefabWin, core.prefabLose })
-			if (prefab != null) prefab.SetActive(false);
+		// the engine's prefabs (the pause and result pages, the win and loss banners, the move count-down...) are
+		// prefabs, not objects of the scene
+		foreach (System.Reflection.FieldInfo f in typeof(CoreGameSystem).GetFields())
+			if (f.FieldType == typeof(GameObject) && f.Name.StartsWith("prefab"))
+			{
+				GameObject held = (GameObject)f.GetValue(core);
+				if (held != null && held.transform.parent == go.transform) UnityEngine.Object.Destroy(held);
+				f.SetValue(core, Resources.Load<GameObject>(PrefabPath + f.Name.Substring(6)));
+			}
 		// the scene holds no gods: they come with the team
 		foreach (Pet god in new[] { core._godPet, core._enemyGodPet }) if (god != null) UnityEngine.Object.Destroy(god.gameObject);
 		core._godPet = null;

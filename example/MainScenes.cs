@@ -71,6 +71,7 @@ public static class MainScenes
 		// the main page's PvP prefabs, and the welfare page its event banners load
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
 		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
+		MainPage(msc.pageMain.GetComponent<MainPageController>());
 		BattleScenes.WireMap(msc);
 		WelfareScenes.WelfarePage();
 		foreach (GameObject placeholder in new[] { msc.pageGuild, msc.pageCreateGuild, msc.pageProfile })
@@ -103,8 +104,24 @@ public static class MainScenes
 
 		// the back button pops the page on screen; the top bar's buttons open the settings and the profile
 		UIEventListener.Get(nav.navBackButton.gameObject).onClick = g => PagesManager.TapBackButton();
+		nav.navChatButton.chatGroupPagePrefab = Prefab(nav.navChatButton.chatGroupPagePrefab, "Prefabs/Pages UI/Chat/ChatGroupPage");
 		Button(nav.navTopBar.gameObject, "SettingButton", g => msc.ShowSettingPage());
 		Button(nav.navTopBar.gameObject, "ProfileButton", g => msc.ShowProfile());
+	}
+
+	// the main page's chapter button, its banner carousel, and the prefabs of the pages it opens
+	static void MainPage(MainPageController main)
+	{
+		UIEventListener.Get(main.chapterButton.gameObject).onClick = main.OnChapterClicked;
+		UnityEngine.Object.Destroy(main.eventMarquee.gameObject);
+		main.eventMarquee = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
+		main.eventMarquee.name = "EventMarquee";
+		main.eventMarquee.transform.SetParent(main.transform, false);
+		main.prefabSevenDayMission = Prefab(main.prefabSevenDayMission, WelfareScenes.SevenDayPagePath);
+		WelfareScenes.SevenDayPage();
+		main.prefabCarnivalShop = Prefab(main.prefabCarnivalShop, "Prefabs/Pages UI/Shop/CarnivalShopPage");
+		main.prefabWheel = Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
+		main.prefabWheel.GetComponent<WheelPage>();
 	}
 
 	static void Tab(MainSceneController msc, NavBar nav, string field, string name, MenuPageEnum page, UIEventListener.VoidDelegate onClick)

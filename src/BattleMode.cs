@@ -178,7 +178,7 @@ public partial class BattleMode : MonoBehaviour
 
     public virtual bool IsAllWaveClear()
     {
-        return core._waves == null || (int)wave >= core._waves.Count;
+        return core._waves == null || (int)wave > core._waves.Count;
     }
 
     public string WaveString { get { return string.Format("{0}/{1}", (int)wave, core._waves != null ? core._waves.Count : 0); } }
@@ -218,6 +218,8 @@ public partial class BattleMode : MonoBehaviour
 
     public void SetWave(int w)
     {
+        // the wave before this one has ended (for the delayed skills and wave-timed buffs)
+        if (core != null && w > 1) core.SkillUnitPassed(SkillConditionUnit.Wave);
         wave = w;
         round = 0f;
         moveRound = 0;

@@ -476,6 +476,7 @@ public partial class CoreGameSystem : MonoBehaviour
     public virtual void AfterMoveEnd()
     {
         Mode.NextMove();
+        SkillUnitPassed(SkillConditionUnit.Move);
         destroyWaiting = false;
         
         if (!IsPVPBattle)

@@ -659,6 +659,12 @@ public partial class CoreGameSystem : MonoBehaviour
         // the pet's HP bar (shown when it stands idle)
         pet.HPBarObject = new GameObject("HPBarObject");
         pet.HPBarObject.transform.parent = go.transform;
+        pet._hpBarGuage = pet.HPBarObject.AddComponent<HPBarGuage>();
+        pet._hpBarGuage.GuageSprite = pet.HPBarObject.AddComponent<UISprite>();
+        pet._hpBarGuage.MidSprite = new GameObject("Mid").AddComponent<UISprite>();
+        pet._hpBarGuage.MidSprite.transform.parent = pet.HPBarObject.transform;
+        pet._hpBarGuage.MidSprite2 = new GameObject("Mid2").AddComponent<UISprite>();
+        pet._hpBarGuage.MidSprite2.transform.parent = pet.HPBarObject.transform;
         pet.SkeletonAnim = sk;
         pet.targetMarker = go.AddComponent<TargetMarker>();
         pet.Setup(this, data, isEnemy);
@@ -776,18 +782,16 @@ public partial class CoreGameSystem : MonoBehaviour
 
     #region passive and delayed skills
 
-    readonly HashSet<Pet> passiveApplied = new HashSet<Pet>();
-
-    /// <summary>Applies the passive skills of the pets of the side (both when none given) that have not applied them yet.
+    /// <summary>Checks the passive skills of the pets of the side (both when none given) again, as the
+    /// first commit does at every round end: a property whose conditions hold now applies, and a
+    /// buff it already keeps on a pet is not added twice (see checkAffectProperties).
     /// Called as a round ends, it also counts that round for their delayed skills.</summary>
     protected void CheckPassiveSkills(bool? isPlayer = null)
     {
         foreach (var p in GetTeam(isPlayer != false, isPlayer != true, true))
         {
             FireDelayedSkills(p, SkillConditionUnit.Round);
-            if (passiveApplied.Contains(p) || !p.runtimeSkill.HasSkill) continue;
-            if (p.runtimeSkill.skill.Type != SkillType.Passive) continue;
-            passiveApplied.Add(p);
+            if (!p.runtimeSkill.HasSkill || p.runtimeSkill.skill.Type != SkillType.Passive) continue;
             foreach (var prop in p.runtimeSkill.skill.Properties)
                 if (checkConditionProperties(p, prop.Conditions, 0))
                     checkAffectProperties(p, prop.Affects, true);
@@ -803,6 +807,9 @@ public partial class CoreGameSystem : MonoBehaviour
                 if (target == null || buff == null) return;
                 // Only a passive skill's buffs are passive (kept); an active skill's cast times its buffs.
                 buff.isPassive = isPassive && (sender.skillUsing == null || sender.skillUsing.Type == SkillType.Passive);
+                // a passive checked again keeps one buff of each kind from this caster on a pet
+                if (buff.isPassive && target.GetAllBuffs<Status_Buff>().Exists(b => b.isPassive
+                    && b.buffCaster == sender && b.affectId == buff.affectId && b.GetType() == buff.GetType())) return;
                 if (buff.buffCaster == null) buff.buffCaster = sender;
                 buff.Setup(this, target, buff.isPassive);
                 target.AddBuff(buff, true, true);

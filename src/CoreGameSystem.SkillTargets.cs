@@ -232,6 +232,23 @@ public partial class CoreGameSystem
     }
 
     /// <summary>
+    /// A move (AfterMoveEnd) or a wave (a new wave set) has passed for the whole battle: the
+    /// pets' delayed skills of that unit count it, and at a wave's end the wave-timed buffs use
+    /// one (the ended ones are dropped). Rounds are counted by CheckPassiveSkills.
+    /// </summary>
+    public void SkillUnitPassed(SkillConditionUnit unit)
+    {
+        foreach (var p in GetTeam(true, true, true))
+        {
+            FireDelayedSkills(p, unit);
+            if (unit != SkillConditionUnit.Wave) continue;
+            foreach (var b in p.GetAllBuffs<StatusLimit>()) b.WhenWaveEnd();
+            p.RemoveEndedBuffs();
+            p.CheckBuffStatus();
+        }
+    }
+
+    /// <summary>
     /// One unit of `when` passed for the pets' queued skills (newBuffStatusFromPet): each counts
     /// down, and at none left its delayed properties (one condition in that unit) apply as the
     /// skill's effects would have; one marked removeAfterActive is then dropped.

@@ -74,6 +74,8 @@ public class GameSystem_LinkMatch : CoreGameSystem
     /// <summary>The board has refilled: the move ends; with no moves left the pets attack.</summary>
     protected override void onBlockDropDownFinished()
     {
+        // the refill has landed: its coroutine may end
+        _lastDropDownBlock = null;
         if (_gameState == GameState.GAME_WORKING) changeGameState(GameState.GAME_PLAYING);
         if (MoveGetRemain() <= 0 && coAttack == null && !_gameEnd)
             coAttack = StartCoroutine(AttackFlow());

@@ -17,6 +17,8 @@ public partial class MainPageController : PageControllerBase
 		Explore,
 		Shop,
 		Wheel,
+		SevenDay,
+		Carnival,
 	}
 
 	public static MainPageController instance;
@@ -30,6 +32,13 @@ public partial class MainPageController : PageControllerBase
 	public GameObject prefabWheel;
 	public GameObject prefabWheelShop;
 	public GameObject prefabClockTower;
+	public GameObject prefabSevenDayMission;
+	public GameObject prefabCarnivalShop;
+
+	/// <summary>The event banners' carousel (the running banners of the battle banner setting).</summary>
+	public MainPageEventMarquee eventMarquee;
+	/// <summary>The chapter button (the tutorial's first finger points at it).</summary>
+	public UIWidget chapterButton;
 
 	/// <summary>The new-mail badge on the mail button.</summary>
 	public GameObject mailNotice;
@@ -71,12 +80,30 @@ public partial class MainPageController : PageControllerBase
 		signature = PageSignature.MainPage;
 	}
 
+	public override void Start()
+	{
+		base.Start();
+		// the profile load brought the online-time events before this page was there to show them
+		if (ServerSettingManager.SharedManager.onlineEventStatus != null)
+			OnlineRewardManager.instance.SetOnlineDuration(ServerSettingManager.SharedManager.onlineEventStatus);
+		SetupEventMarquee();
+	}
+
 	public override void didAppear()
 	{
+		// the scene's first page: with no page to restore, the loading screen goes and the scene checks its locks and fingers
+		bool first = !alreadyAppear;
 		base.didAppear();
+		if (first && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None && MainSceneController.Instance != null)
+		{
+			SceneLoading.Close();
+			MainSceneController.Instance.RestorePageCheck();
+		}
 		atWhichPage = whichPage.Main;
 		refreshLocks();
 		UpdateOnlineRewardBtns();
+		NavBar.shardedNavBar.ShowChatButton(true, true);
+		tutorialCheck();
 	}
 
 	public override void WillBeBack()
@@ -84,6 +111,25 @@ public partial class MainPageController : PageControllerBase
 		base.WillBeBack();
 		atWhichPage = whichPage.Main;
 		refreshLocks();
+		NavBar.shardedNavBar.ShowChatButton(true, true);
+	}
+
+	/// <summary>The banners of the events not ended yet, one after the other in the carousel.</summary>
+	void SetupEventMarquee()
+	{
+		if (eventMarquee == null) return;
+		eventMarquee.Clear();
+		foreach (BattleBannerSetting banner in BattleBannerSetting.Current(MainGameController.RunningGame.battleBannerSetting, GameTime.ServerUnixForCountDown))
+			eventMarquee.Add(banner);
+		eventMarquee.Show(0, false);
+	}
+
+	// a new player's first step: the finger on the chapter button (the chapter map points at the first stage next)
+	void tutorialCheck()
+	{
+		if (chapterButton == null || TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.Stage1Battle1) return;
+		MainGameController.RunningGame.playerInfo.localSetting.CurrentTutorialID = 1;
+		pageManager.TutorialControl.ShowFingerOnTarget(chapterButton, TutorialManager.TutorialMode.Forcibly);
 	}
 
 	public override void Update()
@@ -166,14 +212,48 @@ public partial class MainPageController : PageControllerBase
 		push(prefabSecretShop, whichPage.Shop);
 	}
 
+	/// <summary>The wheel of the event (the running one when the id is empty).</summary>
 	public void OpenWheelPage(string eventId)
 	{
-		push(prefabWheel, whichPage.Wheel);
+		WheelPage page = push(prefabWheel, whichPage.Wheel) as WheelPage;
+		if (page != null) page.SetUp(eventId);
 	}
 
 	public void OpenWheelShopPage(string eventId)
 	{
 		push(prefabWheelShop, whichPage.Wheel);
+	}
+
+	/// <summary>The seven-day mission: its quests are read again, then its page shows the running event.</summary>
+	public void OnClick_SevenDayMissionBtn()
+	{
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		Utility.showLoadingIndicator();
+		ManagerQuest.Instance.UpdateEventQuestData(() =>
+		{
+			Utility.hideHalfLoadingIndicator();
+			QuestEventSetting sevenDay = ManagerQuest.Instance.CurrentSevenDayEvent;
+			if (sevenDay == null || prefabSevenDayMission == null) return;
+			GameObject go = (GameObject)Instantiate(prefabSevenDayMission);
+			SevenDayMissionPage page = go.GetComponent<SevenDayMissionPage>();
+			page.SetUp(sevenDay);
+			atWhichPage = whichPage.SevenDay;
+			pageManager.PushNewNavPageLayer(page, MainSceneController.Instance != null ? MainSceneController.Instance._controllerContainer.transform : null, true);
+		});
+	}
+
+	/// <summary>The carnival (while it runs): its setting and the player's points are loaded, then its shop shows.</summary>
+	public void OnClick_CarnivalBtn()
+	{
+		if (!CarnivalManager.instance.IsOpen()) return;
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		Utility.showLoadingIndicator();
+		CarnivalManager.instance.GetSetting(() =>
+		{
+			CarnivalShopPage page = push(prefabCarnivalShop, whichPage.Carnival) as CarnivalShopPage;
+			if (page != null) page.SetupShop(null);
+			else Utility.hideHalfLoadingIndicator();
+		});
 	}
 
 	/// <summary>The online reward button shows while the player has online time counting.</summary>

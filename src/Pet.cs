@@ -346,8 +346,11 @@ public partial class Pet : MonoBehaviour
         {
             var t = b as T;
             if (t == null) continue;
+            // skillin leaves out no buff: the first commit passes false exactly where every timed
+            // buff must count down or be cleared (BuffMoveEnd, the PvP round loop, a revive's
+            // clear of negatives), and true where every buff acts; a skill-made (isEffect) buff is
+            // among both.
             if (b.isPassive ? !passive : !active) continue;
-            if (b.isEffect && !skillin) continue;
             list.Add(t);
         }
         return list;
@@ -451,6 +454,7 @@ public partial class Pet : MonoBehaviour
     {
         Action raise = () =>
         {
+            var targets = new List<Pet>(AttackOnTarget.Keys);
             foreach (string s in steps)
             {
                 var e = new Spine.Event(new EventData(s));
@@ -458,6 +462,12 @@ public partial class Pet : MonoBehaviour
                 if (core != null) core.OnFinishedPetAnim(this, e);
             }
             if (name == ECoreGameComp.ANI_NAME_KEY_SKILLCAST) skillPlaying = false;
+            // the attacker's own attack is over once its steps are raised and the pets it felled have fallen
+            if (name == "Attack")
+            {
+                if (core == null || core.m_IsQuickPVPMode || !gameObject.activeInHierarchy) AttackFinished = true;
+                else StartCoroutine(FinishAttackAfterFalls(targets));
+            }
         };
         if (SkeletonAnim == null || SkeletonAnim.state == null || core == null || core.m_IsQuickPVPMode)
         {
@@ -467,6 +477,12 @@ public partial class Pet : MonoBehaviour
         var entry = SkeletonAnim.state.SetAnimation(track, name, false);
         bool done = false;
         entry.Complete += (s, t, c) => { if (done) return; done = true; raise(); };
+    }
+
+    IEnumerator FinishAttackAfterFalls(List<Pet> targets)
+    {
+        while (targets.Exists(t => t != null && t.isDyingAnimating)) yield return null;
+        AttackFinished = true;
     }
 
     public void IdlePlay()

@@ -28,6 +28,45 @@ public class ResultPage : MonoBehaviour
     public Action OnConfirmed;
     public Action OnRetry;
 
+    public UILabel ResultLabel;
+    public UILabel GainLabel;
+    public UIGrid RewardGrid;
+    public UIButton confirmButton;
+    public UIButton retryButton;
+
+    /// <summary>Shows the outcome, the gains and the rewards the battle's caller set, and wires the buttons.</summary>
+    void Start()
+    {
+        if (ResultLabel != null) ResultLabel.text = Localization.Get(IsWin ? "battle_win" : "battle_lose");
+        if (GainLabel != null)
+        {
+            var parts = new List<string>();
+            if (AddExpValue != 0) parts.Add("exp +" + AddExpValue);
+            if (AddCoinValue + AddCoinExtra != 0) parts.Add("coin +" + (AddCoinValue + AddCoinExtra));
+            if (AddHonorValue != 0) parts.Add("honor +" + AddHonorValue);
+            if (AddPVPScoreValue != 0) parts.Add("score " + (AddPVPScoreValue > 0 ? "+" : "") + AddPVPScoreValue);
+            if (addPVPTowerPoint != 0) parts.Add("tower +" + addPVPTowerPoint);
+            if (addEventPoint != 0) parts.Add("event +" + addEventPoint);
+            GainLabel.text = string.Join("  ", parts.ToArray());
+        }
+        if (RewardGrid != null)
+        {
+            for (int i = 0; i < rewards.Count; i++)
+            {
+                var go = new GameObject("Reward" + i);
+                go.transform.parent = RewardGrid.transform;
+                go.AddComponent<UILabel>().text = rewards[i].RewardType + " " + rewards[i].AssetId + " x" + rewards[i].Value;
+            }
+            RewardGrid.Reposition();
+        }
+        if (confirmButton != null) EventDelegate.Add(confirmButton.onClick, OnConfirmTapped);
+        if (retryButton != null)
+        {
+            retryButton.gameObject.SetActive(OnRetry != null);
+            EventDelegate.Add(retryButton.onClick, OnRetryTapped);
+        }
+    }
+
     public void OnConfirmTapped() { if (OnConfirmed != null) OnConfirmed(); }
     public void OnRetryTapped() { if (OnRetry != null) OnRetry(); }
 }

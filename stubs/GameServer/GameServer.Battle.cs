@@ -4,7 +4,8 @@
 // body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends the
 // battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
 // coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" answers the
-// tower points. Each end is kept in the state's "battle_results".
+// tower points. Each end is kept in the state's "battle_results". "user/update_game_meta" keeps the player's best
+// combo and damage.
 using System;
 using System.Linq;
 using System.Text;
@@ -93,6 +94,17 @@ public partial class GameServer
 		answer["gems"] = (int?)user["gems"] ?? 0;
 		BattleRecord(user, req.Path, body, win);
 		return answer;
+	}
+
+	/// <summary>A battle's record of the player's (max_combo, highest_dmg): kept in the user's "meta" when higher.</summary>
+	[Api("user/update_game_meta")]
+	JToken UpdateGameMeta(Request req)
+	{
+		JObject user = SignedUser(req);
+		string key = req.Need("key");
+		long value = long.Parse(req.Need("value"));
+		if (value > ((long?)user["meta"][key] ?? 0)) user["meta"][key] = value;
+		return new JObject { [key] = user["meta"][key] };
 	}
 
 	/// <summary>An arena battle's end: a win adds 10 to the score and 20 honour, a loss takes 10 off the score.</summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace GameEngine_Pet.Skill
 {
@@ -8,6 +9,7 @@ namespace GameEngine_Pet.Skill
         public bool hitAgain;
         public float chaseDamage;
         public SecretInt hitTimes;
-        public virtual float GetChaseDamage(float lastDamage) { return 0f; }
+        /// <summary>The chase hit: chaseDamage percent of the last hit.</summary>
+        public virtual float GetChaseDamage(float lastDamage) { return Active() && !isEnd ? Mathf.Floor(lastDamage * chaseDamage / 100f) : 0f; }
     }
 }

@@ -78,7 +78,7 @@ namespace GameEngine_Pet.Skill
             }
 
             public override void WhenRoundEnd() { Tick(SkillConditionUnit.Round); base.WhenRoundEnd(); }
-            public override void WhenMoveEnd() { Tick(SkillConditionUnit.Move); base.WhenMoveEnd(); }
+            protected override void MovePassed() { Tick(SkillConditionUnit.Move); base.MovePassed(); }
         }
 
         /// <summary>Heals the attacker by percent of the damage it deals.</summary>

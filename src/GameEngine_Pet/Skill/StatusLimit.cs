@@ -14,6 +14,20 @@ namespace GameEngine_Pet.Skill
         public SecretInt maxRemain = 1;
         public SkillConditionUnit timingUnit = SkillConditionUnit.Battle;
         public bool isEnd;
+        // the battle's move total when it was set up or last counted a move: BuffMoveEnd runs
+        // before and after the move count grows, and a move counts once
+        int countedMove = -1;
+
+        int MoveNow()
+        {
+            return core != null && core.Mode != null ? (int)core.Mode.moveTotal : -1;
+        }
+
+        public override void Setup(CoreGameSystem core, Pet pet, bool isPassive)
+        {
+            base.Setup(core, pet, isPassive);
+            countedMove = MoveNow();
+        }
 
         public void SetTiming(int turns, int unitId)
         {
@@ -39,6 +53,22 @@ namespace GameEngine_Pet.Skill
         }
 
         public override void WhenMoveEnd()
+        {
+            if (!NewMove()) return;
+            MovePassed();
+        }
+
+        /// <summary>Whether this call is the first for the battle's current move total (once a move).</summary>
+        protected bool NewMove()
+        {
+            int now = MoveNow();
+            if (now >= 0 && now == countedMove) return false;
+            countedMove = now;
+            return true;
+        }
+
+        /// <summary>A move has passed: a move-timed limit uses one.</summary>
+        protected virtual void MovePassed()
         {
             if (timingUnit != SkillConditionUnit.Move) return;
             if (FirstMove) { FirstMove = false; return; }

@@ -40,6 +40,14 @@ public class SkillTests : LoginTestBase
 		if (skill != null) node["skill"] = JSON.Parse(skill);
 		Pet pet = core.CreatePet(new PetSerializedData_v2(node), enemy, null);
 		(enemy ? core._enemyPets : core._playerPets).Add(pet);
+		if (!enemy)
+		{
+			// the player's pets live on the mode's HP pool, which StartBattle fills with their max HP
+			int max = 0;
+			foreach (Pet p in core._playerPets) max += (int)p.GetMaxHP(true);
+			typeof(BattleMode).GetField("playerHPMax", Any).SetValue(core.Mode, (SecretInt)max);
+			core.Mode.SetPlayerHP(max);
+		}
 		return pet;
 	}
 
@@ -177,6 +185,35 @@ public class SkillTests : LoginTestBase
 	}
 
 	[Fact]
+	public void AMoveTimedBuffCountsEachMoveOnceAndAPassiveDoesNotPileUp()
+	{
+		CoreGameSystem core = NewCore();
+		string passive = "{\"skill_id\":\"7\",\"type\":1,\"properties\":[{\"conditions\":[],\"affects\":["
+			+ "{\"type\":\"126\",\"faction\":[5],\"characteristic\":[5],\"value\":[10,1],\"unit\":[1,4]}]}]}";
+		Pet me = AddPet(core, false, skill: passive);
+		Pet enemy = AddPet(core, true);
+
+		// a skill-made silence of 2 moves on the player's pet: BuffMoveEnd (the player's side) runs before and after
+		// the move count grows, a move counts once
+		Apply(core, enemy, "{\"type\":\"10\",\"faction\":[2],\"characteristic\":[2],\"buff\":[7],\"value\":[0,0,2],\"unit\":[0,1," + (int)SkillConditionUnit.Move + "]}");
+		for (int move = 1; move <= 2; move++)
+		{
+			Assert.Equal(3 - move, me.GetAllBuffs<BuffNegative.Silence>()[0].GetRemain());
+			Call(core, "BuffMoveEnd");
+			core.Mode.NextMove();
+			Call(core, "BuffMoveEnd");
+		}
+		Assert.Equal(0, me.GetAllBuffs<BuffNegative.Silence>()[0].GetRemain());
+		Call(core, "BuffRoundEnd");
+		Assert.False(me.negative.Silenced);
+
+		// the passive is checked at each round end: its damage up is there once, however many rounds pass
+		for (int i = 0; i < 3; i++) Call(core, "CheckPassiveSkills", new object[] { null });
+		Assert.Single(me.GetAllBuffs<BuffAttackDamage.Up>());
+		Assert.True(me.GetAllBuffs<BuffAttackDamage.Up>()[0].isPassive);
+	}
+
+	[Fact]
 	public void ASilenceStopsASkillAndSpendsItsCooldown()
 	{
 		CoreGameSystem core = NewCore();
@@ -226,5 +263,14 @@ public class SkillTests : LoginTestBase
 		// it fired once: a later round adds no second silence
 		Call(core, "CheckPassiveSkills", new object[] { null });
 		Assert.Single(enemy.GetAllBuffs<BuffNegative.Silence>());
+
+		// one delayed by a move fires when the move has passed (AfterMoveEnd counts it)
+		me.skillUsing = new SkillInfo_v2(JSON.Parse("{\"skill_id\":\"8\",\"properties\":[{\"conditions\":[{\"type\":\"1\",\"value\":[1],\"unit\":["
+			+ (int)SkillConditionUnit.Move + "]}],\"affects\":[" + Status(Faction.ENEMY, Target.ALL, 66, 0, 2) + "]}]}"));
+		Call(core, "newBuffStatusFromPet", me);
+		me.skillUsing = null;
+		Assert.False(enemy.negative.Paralysis);
+		core.SkillUnitPassed(SkillConditionUnit.Move);
+		Assert.True(enemy.negative.Paralysis);
 	}
 }

@@ -14,6 +14,12 @@ public class MainJobTests : MainTestBase
 	[Fact]
 	public void BottomTabsKeepTheirLocksAndARepeatTapGoesBackToTheRoot()
 	{
+		// a player still in the tutorial: the main tab is locked once no step is left
+		lock (Server.Lock)
+		{
+			((JObject)SeedUser["meta"]["completed_battle"]).Remove("14");
+			SeedUser["meta"]["tutorial_step_record"] = "{}";
+		}
 		EnterMain();
 		Until(() => (int?)SeedUser["login_complete_count"] == 1);
 
@@ -60,6 +66,43 @@ public class MainJobTests : MainTestBase
 		Engine.Step();
 		Assert.Null(Utility.lastAlert);
 		Assert.False(Application.quitRequested);
+	}
+
+	[Fact]
+	public void BackKeyClosesTheAlertThenTheProfileThenThePopup()
+	{
+		EnterMain();
+		GameObject popup = Resources.Load<GameObject>("Prefabs/Test/BackKeyPopup");
+		popup.GetComponent<PopupPageContainer>();
+		CommonMethod.ShowPopUpPage(popup, false);
+		Engine.Step();
+		Msc.ShowProfile();
+		Utility.ShowAlertMessageBox("t", "m");
+		Engine.PressBack();
+		Engine.Step();
+		Assert.Null(Utility.lastAlert);
+		Assert.Single(Pm.popUpPageList);
+		Engine.PressBack();
+		Engine.Step();
+		Assert.Single(Pm.popUpPageList);   // the profile went first
+		Engine.PressBack();
+		Until(() => Pm.popUpPageList.Count == 0);
+	}
+
+	[Fact]
+	public void NewPlayersFirstFingerPointsAtTheChapterThenTheMapTakesOver()
+	{
+		lock (Server.Lock) SeedUser["meta"]["completed_battle"] = new JObject();
+		EnterMain();
+		MainPageController main = (MainPageController)Pm._currentDisplayConetentLayer;
+		Assert.Same(main.chapterButton, Pm.TutorialControl.Target);
+		Assert.Equal(1, MainGameController.RunningGame.playerInfo.localSetting.CurrentTutorialID);
+
+		Tap("chapterButton");
+		Until(() => Pm._currentDisplayConetentLayer is ChapterMap && !Pm.isChanging);
+		Assert.Null(Pm.TutorialControl.Finger);
+		ChapterMap map = (ChapterMap)Pm._currentDisplayConetentLayer;
+		Until(() => map._stageIcons[0].transform.Find("_iconSprite").GetComponent<UISprite>().spriteName == "Button_MapPoint");   // the map's own step: its first stage
 	}
 
 	[Fact]

@@ -10,6 +10,8 @@ public abstract class MainTestBase : LoginTestBase
 		MainSceneController.goBattle = false;
 		Utility.lastAlert = null;
 		LoginManager.AUTO_LOGIN = false;
+		// the systems locked at the login are the player's of this test (not an earlier test's)
+		MainGameController.RunningGame.dict_oriBlockSysGuide = null;
 		// the server's clock as the game last synced it: now (else the main scene sees a new day)
 		GameTime.Timezone = 0;
 		GameTime.ServerUnix = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();

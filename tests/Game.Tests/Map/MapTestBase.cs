@@ -35,6 +35,7 @@ public abstract class MapTestBase : LoginTestBase
 			((JArray)User["items"]).Add(JObject.Parse("{\"item_id\":\"9004001\",\"count\":1}"));
 			User["ap"] = 200;
 		}
+		MainGameController.RunningGame.dict_oriBlockSysGuide = null;   // the locks at this login are this player's
 		FormToQuickLogin();
 		EnterGame();
 		JArray items;

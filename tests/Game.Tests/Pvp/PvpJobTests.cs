@@ -27,6 +27,7 @@ public class PvpJobTests : PvpTestBase
 	[Fact]
 	public void ModeSelectionLocksTheTowerAndOpensTheArena()
 	{
+		lock (Server.Lock) ((JObject)User["sections"]).Remove("death_match/season");
 		LoggedIn(level: 8);
 		PVPModeSelection mode = Engine.Create<PVPModeSelection>();
 		Engine.Step();

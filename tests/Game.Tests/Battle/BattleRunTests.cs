@@ -1,0 +1,130 @@
+// A whole stage battle the way the program plays it: from the chapter map through the team page into the battle
+// scene, blocks linked by a finger (press, drag-over, release), the pets' attacks and the enemies' counters, to the
+// result posted to the server, the result page and back to the main scene. The stage's enemy waves are set in the
+// server's map settings.
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BattleRunTests : LoginTestBase
+{
+	public BattleRunTests(LoginHost host) : base(host) { BattleScenes.Register(); }
+
+	JObject User { get { return (JObject)Server.State["users"].Last(); } }
+
+	static T Find<T>() where T : Component
+	{
+		foreach (GameObject root in Engine.Roots())
+			foreach (T c in root.GetComponentsInChildren<T>())
+				if (!(c is CoreGameSystem) || ((CoreGameSystem)(object)c).Mode != null) return c;
+		return null;
+	}
+
+	/// <summary>Battle 1001 with these waves, entered from the chapter map as a new guest.</summary>
+	GameSystem_LinkMatch EnterStageBattle(string waves)
+	{
+		lock (Server.Lock) Server.MapSettings["battles"]["1001"]["waves"] = JArray.Parse(waves);
+		GuestToQuickLogin();
+		EnterGame();
+		Until(() => Find<MainPageController>() != null && RedirectSetting.SharedSetting.Battle.ContainsKey("1003"), 20f);
+		Find<MainPageController>().OnChapterClicked(Find<MainPageController>().gameObject);
+		Until(() => Shown("StageIcon1") && MainGameController.RunningGame.dict_Chapters.ContainsKey("1"), 20f);
+		Tap("StageIcon1");
+		Until(() => Shown("Battle_1001"), 20f);
+		GameObject.Find("Battle_1001").transform.Find("battleButton").SendMessage("OnClick");
+		Until(() => Shown("startButton"));
+		Tap("startButton");
+		Until(() => ActiveScene == BattleScenes.Names[0]);
+		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
+		Until(() => core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);
+		return core;
+	}
+
+	/// <summary>Three linked blocks, of the colour asked for when the board has them.</summary>
+	static List<Block> FindLink(CoreGameSystem core, int colour)
+	{
+		List<Block> any = null;
+		foreach (Block a in core._tiles)
+			foreach (Block b in core._tiles)
+				foreach (Block c in core._tiles)
+					if (a != b && b != c && a != c && a._type == b._type && b._type == c._type && a.isColor() && Near(a, b) && Near(b, c))
+					{
+						var link = new List<Block> { a, b, c };
+						if (a._type == colour) return link;
+						if (any == null) any = link;
+					}
+		return any;
+	}
+
+	static bool Near(Block a, Block b) { return Mathf.Abs(a.posGrid.x - b.posGrid.x) <= 1 && Mathf.Abs(a.posGrid.y - b.posGrid.y) <= 1; }
+
+	/// <summary>A finger links the blocks (as the example's drag), then the round plays out.</summary>
+	static void Drag(GameSystem_LinkMatch core, List<Block> link)
+	{
+		link[0].gameObject.SendMessage("OnPress", true);
+		foreach (Block b in link.Skip(1)) b.gameObject.SendMessage("OnDragOver", link[0].gameObject);
+		link[0].gameObject.SendMessage("OnPress", false);
+		Until(() => core._gameEnd || (core._gameState == GameState.GAME_PLAYING && core.MoveGetRemain() > 0 && FindLink(core, 0) != null), 30f);
+	}
+
+	/// <summary>Links blocks (the player's pet's colour first) until the battle ends, then waits for the result page.</summary>
+	static ResultPage PlayToResult(GameSystem_LinkMatch core)
+	{
+		int colour = (int)core._playerPets[0].GetProperty();
+		for (int move = 0; move < 40 && !core._gameEnd; move++) Drag(core, FindLink(core, colour));
+		Assert.True(core._gameEnd);
+		Until(() => Find<ResultPage>() != null, 20f);
+		return Find<ResultPage>();
+	}
+
+	JToken LastResult() { lock (Server.Lock) return Server.State["battle_results"].Last(); }
+
+	[Fact]
+	public void StageBattleIsWonThroughTwoWavesAndTheRewardsReachThePlayer()
+	{
+		GameSystem_LinkMatch core = EnterStageBattle(@"[
+			{ ""pets"": [ { ""pet_id"": ""2001"", ""property"": 1, ""attack"": 10, ""hp"": 100, ""cd"": 1 } ] },
+			{ ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 10, ""hp"": 100, ""cd"": 1, ""is_boss"": true } ] } ]");
+		int hpMax = core.Mode.GetPlayerHPMax();
+		int coins = MainGameController.RunningGame.playerInfo.CoinsAmount;
+		ResultPage page = PlayToResult(core);
+
+		// both waves came and went, the enemies hit back, the win was posted and shown
+		Assert.Equal(3, (int)core.Mode.wave);
+		Assert.True(core.Mode.GetPlayerHP(false) < hpMax);
+		Assert.True((bool)LastResult()["win"]);
+		Assert.True(page.IsWin);
+		Assert.Equal("battle_1001", page.StageNameLabel.text);
+		Assert.True(page.AddCoinValue > 0);
+		lock (Server.Lock) Assert.Equal("True", (string)User["meta"]["completed_battle"]["1001"]["completed"]);
+
+		// confirmed: back to the main scene with the coins won
+		page.confirmButton.SendMessage("OnClick");
+		Until(() => ActiveScene == LoginScenes.Main, 20f);
+		Assert.Equal(coins + page.AddCoinValue, MainGameController.RunningGame.playerInfo.CoinsAmount);
+	}
+
+	[Fact]
+	public void StageBattleIsLostToAStrongEnemyAndTheLossIsPosted()
+	{
+		GameSystem_LinkMatch core = EnterStageBattle(@"[
+			{ ""pets"": [ { ""pet_id"": ""2001"", ""property"": 1, ""attack"": 100000, ""hp"": 100000, ""cd"": 1 } ] } ]");
+		int ap;
+		lock (Server.Lock) ap = (int)User["ap"];
+		ResultPage page = PlayToResult(core);
+
+		Assert.Equal(0, core.Mode.GetPlayerHP(false));
+		Assert.False((bool)LastResult()["win"]);
+		Assert.Equal("LoseZero", (string)LastResult()["reason_lose"]);
+		Assert.False(page.IsWin);
+		lock (Server.Lock)
+		{
+			Assert.True((int)User["ap"] < ap);
+			Assert.Null(User["meta"]["completed_battle"]?["1001"]);
+		}
+		page.confirmButton.SendMessage("OnClick");
+		try { Until(() => ActiveScene == LoginScenes.Main, 20f); } catch { throw new System.Exception("scene " + ActiveScene); }
+	}
+}
