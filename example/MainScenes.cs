@@ -72,7 +72,7 @@ public static class MainScenes
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
 		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
 		MainPage(msc.pageMain.GetComponent<MainPageController>());
-		BattleScenes.WireMap(msc);
+		MapScenes.WireMap(msc);
 		WelfareScenes.WelfarePage();
 		foreach (GameObject placeholder in new[] { msc.pageGuild, msc.pageCreateGuild, msc.pageProfile })
 			if (placeholder != null) UnityEngine.Object.Destroy(placeholder);

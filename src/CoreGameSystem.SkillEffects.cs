@@ -119,9 +119,29 @@ public partial class CoreGameSystem
     protected Status_Buff Skill39_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 39, pp);
     protected List<Pet> Skill39_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
     protected List<Pet> Skill40_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
-    protected void Skill40_OnActive(Pet sender, EffectProperty_v2 pp, Pet target) { }
+    /// <summary>Code 40 ("전투 시작 액티브 스킬": battle-start active skill): the target's active skill takes effect now, as its cast's would (newBuffStatusFromPet); not for a pet casting already.</summary>
+    protected void Skill40_OnActive(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        if (target == null || target.skillUsing != null || !target.runtimeSkill.HasSkill || target.runtimeSkill.skill.Type == SkillType.Passive) return;
+        target.skillUsing = target.runtimeSkill.skill;
+        try { newBuffStatusFromPet(target); }
+        finally { target.skillUsing = null; }
+    }
     protected List<Pet> Skill41_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
-    protected void Skill41_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target) { }
+    readonly List<Pet> battleStartPassive = new List<Pet>();
+    /// <summary>Code 41 ("전투 시작 패시브 스킬": battle-start passive skill): the target's passive skill applies now (each property whose conditions hold), as at a round end; once at a time per pet.</summary>
+    protected void Skill41_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        if (target == null || battleStartPassive.Contains(target) || !target.runtimeSkill.HasSkill || target.runtimeSkill.skill.Type != SkillType.Passive) return;
+        battleStartPassive.Add(target);
+        try
+        {
+            foreach (var prop in target.runtimeSkill.skill.Properties)
+                if (checkConditionProperties(target, prop.Conditions, 0))
+                    checkAffectProperties(target, prop.Affects, true);
+        }
+        finally { battleStartPassive.Remove(target); }
+    }
     protected Status_Buff Skill42_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 42, pp);
     protected Status_Buff Skill43_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 43, pp);
     protected List<Pet> Skill43_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
@@ -240,7 +260,26 @@ public partial class CoreGameSystem
     protected Status_Buff Skill211_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 211, pp);
     protected Status_Buff Skill212_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 212, pp);
     protected List<Pet> Skill213_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
-    protected void Skill213_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target) { }
+    /// <summary>
+    /// Code 213 ("체력 소모 또는 획득": HP spent or gained): the target's HP changes by value slot 0,
+    /// a percent of its max HP (unit percent) or points; a gain heals as code 50 does, a spend is
+    /// damage with no attacker.
+    /// </summary>
+    protected void Skill213_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        if (target == null || !target.IsAlive()) return;
+        float v = PP_WhereV(pp, 0);
+        float amount = Mathf.Floor(PP_WhereU(pp, 0, Unit.PERCENT) == Unit.PERCENT ? target.GetMaxHP(true) * Mathf.Abs(v) / 100f : Mathf.Abs(v));
+        if (amount <= 0f) return;
+        if (v > 0f)
+        {
+            if (target.IsEnemy) healOnPet(amount, target, true, true);
+            else healOnPlayer(amount, target);
+            return;
+        }
+        damageOnPetDisplay((int)amount, target);
+        damageOnPet(null, target, amount, false, true);
+    }
     protected Status_Buff Skill214_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 214, pp);
     protected List<Pet> Skill214_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
     protected Status_Buff Skill215_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 215, pp);

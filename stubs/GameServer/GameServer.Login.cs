@@ -275,6 +275,7 @@ public partial class GameServer
 	JToken InitGame(Request req)
 	{
 		JObject user = SignedUser(req);
+		MapProgress(user);
 		return new JObject
 		{
 			["user"] = new JObject

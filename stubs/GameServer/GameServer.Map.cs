@@ -250,6 +250,19 @@ public partial class GameServer
 		return battle;
 	}
 
+	/// <summary>The user's progress on the map, kept in "meta": "completed_chapter", the chapters (1, 2, ...) whose
+	/// battles are all won, and "current_chapter_id", the chapter after them (the last one when all are won).</summary>
+	void MapProgress(JObject user)
+	{
+		int completed = 0, count = MapSettings["chapters"].Count();
+		while (completed < count && MapSettings["chapters"][(completed + 1).ToString()] is JObject chapter
+			&& chapter["stages"].All(s => s["battle_ids"].All(b => MapWon(user, (string)b))))
+			completed++;
+		if (!(user["meta"] is JObject)) user["meta"] = new JObject();
+		user["meta"]["completed_chapter"] = completed;
+		user["meta"]["current_chapter_id"] = Math.Min(completed + 1, count);
+	}
+
 	static bool MapWon(JObject user, string battleId)
 	{
 		JToken record = user["meta"]?["completed_battle"]?[battleId];

@@ -273,4 +273,42 @@ public class SkillTests : LoginTestBase
 		core.SkillUnitPassed(SkillConditionUnit.Move);
 		Assert.True(enemy.negative.Paralysis);
 	}
+
+	[Fact]
+	public void AChaseAttackHitsAgainOnceForItsShareOfTheHit()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet enemy = AddPet(core, true, hp: 100000);
+		// code 21 on itself: a chase of 50% of the hit for 2 rounds
+		Apply(core, me, "{\"type\":\"21\",\"faction\":[5],\"characteristic\":[5],\"property\":[0],\"clan\":[0],\"value\":[50,2],\"unit\":[" + (int)SkillConditionUnit.Round + "]}");
+		BuffChaseAttack chase = me.GetAllBuffs<BuffChaseAttack>()[0];
+		Assert.False(chase.hitAgain);
+
+		// an attack lands (HitFinish): the pet is to hit again, for half of it
+		me.CurrentNormalAttack = Hit(me, 100f);
+		me.AttackOnTarget[enemy] = (DamageContainer)Call(core, "PetAttack", me, enemy, me.CurrentNormalAttack, false);
+		Call(core, "HitFinish", me);
+		Assert.True(chase.hitAgain);
+		Assert.Equal(50f, (float)me.CurrentNormalAttack.x);
+
+		// the chase hit lands: once a trigger, so the chain stops there
+		me.AttackOnTarget[enemy] = (DamageContainer)Call(core, "PetAttack", me, enemy, me.CurrentNormalAttack, false);
+		Call(core, "HitFinish", me);
+		Assert.False(chase.hitAgain);
+		Assert.Equal(100000 - 150, (int)enemy.GetHP());
+	}
+
+	[Fact]
+	public void Code213SpendsOrGainsHp()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet enemy = AddPet(core, true, hp: 1000);
+		// 10% of its max HP spent (a negative value), then 50 points gained
+		Apply(core, me, "{\"type\":\"213\",\"faction\":[2],\"characteristic\":[2],\"value\":[-10],\"unit\":[1]}");
+		Assert.Equal(900, (int)enemy.GetHP());
+		Apply(core, me, "{\"type\":\"213\",\"faction\":[2],\"characteristic\":[2],\"value\":[50],\"unit\":[0]}");
+		Assert.Equal(950, (int)enemy.GetHP());
+	}
 }

@@ -100,9 +100,9 @@ public class MainJobTests : MainTestBase
 
 		Tap("chapterButton");
 		Until(() => Pm._currentDisplayConetentLayer is ChapterMap && !Pm.isChanging);
-		Assert.Null(Pm.TutorialControl.Finger);
 		ChapterMap map = (ChapterMap)Pm._currentDisplayConetentLayer;
 		Until(() => map._stageIcons[0].transform.Find("_iconSprite").GetComponent<UISprite>().spriteName == "Button_MapPoint");   // the map's own step: its first stage
+		Assert.Same(map._stageIcons[0].GetComponent<UIWidget>(), Pm.TutorialControl.Target);
 	}
 
 	[Fact]

@@ -170,4 +170,43 @@ public class MapJobTests : MapTestBase
 		Engine.Run(0.3f);
 		Assert.True(explore.transform.Find("blockedLayerContainer").gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void ArrowsMoveBetweenChaptersAndTheWorldMapOpensOne()
+	{
+		// the seed's player1 won all of chapter 1 (chapter 2 opens, and the world map); the main scene as the example builds it
+		GameTime.Timezone = 0;
+		GameTime.ServerUnix = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		MainGameController.RunningGame.dict_oriBlockSysGuide = null;
+		MainGameController.RunningGame.dict_Chapters.Clear();   // the chapters an earlier test's player loaded
+		FormToQuickLogin();
+		EnterGame();
+		Until(() => MainGameController.RunningGame.pageManager?._currentDisplayConetentLayer is MainPageController);
+		Pages = MainGameController.RunningGame.pageManager;
+		Tap("chapterButton");
+		ChapterMap map = MapOf("1");
+		Assert.True(map._stageIcons.Take(3).All(i => i.Status == StageSelectionStatus.StatusCleared));
+		Assert.False(map.m_ArrowController.leftArrow.activeSelf);
+
+		TapOn(map.m_ArrowController.rightArrow);
+		map = MapOf("2");
+		Assert.Equal(StageSelectionStatus.StatusCurrent, map._stageIcons[0].Status);
+		Assert.False(map.m_ArrowController.rightArrow.activeSelf);
+		TapOn(map.m_ArrowController.leftArrow);
+		map = MapOf("1");
+
+		TapOn(map._worldMapBtn.gameObject);
+		Until(() => Pages._currentDisplayConetentLayer is WorldMap && !Pages.isChanging);
+		WorldMap world = (WorldMap)Pages._currentDisplayConetentLayer;
+		Assert.Equal(new[] { "Chapter_1", "Chapter_2" }, world.chapterButtons.Select(b => b.name));
+		TapOn(world.chapterButtons[1]);
+		MapOf("2");
+	}
+
+	ChapterMap MapOf(string chapterId)
+	{
+		Until(() => Pages._currentDisplayConetentLayer is ChapterMap m && m.ChapterId == chapterId && m.chapterData != null && !Pages.isChanging);
+		Engine.Run(0.5f);
+		return (ChapterMap)Pages._currentDisplayConetentLayer;
+	}
 }
