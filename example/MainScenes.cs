@@ -79,6 +79,10 @@ public static class MainScenes
 		msc.pageGuild = null;
 		msc.pageCreateGuild = null;
 		msc.pageProfile = null;
+		// the pet, fragment and god lists are made from their prefab on first use (the scene holds none)
+		foreach (GameObject placeholder in new[] { msc.godList, msc.summonedList, msc.nonSummonList })
+			if (placeholder != null) UnityEngine.Object.Destroy(placeholder);
+		msc.godList = msc.summonedList = msc.nonSummonList = null;
 
 		// prefabs are assets (the placeholders made for them are left out of sight)
 		msc.prefabGuild = Prefab(msc.prefabGuild, "Prefabs/Pages UI/Guild/GuildPage");

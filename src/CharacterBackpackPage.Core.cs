@@ -83,6 +83,10 @@ public partial class CharacterBackpackPage
                 }
                 else if (summoned) dict_originData[pair.Key] = pair.Value;
             }
+            // the fragment list has no sort or filter (willAppear sorts only the other pet lists),
+            // and loading ran before this fill: its kinds go to the list here, most fragments first
+            if (mode == CharacterBackpackMode.PetBackpack_nonSummoned)
+                PetScrollModuleSetDataList(new List<object>(characterDataDefaultSorting(dict_originData).Values));
         }
         yield return null;
     }

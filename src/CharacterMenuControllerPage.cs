@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The team tab's page: its buttons open the list of the summoned pets and the list of the gods
-/// (each pushed over it as a page of the main scene).
+/// The team tab's page: its buttons open the list of the summoned pets, the list of the kinds held
+/// as fragments and the list of the gods (each pushed over it as a page of the main scene).
 /// </summary>
 public class CharacterMenuControllerPage : PageControllerBase
 {
@@ -11,6 +11,13 @@ public class CharacterMenuControllerPage : PageControllerBase
 	{
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
 		push(MainSceneController.Instance.GetSummonList());
+	}
+
+	/// <summary>Opens the list of the kinds held only as fragments (too few to summon).</summary>
+	public void OnClick_NonSummon()
+	{
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		push(MainSceneController.Instance.GetNonSummonList());
 	}
 
 	/// <summary>Opens the gods' list.</summary>

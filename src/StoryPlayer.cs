@@ -42,6 +42,7 @@ public partial class StoryPlayer : MonoBehaviour
     void Close()
     {
         isShow = false;
+        gameObject.SetActive(false);
         var d = done;
         done = null;
         if (d != null) d();

@@ -69,7 +69,7 @@ public class MainJobTests : MainTestBase
 	}
 
 	[Fact]
-	public void BackKeyClosesTheAlertThenTheProfileThenThePopup()
+	public void BackKeySkipsTheStoryThenClosesTheAlertThenTheProfileThenThePopup()
 	{
 		EnterMain();
 		GameObject popup = Resources.Load<GameObject>("Prefabs/Test/BackKeyPopup");
@@ -78,6 +78,16 @@ public class MainJobTests : MainTestBase
 		Engine.Step();
 		Msc.ShowProfile();
 		Utility.ShowAlertMessageBox("t", "m");
+		// a story over the menus, as the chapter map plays one: the key skips it whole, then what it waited for runs
+		bool after = false;
+		Msc.storyPlayer.SetAfter(() => after = true);
+		Msc.storyPlayer.Show(JSON.Parse("{\"pages\":[{\"text\":\"one\"},{\"text\":\"two\"}]}"));
+		Assert.True(StoryPlayer.isShow && Msc.storyPlayer.gameObject.activeSelf);
+		Engine.PressBack();
+		Engine.Step();
+		Assert.True(after);
+		Assert.False(StoryPlayer.isShow || Msc.storyPlayer.gameObject.activeSelf);
+		Assert.NotNull(Utility.lastAlert);
 		Engine.PressBack();
 		Engine.Step();
 		Assert.Null(Utility.lastAlert);

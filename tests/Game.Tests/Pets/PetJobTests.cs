@@ -111,8 +111,8 @@ public class PetListJobTests : PetsTestBase
 	[Fact]
 	public void ThePetListSortsAndFiltersAndKeepsItsSortAcrossStarts()
 	{
-		// a kind held as a few fragments is not in the pet list
-		lock (Server.Lock) SeedUser["pet_souls"] = new JObject { ["1020"] = 4 };
+		// kinds held as a few fragments are not in the pet list
+		lock (Server.Lock) SeedUser["pet_souls"] = new JObject { ["1020"] = 4, ["1030"] = 6 };
 		EnterWithPets();
 		CharacterBackpackPage list = OpenList(true);
 		Until(() => Shown(list).Length == 3, 2f);
@@ -133,6 +133,16 @@ public class PetListJobTests : PetsTestBase
 		Until(() => Shown(again).Length == 3);
 		Assert.Equal(new[] { "1001", "1048", "1012" }, Shown(again));
 
+		// the fragment list (the main scene's own page): those kinds, most fragments first, each showing its count
+		Pm.OnBackButtonTapped();
+		Until(() => !Pm._touchBlocker.activeInHierarchy);
+		CharacterBackpackPage fragments = Msc.GetNonSummonList().GetComponent<CharacterBackpackPage>();
+		Pm.PushNewNavPageLayer(fragments, Msc._controllerContainer.transform, true);
+		Until(() => Pm._currentDisplayConetentLayer == fragments && !Pm._touchBlocker.activeInHierarchy);
+		Until(() => Shown(fragments).Length == 2, 2f);
+		Assert.Equal(new[] { "1030", "1020" }, Shown(fragments));
+		Until(() => fragments.dict_tableIcons.ContainsKey("1020"));
+		Assert.Equal("4", fragments.dict_tableIcons["1020"].lb_level.text);
 	}
 
 	[Fact]
