@@ -18,7 +18,7 @@ public class BattleBoardTests : LoginTestBase
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 	/// <summary>The engine with the mode of a battle of that kind (its start already run), on its own object.</summary>
-	static CoreGameSystem NewCore(BattleType kind)
+	internal static CoreGameSystem NewCore(BattleType kind)
 	{
 		BattleObject battle = new BattleObject("1") { SType = kind };
 		GameObject go = Engine.CreateObject("CoreGameSystem", typeof(CoreGameSystem));

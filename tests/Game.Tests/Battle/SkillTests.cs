@@ -17,18 +17,7 @@ public class SkillTests : LoginTestBase
 
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-	static CoreGameSystem NewCore()
-	{
-		BattleObject battle = new BattleObject("1") { SType = BattleType.Story };
-		GameObject go = Engine.CreateObject("CoreGameSystem", typeof(CoreGameSystem));
-		CoreGameSystem core = go.GetComponent<CoreGameSystem>();
-		BattleMode mode = BattleMode.Create(go, battle);
-		mode.started = true;
-		core.Mode = mode;
-		typeof(CoreGameSystem).GetField("_currentBattle", Any).SetValue(core, battle);
-		Engine.Step();
-		return core;
-	}
+	static CoreGameSystem NewCore() { return BattleBoardTests.NewCore(BattleType.Story); }
 
 	static Pet AddPet(CoreGameSystem core, bool enemy, int hp = 1000, string skill = null)
 	{
