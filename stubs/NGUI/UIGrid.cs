@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIGrid : MonoBehaviour
+public class UIGrid : UIWidgetContainer
 {
 	public enum Arrangement
 	{
@@ -28,53 +28,12 @@ public class UIGrid : MonoBehaviour
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool hideInactive = true;
 	public OnReposition onReposition;
 
-	bool mReposition = false;
-
-	public bool repositionNow
-	{
-		set
-		{
-			if (!value) return;
-			mReposition = true;
-			enabled = true;
-		}
-	}
-
-	void Start() { Reposition(); }
-
-	void Update()
-	{
-		if (mReposition) Reposition();
-	}
-
 	// The children that take a cell, in the grid's order.
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = new List<Transform>();
-		foreach (Transform t in transform)
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		switch (sorting)
-		{
-			case Sorting.Alphabetic: Sort(list, (a, b) => string.CompareOrdinal(a.name, b.name)); break;
-			case Sorting.Horizontal: Sort(list, (a, b) => a.localPosition.x.CompareTo(b.localPosition.x)); break;
-			case Sorting.Vertical: Sort(list, (a, b) => b.localPosition.y.CompareTo(a.localPosition.y)); break;
-		}
-		return list;
-	}
+	public List<Transform> GetChildList() { return SortedChildren((int)sorting); }
 
-	// A stable sort: equal children keep their sibling order.
-	static void Sort(List<Transform> list, System.Comparison<Transform> cmp)
-	{
-		List<KeyValuePair<int, Transform>> keyed = new List<KeyValuePair<int, Transform>>();
-		for (int i = 0; i < list.Count; i++) keyed.Add(new KeyValuePair<int, Transform>(i, list[i]));
-		keyed.Sort((a, b) => { int c = cmp(a.Value, b.Value); return c != 0 ? c : a.Key.CompareTo(b.Key); });
-		for (int i = 0; i < list.Count; i++) list[i] = keyed[i].Value;
-	}
-
-	public void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> list = GetChildList();

@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
 	public enum Direction
 	{
@@ -22,49 +22,11 @@ public class UITable : MonoBehaviour
 	public int columns = 0;
 	public Direction direction = Direction.Down;
 	public Sorting sorting = Sorting.None;
-	public bool hideInactive = true;
 	public Vector2 padding = Vector2.zero;
 
-	bool mReposition = false;
+	public List<Transform> GetChildList() { return SortedChildren((int)sorting); }
 
-	public bool repositionNow
-	{
-		set
-		{
-			if (!value) return;
-			mReposition = true;
-			enabled = true;
-		}
-	}
-
-	void Start() { Reposition(); }
-
-	void Update()
-	{
-		if (mReposition) Reposition();
-	}
-
-	public List<Transform> GetChildList()
-	{
-		List<Transform> list = new List<Transform>();
-		foreach (Transform t in transform)
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		System.Comparison<Transform> cmp = null;
-		switch (sorting)
-		{
-			case Sorting.Alphabetic: cmp = (a, b) => string.CompareOrdinal(a.name, b.name); break;
-			case Sorting.Horizontal: cmp = (a, b) => a.localPosition.x.CompareTo(b.localPosition.x); break;
-			case Sorting.Vertical: cmp = (a, b) => b.localPosition.y.CompareTo(a.localPosition.y); break;
-		}
-		if (cmp != null)
-		{
-			List<Transform> order = new List<Transform>(list);
-			list.Sort((a, b) => { int c = cmp(a, b); return c != 0 ? c : order.IndexOf(a).CompareTo(order.IndexOf(b)); });
-		}
-		return list;
-	}
-
-	public void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		List<Transform> list = GetChildList();
