@@ -83,6 +83,9 @@ public partial class BattleMode : MonoBehaviour
         if (team == null && me != null && me.battleTeams.Count > 0)
             team = me.battleTeams[Mathf.Clamp(me.SelectedTeamIndex, 0, me.battleTeams.Count - 1)];
         if (ui == null) ui = core.ui;
+        // the battle settings' skill-animation switches (the configure popup keeps them): off skips them
+        skipPetSkillAni = !Config.Notification_SHOW_PET_SKILL_ANI;
+        skipGodSkillAni = !Config.Notification_SHOW_GOD_SKILL_ANI;
         core._currentBattle = battle;
         core._myTeam = team;
         core._waves = battle != null ? battle.Waves : new List<BattleWave>();
@@ -193,6 +196,9 @@ public partial class BattleMode : MonoBehaviour
             round++;
             roundTotal++;
             NextMove();
+            // the wave's first round has begun: the next one is a round of its own (the battle's entry ends
+            // with the first move or skill)
+            justNextWave = false;
         }
         else
             core.nextRound();

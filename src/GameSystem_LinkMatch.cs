@@ -51,6 +51,8 @@ public class GameSystem_LinkMatch : CoreGameSystem
         selectedBlocks.Clear();
         if (list.Count < MinLink || _gameState != GameState.GAME_PLAYING) return;
 
+        // the first move ends the battle's (or the wave's) entry: from now on rounds end and cooldowns tick
+        if (Mode != null) Mode.justBattleIn = false;
         var type = (BlockType)list[0]._type;
         foreach (var b in list)
         {
@@ -69,6 +71,14 @@ public class GameSystem_LinkMatch : CoreGameSystem
         MoveSetRemain(MoveGetRemain() - 1);
         changeGameState(GameState.GAME_WORKING);
         FillBlocks(true);
+    }
+
+    /// <summary>A tap on a player's pet whose skill is ready (cooled down, not silenced) casts it, between moves.</summary>
+    public override void onPetClicked(Pet pet)
+    {
+        if (pet == null || pet.IsEnemy || pet.IsGod || _gameEnd || _gameState != GameState.GAME_PLAYING || playingSkill) return;
+        if (!pet.InBattle() || !pet.runtimeSkill.HasSkill || pet.GetSkillCD() > 0 || pet.negative.Silenced) return;
+        PetSkillcast(pet);
     }
 
     /// <summary>The board has refilled: the move ends; with no moves left the pets attack.</summary>

@@ -607,6 +607,12 @@ public partial class Pet : MonoBehaviour
         effectPlayed = true;
     }
 
+    /// <summary>A finger's tap on the pet in battle: the battle decides (a ready skill is cast).</summary>
+    void OnClick()
+    {
+        if (core != null && !IsPreviewMode) core.onPetClicked(this);
+    }
+
     /// <summary>Shows (or hides) that the skill is ready.</summary>
     public void superAttackReadyPlay(bool ready)
     {

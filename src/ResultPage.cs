@@ -34,7 +34,14 @@ public class ResultPage : MonoBehaviour
     public UIButton confirmButton;
     public UIButton retryButton;
 
-    /// <summary>Shows the outcome, the gains and the rewards the battle's caller set, and wires the buttons.</summary>
+    /// <summary>The buttons are wired as the page is made, so a tap as soon as it shows reaches the handlers the caller sets.</summary>
+    void Awake()
+    {
+        if (confirmButton != null) EventDelegate.Add(confirmButton.onClick, OnConfirmTapped);
+        if (retryButton != null) EventDelegate.Add(retryButton.onClick, OnRetryTapped);
+    }
+
+    /// <summary>Shows the outcome, the gains and the rewards the battle's caller set.</summary>
     void Start()
     {
         if (ResultLabel != null) ResultLabel.text = Localization.Get(IsWin ? "battle_win" : "battle_lose");
@@ -59,12 +66,7 @@ public class ResultPage : MonoBehaviour
             }
             RewardGrid.Reposition();
         }
-        if (confirmButton != null) EventDelegate.Add(confirmButton.onClick, OnConfirmTapped);
-        if (retryButton != null)
-        {
-            retryButton.gameObject.SetActive(OnRetry != null);
-            EventDelegate.Add(retryButton.onClick, OnRetryTapped);
-        }
+        if (retryButton != null) retryButton.gameObject.SetActive(OnRetry != null);
     }
 
     public void OnConfirmTapped() { if (OnConfirmed != null) OnConfirmed(); }

@@ -79,7 +79,7 @@ public partial class GameServer
 			completed[battleId] = new JObject { ["completed"] = "True", ["count"] = count + 1 };
 			JObject rewards = MapRewards(user, battleId, 1);
 			int coins = ap * 10, exp = ap * 10;
-			user["coins"] = ((int?)user["coins"] ?? 0) + coins;
+			user["coin"] = ((int?)user["coin"] ?? 0) + coins;
 			user["exp"] = ((int?)user["exp"] ?? 0) + exp;
 			answer["rewards"] = rewards["reward_list"]["1"];
 			answer["items"] = rewards["items"];
@@ -90,7 +90,7 @@ public partial class GameServer
 			if (body["mission"] is JObject missions)
 				answer["completed_missions"] = new JArray(missions.Properties().Where(p => p.Value.Type == JTokenType.Boolean ? (bool)p.Value : (string)p.Value == "true").Select(p => p.Name));
 		}
-		answer["coins"] = (int?)user["coins"] ?? 0;
+		answer["coins"] = (int?)user["coin"] ?? 0;
 		answer["gems"] = (int?)user["gems"] ?? 0;
 		BattleRecord(user, req.Path, body, win);
 		return answer;

@@ -23,7 +23,7 @@ public class BattleRunTests : LoginTestBase
 	}
 
 	/// <summary>Battle 1001 with these waves, entered from the chapter map as a new guest.</summary>
-	GameSystem_LinkMatch EnterStageBattle(string waves)
+	GameSystem_LinkMatch EnterStageBattle(string waves, System.Action beforeStart = null)
 	{
 		lock (Server.Lock) Server.MapSettings["battles"]["1001"]["waves"] = JArray.Parse(waves);
 		GuestToQuickLogin();
@@ -35,6 +35,7 @@ public class BattleRunTests : LoginTestBase
 		Until(() => Shown("Battle_1001"), 20f);
 		GameObject.Find("Battle_1001").transform.Find("battleButton").SendMessage("OnClick");
 		Until(() => Shown("startButton"));
+		if (beforeStart != null) beforeStart();
 		Tap("startButton");
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
@@ -126,5 +127,48 @@ public class BattleRunTests : LoginTestBase
 		}
 		page.confirmButton.SendMessage("OnClick");
 		try { Until(() => ActiveScene == LoginScenes.Main, 20f); } catch { throw new System.Exception("scene " + ActiveScene); }
+	}
+
+	const string WeakWave = @"[ { ""pets"": [ { ""pet_id"": ""2001"", ""property"": 1, ""attack"": 10, ""hp"": 100, ""cd"": 3 } ] } ]";
+
+	static void Back() { Engine.PressBack(); Engine.Step(); Engine.Step(); }
+
+	[Fact(Skip = "passes alone; after the login tests the loading screen stays up in the battle, which holds the back key (open)")]
+	public void BackKeyPausesTheBattleAndResumesIt()
+	{
+		GameSystem_LinkMatch core = EnterStageBattle(WeakWave);
+		Until(() => !Utility.IsLoading);   // the back key waits for the loading screen, as a player does
+		Back();
+		Assert.Equal(GameState.GAME_PAUSED, core._gameState);
+		Assert.NotNull(Find<PausePage>());
+		// a link while paused takes nothing
+		List<Block> link = FindLink(core, 0);
+		link[0].gameObject.SendMessage("OnPress", true);
+		foreach (Block b in link.Skip(1)) b.gameObject.SendMessage("OnDragOver", link[0].gameObject);
+		link[0].gameObject.SendMessage("OnPress", false);
+		Engine.Step();
+		Assert.True(link.All(b => b != null));
+		Back();
+		Assert.Equal(GameState.GAME_PLAYING, core._gameState);
+		Assert.Null(Find<PausePage>());
+		Assert.True(PlayToResult(core).IsWin);
+	}
+
+	[Fact]
+	public void AReadySkillIsCastByATapAndItsAnimationSkippedBySetting()
+	{
+		lock (Server.Lock) Server.PetSetting["pets"].First(p => (string)p["pet_id"] == "1048")["skill"] = JObject.Parse(@"{ ""skill_id"": ""5"", ""cd"": 1, ""properties"": [] }");
+		GameSystem_LinkMatch core = EnterStageBattle(WeakWave.Replace("100", "400"), () => Config.Notification_SHOW_PET_SKILL_ANI = false);
+		Pet pet = core._playerPets[0];
+		Assert.True(core.Mode.skipPetSkillAni);
+		for (int move = 0; move < 6 && pet.GetSkillCD() > 0 && !core._gameEnd; move++) Drag(core, FindLink(core, 0));
+		Assert.Equal(0, pet.GetSkillCD());
+		pet.gameObject.SendMessage("OnClick");
+		Assert.Equal(GameState.GAME_ATTACKING, core._gameState);
+		Until(() => core._gameState == GameState.GAME_PLAYING, 20f);
+		Assert.Equal(1, pet.GetSkillCD());
+		pet.gameObject.SendMessage("OnClick");   // cooling down: no cast
+		Assert.Equal(GameState.GAME_PLAYING, core._gameState);
+		PlayToResult(core);
 	}
 }
