@@ -91,6 +91,8 @@ public partial class BattleMode : MonoBehaviour
         core._waves = battle != null ? battle.Waves : new List<BattleWave>();
         yield return StartCoroutine(StartBattle());
         yield return StartCoroutine(LoadBattle());
+        // the battle is set up: the loading screen shown on the way in (death match, co-op, PvP) goes
+        SceneLoading.Close();
     }
 
     /// <summary>Makes the player's pets and fills the HP pool from them.</summary>

@@ -121,7 +121,9 @@ namespace UnityEngine
 		// Destroys every object and forgets coroutines, invokes, pending loads and time (scenes stay registered).
 		public static void Reset()
 		{
-			foreach (GameObject go in Roots()) DestroyNow(go);
+			// an OnDestroy may make a new object (a singleton asked for again): it goes too, not kept past the reset
+			for (int pass = 0; pass < 10 && Roots().Length > 0; pass++)
+				foreach (GameObject go in Roots()) DestroyNow(go);
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();

@@ -133,11 +133,10 @@ public class BattleRunTests : LoginTestBase
 
 	static void Back() { Engine.PressBack(); Engine.Step(); Engine.Step(); }
 
-	[Fact(Skip = "passes alone; after the login tests the loading screen stays up in the battle, which holds the back key (open)")]
+	[Fact]
 	public void BackKeyPausesTheBattleAndResumesIt()
 	{
 		GameSystem_LinkMatch core = EnterStageBattle(WeakWave);
-		Until(() => !Utility.IsLoading);   // the back key waits for the loading screen, as a player does
 		Back();
 		Assert.Equal(GameState.GAME_PAUSED, core._gameState);
 		Assert.NotNull(Find<PausePage>());
