@@ -42,6 +42,15 @@ public static class BattleScenes
 		foreach (Pet god in new[] { core._godPet, core._enemyGodPet }) if (god != null) UnityEngine.Object.Destroy(god.gameObject);
 		core._godPet = null;
 		core._enemyGodPet = null;
+		// the drop counters hold their widget and its count label
+		foreach (UiDropped drop in new UiDropped[] { core.ui.dropChest, core.ui.dropCoins })
+			if (drop != null && drop.widget == null)
+			{
+				drop.widget = new GameObject("widget").AddComponent<UIWidget>();
+				drop.widget.transform.SetParent(drop.transform, false);
+				drop.change = new GameObject("change").AddComponent<UILabel>();
+				drop.change.transform.SetParent(drop.widget.transform, false);
+			}
 		// the battle field's background, where the waves come in
 		new GameObject("BattleBackground").transform.SetParent(core._top_field.transform, false);
 	}

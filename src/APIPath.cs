@@ -190,6 +190,7 @@ public static partial class APIPath
 	public const string PVP_Refill = "pvp/refill";
 	public const string PVP_CDReduce = "pvp/cd_reduce";
 	public const string PVP_battle_record = "pvp/battle_record";
+	public const string PVP_BattleStart = "pvp/battle_start";
 	public const string PVP_SeasonReward = "pvp/season_reward";
 	public const string PVP_GiftList = "pvp/gift_list";
 	public const string PVP_purchase_gift = "pvp/purchase_gift";

@@ -8,7 +8,27 @@ public class BattleMode_PVP : BattleMode
 
     public override System.Collections.IEnumerator StartBattle()
     {
+        // the arena's attack is fought by the attack team, against the opponent's (defence) pets as one wave
+        if (battle != null && battle.IsPVPArena && battle.Team == null && me != null && me.battleTeams.Count > me.localSetting.PVP_ATK_TeamID)
+            core._myTeam = team = me.battleTeams[me.localSetting.PVP_ATK_TeamID];
+        if (battle != null && battle.Waves.Count == 0 && battle.Meta.OpponentData != null)
+        {
+            var wave = new GameEngine_Battle.BattleWave();
+            wave.Pets.AddRange(battle.Meta.OpponentData.PetList.Values);
+            battle.Waves.Add(wave);
+        }
         yield return StartCoroutine(base.StartBattle());
+        // both teams stand from the start (the core makes no enemies by wave in PvP): the one wave's pets
+        if (core._enemyPets.Count == 0 && core._waves != null && core._waves.Count > 0)
+        {
+            int i = 0;
+            foreach (var data in core._waves[0].Pets)
+            {
+                Pet pet = core.CreatePet(data, true, core._PetHoldEnemys);
+                pet.listIndex = i++;
+                core._enemyPets.Add(pet);
+            }
+        }
         int max = 0;
         foreach (var e in core._enemyPets) if (e != null) max += Mathf.FloorToInt(e.GetMaxHP(true));
         enemyHPMax = max;

@@ -601,6 +601,8 @@ public partial class CoreGameSystem : MonoBehaviour
         BuffMoveStart();
         displayAvailableBlocks();
         checkPlayerPetsSkillReady();
+        // PvP has no board: its auto battle (AttackFlow's PvP branch) runs the teams' turns to the end
+        if (IsPVP && coAttack == null && !_gameEnd) coAttack = StartCoroutine(AttackFlow());
     }
 
     /// <summary>Runs the next round through the mode.</summary>
@@ -618,10 +620,18 @@ public partial class CoreGameSystem : MonoBehaviour
         if (!alreadyEntry && Config.battlePetMoveIn && _PetHoldPlayers != null && !m_IsQuickPVPMode)
         {
             MoveInPetsOnFinished();
+            // PvP waits on no board: its first round starts once the pets have walked in
+            if (IsPVP) StartCoroutine(StepPlayRoundAfterEntry());
             return;
         }
         alreadyEntry = true;
         changeGameState(GameState.GAME_PLAYING);
+        StepPlayRound();
+    }
+
+    IEnumerator StepPlayRoundAfterEntry()
+    {
+        while (!alreadyEntry) yield return null;
         StepPlayRound();
     }
 

@@ -233,6 +233,19 @@ public partial class MainGameController : MonoBehaviour
 		GameEngine_Battle.BattleObject battle = GameEngine_Battle.BattleManager.GetCurrentBattle();
 		if (battle == null) return;
 		enterBattle = true;
+		// an arena attack first takes a challenge on the server (its cooldown starts); a refusal stays on the page
+		if (battle.IsPVPArena && !battle.Meta.IsReplay)
+		{
+			Hashtable fields = new Hashtable();
+			fields.Add("user_id", battle.OpponentUserId);
+			APIRequest.APICall(APIPath.PVP_BattleStart, NetworkHandler.HTTP_METHOD_POST, fields, node =>
+			{
+				RunningGame.playerInfo.PvPInfo.SetData(node["me"]);
+				GameEngine_Battle.BattleManager.StartBattle();
+				RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
+			}, () => enterBattle = false);
+			return;
+		}
 		GameEngine_Battle.BattleManager.StartBattle();
 		RunningGame.SwitchToLevelAsyncly(battle.IsPVPBattle ? GameSceneLevel.Game_PVP : GameSceneLevel.Game_LinkMatch);
 	}

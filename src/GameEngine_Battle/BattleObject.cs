@@ -66,7 +66,9 @@ namespace GameEngine_Battle
         public PlayerData playerData;
 
         bool? pvp, tower, coop;
-        public bool IsPVPBattle { get { return pvp ?? (SType == BattleType.PVP || SType == BattleType.PVPTower); } set { pvp = value; } }
+        /// <summary>A PvP battle: of a PvP kind, or the arena's (PVPBattlePage marks it with Config.PVPBattleNumber only).</summary>
+        public bool IsPVPBattle { get { return pvp ?? (SType == BattleType.PVP || SType == BattleType.PVPTower || IsPVPArena); } set { pvp = value; } }
+        public bool IsPVPArena { get { return BattleNumber == Config.PVPBattleNumber; } }
         public bool IsPVPTower { get { return tower ?? SType == BattleType.PVPTower; } set { tower = value; } }
         public bool IsCoopBattle { get { return coop ?? (SType == BattleType.Coop || ssType == "coop" || ssType == "guild_coop"); } set { coop = value; } }
         public bool IsDeathMatch { get { return SType == BattleType.DeathMatch; } }

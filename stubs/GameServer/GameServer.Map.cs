@@ -35,6 +35,13 @@ public partial class GameServer
     ""1006"": { ""name"": ""battle_1006"", ""number"": ""3-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
     ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } }
   },
+  ""guide_battles"": {
+    ""991"": { ""waves"": [
+      { ""pets"": [ { ""pet_id"": ""1048"", ""property"": 1, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 },
+                    { ""pet_id"": ""1006"", ""property"": 2, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 } ] },
+      { ""pets"": [ { ""pet_id"": ""2001"", ""property"": 3, ""attack"": 5, ""hp"": 60, ""cd"": 3 } ] },
+      { ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 5, ""hp"": 90, ""cd"": 3, ""is_boss"": true } ] } ] }
+  },
   ""guild_boss_battles"": [ { ""battle_id"": ""5001"", ""name"": ""guild_boss_1"" } ],
   ""stories"": {
     ""54"": { ""id"": 54, ""dialogs"": [ { ""text"": ""prologue_54"" } ] },
@@ -214,6 +221,16 @@ public partial class GameServer
 	{
 		SignedUser(req);
 		return new JObject { ["coop_battle_list"] = MapSettings["guild_boss_battles"].DeepClone() };
+	}
+
+	/// <summary>An opening tutorial battle ("guide_battles" of the map): its first wave is the player's team (each pet's
+	/// current_hp, current_atk, current_rhp), the waves after it the enemies.</summary>
+	[Api("system/pet_test")]
+	JToken MapGuideBattle(Request req)
+	{
+		JToken battle = MapSettings["guide_battles"]?[req.Need("battle_id")];
+		if (battle == null) throw new ApiError(MapNotFound, "No such battle");
+		return battle.DeepClone();
 	}
 
 	[Api("story/54"), Api("story/55"), Api("story/56")]

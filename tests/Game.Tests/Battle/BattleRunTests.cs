@@ -170,4 +170,30 @@ public class BattleRunTests : LoginTestBase
 		Assert.Equal(GameState.GAME_PLAYING, core._gameState);
 		PlayToResult(core);
 	}
+
+	[Fact]
+	public void TheTutorialBattleFightsTheServersGuideTeamAndIsWon()
+	{
+		GuestToQuickLogin();
+		EnterGame();
+		Until(() => Find<MainPageController>() != null, 20f);
+		// as the tutorial's chapter map enters its second battle
+		GameEngine_Battle.BattleManager.PrepareBattle(new GameEngine_Battle.BattleObject("991"));
+		GameEngine_Battle.BattleManager.StartBattle();
+		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
+		Until(() => ActiveScene == BattleScenes.Names[1]);
+		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
+		Until(() => core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);
+		Assert.IsType<BattleMode_Guide991>(core.Mode);
+		Assert.True(core.isGuide);
+		Assert.Equal(2, core._playerPets.Count);
+		Assert.Equal(600, core.Mode.GetPlayerHPMax());
+		for (int move = 0; move < 40 && !core._gameEnd; move++) Drag(core, FindLink(core, 0));
+		// both waves beaten: the tutorial's progress is kept, no battle end is posted
+		Assert.True(core._gameEnd);
+		Assert.Equal(3, (int)core.Mode.wave);
+		Assert.True(core.Mode.GetPlayerHP(false) > 0);
+		Until(() => { lock (Server.Lock) return Server.State["logs"].Any(l => (string)l["data"] == "991-end"); }, 20f);
+		lock (Server.Lock) Assert.Null(Server.State["battle_results"]);
+	}
 }

@@ -108,6 +108,25 @@ public class PvpJobTests : PvpTestBase
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_attack, TopAs<TeamArrangementPage>().mode);
 		Assert.Equal(slots[1].playerData.UserID, BattleManager.CurrentBattle.OpponentUserId);
 		Assert.Equal(PlayerData.PlayerBattleMode.PVP_ATK, Me.currentBattleMode);
+
+		// the attack: the auto battle, its end posted, the result
+		BattleScenes.Register();
+		Me.battleTeams[Me.localSetting.PVP_ATK_TeamID].PetList.Add(Me.PetList["1"]);
+		TopAs<TeamArrangementPage>().btnBattleClicked();
+		Until(() => ActiveScene == "Game_PVP", 20f);
+		ResultPage result = null;
+		Until(() => (result = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<ResultPage>()).FirstOrDefault(p => p.OnConfirmed != null)) != null);
+		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
+		Assert.True(core.IsPVP && core.Mode.roundTotal > 1);
+		lock (Server.Lock)
+		{
+			Assert.Equal("pvp/battle_end", (string)Server.State["battle_results"].Last()["path"]);
+			Assert.Equal(4, (int)User["pvp"]["challenge_remain"]);
+			Assert.Equal(1350 + (result.IsWin ? 10 : -10), (double)User["pvp"]["elo_score"]);
+		}
+		Assert.Equal(4, Me.PvPInfo.ChallengeRemain);
+		result.confirmButton.SendMessage("OnClick");
+		Until(() => ActiveScene == LoginScenes.Main, 20f);
 	}
 
 	[Fact]
@@ -219,10 +238,6 @@ public class PvpJobTests : PvpTestBase
 		Popup<DeathMatchPlayerCell>().SendMessage("OnClick");
 		detail = Popup<DeathMatchRecordDetailPopup>();
 		Assert.Equal(3, detail.battleGrid.GetComponentsInChildren<DeathMatchBattleCell>().Length);
-		detail.PlayRecord();
-		Assert.True(BattleManager.CurrentBattle.Meta.IsReplay);
-		Assert.Equal(3, DeathMatchGameInfo.Current.battles.Count);
-		Assert.Equal("Ash", BattleManager.CurrentBattle.Meta.OpponentData.PlayerName);
 
 		// the ranking of the trial and the player's place (7th of nine), then around it
 		main.OnTabClicked(1);
@@ -241,5 +256,11 @@ public class PvpJobTests : PvpTestBase
 		Settle();
 		Assert.Equal(new[] { RewardType.Gem, RewardType.PetFragment }, shop.shopCellGroup.dataList.Select(d => ((ShopItemData)d).rewardData.RewardType));
 		Assert.Equal(5, ((ShopItemData)shop.shopCellGroup.dataList[1]).currentAmount);
+
+		// the replay (it leaves for the battle)
+		detail.PlayRecord();
+		Assert.True(BattleManager.CurrentBattle.Meta.IsReplay);
+		Assert.Equal(3, DeathMatchGameInfo.Current.battles.Count);
+		Assert.Equal("Ash", BattleManager.CurrentBattle.Meta.OpponentData.PlayerName);
 	}
 }
