@@ -27,14 +27,7 @@ public class ExchangeItemElement : MonoBehaviour
 	public void SetupQuestCell(ExchangeItemData itemData)
 	{
 		data = itemData;
-		Utility.DestroyChildren(m_RewardGrid.transform);
-		foreach (RewardData reward in data.RewardList)
-		{
-			RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
-			icon.transform.SetParent(m_RewardGrid.transform, false);
-			icon.SetupRewardData(reward);
-		}
-		m_RewardGrid.Reposition();
+		RewardIconController.FillGrid(m_RewardGrid, data.RewardList);
 		EventDelegate.Set(m_BtnModule.Btn.onClick, OnClick_Exchange);
 		MinorUpdateCell();
 	}

@@ -17,17 +17,7 @@ public class LevelRewardElement : MonoBehaviour
 	{
 		data = mission;
 		m_Title.text = Localization.Format("welfare_growingLevel", mission.TotalCount);
-		Utility.DestroyChildren(m_RewardGrid.transform);
-		if (mission.SettingData != null)
-		{
-			foreach (RewardData reward in mission.SettingData.rewardList)
-			{
-				RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
-				icon.transform.SetParent(m_RewardGrid.transform, false);
-				icon.SetupRewardData(reward);
-			}
-		}
-		m_RewardGrid.Reposition();
+		RewardIconController.FillGrid(m_RewardGrid, mission.SettingData != null ? mission.SettingData.rewardList : new System.Collections.Generic.List<RewardData>());
 		m_ClaimedMark.SetActive(mission.Status == LevelMissionData.MissionStatus.Collected);
 		m_BtnModule.gameObject.SetActive(mission.Status != LevelMissionData.MissionStatus.Collected);
 		m_BtnModule.Btn.isEnabled = mission.Status != LevelMissionData.MissionStatus.Collected && MainGameController.RunningGame.playerInfo.Level >= mission.TotalCount;

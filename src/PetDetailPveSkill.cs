@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameEngine_Pet.Skill;
 
-/// <summary>The detail page's stage skill box: its skills a line (names hidden as "?" in hiddenMode), scrolled by bar.</summary>
+/// <summary>The detail page's skill box (the stage one, and the arena one that derives from it): its skills a line (names hidden as "?" in hiddenMode), scrolled by bar.</summary>
 public class PetDetailPveSkill : MonoBehaviour
 {
     public UIScrollView view;

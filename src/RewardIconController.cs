@@ -46,6 +46,19 @@ public class RewardIconController : MonoBehaviour
         CommonAmountLabel.depth = depth + 2;
     }
 
+    /// <summary>Fills a grid with one reward icon (from the common prefab) a reward, in place of what it held.</summary>
+    public static void FillGrid(UIGrid grid, System.Collections.Generic.IEnumerable<RewardData> rewards)
+    {
+        Utility.DestroyChildren(grid.transform);
+        foreach (RewardData reward in rewards)
+        {
+            RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
+            icon.transform.SetParent(grid.transform, false);
+            icon.SetupRewardData(reward);
+        }
+        grid.Reposition();
+    }
+
     /// <summary>The sprite of an asset: "pet_ID" for pets and their fragments, "god_ID" for gods, "item_ID" for items, else the kind.</summary>
     public static string IconName(RewardType type, string assetId)
     {

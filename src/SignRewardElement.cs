@@ -26,14 +26,7 @@ public class SignRewardElement : MonoBehaviour
 	public void UpdateCell()
 	{
 		m_Title.text = data.title;
-		Utility.DestroyChildren(m_RewardGrid.transform);
-		foreach (RewardData reward in data.rewardList)
-		{
-			RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
-			icon.transform.SetParent(m_RewardGrid.transform, false);
-			icon.SetupRewardData(reward);
-		}
-		m_RewardGrid.Reposition();
+		RewardIconController.FillGrid(m_RewardGrid, data.rewardList);
 		m_ClaimedMark.SetActive(data.isClaimed);
 		m_BtnModule.gameObject.SetActive(!data.isClaimed);
 		m_BtnModule.Btn.isEnabled = data.isNext;

@@ -48,14 +48,7 @@ public class SpendingRewardElement : MonoBehaviour
 		m_Title.text = data.title;
 		m_Progress.text = Mathf.Min(data.paid, target) + "/" + target;
 		m_ProgressBar.value = target > 0 ? Mathf.Clamp01(data.paid / (float)target) : 1f;
-		Utility.DestroyChildren(m_RewardGrid.transform);
-		foreach (RewardData reward in data.rewardList)
-		{
-			RewardIconController icon = ((GameObject)Instantiate(Resources.Load("Prefabs/Common/RewardIconPrefab"))).GetComponent<RewardIconController>();
-			icon.transform.SetParent(m_RewardGrid.transform, false);
-			icon.SetupRewardData(reward);
-		}
-		m_RewardGrid.Reposition();
+		RewardIconController.FillGrid(m_RewardGrid, data.rewardList);
 		m_ClaimedMark.SetActive(data.isClaimed);
 		m_BtnModule.gameObject.SetActive(!data.isClaimed);
 		m_BtnModule.Btn.isEnabled = data.Reached;
