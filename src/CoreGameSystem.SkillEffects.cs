@@ -155,12 +155,26 @@ public partial class CoreGameSystem
     protected List<Pet> Skill50_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
     protected float Skill50_RemoveBuffheal(Pet sender, EffectProperty_v2 pp) => SDC_Damage(sender, PP_WhereV(pp, 0), PP_WhereU(pp, 0, Unit.PERCENT));
     protected List<Pet> Skill51_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
-    protected void Skill51_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target) { }
+    /// <summary>
+    /// Code 51 ("금지된 색을 강제로 주는 스킬": a skill that forces a forbidden colour on its targets):
+    /// the target's element becomes the colour of rune slot 0 (as SC_RuneSR reads it) for value slot
+    /// 0's timing; a rune of no colour changes nothing.
+    /// </summary>
+    protected void Skill51_OnAdd(Pet sender, EffectProperty_v2 pp, Pet target)
+    {
+        if (target == null) return;
+        BlockType colour = SC_RuneSR(PP_WhereR(pp, 0));
+        if (colour == BlockType.NONE) return;
+        var replace = NewEffectBuff(new StatusPetProperty.Replace { property = colour }, 51, pp);
+        replace.buffCaster = sender;
+        target.AddBuff(replace, true, true);
+    }
     protected Status_Buff Skill52_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 52, pp);
     protected Status_Buff Skill62_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 62, pp);
     protected Status_Buff Skill64_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 64, pp);
     protected Status_Buff Skill64_FallBackCreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 64, pp);
-    protected Status_Buff Skill66_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new Buff66(), 66, pp);
+    /// <summary>Code 66: attack up by value slot 0 percent each round passed (as status 112), timed by slot 1.</summary>
+    protected Status_Buff Skill66_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => Timed(new Buff66 { percent = PP_WhereV(pp, 0), everyV = 1, everyU = SkillConditionUnit.Round }, 66, pp, 1);
     protected Status_Buff Skill67_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new Buff67(), 67, pp);
     protected Status_Buff Skill68_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 68, pp);
     protected Status_Buff Skill69_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 69, pp);
@@ -168,7 +182,8 @@ public partial class CoreGameSystem
     protected Status_Buff Skill72_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff72(), 72, pp);
     protected Status_Buff Skill73_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 73, pp);
     protected Status_Buff Skill74_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff74(), 74, pp);
-    protected Buff75 Skill75_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new Buff75(), 75, pp);
+    /// <summary>Code 75: the sender's side of an element swap: it takes the target's element (read before either buff is added).</summary>
+    protected Buff75 Skill75_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new Buff75 { property = target.GetProperty() }, 75, pp);
     protected Status_Buff Skill76_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 76, pp);
     protected Status_Buff Skill77_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff77(), 77, pp);
     protected Status_Buff Skill78_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 78, pp);
@@ -198,7 +213,8 @@ public partial class CoreGameSystem
     protected List<Pet> Skill113_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
     protected Status_Buff Skill114_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 114, pp);
     protected List<Pet> Skill115_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
-    protected Buff116 Skill116_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff116(), 116, pp);
+    /// <summary>Codes 116 and 2015: extra moves of value slot 0 (case 81 adds them to the moves left), timed by slot 1.</summary>
+    protected Buff116 Skill116_CreateBuff(Pet sender, EffectProperty_v2 pp) => Timed(new Buff116 { extra = (int)PP_WhereV(pp, 0) }, 116, pp, 1);
     protected List<Pet> Skill118_GetTargets(Pet sender, EffectProperty_v2 pp) => Targets(sender, pp);
     protected Status_Buff Skill121_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 121, pp);
     protected Status_Buff Skill122_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new StatusLimit(), 122, pp);
@@ -216,10 +232,12 @@ public partial class CoreGameSystem
     protected Status_Buff Skill134_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff134(), 134, pp);
     protected bool Skill136_GetActivate(Pet sender, EffectProperty_v2 pp) => OnItsTurn(pp, 0);
     protected bool Skill137_GetActivate(Pet sender, EffectProperty_v2 pp) => OnItsTurn(pp, 0);
-    protected Status_Buff Skill138_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff138(), 138, pp);
+    /// <summary>Code 138: its side's skill cooldowns cut by value slot 0 as it is added, timed by slot 1.</summary>
+    protected Status_Buff Skill138_CreateBuff(Pet sender, EffectProperty_v2 pp) => Timed(new Buff138 { cut = Mathf.Abs(Mathf.FloorToInt(PP_WhereV(pp, 0))) }, 138, pp, 1);
     protected Status_Buff Skill140_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => Timed(new Buff140(), 140, pp, 0);
-    protected Status_Buff Skill142_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff142(), 142, pp);
-    protected Status_Buff Skill143_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff143(), 143, pp);
+    /// <summary>Codes 142 and 143: a heal of value slot 0 percent of the holder's attack after each of its attacks, timed by slot 1.</summary>
+    protected Status_Buff Skill142_CreateBuff(Pet sender, EffectProperty_v2 pp) => Timed(new Buff142 { v = PP_WhereV(pp, 0), u = PP_WhereU(pp, 0, Unit.PERCENT) }, 142, pp, 1);
+    protected Status_Buff Skill143_CreateBuff(Pet sender, EffectProperty_v2 pp) => Timed(new Buff143 { v = PP_WhereV(pp, 0), u = PP_WhereU(pp, 0, Unit.PERCENT) }, 143, pp, 1);
     protected Status_Buff Skill145_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff145(), 145, pp);
     protected Status_Buff Skill147_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff147(), 147, pp);
     protected Status_Buff Skill149_CreateBuff(Pet sender, EffectProperty_v2 pp, Pet target) => NewEffectBuff(new Buff149(), 149, pp);
@@ -297,7 +315,8 @@ public partial class CoreGameSystem
     protected Status_Buff Skill410_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 410, pp);
     protected Status_Buff Skill411_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new StatusLimit(), 411, pp);
     protected bool Skill412_GetActivate(EffectProperty_v2 pp, Pet sender) => OnItsTurn(pp, 0);
-    protected Status_Buff Skill413_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new Buff413(), 413, pp);
+    /// <summary>Code 413: reflected damage cut by value slot 0 percent, timed by slot 1.</summary>
+    protected Status_Buff Skill413_CreateBuff(EffectProperty_v2 pp, Pet sender) => Timed(new Buff413 { v = PP_WhereV(pp, 0) }, 413, pp, 1);
     protected Status_Buff Skill414_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new StatusLimit(), 414, pp);
     protected Status_Buff Skill415_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new StatusLimit(), 415, pp);
     protected Status_Buff Skill416_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new StatusLimit(), 416, pp);
@@ -308,7 +327,8 @@ public partial class CoreGameSystem
     protected Status_Buff Skill421_CreateBuff(EffectProperty_v2 pp, Pet sender) => NewEffectBuff(new StatusLimit(), 421, pp);
     protected Status_Buff Skill422_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 422, pp);
     protected Status_Buff Skill423_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new Buff423(), 423, pp);
-    protected Status_Buff Skill424_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new Buff424(), 424, pp);
+    /// <summary>Code 424: one revive of its side at value slot 0 percent of max HP, timed by slot 1.</summary>
+    protected Status_Buff Skill424_CreateBuff(EffectProperty_v2 pp) => Timed(new Buff424 { revivePercent = PP_WhereV(pp, 0) / 100f }, 424, pp, 1);
     protected Status_Buff Skill425_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 425, pp);
     protected Status_Buff Skill426_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 426, pp);
     protected Status_Buff Skill427_CreateBuff(EffectProperty_v2 pp) => NewEffectBuff(new StatusLimit(), 427, pp);

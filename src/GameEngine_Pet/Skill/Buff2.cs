@@ -1,12 +1,11 @@
 namespace GameEngine_Pet.Skill
 {
-    /// <summary>The buff of skill code 2 (its effect is written with the skills).</summary>
-    public class Buff2 : StatusLimit
+    /// <summary>
+    /// The buff of skill code 2: its holder's ability (whichAbility) grows by v (u: 1 percent of its
+    /// base, else points) every everyV of everyU passed (BuffAbility.Every). It lasts the battle
+    /// unless timed.
+    /// </summary>
+    public class Buff2 : BuffAbility.Every
     {
-        public BuffAbility.Which whichAbility = BuffAbility.Which.Attack;
-        public float v;
-        public int u;
-        public int everyV;
-        public SkillConditionUnit everyU;
     }
 }

@@ -1,10 +1,19 @@
 namespace GameEngine_Pet.Skill
 {
-    /// <summary>The buff of skill code 66 (its effect is written with the skills).</summary>
-    public class Buff66 : StatusLimit
+    /// <summary>
+    /// The buff of skill code 66 ("공격력 % 증가"; status 112): its holder's attack grows by percent
+    /// of its base every everyV of everyU passed (status 112: every round).
+    /// </summary>
+    public class Buff66 : BuffAbility.Every
     {
         public float percent;
-        public int everyV;
-        public SkillConditionUnit everyU;
+
+        public override float GetAddon(Which which, float baseValue)
+        {
+            whichAbility = Which.Attack;
+            u = Unit.PERCENT;
+            v = percent;
+            return base.GetAddon(which, baseValue);
+        }
     }
 }

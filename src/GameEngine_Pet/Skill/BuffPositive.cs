@@ -121,8 +121,20 @@ namespace GameEngine_Pet.Skill
                     return Active() && core != null && core.Mode != null && (int)core.Mode.combo >= combo ? damage : 0;
                 }
             }
-            public class Rune : BuffShield { }
-            public class RunePlus : BuffShield { }
+
+            /// <summary>Takes the whole of a hit made with its rune (the attack's block type).</summary>
+            public class Rune : BuffShield
+            {
+                public BlockType rune;
+
+                public override int ReduceDamage(Pet attacker, Pet victim, int damage, int attackType, bool isSkill)
+                {
+                    return Active() && !isEnd && rune != BlockType.NONE && attackType == (int)rune ? damage : 0;
+                }
+            }
+
+            /// <summary>A rune shield that holds even against an attack that lets no debuff through (the battle tests it before Rune).</summary>
+            public class RunePlus : Rune { }
 
             /// <summary>Stores up to storage damage, and takes it off the hits until used up.</summary>
             public class Store : BuffShield

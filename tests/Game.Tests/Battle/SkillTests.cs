@@ -19,11 +19,11 @@ public class SkillTests : LoginTestBase
 
 	static CoreGameSystem NewCore() { return BattleBoardTests.NewCore(BattleType.Story); }
 
-	static Pet AddPet(CoreGameSystem core, bool enemy, int hp = 1000, string skill = null)
+	static Pet AddPet(CoreGameSystem core, bool enemy, int hp = 1000, string skill = null, BlockType property = BlockType.COLOR_RED)
 	{
 		JSONNode node = JSON.Parse("{}");
 		node["pet_id"] = "100" + (core._playerPets.Count + core._enemyPets.Count);
-		node["property"].AsInt = (int)BlockType.COLOR_RED;
+		node["property"].AsInt = (int)property;
 		node["hp"].AsInt = hp;
 		node["attack"].AsInt = 100;
 		if (skill != null) node["skill"] = JSON.Parse(skill);
@@ -299,5 +299,69 @@ public class SkillTests : LoginTestBase
 		Assert.Equal(900, (int)enemy.GetHP());
 		Apply(core, me, "{\"type\":\"213\",\"faction\":[2],\"characteristic\":[2],\"value\":[50],\"unit\":[0]}");
 		Assert.Equal(950, (int)enemy.GetHP());
+	}
+
+	[Fact]
+	public void ARuneShieldTakesTheHitsOfItsRuneAndThePlusOneHoldsPastANoDebuffAttack()
+	{
+		CoreGameSystem core = NewCore();
+		Pet red = AddPet(core, false);
+		Pet blue = AddPet(core, false, property: BlockType.COLOR_BLUE);
+		Pet enemy = AddPet(core, true);
+		int blueHit = Damage(core, blue, enemy, 100f);
+		enemy.AddBuff(new BuffPositive.BuffShield.Rune { rune = BlockType.COLOR_RED });
+		Assert.Equal(0, Damage(core, red, enemy, 100f));
+		Assert.Equal(blueHit, Damage(core, blue, enemy, 100f));
+
+		// an attack that lets no debuff through passes a rune shield, not a RunePlus one
+		CurrentRoundAttack noDebuff = Hit(red, 100f);
+		noDebuff.couldTargetDeBuff = false;
+		Assert.Equal(100, (int)((DamageContainer)Call(core, "PetAttack", red, enemy, noDebuff, false)).damage);
+		enemy.AddBuff(new BuffPositive.BuffShield.RunePlus { rune = BlockType.COLOR_RED });
+		Assert.Equal(0, (int)((DamageContainer)Call(core, "PetAttack", red, enemy, noDebuff, false)).damage);
+	}
+
+	[Fact]
+	public void Codes75And51ChangeElements()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet enemy = AddPet(core, true, property: BlockType.COLOR_BLUE);
+		// code 75: the two swap elements; one buff removed, the other goes too
+		Apply(core, me, "{\"type\":\"75\",\"faction\":[2],\"characteristic\":[1]}");
+		Assert.Equal(BlockType.COLOR_BLUE, me.GetProperty());
+		Assert.Equal(BlockType.COLOR_RED, enemy.GetProperty());
+		me.RemoveBuff(me.GetAllBuffs<Buff75>()[0]);
+		Assert.Equal(BlockType.COLOR_RED, me.GetProperty());
+		Assert.Equal(BlockType.COLOR_BLUE, enemy.GetProperty());
+
+		// code 51: the colour of rune 4 (yellow) forced on the enemies for a round
+		Apply(core, me, "{\"type\":\"51\",\"faction\":[2],\"characteristic\":[2],\"rune\":[4],\"value\":[1],\"unit\":[" + (int)SkillConditionUnit.Round + "]}");
+		Assert.Equal(BlockType.COLOR_YELLOW, enemy.GetProperty());
+		Call(core, "BuffRoundEnd");
+		Assert.Equal(BlockType.COLOR_BLUE, enemy.GetProperty());
+	}
+
+	[Fact]
+	public void Code2GrowsAnAbilityEachIntervalAndCodes138And116CutCooldownsAndAddMoves()
+	{
+		CoreGameSystem core = NewCore();
+		string skill = "{\"skill_id\":\"5\",\"cd\":3,\"properties\":[]}";
+		Pet me = AddPet(core, false, skill: skill);
+		Pet friend = AddPet(core, false, skill: skill);
+		// code 2: attack +10% every round passed
+		Apply(core, me, "{\"type\":\"2\",\"faction\":[5],\"characteristic\":[5],\"ability\":[1],\"value\":[1,10],\"unit\":[" + (int)SkillConditionUnit.Round + ",1]}");
+		Assert.Equal(100f, me.GetAttack(), 3);
+		Call(core, "BuffRoundEnd");
+		Call(core, "BuffRoundEnd");
+		Assert.Equal(120f, me.GetAttack(), 3);
+
+		// code 138: the side's skill cooldowns cut by 2; code 116: 3 more moves
+		Apply(core, me, "{\"type\":\"138\",\"value\":[2]}");
+		Assert.Equal(1, me.GetSkillCD());
+		Assert.Equal(1, friend.GetSkillCD());
+		int moves = core.MoveGetRemain();
+		Apply(core, me, "{\"type\":\"116\",\"value\":[3]}");
+		Assert.Equal(moves + 3, core.MoveGetRemain());
 	}
 }
