@@ -3,7 +3,12 @@
 // battle BattleManager prepared, in the mode its kind asks for. The names are those GameSceneLevel gives
 // MainGameController.SwitchToLevelAsyncly: the stage battle and the tutorial battle hold the link game's engine
 // (GameSystem_LinkMatch: the blocks take a finger's press, drag-over and release), the PvP battle the plain engine.
+// The tutorial's map scene (MainGame_UserGuideScene, where a tutorial battle comes back to) holds the prologue's
+// chapter map, ChapterMap_UserGuide, with its four points 990 to 993 (the first is where a new player starts; a
+// tap on a point tells the map), the black mask kept over the next battle's entry (the battle finds it by its
+// name, BlackMask) and its story player.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public static class BattleScenes
@@ -16,12 +21,45 @@ public static class BattleScenes
 	};
 
 	public const string PrefabPath = "Prefabs/PuzzleGame/UI/";
+	public static readonly string GuideMap = GameSceneLevel.MainGame_UserGuideScene.ToString();
+	public static readonly string[] GuidePoints = { "990", "991", "992", "993" };
 
 	public static void Register()
 	{
 		Engine.RegisterScene(Names[0], () => BuildBattle(typeof(GameSystem_LinkMatch)));
 		Engine.RegisterScene(Names[1], () => BuildBattle(typeof(GameSystem_LinkMatch)));
 		Engine.RegisterScene(Names[2], () => BuildBattle(typeof(CoreGameSystem)));
+		Engine.RegisterScene(GuideMap, BuildGuideMap);
+	}
+
+	static void BuildGuideMap()
+	{
+		GameObject root = new GameObject("UI Root");
+		root.AddComponent<UIRoot>();
+		GameObject go = Engine.CreateObject("ChapterMap_UserGuide", typeof(ChapterMap_UserGuide));
+		go.transform.SetParent(root.transform, false);
+		ChapterMap_UserGuide map = go.GetComponent<ChapterMap_UserGuide>();
+		foreach (string id in GuidePoints)
+		{
+			GameObject icon = Engine.CreateObject(id, typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider), typeof(GuidePointTap));
+			icon.transform.SetParent(map._stageSelectionPanel.transform, false);
+			icon.GetComponent<StageSelectionIcon>().dropTips.gameObject.SetActive(false);
+		}
+		typeof(ChapterMap_UserGuide).GetField("_firstBattlePoint", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(map, map._stageSelectionPanel.transform.Find(GuidePoints[0]).gameObject);
+		map.blackMask.gameObject.name = "BlackMask";
+		map._tapFinger.SetActive(false);
+		map.storyPlayer.gameObject.SetActive(false);
+	}
+
+	/// <summary>A point of the tutorial's map: tells the map it was tapped.</summary>
+	public class GuidePointTap : MonoBehaviour
+	{
+		void OnClick()
+		{
+			ChapterMap_UserGuide map = GetComponentInParent<ChapterMap_UserGuide>();
+			if (map != null) map.OnStageIconSelected(gameObject);
+		}
 	}
 
 	static void BuildBattle(Type engine)

@@ -35,6 +35,17 @@ public class BattleMode_PVP : BattleMode
         enemyHP = max;
         ehpDisplay = max;
         if (roundLimit <= 0) roundLimit = Config.pvpRoundLimit;
+        // the sheet the end posts (pvp_data): the player attacked this opponent
+        PlayerData opponent = battle != null ? battle.Meta.OpponentData : null;
+        if (opponent != null)
+        {
+            var who = new SimpleJSON.JSONClass();
+            who["user_id"] = opponent.UserID;
+            who["display_name"] = opponent.PlayerName;
+            who["level"] = opponent.Level;
+            core._actionSheet["opponent"] = who;
+            core._actionSheet["is_attack"] = true;
+        }
     }
 
     public override int GetEnemyHP() { return enemyHP; }

@@ -246,9 +246,11 @@ public partial class CharacterBackpackPage
         get { return selectedPetList.ConvertAll(p => p.PetData); }
     }
 
-    /// <summary>Hands the picks to confirmSelection and goes back.</summary>
+    /// <summary>Hands the picks to confirmSelection (a tower pool pick: to the tower's pool) and goes back.</summary>
     public void ConfirmSelection()
     {
+        if (mode == CharacterBackpackMode.PVPTowerPetPoolSelection)
+            PVPTowerManager.instance.UpdatePlayerPetPool(selectedPetList.ConvertAll(p => p.PetData.SerialPetData.SerialId));
         if (confirmSelection != null) confirmSelection(SelectedPets);
         pageManager.OnBackButtonTapped();
     }

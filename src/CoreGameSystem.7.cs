@@ -403,6 +403,10 @@ public partial class CoreGameSystem : MonoBehaviour
     {
     }
 
+    // The battle hears the log while it stands (as GameLog does): an exception on its loading screen leaves it.
+    void OnEnable() { Application.logMessageReceived += HandleException; }
+    void OnDisable() { Application.logMessageReceived -= HandleException; }
+
     public void HandleException(string condition, string stackTrace, LogType type)
     {
         // Only exceptions raised while the loading screen is shown bring up the alert and return

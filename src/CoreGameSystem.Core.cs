@@ -506,7 +506,8 @@ public partial class CoreGameSystem : MonoBehaviour
     protected JSONArray healsELog = new JSONArray();
     protected JSONArray affectLog = new JSONArray();
     protected JSONArray _damageLogProtectionData = new JSONArray();
-    protected JSONNode _actionSheet = new JSONClass();
+    /// <summary>A PvP battle's sheet, posted as its end's pvp_data (the mode fills it).</summary>
+    protected internal JSONNode _actionSheet = new JSONClass();
     protected JSONNode missionBefore;
     protected Dictionary<string, int> _newCompletionMissions = new Dictionary<string, int>();
     protected List<JSONObject> bossDamageCache = new List<JSONObject>();
@@ -601,8 +602,13 @@ public partial class CoreGameSystem : MonoBehaviour
         BuffMoveStart();
         displayAvailableBlocks();
         checkPlayerPetsSkillReady();
-        // PvP has no board: its auto battle (AttackFlow's PvP branch) runs the teams' turns to the end
-        if (IsPVP && coAttack == null && !_gameEnd) coAttack = StartCoroutine(AttackFlow());
+        // PvP has no board: its auto battle (AttackFlow's PvP branch) runs the teams' turns to the end; a dry play
+        // (a battle played only for its result) is the PvP simulation, run at once without animations
+        if (IsPVP && coAttack == null && !_gameEnd)
+        {
+            if (m_IsPvPSimulation |= _currentBattle != null && _currentBattle.Meta.DryPlay) AttackFlowNoWait();
+            else coAttack = StartCoroutine(AttackFlow());
+        }
     }
 
     /// <summary>Runs the next round through the mode.</summary>
@@ -620,12 +626,14 @@ public partial class CoreGameSystem : MonoBehaviour
         if (!alreadyEntry && Config.battlePetMoveIn && _PetHoldPlayers != null && !m_IsQuickPVPMode)
         {
             MoveInPetsOnFinished();
-            // PvP waits on no board: its first round starts once the pets have walked in
-            if (IsPVP) StartCoroutine(StepPlayRoundAfterEntry());
+            // the first round starts once the pets have walked in
+            StartCoroutine(StepPlayRoundAfterEntry());
             return;
         }
         alreadyEntry = true;
         changeGameState(GameState.GAME_PLAYING);
+        // a boss still entering starts the round when its entry ends (BossEntryFinished)
+        if (isBossEntry) return;
         StepPlayRound();
     }
 
@@ -676,7 +684,18 @@ public partial class CoreGameSystem : MonoBehaviour
         pet._hpBarGuage.MidSprite2 = new GameObject("Mid2").AddComponent<UISprite>();
         pet._hpBarGuage.MidSprite2.transform.parent = pet.HPBarObject.transform;
         pet.SkeletonAnim = sk;
+        // its skill-turn count, on a badge that shows when it has a skill
+        var badge = new GameObject("SkillTurn");
+        badge.transform.parent = go.transform;
+        pet._skillTurnLabel = new GameObject("SkillTurnLabel").AddComponent<UILabel>();
+        pet._skillTurnLabel.transform.parent = badge.transform;
         pet.targetMarker = go.AddComponent<TargetMarker>();
+        // a player's pet has its battle icon (its skill state; the tutorial's tap hint sits on it), on the pet a tap casts from
+        if (!isEnemy)
+        {
+            pet.battleIcon = new GameObject("BattleIcon").AddComponent<PetIconController_v2>();
+            pet.battleIcon.transform.parent = go.transform;
+        }
         pet.Setup(this, data, isEnemy);
         return pet;
     }

@@ -192,7 +192,8 @@ public partial class CoreGameSystem
     protected Status_Buff Skill81_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff81(), 81, pp);
     protected Status_Buff Skill82_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff82(), 82, pp);
     protected Status_Buff Skill83_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff83(), 83, pp);
-    protected Status_Buff Skill84_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff84(), 84, pp);
+    /// <summary>Code 84: rune slot 0 into rune slot 1 for value slot 1 percent of them, timed by slot 0 (as SAC27 reads its chance switch).</summary>
+    protected Status_Buff Skill84_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff84 { from = PP_WhereR(pp, 0), to = PP_WhereR(pp, 1), percent = PP_WhereV(pp, 1) }, 84, pp);
     protected Status_Buff Skill85_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff85(), 85, pp);
     protected Status_Buff Skill86_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff86(), 86, pp);
     protected Status_Buff Skill87_CreateBuff(Pet sender, EffectProperty_v2 pp) => NewEffectBuff(new Buff87(), 87, pp);

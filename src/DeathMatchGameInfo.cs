@@ -45,6 +45,7 @@ public class DeathMatchGameInfo
 		battleObject.playerData = playerProfile;
 		battleObject.Meta.OpponentData = enemyProfile;
 		battleObject.Meta.IsReplay = true;
+		battleObject.IsPVPBattle = true;
 		if (enemyProfile != null)
 		{
 			enemyProfile.PetList.Clear();

@@ -185,6 +185,20 @@ public partial class DeathMatchManager
 		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
 	}
 
+	/// <summary>A replay's battle has ended: the fight's next battle, else back to the death match's page.</summary>
+	public void ContinueReplay()
+	{
+		DeathMatchGameInfo game = DeathMatchGameInfo.Current;
+		if (game != null && game.HasNextBattle)
+		{
+			PlayGame(game);
+			return;
+		}
+		DeathMatchGameInfo.Current = null;
+		MainGameController.RunningGame.RestorePageAction.PageId = RestorePageId.DeathMatch;
+		SwtichMainPage();
+	}
+
 	/// <summary>Opens the team page to challenge the player.</summary>
 	public void SwtichToSetTeam(DeathMatchPlayer opponent)
 	{

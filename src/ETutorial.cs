@@ -1,9 +1,13 @@
-/// <summary>The battle ids of the tutorial's story and stage battles (the ids of the battle settings).</summary>
+/// <summary>
+/// The battle ids of the tutorial's story and stage battles (the ids of the battle settings). The three story
+/// battles are the prologue map's first three points (ChapterMap_UserGuide: 990 to 993, the last one ending in
+/// the register scene).
+/// </summary>
 public static class ETutorial
 {
-	public const string TUTORIAL_BEGINNING_STORY_1 = "11";
-	public const string TUTORIAL_BEGINNING_STORY_2 = "12";
-	public const string TUTORIAL_BEGINNING_STORY_3 = "13";
+	public const string TUTORIAL_BEGINNING_STORY_1 = "990";
+	public const string TUTORIAL_BEGINNING_STORY_2 = "991";
+	public const string TUTORIAL_BEGINNING_STORY_3 = "992";
 	public const string TUTORIAL_MAP_1_POINT_1_STAGE_1_ID = "14";
 	public const string TUTORIAL_MAP_1_POINT_2_STAGE_1_ID = "1005";
 	public const string TUTORIAL_MAP_1_POINT_2_STAGE_2_ID = "1006";

@@ -68,6 +68,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
                 pet.CurrentNormalAttack = calculateCurrentTurnNormalDamage(pet);
             }
         if (modeLinkGame != null) modeLinkGame.AddCombo();
+        if (Mode != null) Mode.AfterBlocksDestroy();
         MoveSetRemain(MoveGetRemain() - 1);
         changeGameState(GameState.GAME_WORKING);
         FillBlocks(true);

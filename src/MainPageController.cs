@@ -99,11 +99,41 @@ public partial class MainPageController : PageControllerBase
 			SceneLoading.Close();
 			MainSceneController.Instance.RestorePageCheck();
 		}
+		else if (first) RestorePvpPage();
 		atWhichPage = whichPage.Main;
 		refreshLocks();
 		UpdateOnlineRewardBtns();
 		NavBar.shardedNavBar.ShowChatButton(true, true);
 		tutorialCheck();
+	}
+
+	/// <summary>Back from a PvP battle: the page it was started from (a death match replay's next battle first).</summary>
+	void RestorePvpPage()
+	{
+		RestorePageAction restore = MainGameController.RunningGame.RestorePageAction;
+		switch (restore.PageId)
+		{
+			case RestorePageId.PVP:
+			case RestorePageId.PVP_Shop:
+				if (DeathMatchGameInfo.Current != null && restore.Info != null && Equals(restore.Info["isReplay"], true))
+				{
+					DeathMatchManager.instance.ContinueReplay();
+					if (DeathMatchGameInfo.Current != null) return;   // its next battle is loading
+				}
+				else ToPVPArena(null);
+				break;
+			case RestorePageId.PVP_Tower:
+			case RestorePageId.PVP_Tower_Shop:
+				PVPTowerManager.instance.SwithcToModeSelectPage();
+				break;
+			case RestorePageId.DeathMatch:
+			case RestorePageId.DeathMatch_Shop:
+				DeathMatchManager.instance.SwtichMainPage();
+				break;
+			default:
+				return;
+		}
+		SceneLoading.Close();
 	}
 
 	public override void WillBeBack()

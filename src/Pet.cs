@@ -494,8 +494,16 @@ public partial class Pet : MonoBehaviour
     public void EntryPlay()
     {
         Play(ECoreGameComp.ANI_NAME_KEY_ENTRY, false);
+        Spine.TrackEntry entry = null;
         if (SkeletonAnim != null && SkeletonAnim.state != null)
+        {
+            entry = SkeletonAnim.state.GetCurrent(0);
             SkeletonAnim.state.AddAnimation(0, ECoreGameComp.ANI_NAME_KEY_IDLE, true, 0);
+        }
+        // a boss's entry ends the boss wave's entrance (the wave's first round starts)
+        if (core == null || !IsEnemy || PetData == null || !PetData.IsBoss) return;
+        if (entry != null) entry.Complete += (state, track, loops) => core.BossEntryFinished();
+        else core.Invoke("BossEntryFinished", 0f);
     }
 
     public void WalkingPlay(bool isEntry = true)

@@ -33,6 +33,8 @@ public class ResultPage : MonoBehaviour
     public UIGrid RewardGrid;
     public UIButton confirmButton;
     public UIButton retryButton;
+    /// <summary>A tower win's card draw (its rewards face down, each draw at its price).</summary>
+    public PVPTowerCardController towerCards;
 
     /// <summary>The buttons are wired as the page is made, so a tap as soon as it shows reaches the handlers the caller sets.</summary>
     void Awake()
@@ -41,7 +43,7 @@ public class ResultPage : MonoBehaviour
         if (retryButton != null) EventDelegate.Add(retryButton.onClick, OnRetryTapped);
     }
 
-    /// <summary>Shows the outcome, the gains and the rewards the battle's caller set.</summary>
+    /// <summary>Shows the outcome, the gains and the rewards the battle's caller set, and a tower win's card draw.</summary>
     void Start()
     {
         if (ResultLabel != null) ResultLabel.text = Localization.Get(IsWin ? "battle_win" : "battle_lose");
@@ -67,6 +69,9 @@ public class ResultPage : MonoBehaviour
             RewardGrid.Reposition();
         }
         if (retryButton != null) retryButton.gameObject.SetActive(OnRetry != null);
+        bool cards = pvptowerCardRewards != null && pvptowerCardRewards.Count > 0;
+        if (towerCards != null) towerCards.gameObject.SetActive(cards);
+        if (cards) towerCards.Setup(pvptowerCardRewards, pvptowerCardCost);
     }
 
     public void OnConfirmTapped() { if (OnConfirmed != null) OnConfirmed(); }

@@ -3,9 +3,9 @@
 // kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e" (the JSON
 // body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends the
 // battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
-// coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" answers the
-// tower points. Each end is kept in the state's "battle_results". "user/update_game_meta" keeps the player's best
-// combo and damage.
+// coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" moves the
+// tower's run on and answers its points and card draw. Each end is kept in the state's "battle_results".
+// "user/update_game_meta" keeps the player's best combo and damage.
 using System;
 using System.Linq;
 using System.Text;
@@ -107,7 +107,7 @@ public partial class GameServer
 		return new JObject { [key] = user["meta"][key] };
 	}
 
-	/// <summary>An arena battle's end: a win adds 10 to the score and 20 honour, a loss takes 10 off the score.</summary>
+	/// <summary>An arena battle's end: a win adds 10 to the score and 20 honour, a loss takes 10 off the score; its pvp_data is kept as an attack record.</summary>
 	[Api("pvp/battle_end")]
 	JToken PvpBattleEnd(Request req)
 	{
@@ -120,6 +120,15 @@ public partial class GameServer
 		pvp["elo_score"] = before + (win ? 10 : -10);
 		int honor = win ? 20 : 0;
 		pvp["honor"] = (int)pvp["honor"] + honor;
+		// the battle's sheet (pvp_data: the opponent attacked) becomes the player's attack record, with its outcome
+		string sheet = (string)body["pvp_data"];
+		if (!string.IsNullOrEmpty(sheet))
+		{
+			JObject data = JObject.Parse(sheet);
+			data["is_win"] = win;
+			data["score_change"] = win ? 10 : -10;
+			((JArray)pvp["attack_records"]).Add(new JObject { ["battle_time"] = Now(), ["pvp_data"] = data });
+		}
 		BattleRecord(user, req.Path, body, win);
 		return new JObject
 		{
@@ -128,14 +137,18 @@ public partial class GameServer
 		};
 	}
 
-	/// <summary>A tower battle's end: a win gives 10 tower points (the level itself is cleared by pvp_tower/battle_result).</summary>
+	/// <summary>A tower battle's end: the tower's run moves on (TowerBattleResult); a win gives 10 tower points and the card draw.</summary>
 	[Api("pvp_tower/battle_end")]
 	JToken TowerBattleEnd(Request req)
 	{
 		JObject user = SignedUser(req);
 		JObject body = BattleEndBody(req);
 		bool win = BattleWin(body);
+		JObject answer = TowerBattleResult(user, body, win);
 		BattleRecord(user, req.Path, body, win);
-		return new JObject { ["win"] = win, ["pvp_tower_reward_currency"] = win ? 10 : 0, ["rewards"] = new JArray() };
+		answer["win"] = win;
+		answer["pvp_tower_reward_currency"] = win ? TowerWinPoint : 0;
+		answer["rewards"] = new JArray();
+		return answer;
 	}
 }

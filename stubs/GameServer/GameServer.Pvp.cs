@@ -17,7 +17,7 @@ public partial class GameServer
 	const int RefreshFree = 3, RefreshGem = 10, RefreshCap = 4, CdReduceGem = 20, ChallengeCooldown = 600, ChallengeLimit = 5;
 	static readonly int[] RefillGem = { 50, 100, 200 };
 	// the tower's: the pool's minimum, energy, reset prices, card draw prices
-	const int TowerPoolMin = 5, TowerEnergy = 5, TowerActionCost = 1;
+	const int TowerPoolMin = 5, TowerEnergy = 5, TowerActionCost = 1, TowerWinPoint = 10;
 	static readonly int[] TowerResetGem = { 0, 50, 100 };
 	static readonly int[] CardDrawGem = { 0, 20, 50, 100 };
 
@@ -34,7 +34,7 @@ public partial class GameServer
 	{
 		return new JObject
 		{
-			["pet_serial"] = new JArray(levels.Select((lv, i) => new JObject { ["serial"] = "e" + (i + 1), ["pet_id"] = 1001 + i, ["level"] = lv, ["hp"] = lv * 100, ["ability"] = lv * 10 })),
+			["pet_serial"] = new JArray(levels.Select((lv, i) => new JObject { ["serial"] = "e" + (i + 1), ["pet_id"] = 1001 + i, ["level"] = lv, ["hp"] = lv * 100, ["attack"] = lv * 10, ["ability"] = lv * 10 })),
 			["pet_god_serial"] = new JArray(),
 			["team_speed"] = levels.Sum() * 3,
 		};
@@ -350,33 +350,48 @@ public partial class GameServer
 	}
 
 	/// <summary>
-	/// A tower battle's end (the battle posts it): its team (pet_serial_id_list) loses energy, and a win
-	/// clears the level, opens the card draw of its rewards, and the last level unlocks the next difficulty.
+	/// A tower battle's end (pvp_tower/battle_end's body): the pets that acted in it (the action log's
+	/// player turns) lose energy and are kept as the run's last team; a loss leaves the level's team
+	/// the HP it has left (enemy_hp of client_full_hp); a win clears the level and opens the card draw
+	/// of its rewards (answered as special_reward_list), and the last level unlocks the next difficulty.
 	/// </summary>
-	[Api("pvp_tower/battle_result")]
-	JToken TowerBattleResult(Request req)
+	JObject TowerBattleResult(JObject user, JObject body, bool win)
 	{
-		JObject tower = TowerOf(SignedUser(req));
+		JObject tower = TowerOf(user);
 		JObject run = (JObject)tower["run"];
 		if (run == null) throw new ApiError(PvpRefused, "No run");
-		foreach (string s in JArray.Parse(req["pet_serial_id_list"] ?? "[]").Select(x => (string)x))
+		IEnumerable<JToken> turns = body["action_log"]?["log"] ?? new JArray();
+		List<string> team = turns.Where(t => (string)t["turn"] == "player" && !(bool)t["is_god"]).Select(t => (string)t["who"]).Distinct().ToList();
+		foreach (string s in team)
 		{
 			JToken pet = run["my_team"]["pets"].FirstOrDefault(p => (string)p["pet_serial_id"] == s);
 			if (pet != null) pet["battle_energy"] = Math.Max(0, (int)pet["battle_energy"] - TowerActionCost);
 		}
+		run["previous_pet_list"] = new JArray(team);
+		int level = (int)run["completed_level"] + 1;
+		JToken wave = run["waves"][level];
 		JObject answer = new JObject();
-		if (req["is_win"] == "true" || req["is_win"] == "1")
+		if (!win)
 		{
-			int level = (int)run["completed_level"] + 1;
-			run["completed_level"] = level;
-			JToken rewards = run["waves"][level]["rewards_list"];
-			tower["card"] = new JObject { ["rewards"] = rewards.DeepClone(), ["drew"] = new JArray() };
-			answer["card"] = new JObject { ["rewards"] = rewards.DeepClone(), ["costs"] = new JArray(CardDrawGem.Take(rewards.Count())) };
-			if (level + 1 >= run["waves"].Count() && (int)run["difficulty"] + 1 > (int)tower["eligible_difficulty"] && (int)run["difficulty"] + 1 < PvpWorld["tower_levels"].Count())
-				tower["eligible_difficulty"] = (int)run["difficulty"] + 1;
+			wave["current_hp"] = Int(body, "enemy_hp");
+			wave["client_full_hp"] = Int(body, "client_full_hp");
+			return answer;
 		}
-		answer["detail"] = TowerDetail(tower);
+		run["completed_level"] = level;
+		tower["point"] = (int)tower["point"] + TowerWinPoint;
+		JToken rewards = wave["rewards_list"];
+		tower["card"] = new JObject { ["rewards"] = rewards.DeepClone(), ["drew"] = new JArray() };
+		answer["special_reward_list"] = new JObject { ["full_items_list"] = rewards.DeepClone(), ["draw_cost_list"] = new JArray(CardDrawGem.Take(rewards.Count())) };
+		if (level + 1 >= run["waves"].Count() && (int)run["difficulty"] + 1 > (int)tower["eligible_difficulty"] && (int)run["difficulty"] + 1 < PvpWorld["tower_levels"].Count())
+			tower["eligible_difficulty"] = (int)run["difficulty"] + 1;
 		return answer;
+	}
+
+	static int Int(JObject body, string key)
+	{
+		int v;
+		int.TryParse((string)body[key], out v);
+		return v;
 	}
 
 	/// <summary>A card of the open draw: the draw_count-th at its price; the server picks among the rewards not drawn yet.</summary>
@@ -631,7 +646,7 @@ public partial class GameServer
 			battles.Add(new JObject
 			{
 				["index"] = i, ["is_win"] = win, ["team_speed"] = mine * 3,
-				["my_team"] = new JObject { ["pet_serial"] = new JArray(teams[i].Select(s => pets[s].DeepClone())), ["pet_god_serial"] = new JArray() },
+				["my_team"] = new JObject { ["pet_serial"] = new JArray(teams[i].Select(s => Row(Kind("pets", (string)pets[s]["pet_id"]), pets[s], 0, false))), ["pet_god_serial"] = new JArray() },
 				["enemy_team"] = enemy.DeepClone(), ["detail"] = new JObject { ["seed"] = i },
 			});
 		}

@@ -183,11 +183,22 @@ public class BattleRunTests : LoginTestBase
 		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
 		Until(() => ActiveScene == BattleScenes.Names[1]);
 		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
-		Until(() => core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);
+		Until(() => (int)core.Mode.roundTotal == 1, 20f);
 		Assert.IsType<BattleMode_Guide991>(core.Mode);
 		Assert.True(core.isGuide);
 		Assert.Equal(2, core._playerPets.Count);
 		Assert.Equal(600, core.Mode.GetPlayerHPMax());
+		// the guide's first move: its scripted row on the board's bottom, the finger drawing it, the guide's line
+		List<Block> row = Enumerable.Range(0, 7).Select(c => core._tiles[c, 4]).ToList();
+		Assert.All(row, b => Assert.Equal(row[0]._type, b._type));
+		Assert.True(Shown("GuideFinger(Clone)") && GuideDialog.IsShowing);
+		Tap("GuideDialog");
+		Drag(core, row.Take(3).ToList());
+		Assert.False(Shown("GuideFinger(Clone)"));
+		while (!core._gameEnd && (int)core.Mode.wave < 2) Drag(core, FindLink(core, 0));
+		// the second wave: the guide points at the pet whose skill is ready
+		Until(() => GuideDialog.IsShowing, 20f);
+		Assert.True(Shown("GuideTap(Clone)"));
 		for (int move = 0; move < 40 && !core._gameEnd; move++) Drag(core, FindLink(core, 0));
 		// both waves beaten: the tutorial's progress is kept, no battle end is posted
 		Assert.True(core._gameEnd);
@@ -195,5 +206,55 @@ public class BattleRunTests : LoginTestBase
 		Assert.True(core.Mode.GetPlayerHP(false) > 0);
 		Until(() => { lock (Server.Lock) return Server.State["logs"].Any(l => (string)l["data"] == "991-end"); }, 20f);
 		lock (Server.Lock) Assert.Null(Server.State["battle_results"]);
+		// back on the tutorial's map: the battle is counted, the next point is the current one
+		Until(() => ActiveScene == BattleScenes.GuideMap && Find<ChapterMap_UserGuide>() != null, 20f);
+		Assert.Equal(2, UserGuideManager.CurrentGuideManager.FinishedBattleCount);
+		Assert.Equal(StageSelectionStatus.StatusCurrent, GameObject.Find("992").GetComponent<StageSelectionIcon>().Status);
+	}
+
+	// ----- the round record over the game socket, the instant PvP simulation (helper "sim") -----
+
+	[Fact]
+	public void EachRoundsRecordIsSentOverTheGameSocketAndAnswered()
+	{
+		GameSystem_LinkMatch core = EnterStageBattle(WeakWave);
+		Drag(core, FindLink(core, 0));
+		Until(() => { lock (Server.Lock) return (int?)Server.State["verified_rounds"] >= 1; }, 20f);
+	}
+
+	[Fact]
+	public void ADryPlayedPvPBattleIsSimulatedAtOnceToItsResult()
+	{
+		GuestToQuickLogin();
+		EnterGame();
+		Until(() => Find<MainPageController>() != null, 20f);
+		PlayerData me = MainGameController.RunningGame.playerInfo;
+		// a battle played only for its result: the player's team against a mirror of it
+		var battle = new GameEngine_Battle.BattleObject { BattleNumber = Config.PVPBattleNumber, Team = me.battleTeams[0] };
+		battle.Meta.OpponentData = new PlayerData(null);
+		foreach (var pet in me.battleTeams[0].PetList) battle.Meta.OpponentData.PetList[pet.SerialId] = pet;
+		bool finished = false;
+		battle.Meta.DryPlay = true;
+		battle.Meta.DryPlayFinish = () => finished = true;
+		GameEngine_Battle.BattleManager.PrepareBattle(battle);
+		GameEngine_Battle.BattleManager.StartBattle();
+		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_PVP);
+		Until(() => finished, 20f);
+		CoreGameSystem core = Find<CoreGameSystem>();
+		Assert.True(core._gameEnd && core.m_IsPvPSimulation && core.Mode.roundTotal > 1);
+		lock (Server.Lock) Assert.Null(Server.State["battle_results"]);
+	}
+
+	[Fact]
+	public void AnExceptionWhileTheBattlesLoadingScreenShowsLeavesForTheMainScene()
+	{
+		EnterStageBattle(WeakWave);
+		Debug.LogException(new System.Exception("in play"));
+		Assert.Null(Utility.lastAlert);
+		SceneLoading.Show();
+		Debug.LogException(new System.Exception("while loading"));
+		Assert.Equal("popup_cannotEnterBattle", Utility.lastAlert.messageLabel.text);
+		Utility.lastAlert.okButton.SendMessage("OnClick");
+		Until(() => ActiveScene == LoginScenes.Main, 20f);
 	}
 }

@@ -364,4 +364,62 @@ public class SkillTests : LoginTestBase
 		Apply(core, me, "{\"type\":\"116\",\"value\":[3]}");
 		Assert.Equal(moves + 3, core.MoveGetRemain());
 	}
+
+	[Fact]
+	public void AnElementsDamageDownAnAbsorbAndANormalHitsReflectChangeTheHits()
+	{
+		CoreGameSystem core = NewCore();
+		Pet me = AddPet(core, false);
+		Pet blue = AddPet(core, false, property: BlockType.COLOR_BLUE);
+		Pet enemy = AddPet(core, true, hp: 1000);
+		int blueHit = Damage(core, blue, enemy, 100f);
+		// status 134: 30% less from red attackers only; status 129: 40% of every hit absorbed
+		Apply(core, enemy, Status(Faction.OWN, Target.SELF, 134, 30, 2));
+		Assert.Equal(70, Damage(core, me, enemy, 100f));
+		Assert.Equal(blueHit, Damage(core, blue, enemy, 100f));
+		Apply(core, enemy, Status(Faction.OWN, Target.SELF, 129, 40, 2));
+		Assert.Equal(blueHit - blueHit * 40 / 100, Damage(core, blue, enemy, 100f));
+		Assert.Equal(30, Damage(core, me, enemy, 100f));
+
+		// statuses 109 (normal hits, 50%) and 108 (skill hits, 20%) on the player's pet: a normal hit sends half back
+		Apply(core, me, Status(Faction.OWN, Target.SELF, 109, 50, 2));
+		Apply(core, me, Status(Faction.OWN, Target.SELF, 108, 20, 2));
+		enemy.CurrentNormalAttack = Hit(enemy, 100f);
+		enemy.AttackOnTarget[me] = (DamageContainer)Call(core, "PetAttack", enemy, me, enemy.CurrentNormalAttack, false);
+		Call(core, "HitFinish", enemy);
+		Assert.Equal(950, (int)enemy.GetHP());
+
+		// code 19 (once a battle): 3 red blocks of the board turn blue as it is added
+		core.FillBlocks(false);
+		Until(() => !(bool)typeof(CoreGameSystem).GetField("refillingBlocks", Any).GetValue(core));
+		int Of(BlockType t) { int n = 0; foreach (Block b in core._tiles) if (b != null && b._type == (int)t) n++; return n; }
+		int red = Of(BlockType.COLOR_RED), blues = Of(BlockType.COLOR_BLUE), turned = Math.Min(3, red);
+		Apply(core, me, "{\"type\":\"19\",\"value\":[3],\"rune\":[1,2]}");
+		Until(() => Of(BlockType.COLOR_RED) == red - turned);
+		Assert.Equal(blues + turned, Of(BlockType.COLOR_BLUE));
+	}
+
+	[Fact]
+	public void Code84TurnsItsShareOfARuneIntoAnotherAtEachMoveWhileItLasts()
+	{
+		CoreGameSystem core = NewCore();
+		core.FillBlocks(false);
+		Until(() => !(bool)typeof(CoreGameSystem).GetField("refillingBlocks", Any).GetValue(core), 20f);
+		Pet me = AddPet(core, false);
+		Func<BlockType, int> count = t => { int n = 0; foreach (Block b in core._tiles) if (b != null && b._type == (int)t) n++; return n; };
+		// code 84 on itself for one move (timing in slot 0, as SAC27): 50% of the red blocks (rune 1) become blue (rune 2)
+		Apply(core, me, "{\"type\":\"84\",\"rune\":[1,2],\"value\":[1,50],\"unit\":[" + (int)SkillConditionUnit.Move + ",1]}");
+		int red = count(BlockType.COLOR_RED), blue = count(BlockType.COLOR_BLUE), turned = red / 2;
+		Assert.True(turned > 0);
+		core.Mode.NextMove();
+		Call(core, "BuffMoveEnd");
+		Until(() => count(BlockType.COLOR_BLUE) == blue + turned, 5f);
+		Assert.Equal(red - turned, count(BlockType.COLOR_RED));
+
+		// its move spent, the next move turns none
+		core.Mode.NextMove();
+		Call(core, "BuffMoveEnd");
+		Engine.Run(2f);
+		Assert.Equal(red - turned, count(BlockType.COLOR_RED));
+	}
 }

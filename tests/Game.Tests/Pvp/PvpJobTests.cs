@@ -24,6 +24,13 @@ public class PvpJobTests : PvpTestBase
 		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
 	}
 
+	static ResultPage ResultShown()
+	{
+		ResultPage result = null;
+		Until(() => (result = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<ResultPage>()).FirstOrDefault(p => p.OnConfirmed != null)) != null, 60f);
+		return result;
+	}
+
 	[Fact]
 	public void ModeSelectionLocksTheTowerAndOpensTheArena()
 	{
@@ -114,8 +121,7 @@ public class PvpJobTests : PvpTestBase
 		Me.battleTeams[Me.localSetting.PVP_ATK_TeamID].PetList.Add(Me.PetList["1"]);
 		TopAs<TeamArrangementPage>().btnBattleClicked();
 		Until(() => ActiveScene == "Game_PVP", 20f);
-		ResultPage result = null;
-		Until(() => (result = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<ResultPage>()).FirstOrDefault(p => p.OnConfirmed != null)) != null);
+		ResultPage result = ResultShown();
 		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
 		Assert.True(core.IsPVP && core.Mode.roundTotal > 1);
 		lock (Server.Lock)
@@ -123,10 +129,15 @@ public class PvpJobTests : PvpTestBase
 			Assert.Equal("pvp/battle_end", (string)Server.State["battle_results"].Last()["path"]);
 			Assert.Equal(4, (int)User["pvp"]["challenge_remain"]);
 			Assert.Equal(1350 + (result.IsWin ? 10 : -10), (double)User["pvp"]["elo_score"]);
+			// the battle's sheet (pvp_data) is the attack's record
+			JToken sheet = User["pvp"]["attack_records"].Last()["pvp_data"];
+			Assert.Equal(slots[1].playerData.UserID, (string)sheet["opponent"]["user_id"]);
+			Assert.Equal(result.IsWin, (bool)sheet["is_win"]);
 		}
 		Assert.Equal(4, Me.PvPInfo.ChallengeRemain);
 		result.confirmButton.SendMessage("OnClick");
 		Until(() => ActiveScene == LoginScenes.Main, 20f);
+		Until(() => Top is PVPMainNavPage, 20f);   // back to the arena
 	}
 
 	[Fact]
@@ -202,6 +213,46 @@ public class PvpJobTests : PvpTestBase
 	}
 
 	[Fact]
+	public void TowerBattleWonOpensTheCardDrawThenTheTower()
+	{
+		LoggedIn();
+		Engine.Create<PVPModeSelection>().OnPVPTowerClicked();
+		TopAs<PVPTowerDifficultySelection>().OnNormalSelected();
+		PVPTowerManager.instance.UpdatePlayerPetPool(new System.Collections.Generic.List<string> { "1", "2", "3", "4", "5" });
+		TopAs<PVPTowerMemberSelectionPage>().OnEnterGame();
+		TopAs<PVPTowerPage>().iconGroup.GetComponentsInChildren<PVPTowerRoomIcon>()[0].OnClick();
+		Popup<PVPTowerEnemyDetailPopup>().ConfirmClick();
+		foreach (string s in new[] { "1", "2", "3" }) PVPTowerManager.instance.playerTeam.PetList.Add(Me.PetList[s]);
+
+		// the battle: the tower's team against the level's, the end posted, the card draw of its rewards
+		BattleScenes.Register();
+		TopAs<TeamArrangementPage>().btnBattleClicked();
+		Until(() => ActiveScene == "Game_PVP", 20f);
+		ResultPage result = ResultShown();
+		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
+		Assert.True(result.IsWin && core.IsPVPTower);
+		Assert.True(core.Mode.GetPlayerHP(false) < core.Mode.GetPlayerHPMax());   // the level's team hit back
+		Assert.Equal("pvp_tower/battle_end", (string)Server.State["battle_results"].Last()["path"]);
+		CardReward[] cards = null;
+		Until(() => (cards = result.towerCards.cardGrid.GetComponentsInChildren<CardReward>()).Length == 4);
+		cards[2].OnClick();   // the first draw is free
+		Until(() => cards[2].choosed);
+		lock (Server.Lock)
+		{
+			Assert.Equal(1, User["pvp_tower"]["card"]["drew"].Count());
+			Assert.Equal(4, (int)User["pvp_tower"]["run"]["my_team"]["pets"][0]["battle_energy"]);   // pet 1 fought
+		}
+
+		// back to the tower, one level on
+		result.confirmButton.SendMessage("OnClick");
+		Until(() => ActiveScene == LoginScenes.Main, 20f);
+		Until(() => Top is PVPTowerPage, 20f);
+		TopAs<PVPTowerPage>();
+		Assert.Equal(1, PVPTowerManager.instance.currentLevel);
+		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
+	}
+
+	[Fact]
 	public void DeathMatchTabsRankingChallengeRecordsReplayRewardsAndShop()
 	{
 		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -257,10 +308,19 @@ public class PvpJobTests : PvpTestBase
 		Assert.Equal(new[] { RewardType.Gem, RewardType.PetFragment }, shop.shopCellGroup.dataList.Select(d => ((ShopItemData)d).rewardData.RewardType));
 		Assert.Equal(5, ((ShopItemData)shop.shopCellGroup.dataList[1]).currentAmount);
 
-		// the replay (it leaves for the battle)
+		// the replay: its three battles fought one after the other (nothing posted), then the death match again
+		BattleScenes.Register();
 		detail.PlayRecord();
 		Assert.True(BattleManager.CurrentBattle.Meta.IsReplay);
-		Assert.Equal(3, DeathMatchGameInfo.Current.battles.Count);
+		DeathMatchGameInfo game = DeathMatchGameInfo.Current;
+		Assert.Equal(3, game.battles.Count);
 		Assert.Equal("Ash", BattleManager.CurrentBattle.Meta.OpponentData.PlayerName);
+		Until(() => ActiveScene == "Game_PVP", 20f);
+		Until(() => DeathMatchGameInfo.Current == null, 120f);
+		Assert.Equal(2, game.currentIndex);
+		Assert.Null(Server.State["battle_results"]);
+		TopAs<DeathMatchMainPage>();
+		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
+		Assert.False(SceneLoading.isShowLoading);
 	}
 }
