@@ -63,6 +63,7 @@ public partial class BattleMode : MonoBehaviour
     {
         BattleMode m;
         if (battle.BattleId == "991") m = go.AddComponent<BattleMode_Guide991>();
+        else if (battle.BattleId == "990" || battle.BattleId == "992" || battle.BattleId == "993") m = go.AddComponent<BattleMode_GuideLines>();
         else if (battle.IsPVPTower) m = go.AddComponent<BattleMode_PVPTower>();
         else if (battle.IsPVPBattle || battle.IsDeathMatch) m = go.AddComponent<BattleMode_PVP>();
         else m = go.AddComponent<BattleMode_Normal>();

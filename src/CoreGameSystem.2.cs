@@ -62,6 +62,8 @@ public partial class CoreGameSystem : MonoBehaviour
                 }
                 else
                     attackedTeam.AddRange(SC_FindTargets(pet, 2, 1, 0, 0, false, false, false, false));
+                // a forced targeting the pet holds (SAC12, SAC13) sends the attack to its pets
+                attackedTeam = SC_ForcedTargets(pet, attackedTeam, false);
 
                 // Only the first active AOE buff applies. It replaces the chosen targets and
                 // rescales the attack value.

@@ -15,6 +15,8 @@ public partial class CoreGameSystem : MonoBehaviour {
         // Tutorial battles never call the battle-end API. They only record progress and log the
         // step, then hand null to the callback.
         if(isGuide) {
+            // the prologue's last battle (993) ends in the register scene, which logs its end itself
+            if(_currentBattle.BattleId == "993") { StartCoroutine(modeTutorialGuide.GoToRegisterScene(cause)); return; }
             if(_currentBattle.BattleId == ETutorial.TUTORIAL_BEGINNING_STORY_1) {
                 UserGuideManager.CurrentGuideManager.FinishedBattleCount = 1;
             } else if(_currentBattle.BattleId == ETutorial.TUTORIAL_BEGINNING_STORY_2) {

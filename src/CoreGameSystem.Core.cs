@@ -400,6 +400,7 @@ public partial class CoreGameSystem : MonoBehaviour
         }
         if (targets.Count == 0 && damage <= 0f)
             return atk;
+        if (targets.Count > 0) targets = SC_ForcedTargets(pet, targets, true);
         atk.x = damage;
         return atk;
     }
@@ -726,7 +727,7 @@ public partial class CoreGameSystem : MonoBehaviour
         _gameEnd = true;
         changeGameState(GameState.GAME_END);
         yield return null;
-        battleEnd(res => { if (res != null) afterBattleWin(res); else afterGameLost(null); });
+        battleEnd(res => afterBattleWin(res));
     }
 
     /// <summary>Whether the player won the death match (more HP left, by share).</summary>

@@ -46,7 +46,8 @@ public partial class CoreGameSystem
     /// The pets of faction (seen from pet: its side, the other side, both, itself) picked by mode
     /// (Tiger: the other side's pet with the least HP share; first: the targeted pets, else the
     /// first; all; two or three at random; the first three or four) among those of element
-    /// property and clan (0: any) that are in battle (unless inBattleOnly is false).
+    /// property and clan (0: any) that are in battle (unless inBattleOnly is false); the other
+    /// side's pets in stealth (BuffStealth) are left out.
     /// </summary>
     protected List<Pet> SC_FindTargets(Pet pet, int faction, int mode, int property = 0, int clan = 0,
         bool inBattleOnly = true, bool withHidden = false, bool skipTaunt = false, bool excludeSelf = false)
@@ -68,7 +69,7 @@ public partial class CoreGameSystem
         pool = pool.Where(p => p != null && (!inBattleOnly || p.InBattle()) && (withHidden || !p.IsHidden)
             && (property <= 0 || (int)p.GetProperty() == property)
             && (clan <= 0 || (p.GetClan() != null && p.GetClan().ID == clan))
-            && (!excludeSelf || p != pet)).ToList();
+            && (!excludeSelf || p != pet) && (p.IsPlayer == pet.IsPlayer || !BuffStealth.Hides(p))).ToList();
         if (pool.Count == 0) return pool;
 
         if (other && !skipTaunt)
@@ -103,6 +104,21 @@ public partial class CoreGameSystem
             case Target.SELF: return new List<Pet> { pet };
             default: return pool;
         }
+    }
+
+    /// <summary>
+    /// The targets of pet's attack (a skill's when isSkill), forced by an active BuffTargeting it
+    /// holds (SAC12: normal attacks; SAC13: skills too) onto the pets its filters find, when any.
+    /// </summary>
+    protected List<Pet> SC_ForcedTargets(Pet pet, List<Pet> targets, bool isSkill)
+    {
+        foreach (var b in pet.GetAllBuffs<BuffTargeting>())
+        {
+            if (!b.Active() || b.isEnd || !(isSkill ? b.withSkill : b.withNormal)) continue;
+            var forced = SC_FindTargets(pet, b.f, b.m, b.p, b.c);
+            if (forced.Count > 0) return forced;
+        }
+        return targets;
     }
 
     protected List<Pet> SC_FindEnemies(Pet pet, int faction, int mode, int property, int clan)

@@ -1041,6 +1041,7 @@ public partial class CoreGameSystem : MonoBehaviour
 							false, false, false, false)
 						);
 				}
+				normalTargets = SC_ForcedTargets(pet, normalTargets, false);
 
 				// Only the first active ChanceToAOEAttack applies. It replaces the targets found
 				// above and rescales the damage by its v and u values. Any later ones are ignored

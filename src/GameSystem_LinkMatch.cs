@@ -61,7 +61,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
             Destroy(b.gameObject);
         }
         foreach (var pet in GetPlayerTeam())
-            if (pet.InBattle() && pet.GetProperty() == type)
+            if (pet.InBattle() && GameEngine_Pet.Skill.BuffExtraAccept.Takes(pet, type))
             {
                 pet.DestroyedRune = pet.DestroyedRune + list.Count;
                 for (int i = 0; i < list.Count; i++) pet.runeList.Add(type);

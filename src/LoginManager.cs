@@ -1787,6 +1787,8 @@ public class LoginManager : MonoBehaviour
         // the reset from ever firing.
         Config.CurrentUserData["user_id"] = userDataNode["user_id"].Value;
         Config.UpdateCurrentUserData();
+        // the tutorial's progress is read again from this user's data
+        UserGuideManager.Clear();
 
 		StartCoroutine (this.initGameProfile ());
 	}

@@ -151,10 +151,10 @@ public partial class MainGameController : MonoBehaviour
         });
     }
 
-    /// <summary>Goes on to the menu: loads the main scene.</summary>
+    /// <summary>Goes on to the menu: loads the main scene, or the tutorial's map for a player who has not finished the user guide.</summary>
     public static void NextMenuScene()
     {
-        SceneManager.LoadSceneAsync(GameSceneLevel.MainGameScene.ToString());
+        SceneManager.LoadSceneAsync((RunningGame.playerInfo.IsUserGuideFinished() ? GameSceneLevel.MainGameScene : GameSceneLevel.MainGame_UserGuideScene).ToString());
     }
 
 	/// <summary>

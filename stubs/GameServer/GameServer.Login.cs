@@ -1,7 +1,8 @@
 // Stands in for the game's server: the start of the game. Version check, system properties (server list,
 // languages, announcements), the asset list and its downloads, accounts (check, create, signed login, leader
 // pets of each server), the character on a server (check, register, login), the game's init, the loaders the
-// login waits for (each answers the user's own section of that path), announcements and the client logs.
+// login waits for (each answers the user's own section of that path), announcements and the client logs (the guide
+// log of the prologue's end, "993-end", marks the user guide finished).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -312,6 +313,8 @@ public partial class GameServer
 		JObject entry = new JObject { ["path"] = req.Path };
 		foreach (KeyValuePair<string, string> p in req.Params) entry[p.Key] = p.Value;
 		((JArray)State["logs"]).Add(entry);
+		// the prologue's end: the user has finished the user guide (the next login goes to the main scene)
+		if (req.Path == "log/guide" && req["data"] == "993-end") SignedUser(req)["meta"]["user_guide_finished"] = true;
 		return new JObject();
 	}
 }

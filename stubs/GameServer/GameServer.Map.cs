@@ -36,6 +36,18 @@ public partial class GameServer
     ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } }
   },
   ""guide_battles"": {
+    ""990"": { ""waves"": [
+      { ""pets"": [ { ""pet_id"": ""1048"", ""property"": 1, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 } ] },
+      { ""pets"": [ { ""pet_id"": ""2001"", ""property"": 3, ""attack"": 5, ""hp"": 60, ""cd"": 3 } ] } ] },
+    ""992"": { ""waves"": [
+      { ""pets"": [ { ""pet_id"": ""1048"", ""property"": 1, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 },
+                    { ""pet_id"": ""1006"", ""property"": 2, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 } ] },
+      { ""pets"": [ { ""pet_id"": ""2001"", ""property"": 3, ""attack"": 5, ""hp"": 60, ""cd"": 3 } ] },
+      { ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 5, ""hp"": 90, ""cd"": 3, ""is_boss"": true } ] } ] },
+    ""993"": { ""waves"": [
+      { ""pets"": [ { ""pet_id"": ""1048"", ""property"": 1, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 },
+                    { ""pet_id"": ""1006"", ""property"": 2, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 } ] },
+      { ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 30, ""hp"": 150, ""cd"": 2, ""is_boss"": true } ] } ] },
     ""991"": { ""waves"": [
       { ""pets"": [ { ""pet_id"": ""1048"", ""property"": 1, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 },
                     { ""pet_id"": ""1006"", ""property"": 2, ""current_hp"": 300, ""current_atk"": 60, ""current_rhp"": 5, ""cd"": 1 } ] },
@@ -44,9 +56,9 @@ public partial class GameServer
   },
   ""guild_boss_battles"": [ { ""battle_id"": ""5001"", ""name"": ""guild_boss_1"" } ],
   ""stories"": {
-    ""54"": { ""id"": 54, ""dialogs"": [ { ""text"": ""prologue_54"" } ] },
-    ""55"": { ""id"": 55, ""dialogs"": [ { ""text"": ""prologue_55"" } ] },
-    ""56"": { ""id"": 56, ""dialogs"": [ { ""text"": ""prologue_56"" } ] }
+    ""54"": { ""id"": 54, ""pages"": [ { ""text"": ""prologue_54"" } ] },
+    ""55"": { ""id"": 55, ""pages"": [ { ""text"": ""prologue_55"" } ] },
+    ""56"": { ""id"": 56, ""pages"": [ { ""text"": ""prologue_56"" } ] }
   }
 }";
 

@@ -2,7 +2,10 @@ using System.Collections.Generic;
 
 namespace GameEngine_Pet.Skill
 {
-    /// <summary>Forces the target of its holder's attacks (filters f, m, p, c as SC_FindTargets).</summary>
+    /// <summary>
+    /// Forces the target of its holder's attacks (SAC12: normal attacks; SAC13: skills too) onto the
+    /// pets its filters f, m, p, c find (as SC_FindTargets, seen from the holder; SC_ForcedTargets).
+    /// </summary>
     public class BuffTargeting : StatusLimit
     {
         public int f;

@@ -212,6 +212,36 @@ public class BattleRunTests : LoginTestBase
 		Assert.Equal(StageSelectionStatus.StatusCurrent, GameObject.Find("992").GetComponent<StageSelectionIcon>().Status);
 	}
 
+	[Fact]
+	public void ANewPlayerStartsInTheTutorialWhoseLastBattleEndsInTheLoginThenTheMainScene()
+	{
+		// a new guest has not finished the user guide: the tutorial's map, which goes straight into its first battle
+		GuestToQuickLogin(false);
+		Tap("QuickLoginObj");
+		Until(() => ActiveScene == BattleScenes.GuideMap, 20f);
+		Until(() => ActiveScene == BattleScenes.Names[1], 20f);
+		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
+		Until(() => (int)core.Mode.roundTotal == 1, 20f);
+		Assert.Equal("990", core.Mode.battle.BattleId);
+		Assert.Equal("guide_msg_1.01.1", GuideDialog.Current.textLabel.text);
+		// as the map enters its last battle: its two lines, then won, it ends in the login scene
+		UserGuideManager.CurrentGuideManager.FinishedBattleCount = 3;
+		GameEngine_Battle.BattleManager.PrepareBattle(new GameEngine_Battle.BattleObject("993"));
+		GameEngine_Battle.BattleManager.StartBattle();
+		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
+		Until(() => (core = Find<GameSystem_LinkMatch>()) != null && core.Mode.battle.BattleId == "993" && (int)core.Mode.roundTotal == 1, 20f);
+		Engine.Run(1f);   // the board lands under the lines
+		Tap("GuideDialog");
+		Assert.Equal("guide_msg_4.01", GuideDialog.Current.textLabel.text);
+		Tap("GuideDialog");
+		for (int move = 0; move < 40 && !core._gameEnd; move++) Drag(core, FindLink(core, 0));
+		Until(() => ActiveScene == LoginScenes.Login, 20f);
+		lock (Server.Lock) Assert.True((bool)User["meta"]["user_guide_finished"]);
+		// the next login reaches the main scene
+		Until(() => Shown("QuickLoginObj"), 20f);
+		EnterGame();
+	}
+
 	// ----- the round record over the game socket, the instant PvP simulation (helper "sim") -----
 
 	[Fact]

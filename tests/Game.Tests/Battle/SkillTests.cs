@@ -422,4 +422,46 @@ public class SkillTests : LoginTestBase
 		Engine.Run(2f);
 		Assert.Equal(red - turned, count(BlockType.COLOR_RED));
 	}
+
+	[Fact]
+	public void AnExtraAcceptedColourFeedsThePetAndAForcedTargetAndAStealthChangeWhoIsHit()
+	{
+		GameObject go = Engine.CreateObject("CoreGameSystem", typeof(GameSystem_LinkMatch));
+		GameSystem_LinkMatch core = go.GetComponent<GameSystem_LinkMatch>();
+		core.Mode = BattleMode.Create(go, new BattleObject("1") { SType = BattleType.Story });
+		core.Mode.started = true;
+		Engine.Step();
+		Pet me = AddPet(core, false), other = AddPet(core, false);
+		Pet e1 = AddPet(core, true), e2 = AddPet(core, true, property: BlockType.COLOR_BLUE);
+		core.FillBlocks(false);
+		Until(() => !(bool)typeof(CoreGameSystem).GetField("refillingBlocks", Any).GetValue(core), 20f);
+
+		// code 20 on itself: the red pet also takes blue (rune 2) for 2 rounds; a blue link feeds it, not the other red pet
+		Apply(core, me, "{\"type\":\"20\",\"faction\":[5],\"characteristic\":[5],\"property\":[0,2,2],\"clan\":[0],\"value\":[2]}");
+		foreach (Block b in core._tiles)
+			if (b != null && b._type == (int)BlockType.COLOR_BLUE && core.selectedBlocks.Count < 3) core.selectedBlocks.Add(b);
+		core.changeGameState(GameState.GAME_PLAYING);
+		core.DestroySelectedBlocks();
+		Assert.Equal(3f, (float)me.DestroyedRune);
+		Assert.NotNull(me.CurrentNormalAttack);
+		Assert.Equal(0f, (float)other.DestroyedRune);
+
+		// a normal attack goes to the first enemy; code 12 (blue pets, first one) sends it to the blue one
+		Func<Pet> hit = () =>
+		{
+			me.AttackOnTarget.Clear();
+			me.DestroyedRune = 3f;
+			me.CurrentNormalAttack = (CurrentRoundAttack)Call(core, "calculateCurrentTurnNormalDamage", me);
+			((System.Collections.IEnumerator)Call(core, "AttackTurnNormal", me)).MoveNext();
+			return Assert.Single(me.AttackOnTarget.Keys);
+		};
+		Assert.Same(e1, hit());
+		Apply(core, me, "{\"type\":\"12\",\"faction\":[2],\"characteristic\":[1],\"property\":[2],\"clan\":[0],\"value\":[2],\"unit\":[" + (int)SkillConditionUnit.Round + "]}");
+		Assert.Same(e2, hit());
+
+		// the forced targeting gone, the first enemy in stealth (status 122) is passed over
+		me.RemoveBuff(me.GetAllBuffs<BuffTargeting>()[0]);
+		Apply(core, e1, Status(Faction.OWN, Target.SELF, 122, 0, 2));
+		Assert.Same(e2, hit());
+	}
 }

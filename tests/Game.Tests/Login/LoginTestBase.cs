@@ -95,9 +95,13 @@ public abstract class LoginTestBase : IDisposable
 		Tap("Lang_" + lang);
 	}
 
-	/// <summary>From a first start to the quick-login button, signed in as a new guest.</summary>
-	protected void GuestToQuickLogin()
+	/// <summary>
+	/// From a first start to the quick-login button, signed in as a new guest; the character the quick login makes
+	/// has finished the user guide (so it enters the main scene) unless told otherwise.
+	/// </summary>
+	protected void GuestToQuickLogin(bool guideFinished = true)
 	{
+		lock (Server.Lock) Server.State["new_user"]["meta"]["user_guide_finished"] = guideFinished;
 		StartAndChooseLanguage();
 		Until(() => Shown("TaptoStartObj"));
 		Tap("TaptoStartObj");
