@@ -50,11 +50,11 @@ public class FriendSelectionPage : PageControllerBase
 		helperGrid.Reposition();
 	}
 
-	/// <summary>Goes to the battle scene with the prepared battle (and the helper chosen).</summary>
+	/// <summary>Goes on to the team page for the prepared battle (and the helper chosen), whose battle button starts it.</summary>
 	public void OnStartBattle()
 	{
 		if (BattleManager.CurrentBattle == null) BattleManager.PrepareBattle(battle, null);
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
-		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch);
+		TeamArrangementPage.PushPage(chosenHelper != null ? TeamArrangementPage.TeamPageMode.BattleWithTeamate : TeamArrangementPage.TeamPageMode.BattleWithoutTeamate, true);
 	}
 }

@@ -337,7 +337,7 @@ public partial class ServerSettingManager
 	public int pvpTowerNormalUnlockLevel = 10;
 	public int pvpTowerHardUnlockLevel = 30;
 	public int pvpTowerPetActionCost = 1;
-	public int pvpTowerPetPoolMinCount = 5;
+	public int pvpTowerPetPoolMinCount = 3;
 	public int[] pvpTowerResetCost = { 0, 50, 100 };
 	public int[] pvpTowerCardDrawCost = { 0, 20, 50, 100 };
 

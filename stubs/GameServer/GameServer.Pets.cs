@@ -37,7 +37,8 @@ public partial class GameServer
 				{ ""pet_id"": ""1012"", ""name"": ""pet_1012"", ""rarity"": 2, ""property"": 3, ""clans"": [12], ""default_star"": 1, ""collect_type"": 1, ""attack"": 60, ""hp"": 500, ""rhp"": 20, ""speed"": 12 },
 				{ ""pet_id"": ""1020"", ""name"": ""pet_1020"", ""rarity"": 1, ""property"": 2, ""clans"": [13], ""default_star"": 1, ""collect_type"": 1, ""attack"": 40, ""hp"": 400, ""rhp"": 15, ""speed"": 11 },
 				{ ""pet_id"": ""1030"", ""name"": ""pet_1030"", ""rarity"": 3, ""property"": 4, ""clans"": [14], ""default_star"": 2, ""collect_type"": 2, ""attack"": 90, ""hp"": 700, ""rhp"": 25, ""speed"": 9 },
-				{ ""pet_id"": ""1048"", ""name"": ""pet_1048"", ""rarity"": 3, ""property"": 2, ""clans"": [11], ""default_star"": 2, ""collect_type"": 1, ""attack"": 80, ""hp"": 650, ""rhp"": 25, ""speed"": 10 }
+				{ ""pet_id"": ""1048"", ""name"": ""pet_1048"", ""rarity"": 3, ""property"": 2, ""clans"": [11], ""default_star"": 2, ""collect_type"": 1, ""attack"": 80, ""hp"": 650, ""rhp"": 25, ""speed"": 10,
+				  ""skill"": { ""skill_id"": ""5"", ""cd"": 3, ""properties"": [] } }
 			],
 			""gods"": [
 				{ ""pet_id"": ""5001"", ""name"": ""god_5001"", ""rarity"": 3, ""property"": 1, ""clans"": [11], ""collect_type"": 1, ""attack"": 50, ""hp"": 800, ""rhp"": 40 },

@@ -17,7 +17,7 @@ public partial class GameServer
 	const int RefreshFree = 3, RefreshGem = 10, RefreshCap = 4, CdReduceGem = 20, ChallengeCooldown = 600, ChallengeLimit = 5;
 	static readonly int[] RefillGem = { 50, 100, 200 };
 	// the tower's: the pool's minimum, energy, reset prices, card draw prices
-	const int TowerPoolMin = 5, TowerEnergy = 5, TowerActionCost = 1, TowerWinPoint = 10;
+	const int TowerPoolMin = 3, TowerEnergy = 5, TowerActionCost = 1, TowerWinPoint = 10;
 	static readonly int[] TowerResetGem = { 0, 50, 100 };
 	static readonly int[] CardDrawGem = { 0, 20, 50, 100 };
 

@@ -37,6 +37,8 @@ public class BattleRunTests : LoginTestBase
 		Until(() => Shown("startButton"));
 		if (beforeStart != null) beforeStart();
 		Tap("startButton");
+		Until(() => Find<TeamArrangementPage>() != null && !MainGameController.RunningGame.pageManager.isChanging);
+		Find<TeamArrangementPage>().btnBattleClicked();
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
 		Until(() => core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);
