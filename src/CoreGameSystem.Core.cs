@@ -627,8 +627,8 @@ public partial class CoreGameSystem : MonoBehaviour
         if (!alreadyEntry && Config.battlePetMoveIn && _PetHoldPlayers != null && !m_IsQuickPVPMode)
         {
             MoveInPetsOnFinished();
-            // the first round starts once the pets have walked in
-            StartCoroutine(StepPlayRoundAfterEntry());
+            // the first round starts once the pets have walked in (a boss's wave: when its entry ends, BossEntryFinished)
+            if (!isBossEntry) StartCoroutine(StepPlayRoundAfterEntry());
             return;
         }
         alreadyEntry = true;

@@ -15,7 +15,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
 
     bool CanLink(Block b)
     {
-        return b != null && _gameState == GameState.GAME_PLAYING && !_gameEnd && b.CanSelect && b.isColor()
+        return b != null && _gameState == GameState.GAME_PLAYING && !refillingBlocks && !_gameEnd && b.CanSelect && b.isColor()
             && b.blockLock == null && (Mode == null || Mode.BlockAvailable(b));
     }
 

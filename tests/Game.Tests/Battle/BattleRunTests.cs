@@ -232,7 +232,6 @@ public class BattleRunTests : LoginTestBase
 		GameEngine_Battle.BattleManager.StartBattle();
 		MainGameController.RunningGame.SwitchToLevelAsyncly(GameSceneLevel.Game_LinkMatch_UserGuide_v2);
 		Until(() => (core = Find<GameSystem_LinkMatch>()) != null && core.Mode.battle.BattleId == "993" && (int)core.Mode.roundTotal == 1, 20f);
-		Engine.Run(1f);   // the board lands under the lines
 		Tap("GuideDialog");
 		Assert.Equal("guide_msg_4.01", GuideDialog.Current.textLabel.text);
 		Tap("GuideDialog");
