@@ -685,11 +685,14 @@ public partial class CoreGameSystem : MonoBehaviour
         pet._hpBarGuage.MidSprite2 = new GameObject("Mid2").AddComponent<UISprite>();
         pet._hpBarGuage.MidSprite2.transform.parent = pet.HPBarObject.transform;
         pet.SkeletonAnim = sk;
-        // its skill-turn count, on a badge that shows when it has a skill
-        var badge = new GameObject("SkillTurn");
-        badge.transform.parent = go.transform;
-        pet._skillTurnLabel = new GameObject("SkillTurnLabel").AddComponent<UILabel>();
-        pet._skillTurnLabel.transform.parent = badge.transform;
+        // an enemy's skill-turn count, on a badge that shows when it has a skill
+        if (isEnemy)
+        {
+            var badge = new GameObject("SkillTurn");
+            badge.transform.parent = go.transform;
+            pet._skillTurnLabel = new GameObject("SkillTurnLabel").AddComponent<UILabel>();
+            pet._skillTurnLabel.transform.parent = badge.transform;
+        }
         pet.targetMarker = go.AddComponent<TargetMarker>();
         // a player's pet has its battle icon (its skill state; the tutorial's tap hint sits on it), on the pet a tap casts from
         if (!isEnemy)
