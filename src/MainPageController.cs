@@ -99,7 +99,7 @@ public partial class MainPageController : PageControllerBase
 			SceneLoading.Close();
 			MainSceneController.Instance.RestorePageCheck();
 		}
-		else if (first) RestorePvpPage();
+		else if (first) RestorePage();
 		atWhichPage = whichPage.Main;
 		refreshLocks();
 		UpdateOnlineRewardBtns();
@@ -107,8 +107,11 @@ public partial class MainPageController : PageControllerBase
 		tutorialCheck();
 	}
 
-	/// <summary>Back from a PvP battle: the page it was started from (a death match replay's next battle first).</summary>
-	void RestorePvpPage()
+	/// <summary>
+	/// Back from a battle: the page it was started from (a death match replay's next battle first). A stage battle goes
+	/// back to its chapter's map, which shows the stage again, or (a retry) offers its battle again.
+	/// </summary>
+	void RestorePage()
 	{
 		RestorePageAction restore = MainGameController.RunningGame.RestorePageAction;
 		switch (restore.PageId)
@@ -130,8 +133,12 @@ public partial class MainPageController : PageControllerBase
 			case RestorePageId.DeathMatch_Shop:
 				DeathMatchManager.instance.SwtichMainPage();
 				break;
+			case RestorePageId.Story:
+				if (restore.Info != null && !Equals(restore.Info["isRetry"], true)) restore.Info.Remove("battle");
+				MainSceneController.LoadChapterMap(PlayerPrefs.GetString("last_battle_chapter", "0"));
+				break;
 			default:
-				return;
+				break;
 		}
 		SceneLoading.Close();
 	}

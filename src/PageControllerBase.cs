@@ -118,6 +118,9 @@ public class PageControllerBase : MonoBehaviour
 	public virtual void didAppear()
 	{
 		alreadyAppear = true;
+		// a page restored after a battle carries the restore on
+		if (MainGameController.RunningGame != null && MainGameController.RunningGame.RestorePageAction.PageId != RestorePageId.None)
+			restorePageActionImplementation();
 	}
 
 	/// <summary>The page goes away: covered by nextPage (isPageIn) or popped.</summary>

@@ -103,10 +103,12 @@ public class BattleRunTests : LoginTestBase
 		Assert.True(page.AddCoinValue > 0);
 		lock (Server.Lock) Assert.Equal("True", (string)User["meta"]["completed_battle"]["1001"]["completed"]);
 
-		// confirmed: back to the main scene with the coins won
+		// confirmed: back to the main scene with the coins won, on the stage's map with the stage shown again
 		page.confirmButton.SendMessage("OnClick");
 		Until(() => ActiveScene == LoginScenes.Main, 20f);
 		Assert.Equal(coins + page.AddCoinValue, MainGameController.RunningGame.playerInfo.CoinsAmount);
+		Until(() => Shown("Battle_1001") && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None, 20f);
+		Assert.False(SceneLoading.Instance.gameObject.activeSelf);
 	}
 
 	[Fact]
