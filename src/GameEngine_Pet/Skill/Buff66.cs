@@ -6,14 +6,9 @@ namespace GameEngine_Pet.Skill
     /// </summary>
     public class Buff66 : BuffAbility.Every
     {
-        public float percent;
+        public Buff66() { whichAbility = Which.Attack; u = Unit.PERCENT; }
 
-        public override float GetAddon(Which which, float baseValue)
-        {
-            whichAbility = Which.Attack;
-            u = Unit.PERCENT;
-            v = percent;
-            return base.GetAddon(which, baseValue);
-        }
+        /// <summary>The growth of each step: percent of its base attack (its v).</summary>
+        public float percent { get { return v; } set { v = value; } }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace GameEngine_Pet.Skill
@@ -14,15 +15,24 @@ namespace GameEngine_Pet.Skill
         public int blockFrom;
         public int blockTo;
 
-        /// <summary>The exchange of SAC30's automatic branch: blocks already of the new rune do not count.</summary>
         protected void Exchange()
         {
-            if (core == null || pet == null || howMany <= 0 || !Active() || isEnd) return;
-            BlockType to = core.SC_RuneSR(blockTo);
-            if (to == BlockType.NONE) return;
-            List<Block> able = core.SC_RunesInBoard(blockFrom, true);
-            able.RemoveAll(b => b._type == (int)to);
-            core.SC_RuneSwapAuto(pet, able, howMany, to);
+            if (howMany > 0 && Active() && !isEnd) Exchange(core, pet, blockFrom, blockTo, able => howMany);
+        }
+
+        /// <summary>
+        /// The exchange of SAC30's automatic branch, for pet: count(how many blocks of rune from there are) of them
+        /// turn into rune to; blocks already of the new rune do not count.
+        /// </summary>
+        internal static void Exchange(CoreGameSystem core, Pet pet, int from, int to, Func<int, int> count)
+        {
+            if (core == null || pet == null) return;
+            BlockType type = core.SC_RuneSR(to);
+            if (type == BlockType.NONE) return;
+            List<Block> able = core.SC_RunesInBoard(from, true);
+            able.RemoveAll(b => b._type == (int)type);
+            int n = count(able.Count);
+            if (n > 0) core.SC_RuneSwapAuto(pet, able, n, type);
         }
 
         public override void OnAdd()
