@@ -1,7 +1,8 @@
 // Part of the engine stand-in: blank placeholders for what scene files and prefabs would have held.
 // A serialized field of the game's components (public or [SerializeField]) that is null gets a placeholder named
 // after the field: a child GameObject (holding the field's component type), or a blank asset; strings, arrays and
-// lists get empty values, as Unity's serializer gives them. A placeholder GameObject adds the component asked of it.
+// lists get empty values, as Unity's serializer gives them. A field of a game type that the object or one above it
+// holds points at that part instead. A placeholder GameObject adds the component asked of it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -76,6 +77,8 @@ namespace UnityEngine
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (t.IsAbstract || t.IsGenericTypeDefinition) return null;
+				Component held = Held(t, owner);
+				if (held != null) return held;
 				GameObject child = NewChild(name, owner);
 				return child.GetComponent(t);
 			}
@@ -85,6 +88,17 @@ namespace UnityEngine
 				try { return Activator.CreateInstance(t); }
 				catch (Exception) { return null; }
 			}
+			return null;
+		}
+
+		// A part of the game's own type that the object or one above it already holds (the prefab's page, the part
+		// a sub-part belongs to): the field points at it, as the prefab's serialized reference would.
+		static Component Held(Type t, GameObject owner)
+		{
+			if (t.Assembly == engineAssembly) return null;
+			for (Transform p = owner.transform; p != null; p = p.parent)
+				foreach (Component c in p.gameObject.components)
+					if (t.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
 		}
 

@@ -17,7 +17,7 @@ public class LoginHost
 	public LoginHost()
 	{
 		Server = ServerHost.Start();
-		LoginScenes.Register();
+		Scenes.Register();
 	}
 }
 
@@ -60,20 +60,27 @@ public abstract class LoginTestBase : IDisposable
 
 	protected static bool Shown(string name) { return GameObject.Find(name) != null; }
 
-	/// <summary>A tap on the active object of that name (NGUI's OnClick), then a frame.</summary>
+	/// <summary>A typed command of the host's device (tap, call, type, drag, back, wait, screen): what it answered.</summary>
+	protected static string Do(string command) { return Device.Run(command); }
+
+	/// <summary>A tap of the device on the object of that name (NGUI's OnClick), then a frame; fails when no finger reaches it.</summary>
 	protected static void Tap(string name)
 	{
-		GameObject go = GameObject.Find(name);
-		Assert.True(go != null, "no active " + name);
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Engine.Step();
+		string said = Do("tap " + name);
+		Assert.True(said.StartsWith("tapped"), said);
+	}
+
+	/// <summary>A tap on a button wired to that handler (Type.Method [args]); fails when it doesn't run.</summary>
+	protected static void Call(string handler)
+	{
+		string said = Do("call " + handler);
+		Assert.True(said.StartsWith("called"), said);
 	}
 
 	protected static void Type(string name, string text)
 	{
-		UIInput input = GameObject.Find(name).GetComponent<UIInput>();
-		input.value = text;
-		input.Submit();
+		string said = Do("type " + name + " " + text);
+		Assert.True(said.StartsWith("typed"), said);
 	}
 
 	protected JArray Logs(string path, string e = null)
@@ -115,7 +122,7 @@ public abstract class LoginTestBase : IDisposable
 		StartAndChooseLanguage();
 		Until(() => Shown("TaptoStartObj"));
 		Tap("TaptoStartObj");
-		Lm.AccLoginDidTap(null);
+		Call("LoginManager.AccLoginDidTap");
 		Type("AccInput", user);
 		Type("PwInput", password);
 		Tap("LoginButton");
