@@ -69,7 +69,7 @@ public static class MainScenes
 		msc.pageShop = RootPage(msc, "ShopPage", "ShopController");
 		msc.pageFriend = RootPage(msc, "FriendPage", "FriendPage");
 		// the main page's PvP prefabs, and the welfare page its event banners load
-		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
+		PvpScenes.Wire(msc);
 		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
 		MainPage(msc.pageMain.GetComponent<MainPageController>());
 		MapScenes.WireMap(msc);

@@ -3,8 +3,12 @@
 // refresh price groups and its tabs (its page manager is the scene's); the tower map's background tiles, room icon
 // and road dot, and the difficulty page's member page (its pool slots) leading to the tower map; the death match
 // page's tabs, its ranking's four phase tabs, its leaderboard and shop panels starting hidden, and the death match
-// team page's three team labels. A tab bar gets its tab buttons (of the type its list holds) when it has none.
-// Wire gives the main page its arena and mode selection prefabs (for the main scene to call).
+// team page's three team labels; the death match's reward page (its season reward rows) and its stage tab's record
+// and reward buttons. A tab bar gets its tab buttons (of the type its list holds) when it has none. A prefab's
+// own part in a field replaces the placeholder made for it. Buttons a prefab wires to a handler (the mode selection's
+// three modes, the exchange rows', the death match shop cells' and the popups' buttons) run it on their copy's part.
+// Wire gives the main page its arena and mode selection prefabs (for the main scene to call), and leaves the scene's
+// death match team page to be made from its prefab on first use.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -17,7 +21,8 @@ public static class PvpScenes
 	public const string TowerPath = "Prefabs/PageControllers/PVPTowerUI/PVPTowerPage";
 	public const string DifficultyPath = "Prefabs/PageControllers/PVPTowerUI/PVPTowerDifficluty";
 	public const string DeathMatchPath = "Prefabs/PageControllers/DeathMatch/DeathMatchMainPage";
-	public const string DeathMatchTeamPath = "Prefabs/PageControllers/DeathMatch/DeathMatchTeamArrangementPage";
+	public const string DeathMatchTeamPath = "Prefabs/Pages UI/DeathMatchTeamEditor";
+	const string DetailPath = "Prefabs/Pages UI/DeathMatch/DeathMatchRecordDetailPopup";
 
 	/// <summary>Sets the PvP prefabs up (those not set up yet: a reset engine loads them anew).</summary>
 	public static void Register()
@@ -27,12 +32,15 @@ public static class PvpScenes
 		DeathMatch();
 	}
 
-	/// <summary>The main page's PvP prefabs: the arena page and the mode selection.</summary>
-	public static void Wire(MainPageController main)
+	/// <summary>The main page's PvP prefabs: the arena page and the mode selection; the scene holds no death match team page.</summary>
+	public static void Wire(MainSceneController msc)
 	{
 		Register();
+		MainPageController main = msc.pageMain.GetComponent<MainPageController>();
 		main._pvpMainPanelPrefab = Resources.Load<GameObject>(ArenaPath);
 		main.pvpModeSelectionPrefab = Resources.Load<GameObject>(ModeSelectionPath);
+		UnityEngine.Object.Destroy(msc.deathMatchTeamEditor);
+		msc.deathMatchTeamEditor = null;
 	}
 
 	static void Arena()
@@ -53,13 +61,29 @@ public static class PvpScenes
 		// the refresh price and the free refreshes left each show in a group of its own
 		Group(page.m_BattlePage.refreshOpponentCostLabel, "RefreshCostGroup");
 		Group(page.m_BattlePage.freeRefreshOpponentCountLabel, "FreeRefreshGroup");
+		// the stage's buttons
+		PVPBattlePage b = page.m_BattlePage;
+		Handler(Btn((UIButtonModule)Field(b, "m_BtnReward")), b, "OnBtnRewardClick");
+		Handler(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), b, "OnBtnBattleRecordClick");
+		Handler(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), b, "OnBtnDefTeamClick");
+		Handler((UIButton)Field(b, "m_BtnRefresh"), b, "OnBtnRefreshClick");
+		Handler((UIButton)Field(b, "m_BtnRefillChallengeLimit"), b, "OnBtnRefillClick");
+		Handler(b.m_BtnCdReduce, b, "OnChallengeCDReduceButtonClick");
 		SetField(page.m_BattlePage, "m_RecordPopUpPref", Asset("PvPRecordPopup", typeof(PvPRecordPopup)));
 		SetField(page.m_BattlePage, "m_RewardPopUpPref", Asset("PVPRewardPopup", typeof(PopupPageContainer)));
-		page.m_SeasonRewardElePrefab = Asset("PvPSeasonRewardEle", typeof(PvPSeasonRewardEle)).GetComponent<PvPSeasonRewardEle>();
-		page.m_ExchangeElePrefab = Asset("PvPRewardExchangeElement", typeof(PvPRewardExchangeElement)).GetComponent<PvPRewardExchangeElement>();
+		page.m_SeasonRewardElePrefab = Replace(page.m_SeasonRewardElePrefab, "PvPSeasonRewardEle");
+		page.m_SeasonRewardElePrefab.m_RewardIconPrefab = Replace(page.m_SeasonRewardElePrefab.m_RewardIconPrefab, "RewardIcon");
+		page.m_ExchangeElePrefab = Replace(page.m_ExchangeElePrefab, "PvPRewardExchangeElement");
+		Handler(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, page.m_ExchangeElePrefab, "OnBtnExchangeClicked");
 		page.m_SeasonRewardPanel.SetActive(false);
 		page.m_ExchangePanel.SetActive(false);
-		Resources.Load<GameObject>(ModeSelectionPath).GetComponent<PVPModeSelection>();
+
+		// the mode selection: the arena's button, the tower's picture and the death match's button
+		PVPModeSelection mode = Resources.Load<GameObject>(ModeSelectionPath).GetComponent<PVPModeSelection>();
+		Handler(Child<UIButton>(mode.transform, "ArenaButton"), mode, "OnPVPClicked");
+		Handler(mode.pvpTowerBtn, mode, "OnPVPTowerClicked");
+		Handler(mode.deathMatchBtn, mode, "OnDeathMatchClicked");
+		mode.difficultySelection = Swap(mode.difficultySelection, Resources.Load<GameObject>(DifficultyPath).GetComponent<PVPTowerDifficultySelection>());
 	}
 
 	static void Tower()
@@ -68,19 +92,23 @@ public static class PvpScenes
 		if (tower.towerBG.Length > 0) return;
 		tower.towerBG = new[] { Asset("TowerBG", typeof(UITexture)).GetComponent<UITexture>() };
 		tower.towerHardBG = new[] { Asset("TowerHardBG", typeof(UITexture)).GetComponent<UITexture>() };
-		tower.iconPrefab = Asset("PVPTowerRoomIcon", typeof(PVPTowerRoomIcon)).GetComponent<PVPTowerRoomIcon>();
-		tower.roadDock = Asset("RoadDot", typeof(UISprite)).GetComponent<UISprite>();
-		tower.pvpTowerShopPrefab = Asset("PVPTowerShopPage", typeof(PVPTowerShopPage)).GetComponent<PVPTowerShopPage>();
+		tower.iconPrefab = Replace(tower.iconPrefab, "PVPTowerRoomIcon");
+		tower.roadDock = Replace(tower.roadDock, "RoadDot");
+		tower.pvpTowerShopPrefab = Replace(tower.pvpTowerShopPrefab, "PVPTowerShopPage");
+		// a room's enemy popup, its challenge button wired
+		tower.iconPrefab.enemyDetailPrefab = Prefab(tower.iconPrefab.enemyDetailPrefab, "Prefabs/PageControllers/PVPTowerUI/PVPTowerEnemyDetailPopup");
+		PVPTowerEnemyDetailPopup enemy = tower.iconPrefab.enemyDetailPrefab.GetComponent<PVPTowerEnemyDetailPopup>();
+		Handler(enemy.challengeButton, enemy, "ConfirmClick");
 
 		PVPTowerMemberSelectionPage member = Asset("PVPTowerMemberSelectionPage", typeof(PVPTowerMemberSelectionPage)).GetComponent<PVPTowerMemberSelectionPage>();
 		member.icons = new PVPTowerSelectPetIcon[5];
 		for (int i = 0; i < member.icons.Length; i++) member.icons[i] = Child<PVPTowerSelectPetIcon>(member.transform, "PoolSlot" + (i + 1));
-		member.pvpTower = tower;
-		member.pvpTowerShopPrefab = tower.pvpTowerShopPrefab;
+		member.pvpTower = Swap(member.pvpTower, tower);
+		member.pvpTowerShopPrefab = Swap(member.pvpTowerShopPrefab, tower.pvpTowerShopPrefab);
 
 		PVPTowerDifficultySelection difficulty = Resources.Load<GameObject>(DifficultyPath).GetComponent<PVPTowerDifficultySelection>();
-		difficulty.pvpTowerMemberSelectionPage = member;
-		difficulty.pvpTowerShopPrefab = tower.pvpTowerShopPrefab;
+		difficulty.pvpTowerMemberSelectionPage = Swap(difficulty.pvpTowerMemberSelectionPage, member);
+		difficulty.pvpTowerShopPrefab = Swap(difficulty.pvpTowerShopPrefab, tower.pvpTowerShopPrefab);
 	}
 
 	static void DeathMatch()
@@ -90,15 +118,37 @@ public static class PvpScenes
 		Tabs((TabBar)Field(page, "m_TabBar"), 3);
 		DeathMatchRankingPage ranking = (DeathMatchRankingPage)Field(page, "m_LeaderboardPanel");
 		Tabs(ranking.rankingTypeTab, 4);
+		Handler(Btn(ranking.switchModeButton), ranking, "SwitchDisplayMode");
 		ranking.gameObject.SetActive(false);
 		((DeathMatchShopPage)Field(page, "m_ShopPanel")).gameObject.SetActive(false);
 		DeathMatchBattlePage battle = (DeathMatchBattlePage)Field(page, "m_BattlePanel");
-		battle.opponentCellPrefab = Asset("DeathMatchPlayerCell", typeof(DeathMatchPlayerCell)).GetComponent<DeathMatchPlayerCell>();
-		battle.finalsContainer.matchRowPrefab = Asset("MatchRow", typeof(UILabel)).GetComponent<UILabel>();
+		battle.opponentCellPrefab = Replace(battle.opponentCellPrefab, "DeathMatchPlayerCell");
+		battle.finalsContainer.matchRowPrefab = Replace(battle.finalsContainer.matchRowPrefab, "MatchRow");
+		Handler(Child<UIButton>(battle.transform, "RecordButton"), battle, "OnRecordClicked");
+		Handler(Child<UIButton>(battle.transform, "RewardButton"), battle, "OnRewardClicked");
+		// the season's rewards: the arena's reward rows, the death match's places
+		battle.rewardPopupPrefab = Prefab(battle.rewardPopupPrefab, "Prefabs/Pages UI/DeathMatch/DeathMatchRewardPage");
+		UIScrollModule rewards = battle.rewardPopupPrefab.GetComponent<DeathMatchRewardPage>().rewardScroll;
+		UnityEngine.Object.DestroyImmediate(rewards.elementPrefab);
+		rewards.elementPrefab = Resources.Load<GameObject>(ArenaPath).GetComponent<PVPMainNavPage>().m_SeasonRewardElePrefab.gameObject;
+		// a player's teams: the challenge (or the replay) and the cancel
+		DeathMatchRecordDetailPopup detail = Resources.Load<GameObject>(DetailPath).GetComponent<DeathMatchRecordDetailPopup>();
+		Handler(detail.confirmButton, detail, "PlayRecord");
+		Handler(detail.cancelButton, detail, "OnClose");
+		// the shop's cells: a tap on the cell or on its reward icon buys
+		ShopCellGroup group = ((DeathMatchShopPage)Field(page, "m_ShopPanel")).shopCellGroup;
+		UIScrollModule cells = group.scrollModule = Child<UIScrollModule>(group.transform, "scrollModule");
+		UnityEngine.Object.DestroyImmediate(cells.elementPrefab);
+		ShopItemCell cell = Asset("ShopItemCell", typeof(ShopItemCell)).GetComponent<ShopItemCell>();
+		cells.elementPrefab = cell.gameObject;
+		Handler(cell, cell, "OnCellClick");
+		Handler(cell.rewardIcon, cell, "OnCellClick");
 
 		DeathMatchTeamArrangementPage team = Resources.Load<GameObject>(DeathMatchTeamPath).GetComponent<DeathMatchTeamArrangementPage>();
 		team.teamLabels = new UILabel[3];
 		for (int i = 0; i < 3; i++) team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
+		Handler(Child<UIButton>(team.transform, "ChallengeButton"), team, "OnChallengeClicked");
+		team.recordDetailPrefab = Prefab(team.recordDetailPrefab, DetailPath);
 	}
 
 	// A tab bar's buttons, of the type its list holds, each with its title label and button, when it has none.
@@ -116,6 +166,47 @@ public static class PvpScenes
 			if (Field(tab, "Button") == null) SetField(tab, "Button", go.GetComponent<UIButton>());
 			tabs.Add(tab);
 		}
+	}
+
+	// A prefab of its own (or the prefab of a path) in place of the placeholder made for the field.
+	static T Replace<T>(T placeholder, string name) where T : Component
+	{
+		return Swap(placeholder, Asset(name, typeof(T)).GetComponent<T>());
+	}
+
+	static T Swap<T>(T placeholder, T part) where T : Component
+	{
+		if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
+		return part;
+	}
+
+	static GameObject Prefab(GameObject placeholder, string path)
+	{
+		UnityEngine.Object.DestroyImmediate(placeholder);
+		return Resources.Load<GameObject>(path);
+	}
+
+	/// <summary>A button of a prefab wired to its handler (a method of a part of the prefab): the copies' run their own part's.</summary>
+	public class ButtonHandler : MonoBehaviour
+	{
+		public UnityEngine.Object target;   // (an Object field gets no placeholder)
+		public string method;
+
+		void OnClick() { ((Component)target).SendMessage(method); }
+	}
+
+	// A button module's button (made when the placeholders stopped short of it).
+	static UIButton Btn(UIButtonModule module)
+	{
+		if (module.Btn == null) module.Btn = Child<UIButton>(module.transform, "Btn");
+		return module.Btn;
+	}
+
+	static void Handler(Component button, MonoBehaviour target, string method)
+	{
+		ButtonHandler h = button.gameObject.AddComponent<ButtonHandler>();
+		h.target = target;
+		h.method = method;
 	}
 
 	static void Group(Component widget, string name)

@@ -92,7 +92,7 @@ public partial class APIRequester : MonoBehaviour
         PlayerData player = MainGameController.RunningGame.playerInfo;
         if (!string.IsNullOrEmpty(player.UserToken))
         {
-            param["user_id"] = player.UserID;
+            if (!param.ContainsKey("user_id")) param["user_id"] = player.UserID;
             param["token"] = player.UserToken;
         }
         if (serverGroup > 0) param["server_group"] = serverGroup;

@@ -29,11 +29,6 @@ public class CardReward : MonoBehaviour
 	PVPTowerCardController controller;
 	bool drawing;
 
-	void Awake()
-	{
-		UIEventListener.Get(gameObject).onClick = go => OnClick();
-	}
-
 	public void SetupData(int index, RewardData reward, PVPTowerCardController controller)
 	{
 		cardIndex = index;

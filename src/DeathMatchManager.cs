@@ -96,7 +96,6 @@ public partial class DeathMatchManager
 		myRank = node["my_rank"].AsInt;
 		myScore = node["my_score"].AsInt;
 		challengeRemain = node["challenge_remain"].AsInt;
-		if (node["death_match_point"] != null) MainGameController.RunningGame.playerInfo.DeathMatchPoint = node["death_match_point"].AsInt;
 		opponents = node["opponents"].AsArray.Childs.Select(x => new DeathMatchPlayer(x)).ToList();
 		records.Clear();
 		foreach (JSONNode r in node["records"].AsArray)
@@ -202,7 +201,7 @@ public partial class DeathMatchManager
 	/// <summary>Opens the team page to challenge the player.</summary>
 	public void SwtichToSetTeam(DeathMatchPlayer opponent)
 	{
-		GameObject go = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/PageControllers/DeathMatch/DeathMatchTeamArrangementPage")) as GameObject;
+		GameObject go = MainSceneController.Instance.GetDeathMatchTeamEditor();
 		DeathMatchTeamArrangementPage page = go.GetComponent<DeathMatchTeamArrangementPage>();
 		page.Setup(opponent);
 		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page, null, true);
@@ -254,7 +253,7 @@ public partial class DeathMatchManager
 			return;
 		}
 		Hashtable param = new Hashtable();
-		param.Add("target_id", player.uid);
+		param.Add("user_id", player.uid);
 		param.Add("stage", (int)Phase);
 		APIRequest.APICall(APIPath.DeathMatchRankingPlayerDetail, NetworkHandler.HTTP_METHOD_GET, param, json =>
 		{

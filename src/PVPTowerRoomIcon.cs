@@ -16,11 +16,6 @@ public class PVPTowerRoomIcon : MonoBehaviour
 
 	public RoomState State { get; private set; }
 
-	void Awake()
-	{
-		UIEventListener.Get(gameObject).onClick = go => OnClick();
-	}
-
 	public void SetupIcon()
 	{
 		name = "Room" + (index + 1);

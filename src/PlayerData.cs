@@ -477,6 +477,7 @@ public partial class PlayerData
 		if (node["ap"] != null) APAmount = node["ap"].AsInt;
 		if (node["guild_coin"] != null) GuildCoin = node["guild_coin"].AsInt;
 		if (node["pvp_tower_point"] != null) PVPTowerPoint = node["pvp_tower_point"].AsInt;
+		if (node["death_match_point"] != null) DeathMatchPoint = node["death_match_point"].AsInt;
 	}
 
 	/// <summary>The guild's coins and the PvP tower's points the player holds (shop currencies).</summary>

@@ -71,7 +71,8 @@ public partial class GameServer
 			Gift(1, 5, "7", 1, 0, 3, 50, 2000000000),
 			Gift(2, 5, "1", 5, 0, -1, 10, 2000000000),
 			Gift(3, 1, "gem", 100, 3, 1, 80, 2000000000),
-			Gift(4, 5, "7", 2, 0, 5, 30, 1));
+			Gift(4, 5, "7", 2, 0, 5, 30, 1),
+			Gift(5, 5, "1", 1, 0, 5, 200, 2000000000));
 		world["tower_levels"] = new JArray(
 			new JArray(Enumerable.Range(1, 5).Select(i => TowerWave("31" + i, "Guard " + i, 5 + i * 2))),
 			new JArray(Enumerable.Range(1, 5).Select(i => TowerWave("32" + i, "Warden " + i, 15 + i * 3))));
@@ -211,11 +212,19 @@ public partial class GameServer
 		return new JObject { ["gems"] = Gems(user) };
 	}
 
+	// the signed user of a call whose user_id names another player: the one its token is of
+	JObject TokenUser(Request req)
+	{
+		JObject user = (JObject)Users.FirstOrDefault(u => !string.IsNullOrEmpty(req["token"]) && (string)u["token"] == req["token"]);
+		if (user == null) throw new ApiError(InvalidToken, "Please log in again");
+		return user;
+	}
+
 	/// <summary>The start of an arena battle against user_id: a challenge is used and the cooldown starts.</summary>
 	[Api("pvp/battle_start")]
 	JToken PvpBattleStart(Request req)
 	{
-		JObject pvp = PvpOf(SignedUser(req));
+		JObject pvp = PvpOf(TokenUser(req));
 		if ((int)pvp["challenge_remain"] <= 0) throw new ApiError(PvpRefused, "No challenge left");
 		if (Now() < (long)pvp["pvp_last_used_time"] + ChallengeCooldown) throw new ApiError(PvpRefused, "Cooling down");
 		pvp["challenge_remain"] = (int)pvp["challenge_remain"] - 1;
@@ -587,22 +596,33 @@ public partial class GameServer
 		List<JObject> standing = DmStanding(user);
 		int mine = standing.FindIndex(p => (string)p["user_id"] == (string)user["user_id"]);
 		IEnumerable<JObject> list = Int(req, "rank_type") == 1 ? standing.Skip(Math.Max(0, mine - 2)).Take(5) : standing.Take(50);
+		// a row's teams are its player's detail (player_detail)
+		foreach (JObject p in list) p.Remove("teams");
 		return new JObject { ["user_rank"] = mine + 1, ["rank_list"] = new JArray(list) };
 	}
 
-	JToken DmTeams(string uid)
+	// a team of the user's pets (serials) as the death match shows teams
+	JObject DmTeam(JObject user, IEnumerable<string> serials)
 	{
-		JToken player = Dm["players"].FirstOrDefault(p => (string)p["user_id"] == uid);
-		if (player == null) throw new ApiError(PvpRefused, "No such player");
-		return new JObject { ["team_detail"] = player["teams"].DeepClone() };
+		List<JToken> pets = serials.Select(s => user["pets"].First(p => (string)p["serial"] == s)).ToList();
+		return new JObject
+		{
+			["pet_serial"] = new JArray(pets.Select(p => Row(Kind("pets", (string)p["pet_id"]), p, 0, false))), ["pet_god_serial"] = new JArray(),
+			["team_speed"] = pets.Sum(p => (int)p["level"]) * 3,
+		};
 	}
 
-	// the player asked of: "target_id" (a call's "user_id" is the signed user's)
+	// the player asked of is the call's user_id (the signed user is known by its token); the user's own teams are its last
 	[Api("death_match/player_detail"), Api("death_match/finals_player_detail")]
 	JToken DeathMatchPlayerDetail(Request req)
 	{
-		SignedUser(req);
-		return DmTeams(req.Need("target_id"));
+		JObject user = TokenUser(req);
+		string uid = req.Need("user_id");
+		if (uid == (string)user["user_id"])
+			return new JObject { ["team_detail"] = new JArray(DmOf(user)["my_teams"].Select(t => DmTeam(user, t.Select(s => (string)s)))) };
+		JToken player = Dm["players"].FirstOrDefault(p => (string)p["user_id"] == uid);
+		if (player == null) throw new ApiError(PvpRefused, "No such player");
+		return new JObject { ["team_detail"] = player["teams"].DeepClone() };
 	}
 
 	[Api("death_match/record_detail")]
@@ -639,14 +659,12 @@ public partial class GameServer
 		for (int i = 0; i < 3; i++)
 		{
 			JToken enemy = opponent["teams"][i];
-			int mine = teams[i].Sum(s => (int)pets[s]["level"]);
-			int theirs = enemy["pet_serial"].Sum(p => (int)p["level"]);
-			bool win = mine >= theirs;
+			JObject team = DmTeam(user, teams[i]);
+			bool win = (int)team["team_speed"] >= (int)enemy["team_speed"];
 			if (win) wins++;
 			battles.Add(new JObject
 			{
-				["index"] = i, ["is_win"] = win, ["team_speed"] = mine * 3,
-				["my_team"] = new JObject { ["pet_serial"] = new JArray(teams[i].Select(s => Row(Kind("pets", (string)pets[s]["pet_id"]), pets[s], 0, false))), ["pet_god_serial"] = new JArray() },
+				["index"] = i, ["is_win"] = win, ["team_speed"] = team["team_speed"], ["my_team"] = team,
 				["enemy_team"] = enemy.DeepClone(), ["detail"] = new JObject { ["seed"] = i },
 			});
 		}
@@ -654,6 +672,7 @@ public partial class GameServer
 		int add = isWin ? (int)opponent["point"] : 0;
 		JObject foe = (JObject)opponent.DeepClone();
 		foe.Remove("teams");
+		foe["rank"] = DmStanding(user).First(p => (string)p["user_id"] == uid)["rank"];
 		JObject record = new JObject
 		{
 			["record_id"] = dm["next_record"], ["opponent"] = foe, ["is_win"] = isWin, ["add_score"] = add, ["time"] = Now(), ["battles"] = battles,
@@ -676,7 +695,7 @@ public partial class GameServer
 	JToken DeathMatchShop(Request req)
 	{
 		JObject dm = DmOf(SignedUser(req));
-		return new JObject { ["shop_record"] = dm["shop_record"].DeepClone(), ["point"] = dm["point"] };
+		return new JObject { ["shop_record"] = dm["shop_record"].DeepClone(), ["death_match_point"] = dm["point"] };
 	}
 
 	/// <summary>Buys amount of an item for cost death match points (its price times the amount), within its limit.</summary>
@@ -695,6 +714,6 @@ public partial class GameServer
 		dm["point"] = (int)dm["point"] - Int(req, "cost");
 		dm["shop_record"][(string)item["gift_id"]] = bought + amount;
 		AddAsset(user, Reward((int)item["asset_type"], (string)item["asset_id"], (int)item["value"] * amount));
-		return new JObject { ["shop_record"] = new JObject { ["gift_id"] = item["gift_id"], ["count"] = bought + amount }, ["point"] = dm["point"] };
+		return new JObject { ["shop_record"] = new JObject { ["gift_id"] = item["gift_id"], ["count"] = bought + amount }, ["death_match_point"] = dm["point"] };
 	}
 }

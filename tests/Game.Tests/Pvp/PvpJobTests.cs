@@ -1,5 +1,5 @@
-// The PvP jobs from the main scene, each through the game's own pages against the server stand-in: the mode
-// selection, the arena, the honour exchange, the tower and the death match.
+// The PvP jobs from the main scene, each through the host's pages and the device against the server stand-in: the
+// mode selection, the arena, the honour exchange, the tower and the death match.
 using System.Linq;
 using GameEngine_Battle;
 using Newtonsoft.Json.Linq;
@@ -10,15 +10,6 @@ public class PvpJobTests : PvpTestBase
 {
 	public PvpJobTests(LoginHost host) : base(host) { }
 
-	static PVPMainNavPage OpenArena(int tab = 0)
-	{
-		MainPageController.instance.ToPVPArena(null);
-		PVPMainNavPage page = TopAs<PVPMainNavPage>();
-		page.OnTabClicked(tab);
-		Settle();
-		return page;
-	}
-
 	static T Get<T>(object owner, string field)
 	{
 		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(owner);
@@ -27,7 +18,7 @@ public class PvpJobTests : PvpTestBase
 	static ResultPage ResultShown()
 	{
 		ResultPage result = null;
-		Until(() => (result = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<ResultPage>()).FirstOrDefault(p => p.OnConfirmed != null)) != null, 60f);
+		Until(() => (result = Shown<ResultPage>().FirstOrDefault(p => p.OnConfirmed != null)) != null, 60f);
 		return result;
 	}
 
@@ -36,26 +27,29 @@ public class PvpJobTests : PvpTestBase
 	{
 		lock (Server.Lock) ((JObject)User["sections"]).Remove("death_match/season");
 		LoggedIn(level: 8);
-		PVPModeSelection mode = Engine.Create<PVPModeSelection>();
-		Engine.Step();
+		Call("MainPageController.OnPVPClicked");
+		PVPModeSelection mode = Popup<PVPModeSelection>();
 		Assert.True(mode.pvpTowerLockIcon.gameObject.activeSelf);
 		Assert.False(mode.deathMatchBtn.gameObject.activeSelf);   // no season scheduled
 
 		PageControllerBase before = Top;
-		mode.OnPVPTowerClicked();   // below the tower's level nothing opens
+		Tap("pvpTowerBtn");   // below the tower's level nothing opens
 		Assert.Equal("tipsStringFormat_rank", LastPopupAlert());
 		Assert.Same(before, Top);
 
-		mode = Engine.Create<PVPModeSelection>();
-		mode.OnPVPClicked();
-		Assert.IsType<PVPMainNavPage>(TopAs<PVPMainNavPage>());
+		Mode("ArenaButton");
+		TopAs<PVPMainNavPage>();
 	}
 
 	[Fact]
 	public void ArenaStandingOpponentsRefreshRefillCooldownRecordsRewardsAndAttack()
 	{
+		// the attack and defence teams (slots 5 and 6) hold pet 1
+		lock (Server.Lock)
+			User["teams"] = new JArray(Enumerable.Range(0, 8).Select(i => new JObject { ["pets"] = new JArray(i == 0 || i >= 5 ? new[] { "1" } : new string[0]), ["gods"] = new JArray() }));
 		LoggedIn();
-		PVPMainNavPage arena = OpenArena();
+		Mode("ArenaButton");
+		PVPMainNavPage arena = TopAs<PVPMainNavPage>();
 		PVPBattlePage battle = arena.m_BattlePage;
 		// rank C at 1350 of its 1500 points, three opponents
 		Assert.Equal("1350/1500", Get<UILabel>(battle, "m_PointLabel").text);
@@ -65,61 +59,55 @@ public class PvpJobTests : PvpTestBase
 
 		// three free refreshes, then 10 gems
 		Assert.Equal("3/3", battle.freeRefreshOpponentCountLabel.text);
-		for (int i = 0; i < 3; i++) { battle.OnBtnRefreshClick(); Settle(); ConfirmAlert(); }
+		for (int i = 0; i < 3; i++) { Tap("m_BtnRefresh"); ConfirmAlert(); }
 		Assert.Equal("10", battle.refreshOpponentCostLabel.text);
-		battle.OnBtnRefreshClick();
+		Tap("m_BtnRefresh");
 		ConfirmAlert();   // pay
 		ConfirmAlert();   // refreshed
 		Assert.Equal(1990, ServerGems);
 		Assert.Equal("20", battle.refreshOpponentCostLabel.text);
 		Assert.Equal("Tomo", slots[0].m_NameLabel.text);
 
-		// a refill puts the challenges back for 50 gems
-		Me.PvPInfo.ChallengeRemain = 1;
-		battle.OnBtnRefillClick();
+		// a challenge used elsewhere: back from the defence team the arena shows it, and a refill puts it back for 50 gems
+		lock (Server.Lock) User["pvp"]["challenge_remain"] = 4;
+		Tap("m_BtnDefTeam/Btn");
+		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_deff, TopAs<TeamArrangementPage>().mode);
+		Do("back");
+		TopAs<PVPMainNavPage>();
+		Tap("m_BtnRefillChallengeLimit");
 		ConfirmAlert();
 		Assert.Equal(5, Me.PvPInfo.ChallengeRemain);
 		Assert.Equal(1940, ServerGems);
 
 		// the cooldown after a challenge, shortened for 20 gems
 		lock (Server.Lock) User["pvp"]["pvp_last_used_time"] = Utility.CurrentUnixTime();
-		battle.refreshMyPVPInfo();
-		Settle();
+		Tap("m_BtnDefTeam/Btn");
+		TopAs<TeamArrangementPage>();
+		Do("back");
+		TopAs<PVPMainNavPage>();
 		Assert.False(slots[0].canChallenge);
-		battle.OnChallengeCDReduceButtonClick();
+		Tap("m_BtnCdReduce");
 		ConfirmAlert();
 		Assert.Equal(1920, ServerGems);
 		Assert.True(slots[0].canChallenge);
 
 		// records: the defence the seed holds
-		battle.OnBtnBattleRecordClick();
-		PvPRecordPopup records = Popup<PvPRecordPopup>();
-		Assert.Equal("Tomo", records.defendRecords.Single().OpponentName);
-		records.OnClose();
+		Tap("m_BtnBattleRecord/Btn");
+		Assert.Equal("Tomo", Popup<PvPRecordPopup>().defendRecords.Single().OpponentName);
+		Tap("PvPRecordPopup/closeButton");
 
 		// the season's rewards a rank
-		arena.OnTabClicked(PVPMainNavPage.TAB_SEASON_REWARD);
+		Tap("m_TabBar/Tab1");
 		Settle();
 		Assert.Equal(5, arena.seasonRewardElements.Count);
-		arena.OnTabClicked(PVPMainNavPage.TAB_ARENA);
+		Tap("m_TabBar/Tab0");
 
-		// attacking needs a defence team: the dialog leads to it
-		slots[1].BtnChallenge.SendMessage("OnClick");
-		ConfirmAlert();
-		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_deff, TopAs<TeamArrangementPage>().mode);
-		// before the first PvP battle the defence page is left only with a pet on it
-		Me.battleTeams[Me.localSetting.PVP_DEF_TeamID].PetList.Add(Me.PetList["1"]);
-		PagesManager.TapBackButton();
-		Settle();
-		slots[1].BtnChallenge.SendMessage("OnClick");
+		// the attack: the attack team's page, the auto battle, its end posted, the result
+		Tap("Challenge2");
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_attack, TopAs<TeamArrangementPage>().mode);
 		Assert.Equal(slots[1].playerData.UserID, BattleManager.CurrentBattle.OpponentUserId);
 		Assert.Equal(PlayerData.PlayerBattleMode.PVP_ATK, Me.currentBattleMode);
-
-		// the attack: the auto battle, its end posted, the result
-		BattleScenes.Register();
-		Me.battleTeams[Me.localSetting.PVP_ATK_TeamID].PetList.Add(Me.PetList["1"]);
-		TopAs<TeamArrangementPage>().btnBattleClicked();
+		Call("TeamArrangementPage.btnBattleClicked");
 		Until(() => ActiveScene == "Game_PVP", 20f);
 		ResultPage result = ResultShown();
 		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
@@ -135,74 +123,94 @@ public class PvpJobTests : PvpTestBase
 			Assert.Equal(result.IsWin, (bool)sheet["is_win"]);
 		}
 		Assert.Equal(4, Me.PvPInfo.ChallengeRemain);
-		result.confirmButton.SendMessage("OnClick");
+		TapOn(result.confirmButton);
 		Until(() => ActiveScene == LoginScenes.Main, 20f);
 		Until(() => Top is PVPMainNavPage, 20f);   // back to the arena
 	}
 
 	[Fact]
-	public void HonourExchangeRefusesRankQuantityAndExpiry()
+	public void HonourExchangeRowsBuyOrAreRefused()
 	{
 		LoggedIn();
-		PVPMainNavPage arena = OpenArena(PVPMainNavPage.TAB_EXCHANGE);
-		Assert.Equal("500", arena.m_HonorLabel.text);
-		var rows = arena.exchangeElements;
-		Assert.Equal(4, rows.Count);
-
-		rows[2].OnBtnExchangeClicked();   // rank A asked, the player is C
-		Assert.Equal("peeRank", ConfirmAlert());
-		rows[3].OnBtnExchangeClicked();   // past its expiry
-		Assert.Equal("peeExpired", ConfirmAlert());
-		rows[1].OnBtnExchangeClicked();   // no limit: the purchase dialog, no refusal
-		Engine.Step();
-		Assert.Null(Utility.lastAlert);
-
-		lock (Server.Lock) User["pvp"]["gift_records"]["1"] = 3;
-		arena.OnTabClicked(PVPMainNavPage.TAB_ARENA);
-		arena.OnTabClicked(PVPMainNavPage.TAB_EXCHANGE);
+		Mode("ArenaButton");
+		PVPMainNavPage arena = TopAs<PVPMainNavPage>();
+		Tap("m_TabBar/Tab2");
 		Settle();
-		rows[0].OnBtnExchangeClicked();   // all three bought
-		Assert.Equal("peeQuantity", ConfirmAlert());
+		Assert.Equal("500", arena.m_HonorLabel.text);
+		Assert.Equal(5, arena.exchangeElements.Count);
+
+		Tap("Exchange2/m_BtnExchange/Btn");   // rank A asked, the player is C
+		Assert.Equal("peeRank", ConfirmAlert());
+		Tap("Exchange3/m_BtnExchange/Btn");   // past its expiry
+		Assert.Equal("peeExpired", ConfirmAlert());
+		// no limit: one bought for 10
+		Tap("Exchange1/m_BtnExchange/Btn");
+		Buy();
+		Assert.Equal("490", arena.m_HonorLabel.text);
+		// three of 200 are more than the honour held: the server refuses
+		Tap("Exchange4/m_BtnExchange/Btn");
+		Buy(2);
+		Assert.Equal("Not enough honour", ConfirmAlert());
+		lock (Server.Lock) Assert.Equal(490, (int)User["pvp"]["honor"]);
+
+		// all three of the first bought: its button is off
+		lock (Server.Lock) User["pvp"]["gift_records"]["1"] = 3;
+		Tap("m_TabBar/Tab0");
+		Tap("m_TabBar/Tab2");
+		Settle();
+		Assert.Contains("disabled", Do("tap Exchange0/m_BtnExchange/Btn"));
+	}
+
+	// The tower's normal difficulty with the player's three first pets as its pool (picked in the pet backpack).
+	static void PickPool()
+	{
+		Call("PVPTowerMemberSelectionPage.OpenTeamEdit");
+		TopAs<CharacterBackpackPage>();
+		Until(() => Shown("PetIcon_1048"));
+		foreach (string pet in new[] { "1001", "1012", "1048" }) Tap("PetIcon_" + pet);
+		Call("CharacterBackpackPage.ConfirmSelection");
+		TopAs<PVPTowerMemberSelectionPage>();
 	}
 
 	[Fact]
 	public void TowerDifficultyPoolMapEnemyChallengeAndReset()
 	{
 		LoggedIn();
-		Engine.Create<PVPModeSelection>().OnPVPTowerClicked();
+		Mode("pvpTowerBtn");
 		PVPTowerDifficultySelection difficulty = TopAs<PVPTowerDifficultySelection>();
 		Assert.True(difficulty.hardLockLayer.activeSelf);
 		Assert.Equal("PVPTower_UnlockByNormal", difficulty.hardUnlockLabel.text);
 
-		difficulty.OnNormalSelected();
-		PVPTowerMemberSelectionPage members = TopAs<PVPTowerMemberSelectionPage>();
-		members.OnEnterGame();   // the pool is below its minimum
+		Call("PVPTowerDifficultySelection.OnNormalSelected");
+		TopAs<PVPTowerMemberSelectionPage>();
+		Call("PVPTowerMemberSelectionPage.OnEnterGame");   // the pool is below its minimum
 		Assert.Equal("popup_pvp_tower_pet_pool_not_enough", LastPopupAlert());
-		PVPTowerManager.instance.UpdatePlayerPetPool(new System.Collections.Generic.List<string> { "1", "2", "3", "4", "5" });
-		members.OnEnterGame();
+		PickPool();
+		Call("PVPTowerMemberSelectionPage.OnEnterGame");
 		PVPTowerPage map = TopAs<PVPTowerPage>();
 		PVPTowerRoomIcon[] rooms = map.iconGroup.GetComponentsInChildren<PVPTowerRoomIcon>();
 		Assert.Equal(5, rooms.Length);
 		Assert.Equal(PVPTowerRoomIcon.RoomState.Current, rooms[0].State);
 		Assert.Equal(5, PVPTowerManager.instance.GetTargetPetActionPoint("3"));
 
-		// the enemy of a room ahead cannot be challenged yet; the current one's can
-		rooms[1].OnClick();
+		// one tap on a room ahead: one popup of its enemy, who cannot be challenged yet; the current one's can
+		Tap("Room2");
 		PVPTowerEnemyDetailPopup enemy = Popup<PVPTowerEnemyDetailPopup>();
+		Assert.Single(Shown<PVPTowerEnemyDetailPopup>());
 		Assert.Equal("PVPTower_SVAGuard 2", enemy.nameLabel.text);
-		Assert.False(enemy.challengeButton.isEnabled);
-		enemy.OnClose();
-		rooms[0].OnClick();
-		enemy = Popup<PVPTowerEnemyDetailPopup>();
-		Assert.True(enemy.challengeButton.isEnabled);
-		enemy.ConfirmClick();
+		Assert.Contains("disabled", Do("tap challengeButton"));
+		Tap("PVPTowerEnemyDetailPopup/closeButton");
+		Tap("Room1");
+		Assert.Single(Shown<PVPTowerEnemyDetailPopup>());
+		Tap("challengeButton");
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_Tower, TopAs<TeamArrangementPage>().mode);
 		Assert.True(BattleManager.CurrentBattle.IsPVPTower);
 		Assert.Equal("311", BattleManager.CurrentBattle.OpponentUserId);
-		PagesManager.TapBackButton();
+		Do("back");
 
 		// the first reset of the day is free and leads back to the difficulty
-		TopAs<PVPTowerPage>().ResetTowerBattle();
+		TopAs<PVPTowerPage>();
+		Call("PVPTowerPage.ResetTowerBattle");
 		ConfirmAlert();
 		TopAs<PVPTowerDifficultySelection>();
 		lock (Server.Lock)
@@ -215,18 +223,27 @@ public class PvpJobTests : PvpTestBase
 	[Fact]
 	public void TowerBattleWonOpensTheCardDrawThenTheTower()
 	{
-		LoggedIn();
-		Engine.Create<PVPModeSelection>().OnPVPTowerClicked();
-		TopAs<PVPTowerDifficultySelection>().OnNormalSelected();
-		PVPTowerManager.instance.UpdatePlayerPetPool(new System.Collections.Generic.List<string> { "1", "2", "3", "4", "5" });
-		TopAs<PVPTowerMemberSelectionPage>().OnEnterGame();
-		TopAs<PVPTowerPage>().iconGroup.GetComponentsInChildren<PVPTowerRoomIcon>()[0].OnClick();
-		Popup<PVPTowerEnemyDetailPopup>().ConfirmClick();
-		foreach (string s in new[] { "1", "2", "3" }) PVPTowerManager.instance.playerTeam.PetList.Add(Me.PetList[s]);
+		// a run of the normal tower on the server, its last team pets 1 to 3; 30 gems
+		lock (Server.Lock)
+			User["pvp_tower"] = new JObject
+			{
+				["reset_count"] = 0, ["eligible_difficulty"] = 0, ["shop_record"] = new JObject(), ["point"] = 0,
+				["run"] = new JObject
+				{
+					["difficulty"] = 0, ["completed_level"] = -1, ["waves"] = Server.PvpWorld["tower_levels"][0].DeepClone(),
+					["my_team"] = new JObject { ["pets"] = new JArray(new[] { "1", "2", "3" }.Select(s => new JObject { ["pet_serial_id"] = s, ["battle_energy"] = 5 })), ["pet_gods"] = new JArray() },
+					["previous_pet_list"] = new JArray("1", "2", "3"), ["previous_god_list"] = new JArray(),
+				},
+			};
+		LoggedIn(gems: 30);
+		Mode("pvpTowerBtn");
+		TopAs<PVPTowerPage>();
+		Tap("Room1");
+		Tap("challengeButton");
+		TopAs<TeamArrangementPage>();
 
 		// the battle: the tower's team against the level's, the end posted, the card draw of its rewards
-		BattleScenes.Register();
-		TopAs<TeamArrangementPage>().btnBattleClicked();
+		Call("TeamArrangementPage.btnBattleClicked");
 		Until(() => ActiveScene == "Game_PVP", 20f);
 		ResultPage result = ResultShown();
 		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
@@ -235,16 +252,31 @@ public class PvpJobTests : PvpTestBase
 		Assert.Equal("pvp_tower/battle_end", (string)Server.State["battle_results"].Last()["path"]);
 		CardReward[] cards = null;
 		Until(() => (cards = result.towerCards.cardGrid.GetComponentsInChildren<CardReward>()).Length == 4);
-		cards[2].OnClick();   // the first draw is free
+		PVPTowerCardController draw = result.towerCards;
+		Assert.Equal("CardReward_Free", draw.costLabel.text);
+		Tap("Card2");   // the first draw is free, the next 20 gems, then 50
 		Until(() => cards[2].choosed);
+		Assert.Equal("20", draw.costLabel.text);
+		Tap("Card0");
+		Until(() => cards[0].choosed);
+		lock (Server.Lock)   // 30 less 20, and the gems drawn
+			Assert.Equal(10 + User["pvp_tower"]["card"]["drew"].Where(r => (string)r["asset_id"] == "gem").Sum(r => (int)r["value"]), ServerGems);
+		Assert.Equal("50", draw.costLabel.text);
+		Tap("Card1");   // short of gems: one alert
+		Assert.Single(Shown<UIAlert>());
+		Assert.Equal("gemNotEnough", ConfirmAlert());
 		lock (Server.Lock)
 		{
-			Assert.Equal(1, User["pvp_tower"]["card"]["drew"].Count());
+			// the cards left show the rewards not drawn
+			JArray drew = (JArray)User["pvp_tower"]["card"]["drew"];
+			Assert.Equal(2, drew.Count);
+			string[] all = User["pvp_tower"]["card"]["rewards"].Select(r => (string)r["value"]).OrderBy(v => v).ToArray();
+			Assert.Equal(all, cards.Select(c => c.reward.Value.ToString()).OrderBy(v => v));
 			Assert.Equal(4, (int)User["pvp_tower"]["run"]["my_team"]["pets"][0]["battle_energy"]);   // pet 1 fought
 		}
 
 		// back to the tower, one level on
-		result.confirmButton.SendMessage("OnClick");
+		TapOn(result.confirmButton);
 		Until(() => ActiveScene == LoginScenes.Main, 20f);
 		Until(() => Top is PVPTowerPage, 20f);
 		TopAs<PVPTowerPage>();
@@ -253,64 +285,38 @@ public class PvpJobTests : PvpTestBase
 	}
 
 	[Fact]
-	public void DeathMatchTabsRankingChallengeRecordsReplayRewardsAndShop()
+	public void DeathMatchChallengeFromTheTeamPageThenItsRecordAndReplay()
 	{
-		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		lock (Server.Lock) User["sections"]["death_match/season"] = new JObject { ["season"] = 3, ["start_time"] = now - 60, ["end_time"] = now + 86400 };
 		LoggedIn();
-		PVPModeSelection mode = Engine.Create<PVPModeSelection>();
-		Engine.Step();
-		Assert.True(mode.deathMatchBtn.isEnabled);
-		mode.OnDeathMatchClicked();
+		Mode("deathMatchBtn");
 		DeathMatchMainPage main = TopAs<DeathMatchMainPage>();
 		Assert.Equal("DeathMatch_Trial", main.title);
 		DeathMatchBattlePage stage = Get<DeathMatchBattlePage>(main, "m_BattlePanel");
 		Assert.Equal(new[] { "Ash", "Bree", "Cole" }, stage.opponentCells.Select(c => ((DeathMatchPlayer)c.data).name));
 
-		// challenge the first: its teams, the team page, the fight on the server, its record
-		stage.opponentCells[0].SendMessage("OnClick");
-		DeathMatchRecordDetailPopup detail = Popup<DeathMatchRecordDetailPopup>();
-		Assert.True(detail.confirmButton.gameObject.activeSelf);
-		detail.PlayRecord();
+		// challenge the first: its teams, the scene's death match team page, the fight on the server and its record
+		Tap("Player_3001");
+		Tap("DeathMatchRecordDetailPopup/confirmButton");
 		DeathMatchTeamArrangementPage team = TopAs<DeathMatchTeamArrangementPage>();
-		Assert.Equal(new[] { 2, 2, 2 }, team.teams.Select(t => t.Count));
-		team.OnChallengeClicked();
+		Assert.Same(Msc.deathMatchTeamEditor, team.gameObject);
+		Assert.Equal(new[] { 1, 1, 1 }, team.teams.Select(t => t.Count));
+		Tap("ChallengeButton");
 		TopAs<DeathMatchMainPage>();
 		DeathMatchRecord fight = DeathMatchManager.instance.records.Values.Single();
 		Assert.False(fight.isWin);
 		Assert.Equal(3, fight.battles.Length);
 		Assert.Equal(2, DeathMatchManager.instance.challengeRemain);
+		Tap("cancelButton");   // the fight's record
+		Tap("cancelButton");   // the opponent's teams
 
-		// the records, a record's detail loaded from the server, and its replay
-		DeathMatchManager.instance.RefreshInfo(null);
-		Settle();
-		stage.OnRecordClicked();
-		Popup<DeathMatchRecordPopup>();
-		Popup<DeathMatchPlayerCell>().SendMessage("OnClick");
-		detail = Popup<DeathMatchRecordDetailPopup>();
+		// the records: the opponent with its place, a record's detail loaded from the server, and its replay
+		Tap("RecordButton");
+		DeathMatchPlayerCell row = Popup<DeathMatchRecordPopup>().GetComponentInChildren<DeathMatchPlayerCell>();
+		Assert.Equal("1", row.rankLabel.text);
+		Tap("grid/Player_3001");
+		DeathMatchRecordDetailPopup detail = Popup<DeathMatchRecordDetailPopup>();
 		Assert.Equal(3, detail.battleGrid.GetComponentsInChildren<DeathMatchBattleCell>().Length);
-
-		// the ranking of the trial and the player's place (7th of nine), then around it
-		main.OnTabClicked(1);
-		DeathMatchRankingPage ranking = Get<DeathMatchRankingPage>(main, "m_LeaderboardPanel");
-		ranking.SwitchRankingType((int)DeathMatchPhase.Trial);
-		Settle();
-		Assert.Equal("7", ranking.myRankLabel.text);
-		ranking.SwitchDisplayMode();
-		Settle();
-		Assert.Equal("7", ranking.myRankLabel.text);
-
-		// the season's rewards, and the shop's items by their order
-		Assert.Equal(new[] { "1", "2-10", "11-100" }, DeathMatchManager.instance.seasonRewardList.Select(r => r.RankText));
-		main.OnTabClicked(2);
-		DeathMatchShopPage shop = Get<DeathMatchShopPage>(main, "m_ShopPanel");
-		Settle();
-		Assert.Equal(new[] { RewardType.Gem, RewardType.PetFragment }, shop.shopCellGroup.dataList.Select(d => ((ShopItemData)d).rewardData.RewardType));
-		Assert.Equal(5, ((ShopItemData)shop.shopCellGroup.dataList[1]).currentAmount);
-
-		// the replay: its three battles fought one after the other (nothing posted), then the death match again
-		BattleScenes.Register();
-		detail.PlayRecord();
+		Tap("DeathMatchRecordDetailPopup/confirmButton");
 		Assert.True(BattleManager.CurrentBattle.Meta.IsReplay);
 		DeathMatchGameInfo game = DeathMatchGameInfo.Current;
 		Assert.Equal(3, game.battles.Count);
@@ -322,5 +328,65 @@ public class PvpJobTests : PvpTestBase
 		TopAs<DeathMatchMainPage>();
 		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
 		Assert.False(SceneLoading.isShowLoading);
+	}
+
+	[Fact]
+	public void DeathMatchRankingPlacesThePlayerAndARowShowsItsPlayersTeams()
+	{
+		LoggedIn();
+		Mode("deathMatchBtn");
+		DeathMatchRankingPage ranking = Get<DeathMatchRankingPage>(TopAs<DeathMatchMainPage>(), "m_LeaderboardPanel");
+		Tap("m_TabBar/Tab1");
+		Settle();
+		Assert.Equal("7", ranking.myRankLabel.text);   // of nine in the trial
+
+		// a row's player: its teams loaded from the server, a detail only
+		Tap("Rank_3002");
+		DeathMatchRecordDetailPopup detail = Popup<DeathMatchRecordDetailPopup>();
+		Assert.Equal("PVPTower_SVB Bree", detail.nameLabel.text);
+		Assert.Equal(3, detail.battleGrid.GetComponentsInChildren<DeathMatchBattleCell>().Length);
+		Assert.False(detail.confirmButton.gameObject.activeSelf);
+		Tap("cancelButton");
+
+		// the places around the player's
+		Tap("switchModeButton/Btn");
+		Settle();
+		Assert.Equal(new[] { "Rank_3005", "Rank_3006", "Rank_1001", "Rank_3007", "Rank_3008" }, Shown<DeathMatchRankingCell>().Select(c => c.name));
+	}
+
+	[Fact]
+	public void DeathMatchRewardsListTheSeasonsPlacesAndClose()
+	{
+		LoggedIn();
+		Mode("deathMatchBtn");
+		TopAs<DeathMatchMainPage>();
+		Tap("RewardButton");
+		DeathMatchRewardPage rewards = Popup<DeathMatchRewardPage>();
+		Assert.Equal(new[] { "1", "2-10", "11-100" }, rewards.GetComponentsInChildren<PvPSeasonRewardEle>().Select(r => r.m_RankLabel.text));
+		Tap("DeathMatchRewardPage/closeButton");
+		Settle();
+		Assert.Empty(Shown<DeathMatchRewardPage>());
+	}
+
+	[Fact]
+	public void DeathMatchShopCellsBuyAndThePointsFollow()
+	{
+		LoggedIn();
+		Mode("deathMatchBtn");
+		DeathMatchShopPage shop = Get<DeathMatchShopPage>(TopAs<DeathMatchMainPage>(), "m_ShopPanel");
+		Tap("m_TabBar/Tab2");
+		Settle();
+		Assert.Equal("300", shop.pointLabel.text);
+		// the items by their order: 50 gems for 100 points, five fragments for 20 each
+		Assert.Equal(new[] { RewardType.Gem, RewardType.PetFragment }, shop.shopCellGroup.dataList.Select(d => ((ShopItemData)d).rewardData.RewardType));
+
+		Tap("Cell1");   // two of the fragments
+		Buy(1);
+		Assert.Equal("260", shop.pointLabel.text);
+		Assert.Equal(3, ((ShopItemData)shop.shopCellGroup.dataList[1]).currentAmount);
+		Tap("Cell0/rewardIcon");   // the gems, by their icon
+		Buy();
+		Assert.Equal("160", shop.pointLabel.text);
+		lock (Server.Lock) Assert.Equal(160, (int)User["death_match"]["point"]);
 	}
 }

@@ -1,12 +1,11 @@
-// The PvP tests' start: the seed's player logged in (level 12, 2000 gems, five pets) on the main scene, with the
-// page manager and nav bar the main scene holds, and the PvP prefabs set up as the host has them.
+// The PvP tests' start: the seed's player (level 12, 2000 gems, three pets) logged in to the main scene as the
+// host builds it; a job opens from the main page's PvP button and the mode selection's buttons, through the device.
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-public abstract class PvpTestBase : LoginTestBase
+public abstract class PvpTestBase : MainTestBase
 {
 	protected PvpTestBase(LoginHost host) : base(host)
 	{
@@ -19,51 +18,32 @@ public abstract class PvpTestBase : LoginTestBase
 
 	protected static PlayerData Me { get { return MainGameController.RunningGame.playerInfo; } }
 
-	protected static PagesManager Pages { get { return MainGameController.RunningGame.pageManager; } }
+	protected static PageControllerBase Top { get { return Pm._currentDisplayConetentLayer; } }
 
-	protected static PageControllerBase Top { get { return Pages._currentDisplayConetentLayer; } }
-
-	/// <summary>Logs the seed's player in (with more pets and gems on the server) and stands on the main scene.</summary>
-	protected void LoggedIn(int level = 12)
+	/// <summary>Logs the seed's player in (at the level and with the gems given) and stands on the main page.</summary>
+	protected void LoggedIn(int level = 12, int gems = 2000)
 	{
 		lock (Server.Lock)
 		{
 			User["level"] = level;
-			User["gems"] = 2000;
-			JArray pets = (JArray)User["pets"];
-			for (int s = 4; s <= 6; s++)
-				pets.Add(new JObject { ["serial"] = s, ["pet_id"] = 1040 + s, ["level"] = 6 + s, ["star_id"] = 1, ["quality"] = 1, ["property"] = 1, ["rarity"] = 2 });
+			User["gems"] = gems;
 		}
-		FormToQuickLogin();
-		EnterGame();
-		foreach (JToken p in User["pets"])
-			if (!Me.PetList.ContainsKey((string)p["serial"]))
-				Me.PetList[(string)p["serial"]] = new GameEngine_Pet.PetSerializedData_v2(JSON.Parse(p.ToString()));
-		if (Pages == null)
-		{
-			PagesManager pm = Engine.CreateObject("PagesManager", typeof(PagesManager)).GetComponent<PagesManager>();
-			pm.pageStore = new GameObject("PageStore").transform;
-			pm.pageStore.gameObject.SetActive(false);
-		}
-		if (NavBar.shardedNavBar == null)
-		{
-			NavBar nav = Engine.CreateObject("NavBar", typeof(NavBar)).GetComponent<NavBar>();
-			foreach (NavTitleButton b in new[] { nav.navTitleBar.leftBtn, nav.navTitleBar.rightBtn, nav.navTitleBar.sortBtn })
-			{
-				if (b.btnLabel == null) b.btnLabel = b.gameObject.AddComponent<UILabel>();
-				if (b.button == null) b.button = b.gameObject.AddComponent<UIButton>();
-			}
-		}
-		if (MainPageController.instance == null) Engine.Create<MainPageController>();
-		PvpScenes.Wire(MainPageController.instance);
-		Me.GemsAmount = 2000;
+		EnterMain();
+	}
+
+	/// <summary>The main page's PvP button, then a mode's button on the mode selection.</summary>
+	protected static void Mode(string button)
+	{
+		Call("MainPageController.OnPVPClicked");
+		Tap(button);
+		Settle();
 	}
 
 	/// <summary>Runs frames until the page manager is done changing pages and no call is on its way.</summary>
 	protected static void Settle()
 	{
 		Engine.Step();
-		Until(() => !Pages.isChanging && !APIRequester.Instance.isCalling);
+		Until(() => (Pm == null || !Pm.isChanging) && !APIRequester.Instance.isCalling);
 		Engine.Step();
 	}
 
@@ -75,15 +55,31 @@ public abstract class PvpTestBase : LoginTestBase
 		return page;
 	}
 
-	/// <summary>The alert on screen (its message), then taps its OK.</summary>
+	/// <summary>The alert on screen (its message), then taps its OK (or cancel).</summary>
 	protected static string ConfirmAlert(bool ok = true)
 	{
 		Until(() => Utility.lastAlert != null);
-		UIAlert alert = Utility.lastAlert;
-		string message = alert.messageLabel.text;
-		(ok ? alert.okButton : alert.cancelButton).SendMessage("OnClick");
+		string message = Utility.lastAlert.messageLabel.text;
+		Tap(ok ? "okButton" : "cancelButton");
 		Settle();
 		return message;
+	}
+
+	/// <summary>Taps the purchase dialog's plus that many times, then its confirm.</summary>
+	protected static void Buy(int more = 0)
+	{
+		Until(() => Shown<MultiPurchasePopup>().Length > 0);
+		for (int i = 0; i < more; i++) Tap("MultiPurchasePopup/plusButton");
+		Tap("MultiPurchasePopup/confirmButton");
+		Settle();
+	}
+
+	/// <summary>A tap on that part (found by its path).</summary>
+	protected static void TapOn(Component part)
+	{
+		string path = part.name;
+		for (Transform t = part.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+		Tap(path);
 	}
 
 	protected int ServerGems { get { lock (Server.Lock) return (int)User["gems"]; } }
@@ -95,10 +91,15 @@ public abstract class PvpTestBase : LoginTestBase
 		return alert == null ? null : alert.label.text;
 	}
 
+	protected static T[] Shown<T>() where T : Component
+	{
+		return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<T>()).Where(c => c.gameObject.activeInHierarchy).ToArray();
+	}
+
 	protected static T Popup<T>() where T : Component
 	{
 		Settle();
-		T popup = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<T>()).LastOrDefault(c => c.gameObject.activeInHierarchy);
+		T popup = Shown<T>().LastOrDefault();
 		Assert.True(popup != null, "no " + typeof(T).Name);
 		return popup;
 	}
