@@ -63,26 +63,26 @@ public static class PvpScenes
 		Group(page.m_BattlePage.freeRefreshOpponentCountLabel, "FreeRefreshGroup");
 		// the stage's buttons
 		PVPBattlePage b = page.m_BattlePage;
-		Handler(Btn((UIButtonModule)Field(b, "m_BtnReward")), b, "OnBtnRewardClick");
-		Handler(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), b, "OnBtnBattleRecordClick");
-		Handler(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), b, "OnBtnDefTeamClick");
-		Handler((UIButton)Field(b, "m_BtnRefresh"), b, "OnBtnRefreshClick");
-		Handler((UIButton)Field(b, "m_BtnRefillChallengeLimit"), b, "OnBtnRefillClick");
-		Handler(b.m_BtnCdReduce, b, "OnChallengeCDReduceButtonClick");
+		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnReward")), b, "OnBtnRewardClick");
+		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), b, "OnBtnBattleRecordClick");
+		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), b, "OnBtnDefTeamClick");
+		Scenes.Wire((UIButton)Field(b, "m_BtnRefresh"), b, "OnBtnRefreshClick");
+		Scenes.Wire((UIButton)Field(b, "m_BtnRefillChallengeLimit"), b, "OnBtnRefillClick");
+		Scenes.Wire(b.m_BtnCdReduce, b, "OnChallengeCDReduceButtonClick");
 		SetField(page.m_BattlePage, "m_RecordPopUpPref", Asset("PvPRecordPopup", typeof(PvPRecordPopup)));
 		SetField(page.m_BattlePage, "m_RewardPopUpPref", Asset("PVPRewardPopup", typeof(PopupPageContainer)));
 		page.m_SeasonRewardElePrefab = Replace(page.m_SeasonRewardElePrefab, "PvPSeasonRewardEle");
 		page.m_SeasonRewardElePrefab.m_RewardIconPrefab = Replace(page.m_SeasonRewardElePrefab.m_RewardIconPrefab, "RewardIcon");
 		page.m_ExchangeElePrefab = Replace(page.m_ExchangeElePrefab, "PvPRewardExchangeElement");
-		Handler(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, page.m_ExchangeElePrefab, "OnBtnExchangeClicked");
+		Scenes.Wire(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, page.m_ExchangeElePrefab, "OnBtnExchangeClicked");
 		page.m_SeasonRewardPanel.SetActive(false);
 		page.m_ExchangePanel.SetActive(false);
 
 		// the mode selection: the arena's button, the tower's picture and the death match's button
 		PVPModeSelection mode = Resources.Load<GameObject>(ModeSelectionPath).GetComponent<PVPModeSelection>();
-		Handler(Child<UIButton>(mode.transform, "ArenaButton"), mode, "OnPVPClicked");
-		Handler(mode.pvpTowerBtn, mode, "OnPVPTowerClicked");
-		Handler(mode.deathMatchBtn, mode, "OnDeathMatchClicked");
+		Scenes.Wire(Child<UIButton>(mode.transform, "ArenaButton"), mode, "OnPVPClicked");
+		Scenes.Wire(mode.pvpTowerBtn, mode, "OnPVPTowerClicked");
+		Scenes.Wire(mode.deathMatchBtn, mode, "OnDeathMatchClicked");
 		mode.difficultySelection = Swap(mode.difficultySelection, Resources.Load<GameObject>(DifficultyPath).GetComponent<PVPTowerDifficultySelection>());
 	}
 
@@ -98,7 +98,7 @@ public static class PvpScenes
 		// a room's enemy popup, its challenge button wired
 		tower.iconPrefab.enemyDetailPrefab = Prefab(tower.iconPrefab.enemyDetailPrefab, "Prefabs/PageControllers/PVPTowerUI/PVPTowerEnemyDetailPopup");
 		PVPTowerEnemyDetailPopup enemy = tower.iconPrefab.enemyDetailPrefab.GetComponent<PVPTowerEnemyDetailPopup>();
-		Handler(enemy.challengeButton, enemy, "ConfirmClick");
+		Scenes.Wire(enemy.challengeButton, enemy, "ConfirmClick");
 
 		PVPTowerMemberSelectionPage member = Asset("PVPTowerMemberSelectionPage", typeof(PVPTowerMemberSelectionPage)).GetComponent<PVPTowerMemberSelectionPage>();
 		member.icons = new PVPTowerSelectPetIcon[5];
@@ -118,14 +118,14 @@ public static class PvpScenes
 		Tabs((TabBar)Field(page, "m_TabBar"), 3);
 		DeathMatchRankingPage ranking = (DeathMatchRankingPage)Field(page, "m_LeaderboardPanel");
 		Tabs(ranking.rankingTypeTab, 4);
-		Handler(Btn(ranking.switchModeButton), ranking, "SwitchDisplayMode");
+		Scenes.Wire(Btn(ranking.switchModeButton), ranking, "SwitchDisplayMode");
 		ranking.gameObject.SetActive(false);
 		((DeathMatchShopPage)Field(page, "m_ShopPanel")).gameObject.SetActive(false);
 		DeathMatchBattlePage battle = (DeathMatchBattlePage)Field(page, "m_BattlePanel");
 		battle.opponentCellPrefab = Replace(battle.opponentCellPrefab, "DeathMatchPlayerCell");
 		battle.finalsContainer.matchRowPrefab = Replace(battle.finalsContainer.matchRowPrefab, "MatchRow");
-		Handler(Child<UIButton>(battle.transform, "RecordButton"), battle, "OnRecordClicked");
-		Handler(Child<UIButton>(battle.transform, "RewardButton"), battle, "OnRewardClicked");
+		Scenes.Wire(Child<UIButton>(battle.transform, "RecordButton"), battle, "OnRecordClicked");
+		Scenes.Wire(Child<UIButton>(battle.transform, "RewardButton"), battle, "OnRewardClicked");
 		// the season's rewards: the arena's reward rows, the death match's places
 		battle.rewardPopupPrefab = Prefab(battle.rewardPopupPrefab, "Prefabs/Pages UI/DeathMatch/DeathMatchRewardPage");
 		UIScrollModule rewards = battle.rewardPopupPrefab.GetComponent<DeathMatchRewardPage>().rewardScroll;
@@ -133,21 +133,21 @@ public static class PvpScenes
 		rewards.elementPrefab = Resources.Load<GameObject>(ArenaPath).GetComponent<PVPMainNavPage>().m_SeasonRewardElePrefab.gameObject;
 		// a player's teams: the challenge (or the replay) and the cancel
 		DeathMatchRecordDetailPopup detail = Resources.Load<GameObject>(DetailPath).GetComponent<DeathMatchRecordDetailPopup>();
-		Handler(detail.confirmButton, detail, "PlayRecord");
-		Handler(detail.cancelButton, detail, "OnClose");
+		Scenes.Wire(detail.confirmButton, detail, "PlayRecord");
+		Scenes.Wire(detail.cancelButton, detail, "OnClose");
 		// the shop's cells: a tap on the cell or on its reward icon buys
 		ShopCellGroup group = ((DeathMatchShopPage)Field(page, "m_ShopPanel")).shopCellGroup;
 		UIScrollModule cells = group.scrollModule = Child<UIScrollModule>(group.transform, "scrollModule");
 		UnityEngine.Object.DestroyImmediate(cells.elementPrefab);
 		ShopItemCell cell = Asset("ShopItemCell", typeof(ShopItemCell)).GetComponent<ShopItemCell>();
 		cells.elementPrefab = cell.gameObject;
-		Handler(cell, cell, "OnCellClick");
-		Handler(cell.rewardIcon, cell, "OnCellClick");
+		Scenes.Wire(cell, cell, "OnCellClick");
+		Scenes.Wire(cell.rewardIcon, cell, "OnCellClick");
 
 		DeathMatchTeamArrangementPage team = Resources.Load<GameObject>(DeathMatchTeamPath).GetComponent<DeathMatchTeamArrangementPage>();
 		team.teamLabels = new UILabel[3];
 		for (int i = 0; i < 3; i++) team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
-		Handler(Child<UIButton>(team.transform, "ChallengeButton"), team, "OnChallengeClicked");
+		Scenes.Wire(Child<UIButton>(team.transform, "ChallengeButton"), team, "OnChallengeClicked");
 		team.recordDetailPrefab = Prefab(team.recordDetailPrefab, DetailPath);
 	}
 
@@ -186,27 +186,11 @@ public static class PvpScenes
 		return Resources.Load<GameObject>(path);
 	}
 
-	/// <summary>A button of a prefab wired to its handler (a method of a part of the prefab): the copies' run their own part's.</summary>
-	public class ButtonHandler : MonoBehaviour
-	{
-		public UnityEngine.Object target;   // (an Object field gets no placeholder)
-		public string method;
-
-		void OnClick() { ((Component)target).SendMessage(method); }
-	}
-
 	// A button module's button (made when the placeholders stopped short of it).
 	static UIButton Btn(UIButtonModule module)
 	{
 		if (module.Btn == null) module.Btn = Child<UIButton>(module.transform, "Btn");
 		return module.Btn;
-	}
-
-	static void Handler(Component button, MonoBehaviour target, string method)
-	{
-		ButtonHandler h = button.gameObject.AddComponent<ButtonHandler>();
-		h.target = target;
-		h.method = method;
 	}
 
 	static void Group(Component widget, string name)

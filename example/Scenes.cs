@@ -14,4 +14,11 @@ static class Scenes
 		BattleScenes.Register();
 		ToolScenes.Register();
 	}
+
+	// Wires a button of a prefab to its handler as the prefab holds it (NGUI's serialized EventDelegate on the button:
+	// a copy of the prefab calls its own copy of the target).
+	public static void Wire(Component button, MonoBehaviour target, string method)
+	{
+		EventDelegate.Add(button.gameObject.AddMissingComponent<UIButton>().onClick, new EventDelegate(target, method));
+	}
 }
