@@ -25,6 +25,7 @@ public static class LoginScenes
 		// prefabs are assets, not objects of the scene (the placeholders made for them are left out of sight)
 		lm.serverListPrefab = Prefab(lm.serverListPrefab, "Prefabs/ServerListPopup");
 		lm.announcementPagePrefab = Prefab(lm.announcementPagePrefab, "Prefabs/AnnouncementPage");
+		lm.announcementPagePrefab.GetComponent<AnnouncementPage>();
 		lm.guestRegisterNoticePopupPrefab = Prefab(lm.guestRegisterNoticePopupPrefab, "Prefabs/GuestRegisterNoticePopup");
 		lm.r2dSDKPrefab = Prefab(lm.r2dSDKPrefab, "Prefabs/QuasaRiaDK");
 		lm.doubleConfirmPopup = Prefab(lm.doubleConfirmPopup, "Prefabs/DoubleConfirmPopup");
@@ -38,8 +39,10 @@ public static class LoginScenes
 
 		Under(lm.LoginButtons, lm.guestLoginButton, lm.facebookLoginButton, lm.twitterLoginButton, lm.googleLoginButton,
 			lm.gameCenterLoginButton, lm.oldAcLoginButton, lm.newAcLoginButton);
-		Under(lm.uiGroup, lm.TaptoStartObj, lm.QuickLoginObj, lm.ResetObj, lm.LoginButtons, lm.AccLoginObj, lm.serverNameLabel.gameObject,
+		Under(lm.uiGroup, lm.TaptoStartObj, lm.QuickLoginObj, lm.ResetObj, lm.LoginButtons, lm.AccLoginObj,
 			lm.announcementBtn, lm.customerServiceBtn, lm.userCenterBtn);
+		// the server's name shows with the quick login, once a server is known
+		Under(lm.QuickLoginObj, lm.serverNameLabel.gameObject);
 		Under(lm.announcementBtn, lm.announcementNews);
 
 		foreach (GameObject hidden in new[] { lm.AccLoginObj, lm.languageSelect.gameObject, lm.dlCover, lm.downloadBar,

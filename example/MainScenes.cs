@@ -3,7 +3,8 @@
 // named after their fields), then set as the scene has it: the page manager with its container and store,
 // the nav bar with its bottom tabs (each wired to its MainSceneController handler and marked with its page),
 // the back button, the top bar's settings and profile buttons, the tab pages as root pages, and the
-// settings and profile prefabs. A tab page whose class is not in the build yet is a plain root page.
+// settings and profile prefabs (their buttons wired in example/SettingScenes.cs, the main page's mailbox in
+// example/MailScenes.cs). A tab page whose class is not in the build yet is a plain root page.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -72,6 +73,10 @@ public static class MainScenes
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
 		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
 		MainPage(msc.pageMain.GetComponent<MainPageController>());
+		// the back key leaves a tab's page for a fresh main page of the main tab's page prefab
+		MenuButton mainTab = msc.MainBtn.GetComponent<MenuButton>();
+		UnityEngine.Object.Destroy(mainTab.connectPagePrefab);
+		mainTab.connectPagePrefab = msc.pageMain;
 		MapScenes.WireMap(msc);
 		WelfareScenes.WelfarePage();
 		foreach (GameObject placeholder in new[] { msc.pageGuild, msc.pageCreateGuild, msc.pageProfile })
@@ -94,6 +99,7 @@ public static class MainScenes
 		info.leaderIcon = null;
 		SetPrivate(msc, "_settingPagePrefab", Prefab(Get<GameObject>(msc, "_settingPagePrefab"), "Prefabs/Pages UI/Setting/SettingPage"));
 		SettingPrefabs(Get<GameObject>(msc, "_settingPagePrefab"));
+		SettingScenes.Wire(Get<GameObject>(msc, "_settingPagePrefab"), msc.prefabProfile);
 		SetPrivate(msc, "_DailySigninPrefab", Prefab(Get<GameObject>(msc, "_DailySigninPrefab"), "Prefabs/Pages UI/DailySignIn"));
 		foreach (string field in new[] { "prefabTeamEditor", "prefabExploreTeamEditor", "prefabDeathMatchTeamEditor", "prefabBackPack",
 			"prefabPetBackPack", "prefabFriends", "prefabGodDetail", "prefabPetDetail", "prefabItemPack", "prefabMultiSummonResult" })
@@ -116,7 +122,7 @@ public static class MainScenes
 	// the main page's chapter button, its banner carousel, and the prefabs of the pages it opens
 	static void MainPage(MainPageController main)
 	{
-		UIEventListener.Get(main.chapterButton.gameObject).onClick = main.OnChapterClicked;
+		OnTap<MainPageController>(main.chapterButton, p => p.OnChapterClicked(null));
 		UnityEngine.Object.Destroy(main.eventMarquee.gameObject);
 		main.eventMarquee = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
 		main.eventMarquee.name = "EventMarquee";
@@ -126,6 +132,17 @@ public static class MainScenes
 		main.prefabCarnivalShop = Prefab(main.prefabCarnivalShop, "Prefabs/Pages UI/Shop/CarnivalShopPage");
 		main.prefabWheel = Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
 		main.prefabWheel.GetComponent<WheelPage>();
+		MailScenes.Wire(main);
+	}
+
+	/// <summary>
+	/// Wires the part's button (a UIButton added if it has none) as a prefab's serialized handler is: a tap runs the
+	/// handler on the component of type T over the tapped copy (Unity points a copy's handler at the copy's part).
+	/// </summary>
+	public static void OnTap<T>(Component part, Action<T> handler) where T : Component
+	{
+		UIButton button = part.gameObject.AddMissingComponent<UIButton>();
+		EventDelegate.Set(button.onClick, () => handler(UIButton.current.GetComponentInParent<T>(true)));
 	}
 
 	static void Tab(MainSceneController msc, NavBar nav, string field, string name, MenuPageEnum page, UIEventListener.VoidDelegate onClick)

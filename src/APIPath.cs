@@ -117,6 +117,7 @@ public static partial class APIPath
 	public const string UpdatePushNotification = "user/push_token";
 	public const string LoginComplete = "user/login_complete";
 	public const string CalimGift = "user/gift_code";
+	public const string ClaimMail = "mail/claim";
 	public const string AddedFdList = "friend/added_list";
 	public const string GuildBuildingDetail = "guild/building_detail";
 

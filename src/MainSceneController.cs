@@ -312,7 +312,7 @@ public class MainSceneController : MonoBehaviour
         // With no restore pending and a tutorial step active, the loading screen is closed here,
         // since restorePageCheck is not called in that case.
         if (MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None &&
-            TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.Ended) {
+            TutorialManager.CurrentTutorial.CurrentTutorialStep() != TutorialStepID.NONE) {
             SceneLoading.Close();
         }
 
@@ -1229,12 +1229,12 @@ public class MainSceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// The main tab counts as locked while no tutorial step is active.
+    /// The main tab would count as locked at TutorialStepID.NONE, which CurrentTutorialStep never answers: this leaves it open.
     /// </summary>
     private bool isFunctionLocked(GameObject sender) {
         bool result = false;
         if (sender == _mainBtn.gameObject) {
-            if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Ended) {
+            if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.NONE) {
                 return true;
             }
         }
@@ -1260,7 +1260,7 @@ public class MainSceneController : MonoBehaviour
     private bool isFunctionLocked(MenuPageEnum page) {
         switch (page) {
             case MenuPageEnum.Main:
-                if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Ended) {
+                if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.NONE) {
                     return true;
                 } else if (TutorialManager.CurrentTutorial.CurrentTutorialStep() == TutorialStepID.Stage3EliteBattle) {
                     return true;

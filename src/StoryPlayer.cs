@@ -39,6 +39,12 @@ public partial class StoryPlayer : MonoBehaviour
         else Close();
     }
 
+    // a story left open goes with its scene: isShow doesn't outlive it
+    void OnDestroy()
+    {
+        if (gameObject.activeSelf) isShow = false;
+    }
+
     void Close()
     {
         isShow = false;

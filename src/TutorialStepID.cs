@@ -5,6 +5,7 @@ using UnityEngine;
 /// </summary>
 public enum TutorialStepID
 {
+    NONE = -1,
     Stage1Battle1,
     DrawPet,
     TeamEdit,

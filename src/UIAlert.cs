@@ -30,6 +30,8 @@ public partial class UIAlert : MonoBehaviour
         UIEventListener.Get(okButton).onClick = (go) => Close(true);
         cancelButton.SetActive(withCancel);
         UIEventListener.Get(cancelButton).onClick = (go) => Close(false);
+        // an alert carries no reward unless its caller shows one after the setup
+        if (rewardIcon != null) rewardIcon.gameObject.SetActive(false);
         Utility.lastAlert = this;
     }
 

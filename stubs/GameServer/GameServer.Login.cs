@@ -71,15 +71,14 @@ public partial class GameServer
 		return data;
 	}
 
-	/// <summary>The announcement page (the game opens announcement_url in a web view).</summary>
+	/// <summary>The announcement page (announcement_url, which the game's announcement page shows): each title and its text.</summary>
 	[Page("announcement")]
 	Reply Announcements(Request req)
 	{
-		StringBuilder html = new StringBuilder("<html><body>");
+		StringBuilder text = new StringBuilder();
 		foreach (JToken a in State["announcements"])
-			html.AppendFormat("<h2>{0}</h2><p>{1}</p>", a["title"], a["text"]);
-		html.Append("</body></html>");
-		return new Reply { ContentType = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes(html.ToString()) };
+			text.AppendFormat("{0}\n{1}\n\n", a["title"], a["text"]);
+		return new Reply { ContentType = "text/plain; charset=utf-8", Body = Encoding.UTF8.GetBytes(text.ToString()) };
 	}
 
 	// ----- assets -----

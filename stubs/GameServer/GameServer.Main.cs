@@ -1,13 +1,14 @@
 // The server stand-in's answers to the main scene: the user's meta (the tutorial's steps), the push token,
-// the login's completion, gift codes (a gift comes as a mail), the rename, the friends, the battle friends,
+// the login's completion, gift codes (a gift comes as a mail), a mail's claim, the rename, the friends, the battle friends,
 // the guild's buildings and the progression record. A user's mails are kept as its "mail/new" section
 // ({"new_mail_list":[...]}), which the mail poll reads.
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
 public partial class GameServer
 {
-	public const int GiftCodeInvalid = 4001, GiftCodeUsed = 4002, NameInvalid = 4101, RenameGemsShort = 4102;
+	public const int GiftCodeInvalid = 4001, GiftCodeUsed = 4002, NameInvalid = 4101, RenameGemsShort = 4102, MailNotFound = 4201;
 
 	/// <summary>Gems a rename costs (the game's Config.renameCost).</summary>
 	public const int RenameCost = 100;
@@ -72,6 +73,18 @@ public partial class GameServer
 			["send_time"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
 			["attachment_list"] = rewards != null ? rewards.DeepClone() : new JArray(),
 		});
+	}
+
+	/// <summary>Claims mail "mail_id": its attachments are granted and the mail dropped; answers them and what changed.</summary>
+	[Api("mail/claim")]
+	JToken ClaimMail(Request req)
+	{
+		JObject user = SignedUser(req);
+		JToken mail = Mails(user).FirstOrDefault(m => (string)m["mail_id"] == req.Need("mail_id"));
+		if (mail == null) throw new ApiError(MailNotFound, "No such mail");
+		JArray rewards = new JArray(mail["attachment_list"].Select(r => GrantAny(user, r)));
+		mail.Remove();
+		return new JObject { ["reward_list"] = rewards, ["updated"] = RewardUpdate(user, rewards, new List<string>()) };
 	}
 
 	static JArray Mails(JObject user)

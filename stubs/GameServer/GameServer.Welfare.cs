@@ -5,7 +5,7 @@
 // user ("welfare"), and in the sections the login's loaders answer: "package/growth_record" (the growing
 // pack's claimed levels), "consecutive_event/progress" (the daily top-up event), "setting/battle_banner" (the
 // main page's banners). The quest events (the seven-day mission) are answered by "event_quest/data". Claims
-// check what they claim is due, mark it and grant its rewards. Dates are the server's wall clock.
+// check what they claim is due, mark it and grant its rewards (their answers carry the gems then held). Dates are the server's wall clock.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -238,7 +238,7 @@ public partial class GameServer
 		JToken rewards = count.Length < days.Count ? days[count.Length] : ev["final_rewards"];
 		record["count"] = count + "1";
 		record["update_time"] = WelfareDate(DateTime.Now);
-		return new JObject { ["sign_in_reward"] = new JObject { [id] = record.DeepClone() }, ["reward_list"] = WelfareGrant(user, rewards) };
+		return new JObject { ["sign_in_reward"] = new JObject { [id] = record.DeepClone() }, ["reward_list"] = WelfareGrant(user, rewards), ["gems"] = Gems(user) };
 	}
 
 	// ----- growing pack -----
@@ -272,7 +272,7 @@ public partial class GameServer
 		uint bit = 1u << ((id % 32 - 1) & 31);
 		if ((bits & bit) != 0) throw new ApiError(WelfareClaimed, "Claimed already");
 		record[word] = (bits | bit).ToString();
-		return new JObject { ["reward_list"] = WelfareGrant(user, Welfare["reward_setting"]["package_growth_reward_setting"][id.ToString()]["reward_list"]) };
+		return new JObject { ["reward_list"] = WelfareGrant(user, Welfare["reward_setting"]["package_growth_reward_setting"][id.ToString()]["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- pack buyers' rewards -----
@@ -318,7 +318,7 @@ public partial class GameServer
 		uint bit = 1u << ((n - 1) & 31);
 		if ((bits & bit) != 0) throw new ApiError(WelfareClaimed, "Claimed already");
 		progress[word] = (bits | bit).ToString();
-		return new JObject { ["reward_list"] = WelfareGrant(user, tier["reward_list"]), ["global_reward_progress"] = progress.DeepClone() };
+		return new JObject { ["reward_list"] = WelfareGrant(user, tier["reward_list"]), ["global_reward_progress"] = progress.DeepClone(), ["gems"] = Gems(user) };
 	}
 
 	// ----- item exchange -----
@@ -346,7 +346,7 @@ public partial class GameServer
 		}
 		record["count"] = (int)record["count"] + 1;
 		if (limit > 0 && (int)record["count"] >= limit) record["status"] = 1;
-		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = WelfareGrant(user, item["reward_list"]) };
+		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = WelfareGrant(user, item["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- quest events (seven-day mission) -----
@@ -384,7 +384,7 @@ public partial class GameServer
 		if (record == null || (int)record["count"] < (int)quest["total_count"]) throw new ApiError(WelfareNotReached, "The quest is not done");
 		if ((int)record["status"] == 1) throw new ApiError(WelfareClaimed, "Claimed already");
 		record["status"] = 1;
-		return new JObject { ["record"] = record.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]) };
+		return new JObject { ["record"] = record.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- consecutive (daily top-up) event -----
@@ -402,7 +402,7 @@ public partial class GameServer
 		if (record == null || (int)record["count"] < (int)quest["target_score"]) throw new ApiError(WelfareNotReached, "The quest is not done");
 		if ((int?)record["status"] == 1) throw new ApiError(WelfareClaimed, "Claimed already");
 		record["status"] = 1;
-		return new JObject { ["progress"] = progress.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]) };
+		return new JObject { ["progress"] = progress.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- online-time reward (socket) -----

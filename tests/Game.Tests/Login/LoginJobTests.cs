@@ -87,7 +87,8 @@ public class LoginJobTests : LoginTestBase
 		StartAndChooseLanguage();
 		Until(() => Shown("TaptoStartObj"));
 		Tap("TaptoStartObj");
-		Lm.AccLoginDidTap(null);
+		Assert.StartsWith("no such object", Do("tap serverNameLabel"));   // no server is known before the sign-in
+		Call("LoginManager.AccLoginDidTap");
 		Type("AccInput", "player1");
 		Tap("LoginButton");
 		Assert.False(Lm.clickedLogin);
@@ -166,6 +167,7 @@ public class LoginJobTests : LoginTestBase
 		GuestToQuickLogin();
 		Tap("ResetObj");
 		Until(() => Shown("cancelButton"));
+		Assert.StartsWith("no such object", Do("tap rewardIcon"));
 		Tap("okButton");
 		Until(() => Shown("guestLoginButton"));
 		Assert.False(Shown("QuickLoginObj"));
@@ -174,19 +176,19 @@ public class LoginJobTests : LoginTestBase
 	}
 
 	[Fact]
-	public void Announcements()
+	public void AnnouncementsAreShownAndReadTheNewsMarkStaysOffAtTheNextStart()
 	{
 		GuestToQuickLogin();
-		Assert.Equal(Server.BaseUrl + "/announcement/", ServerSettingManager.SharedManager.announcementLink);
-		Assert.Equal("3", ServerSettingManager.SharedManager.announcementEventLatestId);
 		Assert.True(Lm.announcementNews.activeSelf);
 		Tap("announcementBtn");
-		Assert.True(Shown("AnnouncementPage"));
+		Until(() => GameObject.Find("contentLabel").GetComponent<UILabel>().text.Contains("Summon festival"));
 		Assert.False(Lm.announcementNews.activeSelf);
+		Tap("closeButton");
+		Until(() => !Shown("AnnouncementPage"));
 
-		PlayerPrefs.SetString("AnnouncementRead_event", "3");
-		PlayerPrefs.SetString("AnnouncementRead_important", "1");
-		PlayerPrefs.SetString("AnnouncementRead_status", "2");
-		Assert.False(ServerSettingManager.SharedManager.hasAnnouncementUpdate);
+		Engine.Reset();
+		Engine.LoadScene(LoginScenes.Login);
+		Until(() => Shown("QuickLoginObj"));
+		Assert.False(Lm.announcementNews.activeSelf);
 	}
 }

@@ -1,5 +1,5 @@
 // The rules the login rests on: the login sign, the server choice, the leader-pet parsing and the settings
-// reset after a broken file.
+// reset after a broken file, the download cover's turn through the downloaded pets.
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -84,5 +84,30 @@ public class LoginRuleTests : LoginTestBase
 		Assert.Equal(0.8f, Lm.bgm.volume);
 		Assert.False(File.Exists(Config.PersistentUserDataPath));
 		Until(() => Shown("Lang_en"));
+	}
+
+	[Fact]
+	public void TheDownloadCoverShowsTheDownloadedPetsInTurn()
+	{
+		foreach (string id in new[] { "1001", "1012" })
+		{
+			string dir = Path.Combine(Application.persistentDataPath, "Assets", "pets", "Pet" + id);
+			Directory.CreateDirectory(dir);
+			File.WriteAllBytes(Path.Combine(dir, "Pet" + id + "_Big.png"), new byte[] { 137, 80, 78, 71 });
+		}
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Assets", "pets", "Pet1020"));
+
+		DownloadCover cover = Engine.CreateObject("DownloadCover", typeof(DownloadCover)).GetComponent<DownloadCover>();
+		Assert.Equal(2, cover.dots.Count);
+		Assert.NotNull(cover.petImage.tex);
+		int first = cover.showIdx;
+		Assert.Equal("Dot_On", cover.dots[first].spriteName);
+		cover.OnClick_Right();
+		cover.OnClick_Right();
+		Assert.Equal(first, cover.showIdx);
+		cover.OnClick_Left();
+		Assert.Equal(1 - first, cover.showIdx);
+		Assert.Equal("Dot_Off", cover.dots[first].spriteName);
+		Assert.EndsWith("Pet" + (cover.showIdx == 0 ? "1001" : "1012") + "_Big.png", cover.petImage.filePath);
 	}
 }

@@ -11,59 +11,69 @@ public class MainJobTests : MainTestBase
 
 	JObject SeedUser { get { return (JObject)Server.State["users"][0]; } }
 
-	[Fact]
-	public void BottomTabsKeepTheirLocksAndARepeatTapGoesBackToTheRoot()
-	{
-		// a player still in the tutorial: the main tab is locked once no step is left
-		lock (Server.Lock)
-		{
-			((JObject)SeedUser["meta"]["completed_battle"]).Remove("14");
-			SeedUser["meta"]["tutorial_step_record"] = "{}";
-		}
-		EnterMain();
-		Until(() => (int?)SeedUser["login_complete_count"] == 1);
+	PlayerData Me { get { return MainGameController.RunningGame.playerInfo; } }
 
-		// summon waits for the first battle: its tab tells why
+	void UntilPage<T>() { Until(() => Pm._currentDisplayConetentLayer is T && !Pm.isChanging); }
+
+	[Fact]
+	public void ALockedTabTellsWhy()
+	{
+		// summon waits for the first battle
+		lock (Server.Lock) ((JObject)SeedUser["meta"]["completed_battle"]).Remove("14");
+		EnterMain();
 		Tap("SummonTab");
 		Assert.Equal(MenuPageEnum.Main, Msc.currentPage);
 		Assert.Equal(Msc.lockSummon.Tips, GameObject.Find("PopupAlert").GetComponent<UILabel>().text);
+	}
 
-		MainGameController.RunningGame.playerInfo.MetaNode["completed_battle"]["14"]["completed"] = "True";
-		Msc.UpdateBottomButton();
-		Tap("SummonTab");
-		Until(() => !Pm.isChanging);
-		Assert.Equal(MenuPageEnum.Summon, Msc.currentPage);
-		Assert.Same(Msc.pageSummon, Pm.RootContentLayer.gameObject);
-		Assert.False(Msc.pageMain.activeSelf);
+	[Fact]
+	public void TheMainTabAndTheBackKeyLeadToTheMainPage()
+	{
+		EnterMain();
+		// from another tab's page by the main tab, and by the back key
+		Tap("TeamTab");
+		Until(() => Msc.currentPage == MenuPageEnum.Team && !Pm.isChanging);
+		Tap("MainTab");
+		UntilPage<MainPageController>();
+		Tap("TeamTab");
+		Until(() => Msc.currentPage == MenuPageEnum.Team && !Pm.isChanging);
+		Do("back");
+		UntilPage<MainPageController>();
 
 		// a page over the main page: the main tab again pops back to it
+		Tap("MailButton");
+		UntilPage<MailBoxPage>();
 		Tap("MainTab");
-		Until(() => !Pm.isChanging);
-		PageControllerBase over = new GameObject("Over").AddComponent<PageControllerBase>();
-		Pm.PushNewNavPageLayer(over);
-		Until(() => !Pm.isChanging);
-		Tap("MainTab");
-		Assert.IsType<MainPageController>(Pm._currentDisplayConetentLayer);
+		UntilPage<MainPageController>();
 		Assert.Single(Pm.navPagesList);
+	}
+
+	[Fact]
+	public void AtTheEliteBattleStepTheMainTabStaysLocked()
+	{
+		lock (Server.Lock) SeedUser["meta"]["tutorial_step_record"] = ((string)SeedUser["meta"]["tutorial_step_record"]).Replace("\"Stage3EliteBattle\":\"True\",", "");
+		EnterMain();
+		Assert.Equal(TutorialStepID.Stage3EliteBattle, TutorialManager.CurrentTutorial.CurrentTutorialStep());
+		Tap("TeamTab");
+		Until(() => Msc.currentPage == MenuPageEnum.Team && !Pm.isChanging);
+		Tap("MainTab");
+		Assert.Equal(MenuPageEnum.Team, Msc.currentPage);
 	}
 
 	[Fact]
 	public void BackKeyClosesWhatIsOnTopThenAsksToQuit()
 	{
 		EnterMain();
-		PageControllerBase over = new GameObject("Over").AddComponent<PageControllerBase>();
-		Pm.PushNewNavPageLayer(over);
-		Until(() => !Pm.isChanging);
+		Tap("MailButton");
+		UntilPage<MailBoxPage>();
 
-		Engine.PressBack();
-		Engine.Step();
+		Do("back");
 		Assert.IsType<MainPageController>(Pm._currentDisplayConetentLayer);
 
-		Engine.PressBack();
-		Engine.Step();
+		Do("back");
 		Assert.NotNull(Utility.lastAlert);
-		Engine.PressBack();
-		Engine.Step();
+		Assert.StartsWith("no such object", Do("tap rewardIcon"));   // an alert with no reward shows none
+		Do("back");
 		Assert.Null(Utility.lastAlert);
 		Assert.False(Application.quitRequested);
 	}
@@ -72,30 +82,25 @@ public class MainJobTests : MainTestBase
 	public void BackKeySkipsTheStoryThenClosesTheAlertThenTheProfileThenThePopup()
 	{
 		EnterMain();
-		GameObject popup = Resources.Load<GameObject>("Prefabs/Test/BackKeyPopup");
-		popup.GetComponent<PopupPageContainer>();
-		CommonMethod.ShowPopUpPage(popup, false);
-		Engine.Step();
-		Msc.ShowProfile();
+		Tap("ProfileButton");
+		Tap("ProgressButton");
+		Until(() => Pm.popUpPageList.Count == 1);
 		Utility.ShowAlertMessageBox("t", "m");
 		// a story over the menus, as the chapter map plays one: the key skips it whole, then what it waited for runs
 		bool after = false;
 		Msc.storyPlayer.SetAfter(() => after = true);
 		Msc.storyPlayer.Show(JSON.Parse("{\"pages\":[{\"text\":\"one\"},{\"text\":\"two\"}]}"));
 		Assert.True(StoryPlayer.isShow && Msc.storyPlayer.gameObject.activeSelf);
-		Engine.PressBack();
-		Engine.Step();
+		Do("back");
 		Assert.True(after);
 		Assert.False(StoryPlayer.isShow || Msc.storyPlayer.gameObject.activeSelf);
 		Assert.NotNull(Utility.lastAlert);
-		Engine.PressBack();
-		Engine.Step();
+		Do("back");
 		Assert.Null(Utility.lastAlert);
 		Assert.Single(Pm.popUpPageList);
-		Engine.PressBack();
-		Engine.Step();
+		Do("back");
 		Assert.Single(Pm.popUpPageList);   // the profile went first
-		Engine.PressBack();
+		Do("back");
 		Until(() => Pm.popUpPageList.Count == 0);
 	}
 
@@ -128,15 +133,52 @@ public class MainJobTests : MainTestBase
 		Assert.True(MainGameController.RunningGame.m_HasNewMail);
 		Assert.Single(me.MailAttachments[7]);
 
-		MainSceneController.GetMails();
+		Tap("MailButton");
 		Engine.Run(2f);
 		Assert.Single(me.MailAttachments[7]);
 	}
 
 	[Fact]
-	public void DayChangeAsksToLogInAgain()
+	public void AGiftCodeTypedInFullComesAsAMailWhoseRewardIsClaimedInTheMailbox()
 	{
 		EnterMain();
+		int gems = Me.GemsAmount;
+		Tap("SettingButton");
+		UntilPage<SettingPage>();
+		Tap("giftCodeButton");
+		UntilPage<GiftCodeInputPage>();
+		Type("_inputField", "WELCOME100");
+		Tap("claimButton");
+		Until(() => Utility.lastAlert != null);
+		Assert.Equal("claimGiftSuccess", Utility.lastAlert.messageLabel.text);
+		Tap("okButton");
+		// the poll brings the gift's mail: the mailbox lists it with its reward, and a claim brings the gems
+		Until(() => Me.MailList.Count == 1);
+		Do("back");
+		Do("back");
+		UntilPage<MainPageController>();
+		Tap("MailButton");
+		UntilPage<MailBoxPage>();
+		Assert.StartsWith("Welcome gift", GameObject.Find("Mail_1").GetComponent<UILabel>().text);
+		Tap("Mail_1/claimButton");
+		Until(() => Me.GemsAmount == gems + 100);
+		Engine.Step();
+		Assert.Empty(Me.MailList);
+		Assert.False(Shown("Mail_1"));
+		Assert.True(Shown("emptyLabel"));
+		lock (Server.Lock)
+		{
+			Assert.Empty(SeedUser["sections"]["mail/new"]["new_mail_list"]);
+			Assert.Equal(gems + 100, (int)SeedUser["gems"]);
+		}
+	}
+
+	[Fact]
+	public void DayChangeAsksToLogInAgainAndAStoryLeftOpenGoesWithTheScene()
+	{
+		EnterMain();
+		// a story over the menus (as the chapter map plays one) when the day changes
+		Msc.storyPlayer.Show(JSON.Parse("{\"pages\":[{\"text\":\"one\"}]}"));
 		GameTime.Instance.nextDayLogin = true;
 		Engine.Step();
 		Assert.True(MainSceneController.goRelogin);
@@ -144,6 +186,8 @@ public class MainJobTests : MainTestBase
 		Until(() => ActiveScene == LoginScenes.Login);
 		Assert.False(MainSceneController.goRelogin);
 		Assert.True(LoginManager.AUTO_LOGIN);
+		// the login goes on by itself; the new main scene opens its main page
+		Until(() => Msc != null && Pm != null && Pm._currentDisplayConetentLayer is MainPageController, 20f);
 		LoginManager.AUTO_LOGIN = false;
 	}
 }

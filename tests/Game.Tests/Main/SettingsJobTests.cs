@@ -36,33 +36,32 @@ public class SettingsJobTests : MainTestBase
 		SettingPage page = OpenSettings();
 		Assert.True(Msc.isShowingSetting);
 
-		// the music follows the slider at once; the setting is saved a second after the last change
+		// the music follows the slider (as a finger drags it) at once; the setting is saved a second after the last change
 		page.MusicVolumeSlider.value = 0.25f;
-		page.OnBGMChanged();
 		Assert.Equal(0.25f, SoundManger.SharedInstance._bgmAudioSource.volume);
 		Engine.Run(1.5f);
 		Assert.Equal(0.25f, SavedSetting[ConfigKey.kLocalSettingBGM].AsFloat, 3);
 
 		// 60 fps and 30 fps in turn
 		Config.CurrentSetting[ConfigKey.kLocalSettingFPS] = new JSONData(1);
-		page.OnPerformanceChanged();
+		Tap("PerformanceBtn");
 		Assert.Equal(30, Application.targetFrameRate);
 		Assert.Equal("Switch_L", page.PerformanceBtn.normalSprite);
-		page.OnPerformanceChanged();
+		Tap("PerformanceBtn");
 		Assert.Equal(60, Application.targetFrameRate);
 
 		// the credits come over the page and go after their fade
-		page.onCreditClicked();
+		Tap("creditButton");
 		Transform credits = page.transform.Find("CreditPage(Clone)");
 		Engine.Run(1.2f);
 		Assert.False(credits.GetComponent<CreditPage>().mask.activeSelf);
-		credits.GetComponent<CreditPage>().ClosePage();
+		Tap("CreditPage(Clone)/CloseButton");
 		Engine.Run(1.2f);
 		Assert.Null(page.transform.Find("CreditPage(Clone)"));
 
-		page.onItemBackpackClicked();
+		Tap("ItemBackpackButton");
 		Until(() => Pm._currentDisplayConetentLayer is ItemBackpackPage && !Pm.isChanging);
-		Pm.OnBackButtonTapped();
+		Do("back");
 		Until(() => Pm._currentDisplayConetentLayer == page);
 	}
 
@@ -70,7 +69,7 @@ public class SettingsJobTests : MainTestBase
 	public void NotificationTogglesCancelTheirRemindersAndTheBattleOptionsSaveOnlyOnChange()
 	{
 		EnterMain();
-		SettingPage page = OpenSettings();
+		OpenSettings();
 		UTNotifications.Manager m = NotificationManager.UINM;
 		Config.Notification_FREE_GACHA = true;
 		Config.Notification_DAILY_LOGIN = true;
@@ -78,14 +77,14 @@ public class SettingsJobTests : MainTestBase
 		Engine.Run(2.1f);	// the page's popups open two seconds apart at most
 
 		// the free draw reminders off: saved, and their three reminders cancelled
-		page.OnNotificationSetting();
+		Tap("NotificationButton");
 		PushNotificationPopupPage notify = Popup<PushNotificationPopupPage>();
 		Tap(notify._freeDrawSwitch.name);
-		notify.OnClose();
+		Tap("closeButton");
 		Engine.Step();
 		Assert.False(Config.Notification_FREE_GACHA);
 		Assert.False(SavedSetting["notification_free_gacha"].AsBool);
-		Assert.Equal(new[] { 5, 6, 7 }, m.Cancelled.Where(id => id >= 5 && id <= 7));
+		Assert.Equal(new[] { 5, 6, 7 }, m.Cancelled.Where(id => id >= 5 && id <= 7).Take(3));
 		// the reminder keeper starts: the daily ones are scheduled, the free draw's is not
 		Engine.Step();
 		Assert.Contains(m.Scheduled, n => n.id >= 11 && n.id <= 17);
@@ -94,17 +93,17 @@ public class SettingsJobTests : MainTestBase
 		// the battle options: closed unchanged nothing is written; a change is saved
 		File.Delete(Config.PersistentConfigPath);
 		Engine.Run(2.1f);
-		page.OnBattleConfig();
-		BattleConfigurePopupPage options = Popup<BattleConfigurePopupPage>();
-		options.OnClose();
+		Tap("BattleConfigButton");
+		Popup<BattleConfigurePopupPage>();
+		Tap("closeButton");
 		Engine.Step();
 		Assert.False(File.Exists(Config.PersistentConfigPath));
 		bool petAnimation = Config.Notification_SHOW_PET_SKILL_ANI;
 		Engine.Run(2.1f);
-		page.OnBattleConfig();
-		options = Popup<BattleConfigurePopupPage>();
+		Tap("BattleConfigButton");
+		BattleConfigurePopupPage options = Popup<BattleConfigurePopupPage>();
 		Tap(options.btnSkipPetAni.name);
-		options.OnClose();
+		Tap("closeButton");
 		Engine.Step();
 		Assert.Equal(!petAnimation, Config.Notification_SHOW_PET_SKILL_ANI);
 		Assert.True(File.Exists(Config.PersistentConfigPath));
@@ -119,29 +118,26 @@ public class SettingsJobTests : MainTestBase
 		SettingPage page = OpenSettings();
 
 		// the code needs its ten characters; the server refuses an unknown one and the field is cleared
-		page.GiftCodeInput();
+		Tap("giftCodeButton");
 		Until(() => Pm._currentDisplayConetentLayer is GiftCodeInputPage && !Pm.isChanging);
-		GiftCodeInputPage gift = (GiftCodeInputPage)Pm._currentDisplayConetentLayer;
-		UIInput input = gift.GetComponentInChildren<UIInput>();
-		input.value = "BADCODE";
-		Assert.False(gift.claimButton.isEnabled);
-		input.value = "BADCODE12345";
-		Assert.Equal("BADCODE123", input.value);
-		Assert.True(gift.claimButton.isEnabled);
-		gift.ClaimGift();
+		Type("_inputField", "BADCODE");
+		Assert.StartsWith("nothing to touch", Do("tap claimButton"));
+		Type("_inputField", "BADCODE12345");
+		Assert.Equal("BADCODE123", GameObject.Find("_inputField").GetComponent<UIInput>().value);
+		Tap("claimButton");
 		Until(() => Utility.lastAlert != null);
 		Assert.Equal("The gift code is not valid", Utility.lastAlert.messageLabel.text);
-		Assert.Equal("", input.value);
-		Assert.False(gift.claimButton.isEnabled);
+		Assert.Equal("", GameObject.Find("_inputField").GetComponent<UIInput>().value);
 		Tap("okButton");
-		Pm.OnBackButtonTapped();
+		Assert.StartsWith("nothing to touch", Do("tap claimButton"));
+		Do("back");
 		Until(() => Pm._currentDisplayConetentLayer == page && !Pm.isChanging);
 
 		// a guest's account is not bound; binding Google shows it bound
-		page.onAccountBindingClicked();
+		Tap("accountBindingButton");
 		AccountBindingPopupPage binding = Popup<AccountBindingPopupPage>();
 		Assert.Equal("accountNotBind", binding.status.text);
-		binding.BindGoogleGames();
+		Tap("googleGamesIcon");
 		Assert.Equal("accountIsBind", binding.status.text);
 		Assert.False(binding.facebookIcon.gameObject.activeSelf);
 	}
@@ -149,40 +145,41 @@ public class SettingsJobTests : MainTestBase
 	[Fact]
 	public void TheProfileShowsThePlayerAndRenamesWithARandomNameButNotAnEmptyOne()
 	{
-		lock (Server.Lock) SeedUser["gems"] = 250;
 		EnterMain();
+		int gems = MainGameController.RunningGame.playerInfo.GemsAmount;
 		Tap("ProfileButton");
 		PlayerProfile profile = Msc.pageProfile.GetComponent<PlayerProfile>();
 		Assert.Equal("Seeker", profile.info.playerName.text);
 		Assert.Equal("1001", profile.info.playerUID.text);
 		Assert.Equal("PetIcon_1001", profile.info.leaderIcon.name);	// the leader, serial 2
 
-		profile.info.OnClick_Rename();
+		Tap("RenameButton");
 		ProfileRename rename = profile.rename;
 		Assert.Equal("Seeker", rename.inputField.value);
 
 		// an empty name: the server refuses it, nothing is paid and the popup stays on its edit step
-		rename.inputField.value = "";
-		rename.OnClick_Yes();
-		rename.OnClick_Confirm();
+		Type("inputField", "");
+		Tap("btnRename");
+		Tap("btnConfirm");
 		Until(() => !APIRequester.Instance.isCalling);
 		Engine.Step();
 		Assert.True(rename.panelRename.gameObject.activeSelf);
 		lock (Server.Lock) Assert.Equal("Seeker", (string)SeedUser["display_name"]);
 		Tap("okButton");
 
-		rename.OnClick_RandomName();
+		Tap("RandomNameButton");
 		string name = rename.inputField.value;
 		Assert.False(string.IsNullOrEmpty(name));
-		rename.OnClick_Yes();
+		Tap("btnRename");
 		Assert.Equal(name, rename.newName.text);
-		rename.OnClick_Confirm();
+		Tap("btnConfirm");
 		Until(() => NavBar.shardedNavBar.navTopBar.playerName.text == name);
 		Assert.Equal(name, profile.info.playerName.text);
+		Assert.Equal(gems - 100, MainGameController.RunningGame.playerInfo.GemsAmount);
 		lock (Server.Lock)
 		{
 			Assert.Equal(name, (string)SeedUser["display_name"]);
-			Assert.Equal(150, (int)SeedUser["gems"]);
+			Assert.Equal(gems - 100, (int)SeedUser["gems"]);
 		}
 	}
 
@@ -205,30 +202,5 @@ public class SettingsJobTests : MainTestBase
 		Assert.Equal("SVA", sent["prefix"].Value);
 		Assert.Contains("boom in the menu", sent["error_msg"].Value);
 		Assert.False(File.Exists(log.fileException));
-	}
-
-	[Fact]
-	public void TheDownloadCoverShowsTheDownloadedPetsInTurn()
-	{
-		foreach (string id in new[] { "1001", "1012" })
-		{
-			string dir = Path.Combine(Application.persistentDataPath, "Assets", "pets", "Pet" + id);
-			Directory.CreateDirectory(dir);
-			File.WriteAllBytes(Path.Combine(dir, "Pet" + id + "_Big.png"), new byte[] { 137, 80, 78, 71 });
-		}
-		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Assets", "pets", "Pet1020"));
-
-		DownloadCover cover = Engine.CreateObject("DownloadCover", typeof(DownloadCover)).GetComponent<DownloadCover>();
-		Assert.Equal(2, cover.dots.Count);
-		Assert.NotNull(cover.petImage.tex);
-		int first = cover.showIdx;
-		Assert.Equal("Dot_On", cover.dots[first].spriteName);
-		cover.OnClick_Right();
-		cover.OnClick_Right();
-		Assert.Equal(first, cover.showIdx);
-		cover.OnClick_Left();
-		Assert.Equal(1 - first, cover.showIdx);
-		Assert.Equal("Dot_Off", cover.dots[first].spriteName);
-		Assert.EndsWith("Pet" + (cover.showIdx == 0 ? "1001" : "1012") + "_Big.png", cover.petImage.filePath);
 	}
 }

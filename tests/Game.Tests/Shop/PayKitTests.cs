@@ -27,7 +27,7 @@ public class PayKitTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Engine.Reset();
 		server.Reset();
-		lock (server.Lock) User["token"] = "tok";
+		lock (server.Lock) { User["token"] = "tok"; User["gems"] = 0; }
 		PlayerData me = MainGameController.RunningGame.playerInfo;
 		me.ServerPrefix = "SVA";
 		me.UserID = "1001";

@@ -7,7 +7,8 @@ using UnityEngine;
 
 public abstract class ShopTestBase : LoginTestBase, IDisposable
 {
-	protected ShopTestBase(LoginHost host) : base(host) { }
+	// the seed's player starts these jobs with no gems (their counts are read from 0)
+	protected ShopTestBase(LoginHost host) : base(host) { lock (Server.Lock) Server.State["users"][0]["gems"] = 0; }
 
 	/// <summary>Billing answers unpaid again after each test.</summary>
 	public new void Dispose()

@@ -76,7 +76,8 @@ public abstract class WelfareTestBase : LoginTestBase
 
 public class WelfareJobTests : WelfareTestBase
 {
-	public WelfareJobTests(LoginHost host) : base(host) { }
+	// the seed's player starts these jobs with no gems (their counts are read from 0)
+	public WelfareJobTests(LoginHost host) : base(host) { lock (Server.Lock) Server.State["users"][0]["gems"] = 0; }
 
 	[Fact]
 	public void WelfarePage_OpensOnTheFirstPageWithNews_DoubleExpStaysHidden()
