@@ -68,6 +68,7 @@ public static class MainScenes
 		msc.pageSummon = RootPage(msc, "SummonPage", "SummonPageController");
 		msc.pageShop = RootPage(msc, "ShopPage", "ShopController");
 		msc.pageFriend = RootPage(msc, "FriendPage", "FriendPage");
+		ShopScenes.ShopPage(msc.pageShop.GetComponent<ShopController>());
 		// the main page's PvP prefabs, and the welfare page its event banners load
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
 		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
@@ -123,7 +124,9 @@ public static class MainScenes
 		main.eventMarquee.transform.SetParent(main.transform, false);
 		main.prefabSevenDayMission = Prefab(main.prefabSevenDayMission, WelfareScenes.SevenDayPagePath);
 		WelfareScenes.SevenDayPage();
-		main.prefabCarnivalShop = Prefab(main.prefabCarnivalShop, "Prefabs/Pages UI/Shop/CarnivalShopPage");
+		WelfareScenes.MainPageButtons(main);
+		main.prefabCarnivalShop = Prefab(main.prefabCarnivalShop, ShopScenes.CarnivalShopPath);
+		ShopScenes.CarnivalShop();
 		main.prefabWheel = Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
 		main.prefabWheel.GetComponent<WheelPage>();
 	}
@@ -188,7 +191,7 @@ public static class MainScenes
 		return prefab;
 	}
 
-	static GameObject Prefab(GameObject placeholder, string path)
+	public static GameObject Prefab(GameObject placeholder, string path)
 	{
 		if (placeholder != null) placeholder.SetActive(false);
 		return Resources.Load<GameObject>(path);

@@ -1,11 +1,15 @@
 // The host's welfare prefabs (prefab files are not rebuilt): each is the placeholder prefab of its path, set up
 // as the prefab has it. The welfare page ("Prefabs/Pages UI/Welfare/WelfarePage", the path the event banners load
 // it by): its sub-pages under it in the bar's order (first week, growing pack, daily top-up, item exchange, double
-// exp), each pointing at the page; the time labels under their group; the lists' cell prefabs; the daily top-up's
-// five reward boxes and two target rows; the catalog button prefab. The seven-day mission page: its seven day
-// buttons (named 0..6, as SelectDay reads them) with their labels, masks and notices, the quest grid's one
-// column, the progress bar's seven parts, the quest cell prefab and its claim popup. The main page's banner
-// carousel: the wrap with its centring inside the scroll view, the banner and dot prefabs.
+// exp), each pointing at the page; the time labels under their group; the lists' cell prefabs; the growing pack's
+// buy button and its two tabs (in the buyers' tab group, hidden until the buyers' count comes); the daily
+// top-up's five reward boxes, two target rows and its claim button; the catalog button prefab. The seven-day
+// mission page: its seven day buttons (named 0..6, as SelectDay reads them, each selecting its day) with their
+// labels, masks and notices, the next/previous day and final reward buttons, the quest grid's one column, the
+// progress bar's seven parts, the quest cell prefab and its claim popup. The main page's banner carousel: the wrap
+// with its centring inside the scroll view, the banner (a tap opens its event's page) and dot prefabs; the main
+// page's seven-day mission, carnival and online reward buttons. A prefab's button runs the handler of the part
+// that holds it, in each copy its own (Wire).
 using System;
 using UnityEngine;
 
@@ -34,10 +38,18 @@ public static class WelfareScenes
 		Welfare_GrowingPack pack = Sub<Welfare_GrowingPack>(page);
 		Cells(pack.scrollModule, "LevelRewardCell");
 		Cells(pack.ServerBounesScrollModule, "ServerBonusCell");
+		Wire<Welfare_GrowingPack>(pack.buyButton.gameObject, p => p.OnClick_BuyPack());
+		// the pack buyers' tab and the pack's, shown once the buyers' count has come
+		pack.ServerBounesBtnGroup.gameObject.SetActive(false);
+		pack.ShowGrowingPackBtn.transform.SetParent(pack.ServerBounesBtnGroup.transform, false);
+		pack.ShowServerBounesBtn.transform.SetParent(pack.ServerBounesBtnGroup.transform, false);
+		Wire<Welfare_GrowingPack>(pack.ShowGrowingPackBtn.gameObject, p => p.ToGrowingPack());
+		Wire<Welfare_GrowingPack>(pack.ShowServerBounesBtn.gameObject, p => p.ToServerBounes());
 		page.catalogs.Add(pack);
 		Welfare_DailyTopup topup = Sub<Welfare_DailyTopup>(page);
 		topup.rewardBoxes = Children<RewardBoxModule>(topup.content.transform, "RewardBox", 5);
 		topup.topupMissions = Children<SpendingRewardElement>(topup.content.transform, "TopupMission", 2);
+		Wire<Welfare_DailyTopup>(topup.claimBtn, t => t.ClaimBtnClick());
 		page.catalogs.Add(topup);
 		Welfare_ExchangeItem exchange = Sub<Welfare_ExchangeItem>(page);
 		Cells(exchange.scrollModule, "ExchangeItemCell");
@@ -66,10 +78,16 @@ public static class WelfareScenes
 			page.DaySelectLabels[i] = Child<UILabel>(day.transform, "Label");
 			page.DaySelectMask[i] = Child<UISprite>(day.transform, "Mask");
 			page.DayNotice[i] = Child<UISprite>(day.transform, "Notice");
+			EventDelegate.Add(page.DaySelectButtons[i].onClick, () => UIButton.current.GetComponentInParent<SevenDayMissionPage>().SelectDay(UIButton.current.gameObject));
 		}
+		Wire<SevenDayMissionPage>(page.NextDayButton.gameObject, p => p.NextDay());
+		Wire<SevenDayMissionPage>(page.PreviousDayButton.gameObject, p => p.PreviousDay());
+		Wire<SevenDayMissionPage>(page.claimAllMissionDoneButton.gameObject, p => p.OnFinalFinshClaim());
 		page.sevenDayProgressBar = Children<UISprite>(prefab.transform, "Progress", 7);
 		page.MissionGrid.maxPerLine = 1;	// a column of quest rows
+		UnityEngine.Object.DestroyImmediate(page.SevenDayQuestCellPrefab.gameObject);
 		page.SevenDayQuestCellPrefab = Asset("SevenDayQuestCell").GetComponent<SevenDayQuestCell_v2>();
+		UnityEngine.Object.DestroyImmediate(page.SevenDayQuestCellPrefab.boxPopup);
 		page.SevenDayQuestCellPrefab.boxPopup = Asset("GachaBoxPopup");
 		return prefab;
 	}
@@ -86,16 +104,47 @@ public static class WelfareScenes
 		m.wrapUiCenter.transform.SetParent(null);
 		m.wrapUiCenter = m.bannerWrap.gameObject.AddComponent<UICenterOnChild>();
 		m.prefab = Asset("Marquee");
+		Wire<EventMarquee>(m.prefab, e => e.OnClick_Marquee());
 		m.prefabPoint = Asset("Point");
 		m.pointsTrans = m.pointsGrid.transform;
 		return prefab;
+	}
+
+	/// <summary>The main page's event openers: the seven-day mission and carnival buttons, and the online reward button.</summary>
+	public static void MainPageButtons(MainPageController main)
+	{
+		EventDelegate.Add(Button(main.gameObject, "SevenDayMissionButton").onClick, main.OnClick_SevenDayMissionBtn);
+		EventDelegate.Add(Button(main.gameObject, "CarnivalButton").onClick, main.OnClick_CarnivalBtn);
+		EventDelegate.Add(Button(main.onlineRewardButton, null).onClick, main.OnClick_OnlineRewardBtn);
+	}
+
+	/// <summary>The button on the object, or on a new child of that name.</summary>
+	public static UIButton Button(GameObject parent, string name)
+	{
+		GameObject go = parent;
+		if (name != null)
+		{
+			go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+		}
+		return NGUITools.AddMissingComponent<UIButton>(go);
+	}
+
+	/// <summary>The button runs the handler on the part of type T that holds it (in a copy of the prefab, the copy's own).</summary>
+	public static void Wire<T>(GameObject button, Action<T> handler) where T : Component
+	{
+		EventDelegate.Add(NGUITools.AddMissingComponent<UIButton>(button).onClick, () => handler(UIButton.current.GetComponentInParent<T>()));
 	}
 
 	static T Sub<T>(WelfarePage page) where T : WelfareSub
 	{
 		T sub = Asset(typeof(T).Name).GetComponent<T>();
 		sub.transform.SetParent(page.transform, false);
+		// the page it belongs to (no nested copy); its catalog button is the one the page makes
+		UnityEngine.Object.DestroyImmediate(sub.page.gameObject);
+		UnityEngine.Object.DestroyImmediate(sub.catalog.gameObject);
 		sub.page = page;
+		sub.catalog = null;
 		return sub;
 	}
 
@@ -121,8 +170,16 @@ public static class WelfareScenes
 		return go.GetComponent<T>();
 	}
 
-	// A new placeholder prefab (out of the scene; a copy of the page copies it with the page).
-	static GameObject Asset(string name)
+	/// <summary>Puts the widget in a group of its own (where the prefab has it inside a frame that hides with it).</summary>
+	public static void Group(Component widget, string name)
+	{
+		GameObject group = Asset(name);
+		group.transform.SetParent(widget.transform.parent, false);
+		widget.transform.SetParent(group.transform, false);
+	}
+
+	/// <summary>A new placeholder prefab (out of the scene; a copy of the page copies it with the page).</summary>
+	public static GameObject Asset(string name)
 	{
 		GameObject go = Resources.Load<GameObject>("Prefabs/Pages UI/Welfare/Parts/" + name + "/" + Guid.NewGuid().ToString("N"));
 		go.name = name;

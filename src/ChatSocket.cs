@@ -165,7 +165,11 @@ public partial class ChatSocket : MonoBehaviour
 		socket.Emit("online_bonus_claim", data, (ack) =>
 		{
 			SimpleJSON.JSONNode answer = SimpleJSON.JSON.Parse(ack.ToString());
-			if (answer == null || answer["completed_step"] == null) return;
+			if (answer == null) return;
+			// refused before the step is due: how long is left
+			if (answer["remain_seconds"] != null)
+				PopupAlert.ShowAlertMessage(Localization.Get("remain") + ":" + Utility.TimeLeftString(answer["remain_seconds"].AsLong));
+			if (answer["completed_step"] == null) return;
 			RewardData[] rewards = answer["reward_list"].AsArray.Childs.Select(r => new RewardData(r)).ToArray();
 			OnlineRewardManager.instance.OnGetCliamReward(eventId, answer["completed_step"].AsInt, rewards);
 		});

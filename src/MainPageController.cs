@@ -158,7 +158,9 @@ public partial class MainPageController : PageControllerBase
 		eventMarquee.Clear();
 		foreach (BattleBannerSetting banner in BattleBannerSetting.Current(MainGameController.RunningGame.battleBannerSetting, GameTime.ServerUnixForCountDown))
 			eventMarquee.Add(banner);
-		eventMarquee.Show(0, false);
+		// all banners stay in the wrap, in their order; the centred one is shown (its dot on) and the carousel turns from it
+		eventMarquee.bannerWrap.SortAlphabetically();
+		eventMarquee.wrapUiCenter.Recenter();
 	}
 
 	// a new player's first step: the finger on the chapter button (the chapter map points at the first stage next)
@@ -293,11 +295,26 @@ public partial class MainPageController : PageControllerBase
 		});
 	}
 
-	/// <summary>The online reward button shows while the player has online time counting.</summary>
+	/// <summary>The online reward button shows while a running online-time event has a step left.</summary>
 	public void UpdateOnlineRewardBtns()
 	{
 		if (onlineRewardButton != null)
-			onlineRewardButton.SetActive(MainGameController.RunningGame.playerInfo.MetaNode["online_reward"] != null);
+			onlineRewardButton.SetActive(RunningOnlineEvent() != null);
+	}
+
+	// the running online-time event with a step left to claim (null when none)
+	static OnlineRewardEventSetting RunningOnlineEvent()
+	{
+		foreach (OnlineRewardEventSetting ev in ServerSettingManager.SharedManager.dict_OnlineRewardEventSetting.Values)
+			if (ev.IsEventActive() && OnlineRewardManager.instance.GetEventStatus(ev.event_id).completedStep < ev.duration_list.Length) return ev;
+		return null;
+	}
+
+	/// <summary>The online reward button: claims the next step of the running event (the server answers its rewards, or the time left).</summary>
+	public void OnClick_OnlineRewardBtn()
+	{
+		OnlineRewardEventSetting ev = RunningOnlineEvent();
+		if (ev != null) OnlineRewardManager.instance.ClaimOnlineReward(ev.event_id, OnlineRewardManager.instance.GetEventStatus(ev.event_id).completedStep);
 	}
 
 	/// <summary>The arena's page (PVPMainNavPage) and the PvP mode selection popup (PVPModeSelection).</summary>

@@ -268,6 +268,7 @@ public partial class GameServer
 	static JToken Signed(JObject user)
 	{
 		user["token"] = Guid.NewGuid().ToString("N");
+		user["signed_in_at"] = Now();	// online from now (the online-time reward counts it)
 		return new JObject { ["server_prefix"] = user["server_prefix"], ["user_id"] = user["user_id"], ["token"] = user["token"] };
 	}
 

@@ -3,8 +3,9 @@
 // "packages", "subscriptions", in the shape the game's MallItemSetting, MallPackageSetting and
 // MallSubscribeSetting read); the game then has the store bill it and either collects the order (the
 // grant: gems, the package's rewards and its purchase record, or the subscription's bonus and its record)
-// or cancels it. Orders are kept in "orders". The store's paid notice reaches this server after
-// "mall"."collect_polls" collects (0: at once); until then a collect answers retry "1".
+// or cancels it. Orders are kept in "orders". An order is granted only once the store's paid notice for it
+// has come (the billing stand-in's QuasaRiaDK.PaidNotice, sent only when it answers paid); until then a
+// collect answers retry "1".
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -24,10 +25,17 @@ public partial class GameServer
 		}
 	}
 
+	bool hearsStore;
+
 	JArray Orders
 	{
 		get
 		{
+			if (!hearsStore)
+			{
+				QuasaRiaDK.PaidNotice += StorePaid;
+				hearsStore = true;
+			}
 			if (State["orders"] == null) State["orders"] = new JArray();
 			return (JArray)State["orders"];
 		}
@@ -37,7 +45,6 @@ public partial class GameServer
 	static JObject DefaultMall()
 	{
 		return JObject.Parse(@"{
-			""collect_polls"": 0,
 			""items"": [ { ""id"": 1, ""price"": 0.99, ""gems"": 60, ""bonus"": 0, ""item_code"": ""gem_60"", ""track_code"": ""trk_gem"", ""usd"": 0.99 } ],
 			""packages"": [ { ""id"": 11, ""name"": ""starter_pack"", ""price"": 4.99, ""asset_type"": 15, ""item_code"": ""pack_starter"", ""track_code"": ""trk_pack"", ""usd"": 4.99,
 				""package_type"": 0, ""purchase_limit"": 1,
@@ -94,7 +101,6 @@ public partial class GameServer
 			["setting_id"] = setting["id"],
 			["product_id"] = req["product_id"] ?? (string)setting["item_code"],
 			["status"] = "open",
-			["polls_left"] = (int?)Mall["collect_polls"] ?? 0,
 			["created"] = Now(),
 		});
 		return new JObject { ["transaction_id"] = transaction };
@@ -114,9 +120,19 @@ public partial class GameServer
 		return order;
 	}
 
+	/// <summary>The store's paid notice of an order: the order may be collected.</summary>
+	void StorePaid(string transaction)
+	{
+		lock (Lock)
+		{
+			JToken order = Orders.FirstOrDefault(o => (string)o["transaction_id"] == transaction);
+			if (order != null && (string)order["status"] == "open") order["status"] = "paid";
+		}
+	}
+
 	/// <summary>
 	/// Collects a paid order: grants it once and answers what was granted with the player's gems.
-	/// While the store's notice has not come, answers retry "1"; an order collected already answers
+	/// While the store's paid notice has not come, answers retry "1"; an order collected already answers
 	/// retry "0" and grants nothing again.
 	/// </summary>
 	[Api("transaction/collect")]
@@ -127,11 +143,7 @@ public partial class GameServer
 		string status = (string)order["status"];
 		if (status == "cancelled") throw new ApiError(OrderClosed, "The order was cancelled");
 		if (status == "collected") return new JObject { ["retry"] = "0", ["gems"] = Gems(user), ["reward_list"] = new JArray() };
-		if ((int)order["polls_left"] > 0)
-		{
-			order["polls_left"] = (int)order["polls_left"] - 1;
-			return new JObject { ["retry"] = "1" };
-		}
+		if (status == "open") return new JObject { ["retry"] = "1" };
 		JArray granted = Grant(user, order);
 		order["status"] = "collected";
 		order["collected"] = Now();

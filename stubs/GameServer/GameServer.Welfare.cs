@@ -5,7 +5,8 @@
 // user ("welfare"), and in the sections the login's loaders answer: "package/growth_record" (the growing
 // pack's claimed levels), "consecutive_event/progress" (the daily top-up event), "setting/battle_banner" (the
 // main page's banners). The quest events (the seven-day mission) are answered by "event_quest/data". Claims
-// check what they claim is due, mark it and grant its rewards. Dates are the server's wall clock.
+// check what they claim is due, mark it and grant its rewards (answered with the player's gems). Dates are the
+// server's wall clock.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -13,7 +14,7 @@ using Newtonsoft.Json.Linq;
 
 public partial class GameServer
 {
-	public const int WelfareClaimed = 4101, WelfareNotReached = 4102, WelfareNotBought = 4103, WelfareNotEnough = 4104, WelfareNoSuchEvent = 4105;
+	public const int WelfareClaimed = 4101, WelfareNotReached = 4102, WelfareNotBought = 4103, WelfareNotEnough = 4104, WelfareNoSuchEvent = 4105, WelfareDayLocked = 4106;
 
 	/// <summary>The mall package of the growing pack.</summary>
 	public const int GrowingPackId = 35;
@@ -130,7 +131,7 @@ public partial class GameServer
 				["online_status"] = new JObject { ["1"] = new JObject { ["event_id"] = "1", ["completed_step"] = 0, ["online_seconds"] = 900 } },
 				["wheel_record"] = new JObject { ["1"] = new JObject { ["coin"] = 10, ["chip"] = 0, ["spin_count"] = 0 } },
 				["wheel_purchase"] = new JObject(),
-				["event_quest"] = new JObject { ["711"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["712"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["721"] = new JObject { ["count"] = 1, ["status"] = 0 } },
+				["event_quest"] = new JObject { ["711"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["712"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["721"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["742"] = new JObject { ["count"] = 1, ["status"] = 0 } },
 				["consecutive_progress"] = new JObject
 				{
 					["progress"] = new JObject { ["1"] = new JObject { ["count"] = 1, ["status"] = 1 }, ["2"] = new JObject { ["count"] = 1, ["status"] = 0 }, ["11"] = new JObject { ["count"] = 150, ["status"] = 0 }, ["12"] = new JObject { ["count"] = 150, ["status"] = 0 } },
@@ -210,7 +211,7 @@ public partial class GameServer
 			["global_reward_progress"] = WelfareValues(mine["global_reward_progress"]),
 			["exchange_item_setting"] = exchange,
 			["online_reward_event"] = welfare["online_reward_event"].DeepClone(),
-			["online_status"] = WelfareValues(mine["online_status"]),
+			["online_status"] = new JArray(((JObject)mine["online_status"]).Properties().Select(p => OnlineStatus(user, p.Value))),
 			["wheel_event"] = welfare["wheel_event"].DeepClone(),
 		};
 	}
@@ -238,7 +239,7 @@ public partial class GameServer
 		JToken rewards = count.Length < days.Count ? days[count.Length] : ev["final_rewards"];
 		record["count"] = count + "1";
 		record["update_time"] = WelfareDate(DateTime.Now);
-		return new JObject { ["sign_in_reward"] = new JObject { [id] = record.DeepClone() }, ["reward_list"] = WelfareGrant(user, rewards) };
+		return new JObject { ["sign_in_reward"] = new JObject { [id] = record.DeepClone() }, ["reward_list"] = WelfareGrant(user, rewards), ["gems"] = Gems(user) };
 	}
 
 	// ----- growing pack -----
@@ -272,7 +273,7 @@ public partial class GameServer
 		uint bit = 1u << ((id % 32 - 1) & 31);
 		if ((bits & bit) != 0) throw new ApiError(WelfareClaimed, "Claimed already");
 		record[word] = (bits | bit).ToString();
-		return new JObject { ["reward_list"] = WelfareGrant(user, Welfare["reward_setting"]["package_growth_reward_setting"][id.ToString()]["reward_list"]) };
+		return new JObject { ["reward_list"] = WelfareGrant(user, Welfare["reward_setting"]["package_growth_reward_setting"][id.ToString()]["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- pack buyers' rewards -----
@@ -318,7 +319,7 @@ public partial class GameServer
 		uint bit = 1u << ((n - 1) & 31);
 		if ((bits & bit) != 0) throw new ApiError(WelfareClaimed, "Claimed already");
 		progress[word] = (bits | bit).ToString();
-		return new JObject { ["reward_list"] = WelfareGrant(user, tier["reward_list"]), ["global_reward_progress"] = progress.DeepClone() };
+		return new JObject { ["reward_list"] = WelfareGrant(user, tier["reward_list"]), ["global_reward_progress"] = progress.DeepClone(), ["gems"] = Gems(user) };
 	}
 
 	// ----- item exchange -----
@@ -346,7 +347,7 @@ public partial class GameServer
 		}
 		record["count"] = (int)record["count"] + 1;
 		if (limit > 0 && (int)record["count"] >= limit) record["status"] = 1;
-		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = WelfareGrant(user, item["reward_list"]) };
+		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = WelfareGrant(user, item["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- quest events (seven-day mission) -----
@@ -371,7 +372,7 @@ public partial class GameServer
 		return new JObject { ["quest_event"] = Welfare["quest_event"].DeepClone(), ["event_quest"] = Welfare["event_quest"].DeepClone(), ["user_event_quest"] = records.DeepClone() };
 	}
 
-	/// <summary>Claims a reached quest's reward once.</summary>
+	/// <summary>Claims a reached quest's reward once, its day open (day N of the event opens N - 1 days after its start date).</summary>
 	[Api("event_quest/claim")]
 	JToken ClaimEventQuest(Request req)
 	{
@@ -380,11 +381,14 @@ public partial class GameServer
 		JObject records = (JObject)WelfareOf(user)["event_quest"];
 		JToken quest = Welfare["event_quest"].FirstOrDefault(q => (string)q["id"] == req.Need("quest_id") && (string)q["event_id"] == req.Need("event_id"));
 		if (quest == null) throw new ApiError(WelfareNoSuchEvent, "No such quest");
+		JToken ev = Welfare["quest_event"].FirstOrDefault(e => (string)e["id"] == (string)quest["event_id"]);
+		DateTime from = DateTime.ParseExact((string)ev["timeslot_detail"][0]["start_datetime"], WelfareDateFormat, CultureInfo.InvariantCulture);
+		if (DateTime.Now < from.Date.AddDays(Math.Max(0, (int)quest["event_cat"] - 1))) throw new ApiError(WelfareDayLocked, "The day is not open yet");
 		JObject record = (JObject)records[(string)quest["id"]];
 		if (record == null || (int)record["count"] < (int)quest["total_count"]) throw new ApiError(WelfareNotReached, "The quest is not done");
 		if ((int)record["status"] == 1) throw new ApiError(WelfareClaimed, "Claimed already");
 		record["status"] = 1;
-		return new JObject { ["record"] = record.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]) };
+		return new JObject { ["record"] = record.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- consecutive (daily top-up) event -----
@@ -402,14 +406,29 @@ public partial class GameServer
 		if (record == null || (int)record["count"] < (int)quest["target_score"]) throw new ApiError(WelfareNotReached, "The quest is not done");
 		if ((int?)record["status"] == 1) throw new ApiError(WelfareClaimed, "Claimed already");
 		record["status"] = 1;
-		return new JObject { ["progress"] = progress.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]) };
+		return new JObject { ["progress"] = progress.DeepClone(), ["reward_list"] = WelfareGrant(user, quest["reward_list"]), ["gems"] = Gems(user) };
 	}
 
 	// ----- online-time reward (socket) -----
 
 	/// <summary>
+	/// The seconds the user has been online toward the status's next step: those counted (up to its "counted_at")
+	/// and those since (the user is online from its sign-in, "signed_in_at").
+	/// </summary>
+	static long OnlineSeconds(JObject user, JToken status)
+	{
+		long since = Math.Max((long?)status["counted_at"] ?? 0, (long?)user["signed_in_at"] ?? Now());
+		return (long)status["online_seconds"] + Math.Max(0, Now() - since);
+	}
+
+	static JObject OnlineStatus(JObject user, JToken status)
+	{
+		return new JObject { ["event_id"] = status["event_id"], ["completed_step"] = status["completed_step"], ["online_seconds"] = OnlineSeconds(user, status) };
+	}
+
+	/// <summary>
 	/// Claims the next step of an online-time event once the user has been online its minutes: answers the steps
-	/// done and the step's rewards ({} when the step is not due).
+	/// done and the step's rewards; before that, the seconds left ("remain_seconds"); {} when it is not the next step.
 	/// </summary>
 	[SocketEvent("online_bonus_claim")]
 	JToken OnlineBonusClaim(SocketClient client, JToken data)
@@ -422,9 +441,11 @@ public partial class GameServer
 		JObject status = (JObject)mine["online_status"][eventId];
 		int step = (int)data["step"];
 		if (ev == null || status == null || step != (int)status["completed_step"] || step >= ((JArray)ev["duration_list"]).Count) return new JObject();
-		if ((long)status["online_seconds"] < (int)ev["duration_list"][step] * 60L) return new JObject();
+		long left = (int)ev["duration_list"][step] * 60L - OnlineSeconds(user, status);
+		if (left > 0) return new JObject { ["event_id"] = eventId, ["remain_seconds"] = left };
 		status["completed_step"] = step + 1;
 		status["online_seconds"] = 0;
+		status["counted_at"] = Now();
 		return new JObject { ["event_id"] = eventId, ["completed_step"] = step + 1, ["reward_list"] = WelfareGrant(user, ev["reward_list"][step]) };
 	}
 

@@ -2,7 +2,8 @@
 // billing, Adjust events, achievements, FAQ and Facebook game requests.
 // Sign-in uses local ids kept in a file in Application.persistentDataPath. Billing has no store:
 // every purchase is refused (sent back to the "QuasaRiaPay" object as PurchaseError, the way the
-// store reports a cancelled purchase) unless a test sets TestAnswerPaid. Analytics go to the log.
+// store reports a cancelled purchase) unless a test sets TestAnswerPaid; then the store's paid notice goes to the
+// game's server (PaidNotice) before the purchase is answered. Analytics go to the log.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,12 @@ public class QuasaRiaDK : MonoBehaviour
 {
 	/// <summary>Billing answers paid only while this is true. Only a test's own code sets it.</summary>
 	public static bool TestAnswerPaid = false;
+
+	/// <summary>
+	/// The store's notice to the game's server that it was paid for an order (the order's id), as the store tells
+	/// the game's server of each paid purchase. Sent only when billing answers paid.
+	/// </summary>
+	public static event Action<string> PaidNotice;
 
 	public const string eventToken_RegisterCharacter = "register_character";
 	public const string eventToken_GameLoading = "game_loading";
@@ -264,6 +271,7 @@ public class QuasaRiaDK : MonoBehaviour
 		{
 			Debug.Log("QuasaRiaDK: purchase " + productId + " paid (order " + mobileTrans + ")");
 			Debug.Log("Adjust revenue event " + adjustTrackToken + ": " + price + " USD, order " + mobileTrans);
+			if (PaidNotice != null) PaidNotice(mobileTrans);
 			if (receiver != null) receiver.SendMessage("purchaseCallback", productId + "," + mobileTrans, SendMessageOptions.DontRequireReceiver);
 		}
 		else

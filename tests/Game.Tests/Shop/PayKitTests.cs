@@ -1,7 +1,8 @@
 // Real-money purchases through PayKit against the server stand-in and the billing stand-in: an unpaid
 // answer cancels the order and grants nothing; a paid one (only when the test sets it) is collected and
-// granted; an order left pending is collected by Restore at the next login. The player is signed in by
-// giving the seed's user a token (the login path itself is the login tests' part).
+// granted; an order left pending is collected by Restore at the next login, once the store's paid notice
+// for it has come. The player is signed in by giving the seed's user a token (the login path itself is the
+// login tests' part).
 using System;
 using System.IO;
 using System.Linq;
@@ -101,23 +102,29 @@ public class PayKitTests : IDisposable
 	}
 
 	[Fact]
-	public void PendingOrder_IsCollectedByRestore_AfterTheServersRetryAnswer()
+	public void PendingOrder_IsCollectedByRestore_OnlyOnceTheStoreSaidItWasPaid()
 	{
 		string transaction = null;
 		APIRequest.APICall(APIPath.PurchaseGem, NetworkHandler.HTTP_METHOD_POST, new System.Collections.Hashtable { { "id", 1 } },
 			(node) => transaction = node["transaction_id"].Value);
 		Until(() => transaction != null);
-		lock (server.Lock) Order["polls_left"] = 1;	// the store's notice comes after one collect
 		PlayerPrefs.SetString("transaction_id", transaction);
 		PlayerPrefs.SetInt("product_type", 1);
 		PlayerPrefs.SetInt("product_setting_id", 1);
 
 		bool restored = false;
 		PayKit.Instance.Restore(() => restored = true);
-		Until(() => restored);
+		Engine.Run(10f);	// no paid notice from the store: each collect is answered retry, nothing is granted
+		Assert.False(restored);
+		Assert.Equal("open", (string)Order["status"]);
+		Assert.Equal(0, Gems);
 
+		QuasaRiaDK.TestAnswerPaid = true;
+		QuasaRiaDK.instance.IabPayExternalTrack("gem_60", "SVA", "1001", transaction, "trk_gem", 0.99);
+		Assert.Equal("paid", (string)Order["status"]);
+		PayKit.Instance.Restore(() => restored = true);
+		Until(() => restored);
 		Assert.Equal("collected", (string)Order["status"]);
-		Assert.Equal(0, (int)Order["polls_left"]);
 		Assert.Equal(60, Gems);
 		Assert.False(PlayerPrefs.HasKey("transaction_id"));
 	}

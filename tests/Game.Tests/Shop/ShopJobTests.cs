@@ -1,5 +1,5 @@
-// The shop's jobs from the main scene, each through the game's own pages against the server stand-in and
-// the billing stand-in (which answers unpaid).
+// The shop's jobs from the main scene, each through the host's scenes and the device's taps against the server
+// stand-in and the billing stand-in (which answers unpaid).
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -9,60 +9,68 @@ public class ShopJobTests : ShopTestBase
 {
 	public ShopJobTests(LoginHost host) : base(host) { }
 
-	static PackageBanner Package(ShopController shop, int id)
-	{
-		return shop.carouselSlide.cells.Select(c => c.GetComponent<PackageBanner>()).Single(b => b.packageSetting.id == id);
-	}
-
 	[Fact]
-	public void ShopHub_ShowsPackagesSubscriptionsAndTheGemShop()
+	public void ShopHub_ShowsTheGemListMonthlyBannersAndPackages_EachBannerOpensItsOwn()
 	{
-		LogIn();
 		ShopController shop = OpenShop();
-
-		int[] shown = shop.carouselSlide.dataList.Select(p => ((MallPackageSetting)p).id).ToArray();
-		Assert.Equal(new[] { 11, 12 }, shown.Where(id => id < 20));
-		Assert.Equal(shown, shop.carouselSlide.cells.Select(c => c.GetComponent<PackageBanner>().packageSetting.id));
-		Assert.Equal("monthly_card", shop.subscribeBanner[0].payItem.name);
+		Assert.Equal(new[] { 11, 12, GameServer.GrowingPackId }, shop.carouselSlide.cells.Select(c => c.GetComponent<PackageBanner>().packageSetting.id));
 		Assert.Equal("$4.99", shop.subscribeBanner[0].priceLabel.text);
-		Assert.False(shop.subscribeBanner[1].transform.parent.gameObject.activeSelf);
-		Assert.Single(shop.gemShop.shopCellGroup.dataList);
+		Assert.True(shop.subscribeBanner[0].mothlyBuyButton.gameObject.activeInHierarchy);
+		Assert.False(shop.subscribeBanner[1].transform.parent.gameObject.activeSelf);	// no second subscription
+		Assert.Equal(new[] { "$0.99" }, shop.gemShop.shopCellGroup.scrollModule.elementPool.Where(c => c.activeSelf).Select(c => c.GetComponent<ShopItemCell>().priceLabel.text));
 
-		shop.GemShopOnClick();
+		Tap("Cell_1");
+		Until(() => shop.packagePopup != null);
+		Assert.Equal("100", shop.packagePopup.priceLabel.text);	// package 12, priced in gems
+		Assert.True(shop.packagePopup.gameObject.activeInHierarchy);
+		Do("back");
+		Until(() => shop.packagePopup == null);
+
+		Tap("GemShopButton");
 		Until(() => shop.coSwap == null);
 		Assert.Equal(-640f, shop.contentContainer.transform.localPosition.x);
-		PagesManager.TapBackButton();
+		Do("back");
 		Until(() => shop.coSwap == null);
 		Assert.Equal(0f, shop.contentContainer.transform.localPosition.x);
+		Assert.Same(shop, Pm._currentDisplayConetentLayer);
 	}
 
 	[Fact]
-	public void GemsPackageAndSubscription_GoToBilling_AndAreRefusedUnpaid()
+	public void GemsPackageAndSubscription_GoToBilling_AreRefusedUnpaid_AndTheClaimWhileNotSubscribed()
 	{
-		LogIn();
 		ShopController shop = OpenShop();
-
-		shop.GemShopOnClick();
-		ShopItemCell gems = Cell((ShopItemData)shop.gemShop.shopCellGroup.dataList[0], shop.gemShop.OnBtnPurhcaseClicked);
-		gems.OnCellClick();
+		Tap("GemShopButton");
+		Until(() => shop.coSwap == null);
+		Tap("gemShop/shopCellGroup/scrollModule/Cell0");
 		Until(() => shop.gemShop.isPurchase);
 		Until(() => !shop.gemShop.isPurchase, 20f);
+		Do("back");
 
-		Package(shop, 11).ShowPackageDetail();
+		Tap("Cell_0");
+		Until(() => shop.packagePopup != null);
 		PackageDetailPopup detail = shop.packagePopup;
 		Assert.Equal("$4.99", detail.realMoneyPriceLabel.text);
-		detail.PurchasePackage();
+		Tap("purchaseBtn");
 		Until(() => detail.isPurchase);
 		Until(() => !detail.isPurchase, 20f);
+		Tap("closeButton");
+		Until(() => shop.packagePopup == null);
 
-		shop.subscribeBanner[0].Purchase();
-		Until(() => !shop.subscribeBanner[0].isPurchase, 20f);
+		SubscribeBanner monthly = shop.subscribeBanner[0];
+		Tap("mothlyBuyButton");
+		Until(() => monthly.isPurchase);
+		Until(() => !monthly.isPurchase, 20f);
 
 		Until(() => Orders.Count == 3 && Orders.All(o => (string)o["status"] == "cancelled"), 20f);
 		Assert.Equal(new[] { 1, 2, 5 }, Orders.Select(o => (int)o["product_type"]));
 		Assert.Equal(0, ServerGems);
 		lock (Server.Lock) Assert.Null(User["sections"]["package/record"]);
 		Assert.Empty(MainGameController.RunningGame.subscribeRecord);
+
+		Assert.False(monthly.mothlyGetButton.gameObject.activeSelf);
+		Call("SubscribeBanner.CollectItem");
+		Assert.Equal("Not subscribed", Ok());
+		Assert.Equal(0, ServerGems);
 	}
 
 	[Fact]
@@ -71,28 +79,23 @@ public class ShopJobTests : ShopTestBase
 		OnServer(u => u["gems"] = 150);
 		lock (Server.Lock)
 			((JArray)Server.Mall["packages"]).Add(JObject.Parse("{\"id\":13,\"name\":\"big_gem_pack\",\"price\":80,\"asset_type\":1,\"purchase_limit\":1,\"reward_list\":[]}"));
-		LogIn();
 		ShopController shop = OpenShop();
-		Assert.Equal(150, Me.GemsAmount);
 
-		Package(shop, 12).ShowPackageDetail();
-		PackageDetailPopup detail = shop.packagePopup;
-		Assert.Equal("100", detail.priceLabel.text);
-		detail.PurchasePackage();
+		Tap("Cell_1");
+		Until(() => shop.packagePopup != null);
+		Tap("purchaseBtn");
 		Ok();
-		Until(() => Popup<MailClaimAllPopup>() != null);	// the rewards show once the detail has closed
-		Popup<MailClaimAllPopup>().OnClose();
-		Until(() => Pages.popUpPageList.Count == 0);
-
+		Until(() => Popup<MailClaimAllPopup>() != null, 20f);	// the rewards show once the detail has closed
 		Assert.Equal(50, ServerGems);
 		Assert.Equal(50, Me.GemsAmount);
 		lock (Server.Lock) Assert.Equal(10, (int)User["items"].First(i => (int)i["item_id"] == 1)["count"]);
 		Assert.Equal(1, MainGameController.RunningGame.packageDaily["12"].purchaseCount);
-		Assert.DoesNotContain(MainGameController.GetCanBuyPackage(), p => p.id == 12);
 
-		Package(shop, 13).ShowPackageDetail();
-		shop.packagePopup.PurchasePackage();
-		Ok();
+		Tap("MailClaimAllPopup/closeButton");
+		Tap("Cell_2");
+		Until(() => shop.packagePopup != null);
+		Tap("purchaseBtn");
+		Assert.EndsWith("popup_no_gem", Ok());
 		Engine.Run(3f);
 		Assert.False(shop.packagePopup.isPurchase);
 		Assert.Equal(50, ServerGems);
@@ -106,91 +109,89 @@ public class ShopJobTests : ShopTestBase
 		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		OnServer(u => u["sections"]["subscription/record"] = new JObject { ["1"] = new JObject {
 			["subscription_id"] = 1, ["subscription_expire_time"] = now + 10 * 86400, ["last_collected_time"] = now - 86400 } });
-		LogIn();
 		SubscribeBanner banner = OpenShop().subscribeBanner[0];
-		Assert.True(banner.mothlyGetButton.gameObject.activeSelf);
 		Assert.False(banner.mothlyBuyButton.gameObject.activeSelf);
 		Assert.Equal("claim", banner.getButtonLabel.text);
 		Assert.Equal("remain9day", banner.remainLabel.text);
 
-		banner.CollectItem();
-		Until(() => !banner.isCollect);
+		Tap("mothlyGetButton");
 		Until(() => banner.getButtonLabel.text == "claimedAlready");
-
-		Assert.False(banner.mothlyGetButton.isEnabled);
 		Assert.Equal(100, ServerGems);
 		Assert.Equal(100, Me.GemsAmount);
 		Assert.Equal(100, Popup<GachaBoxPopup>().Rewards.Single().Value);
+		Assert.Contains("disabled", Do("tap mothlyGetButton"));
 		lock (Server.Lock) Assert.InRange((long)User["sections"]["subscription/record"]["1"]["last_collected_time"], now, now + 60);
 	}
 
-	static ShopItemData Good(StorePage store, string id)
-	{
-		return store.shopCellGroup.dataList.Cast<ShopItemData>().Single(d => (string)d.oriDataObject == id);
-	}
-
 	[Fact]
-	public void RotatingStore_SellsItsSlotsGoods_AndRefreshesAtAGrowingCost()
+	public void RotatingStore_SellsAGoodUntilSoldOut_AndRefreshesAtAGrowingCost()
 	{
 		OnServer(u => u["gems"] = 300);
 		lock (Server.Lock) Server.Store["pool_size"] = 4;
-		LogIn();
-		OpenShop().StoreOnClick();
-		StorePage store = (StorePage)Pages._currentDisplayConetentLayer;
-		Until(() => store.shopCellGroup.dataList != null);
+		OpenShop();
+		Tap("storeButton");
+		StorePage store = null;
+		Until(() => (store = Pm._currentDisplayConetentLayer as StorePage) != null && store.shopCellGroup.dataList != null);
 		Assert.Equal("3/3", store.resetCountLabel.text);
+		System.Func<string> s1 = () => "grid/Cell" + store.shopCellGroup.dataList.FindIndex(d => (string)((ShopItemData)d).oriDataObject == "s1");
+		System.Func<ShopItemData> good = () => store.shopCellGroup.dataList.Cast<ShopItemData>().Single(d => (string)d.oriDataObject == "s1");
 
-		ShopItemData s1 = Good(store, "s1");
-		Cell(s1, store.OnBtnPurhcaseClicked).OnCellClick();
+		Tap(s1());
 		Until(() => Popup<MultiPurchasePopup>() != null);
-		MultiPurchasePopup amount = Popup<MultiPurchasePopup>();
-		amount.ChangeAmount(1);
-		Assert.Equal("2/3", amount.amountLabel.text);
-		amount.Confirm();
-		Until(() => ServerGems == 260);
-		Until(() => s1.currentAmount == 1);
+		Tap("plusButton");
+		Assert.Equal("2/3", Popup<MultiPurchasePopup>().amountLabel.text);
+		Tap("confirmButton");
+		Until(() => good().currentAmount == 1);
+		Assert.Equal(260, ServerGems);
 		lock (Server.Lock) Assert.Equal(9, (int)User["items"].First(i => (int)i["item_id"] == 1)["count"]);
+		Tap(s1());
+		Until(() => Popup<MultiPurchasePopup>() != null);
+		Tap("confirmButton");
+		Until(() => good().currentAmount == 0);
+		Assert.Equal(240, ServerGems);
+		Tap(s1());
+		Engine.Run(0.5f);
+		Assert.Equal("sellout", Notice);
 
-		store.OnClickRefresh();
-		Assert.EndsWith("x10", Utility.lastAlert.messageLabel.text);
-		Ok();
+		Tap("rightBtn");
+		Assert.EndsWith("x10", Ok());
 		Until(() => store.resetCountLabel.text == "2/3");
-		Assert.Equal(250, ServerGems);
-		Assert.Equal(3, Good(store, "s1").currentAmount);
-		store.OnClickRefresh();
-		Assert.EndsWith("x20", Utility.lastAlert.messageLabel.text);
-		Ok();
-		Until(() => store.resetCountLabel.text == "1/3");
 		Assert.Equal(230, ServerGems);
-		Assert.Equal(230, Me.GemsAmount);
+		Assert.Equal(3, good().currentAmount);
+		Tap("rightBtn");
+		Assert.EndsWith("x20", Ok());
+		Until(() => store.resetCountLabel.text == "1/3");
+		Assert.Equal(210, ServerGems);
+		Assert.Equal(210, Me.GemsAmount);
 	}
 
 	[Fact]
-	public void CarnivalShop_FiltersItsProducts_AndSellsForPoints()
+	public void CarnivalShop_SellsForItsPoints_AndRefusesWhenShort()
 	{
-		OnServer(u => u["sections"]["carnival/purchase_record"] = JObject.Parse("{\"currency\":100,\"record\":{}}"));
-		LogIn();
-		bool loaded = false;
-		CarnivalManager.instance.GetSetting(() => loaded = true);
-		Until(() => loaded);
-		CarnivalShopPage page = Open<CarnivalShopPage>();
-		page.SetupShop(null);
-		System.Func<int[]> shown = () => page.shopCellGroup.dataList.Select(d => ((CarnivalShopItem)((ShopItemData)d).oriDataObject).id).ToArray();
-		Assert.Equal(new[] { 2, 1, 3 }, shown());
+		EnterMain();
+		Tap("CarnivalButton");
+		CarnivalShopPage page = null;
+		Until(() => (page = Pm._currentDisplayConetentLayer as CarnivalShopPage) != null && page.pointLabel.text != "");
+		ShopItemData[] goods = page.shopCellGroup.dataList.Cast<ShopItemData>().ToArray();
+		Assert.Equal(new[] { 2, 1, 3 }, goods.Select(d => ((CarnivalShopItem)d.oriDataObject).id));
 		Assert.Equal("100", page.pointLabel.text);
 
-		ItemFilterPopup filter = Engine.Create<ItemFilterPopup>();
-		page.OpenSortFilterPopup(filter);
-		filter.OnSortingFilterColsed(new System.Collections.Generic.List<ItemFilterPopup.FilterEnum> { ItemFilterPopup.FilterEnum.Glyph }, null);
-		Assert.Equal(new[] { 3 }, shown());
-
-		ShopItemData glyph = (ShopItemData)page.shopCellGroup.dataList[0];
-		Cell(glyph, CarnivalManager.instance.OnProductClicked).OnCellClick();
+		Tap("grid/Cell2");	// the glyph, 80 points, one only
 		Until(() => Popup<MultiPurchasePopup>() != null);
-		Popup<MultiPurchasePopup>().Confirm();
+		Tap("confirmButton");
 		Until(() => page.pointLabel.text == "20");
-		Assert.Equal(0, glyph.currentAmount);
+		Assert.Equal(0, goods[2].currentAmount);
 		lock (Server.Lock) Assert.Equal(1, (int)User["assets"]["18:101"]);
+		Tap("grid/Cell2");
+		Engine.Run(0.5f);
+		Assert.Equal("sellout", Notice);
+
+		Tap("grid/Cell0");	// 50 points
+		Until(() => Popup<MultiPurchasePopup>() != null);
+		Tap("confirmButton");
+		Assert.Equal("Not enough points", Ok());
+		Assert.Equal("20", page.pointLabel.text);
+		lock (Server.Lock) Assert.Equal(20, (int)User["sections"]["carnival/purchase_record"]["currency"]);
 	}
 
 	[Fact]

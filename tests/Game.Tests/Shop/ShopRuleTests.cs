@@ -1,7 +1,9 @@
-// The rules the shop's jobs rest on: which packages can be bought and in what order they show, the rotating
-// store's slot by the hour and its old price (the unit price times the amount), and the subscription's claim day.
+// The rules the shop's jobs rest on (on the main scene as the example builds it): which packages can be bought and
+// in what order they show, the rotating store's slot by the hour and its old price (the unit price times the
+// amount), and the subscription's claim day.
 using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -19,6 +21,7 @@ public class ShopRuleTests : ShopTestBase
 	[Fact]
 	public void PackagesShowWithinLimitsAndUnlocks_TimedOnesFirstBySoonestEnd()
 	{
+		EnterMain();
 		DateTime now = GameTime.ServerDateTimeForCountDown;
 		string[] packages = {
 			"\"id\":1",
@@ -45,28 +48,30 @@ public class ShopRuleTests : ShopTestBase
 		Assert.Equal(new[] { 1, 2, 3, 6, 9, 11 }, canBuy.Select(p => p.id).OrderBy(i => i));
 
 		var shown = canBuy.Where(p => p.id != 9).Cast<object>().ToList();
-		shown.Sort(Engine.Create<ShopController>().SortPackage);
+		ShopController shop = Msc.pageShop.GetComponent<ShopController>();
+		shown.Sort(shop.SortPackage);
 		Assert.Equal(new[] { 3, 2, 1, 6, 11 }, shown.Select(p => ((MallPackageSetting)p).id));
 		shown.Reverse();
-		shown.Sort(new GameObject().AddComponent<PackageListPage>().Sort);
+		shown.Sort(shop.packageListPagePrefab.GetComponent<PackageListPage>().Sort);
 		Assert.Equal(new[] { 3, 2, 1, 6, 11 }, shown.Select(p => ((MallPackageSetting)p).id));
 	}
 
 	[Fact]
 	public void StoreOpensTheSlotOfTheHour_AndPricesAGoodAtItsUnitPriceTimesItsAmount()
 	{
-		int h = GameTime.ServerDateTimeForCountDown.Hour;
-		ServerSettingManager m = ServerSettingManager.SharedManager;
-		m.SetShopSetting(JSON.Parse("{\"stores\":["
-			+ "{\"id\":1,\"pool_id\":\"p\",\"triggered\":0,\"start_hour\":" + (h + 1) % 24 + ",\"duration\":1440,\"refresh_cost_list\":[5,10,20]},"
-			+ "{\"id\":2,\"pool_id\":\"p\",\"triggered\":0,\"start_hour\":" + h + ",\"duration\":120,\"refresh_cost_list\":[5]}],"
-			+ "\"store_items\":[{\"id\":\"s2\",\"asset_type\":5,\"asset_id\":\"7\",\"price\":12.5},{\"id\":\"s5\",\"asset_type\":5,\"asset_id\":\"8\",\"price\":3.333}],"
-			+ "\"store_discounts\":[{\"pool_id\":\"p\",\"store_item_id\":\"s2\",\"amount\":3,\"purchase_limit\":2,\"discount\":20,\"discounted_price\":30},"
-			+ "{\"pool_id\":\"p\",\"store_item_id\":\"s5\",\"amount\":3,\"purchase_limit\":1}]}"));
-		Engine.Create<NavBar>().navTitleBar.rightBtn = Engine.Create<NavTitleButton>();
-		StorePage store = Engine.Create<StorePage>();
-		store.shopCellGroup.scrollModule = Engine.Create<UIScrollModule>();
-		Engine.Step();
+		int h = DateTime.Now.Hour;
+		lock (Server.Lock)
+		{
+			Server.Store["stores"] = JArray.Parse("[{\"id\":1,\"pool_id\":\"p\",\"triggered\":0,\"start_hour\":" + (h + 1) % 24 + ",\"duration\":1440,\"refresh_cost_list\":[5,10,20]},"
+				+ "{\"id\":2,\"pool_id\":\"p\",\"triggered\":0,\"start_hour\":" + h + ",\"duration\":120,\"refresh_cost_list\":[5]}]");
+			Server.Store["store_items"] = JArray.Parse("[{\"id\":\"s2\",\"asset_type\":5,\"asset_id\":\"7\",\"price\":12.5},{\"id\":\"s5\",\"asset_type\":5,\"asset_id\":\"8\",\"price\":3.333}]");
+			Server.Store["store_discounts"] = JArray.Parse("[{\"pool_id\":\"p\",\"store_item_id\":\"s2\",\"amount\":3,\"purchase_limit\":2,\"discount\":20,\"discounted_price\":30},"
+				+ "{\"pool_id\":\"p\",\"store_item_id\":\"s5\",\"amount\":3,\"purchase_limit\":1,\"discount\":0,\"discounted_price\":0}]");
+		}
+		OpenShop();
+		Tap("storeButton");
+		StorePage store = null;
+		Until(() => (store = Pm._currentDisplayConetentLayer as StorePage) != null && store.shopCellGroup.dataList != null);
 
 		// an hour before the first slot's start belongs to the day before: the whole-day slot, not the two-hour one
 		Assert.Equal(((h + 1) % 24).ToString("00") + ":00", store.resetTimeLabel.text);
@@ -74,21 +79,18 @@ public class ShopRuleTests : ShopTestBase
 		PlayerPrefs.SetInt("StoreLastTime", (int)GameTime.ServerUnixForCountDown - 86400);
 		Assert.True(Utility.CheckStoreRefreshed());
 
-		store.SetupShop(JSON.Parse("{\"store_record\":{\"reset_count\":1,\"purchase_record\":{\"s2\":1},\"item_pool\":[\"s2\",\"s5\"]}}"));
-		ShopItemData[] goods = store.shopCellGroup.dataList.Cast<ShopItemData>().ToArray();
-		Assert.Equal("2/3", store.resetCountLabel.text);
+		ShopItemData[] goods = store.shopCellGroup.dataList.Cast<ShopItemData>().OrderBy(g => (string)g.oriDataObject).ToArray();
+		Assert.Equal("3/3", store.resetCountLabel.text);
 		Assert.Equal(new[] { 38f, 10f }, goods.Select(g => g.price));
 		Assert.Equal(30f, goods[0].discountPrice);
-		Assert.Equal(new[] { 1, 1 }, goods.Select(g => g.currentAmount));
+		Assert.Equal(new[] { 2, 1 }, goods.Select(g => g.currentAmount));
 		Assert.Equal(3, goods[1].rewardData.Value);
 	}
 
 	[Fact]
 	public void SubscriptionRewardCanBeClaimedOncePerCalendarDay()
 	{
-		ServerSettingManager.SharedManager.dict_MallSubscribeSetting[1] = new MallSubscribeSetting(JSON.Parse("{\"id\":1,\"price\":4.99}"));
-		Engine.Create<NavBar>();
-		SubscribeBanner banner = Engine.Create<SubscribeBanner>();
+		SubscribeBanner banner = OpenShop().subscribeBanner[0];
 		long now = Utility.CurrentUnixTime();
 		long midnight = now - now % 86400;
 		Func<long, long, string> claim = (expire, last) =>

@@ -1,11 +1,12 @@
-// The shop's tests start logged in on the main scene (through the login, with the seed's account) and open
-// the shop's pages as the main scene does: pushed on its page manager, under its nav bar.
+// The shop's tests: each logs in to the main scene as the example builds it and reaches the shop's pages as a
+// player does, through the device (the shop tab, the hub's buttons and banners, the main page's openers); the
+// billing stand-in answers unpaid unless a test has it answer paid.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
-public abstract class ShopTestBase : LoginTestBase, IDisposable
+public abstract class ShopTestBase : MainTestBase, IDisposable
 {
 	protected ShopTestBase(LoginHost host) : base(host) { }
 
@@ -28,76 +29,33 @@ public abstract class ShopTestBase : LoginTestBase, IDisposable
 		lock (Server.Lock) change(User);
 	}
 
-	/// <summary>Logs in with the seed's account and waits on the main scene for the shop's settings.</summary>
-	protected void LogIn()
-	{
-		FormToQuickLogin();
-		EnterGame();
-		Until(() => ServerSettingManager.SharedManager.dict_MallItemSetting.Count > 0);
-		if (MainGameController.RunningGame.pageManager == null)
-		{
-			PagesManager pm = Engine.Create<PagesManager>();
-			pm.pageStore = new GameObject("PageStore").transform;
-		}
-		if (NavBar.shardedNavBar == null)
-		{
-			NavTitleBar title = Engine.Create<NavBar>().navTitleBar;
-			title.rightBtn = Engine.Create<NavTitleButton>();
-			title.sortBtn = Engine.Create<NavTitleButton>();
-		}
-		if (MainSceneController.Instance == null) Engine.Create<MainSceneController>();
-		if (MainPageController.instance == null) Engine.Create<MainPageController>();
-	}
+	protected JArray Orders { get { lock (Server.Lock) return (JArray)(Server.State["orders"] ?? new JArray()).DeepClone(); } }
 
-	protected static PagesManager Pages { get { return MainGameController.RunningGame.pageManager; } }
-
-	/// <summary>Pushes a page made as the scene makes it and waits until it has appeared.</summary>
-	protected static T Open<T>(Action<T> setup = null) where T : PageControllerBase
-	{
-		T page = Engine.Create<T>();
-		if (setup != null) setup(page);
-		Pages.PushNewNavPageLayer(page, null, false);
-		Until(() => !Pages.isChanging);
-		return page;
-	}
-
-	/// <summary>The shop hub, with a subscription banner in its first slot and none in its second.</summary>
+	/// <summary>Logs in and taps the shop tab: the hub with its package banners.</summary>
 	protected ShopController OpenShop()
 	{
-		return Open<ShopController>(shop =>
-		{
-			shop.subscribeBanner = new[] { Banner("Slot1"), Banner("Slot2") };
-			shop.gemShop.shopCellGroup.scrollModule = Engine.Create<UIScrollModule>();
-			// set while a package's detail is open only
-			shop.packagePopup.gameObject.SetActive(false);
-			UnityEngine.Object.Destroy(shop.packagePopup.gameObject);
-			shop.packagePopup = null;
-		});
-	}
-
-	static SubscribeBanner Banner(string slot)
-	{
-		SubscribeBanner b = Engine.Create<SubscribeBanner>(slot + "Banner");
-		b.transform.SetParent(new GameObject(slot).transform, false);
-		return b;
+		EnterMain();
+		Tap("ShopTab");
+		ShopController shop = Msc.pageShop.GetComponent<ShopController>();
+		Until(() => Pm._currentDisplayConetentLayer == shop && !Pm.isChanging && shop.carouselSlide.cells.Count > 0);
+		return shop;
 	}
 
 	/// <summary>The popup of that type open on top (the newest).</summary>
-	protected static T Popup<T>() where T : PopupPageContainer
+	protected static T Popup<T>() where T : Component
 	{
-		return Pages.popUpPageList.OfType<T>().LastOrDefault();
+		return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<T>()).LastOrDefault();
 	}
 
-	/// <summary>A cell of a shop list showing the data, its taps going to the page's handler.</summary>
-	protected static ShopItemCell Cell(ShopItemData data, ShopItemCell.OnClickCallBack onClick)
+	/// <summary>The alert's text, then a tap on its OK button.</summary>
+	protected static string Ok()
 	{
-		ShopItemCell cell = Engine.Create<ShopItemCell>();
-		cell.SetData(data);
-		cell.onClickCallBack = onClick;
-		return cell;
+		Until(() => Utility.lastAlert != null);
+		string text = Utility.lastAlert.messageLabel.text;
+		Tap("okButton");
+		return text;
 	}
 
-	protected JArray Orders { get { lock (Server.Lock) return (JArray)(Server.State["orders"] ?? new JArray()).DeepClone(); } }
-
-	protected static void Ok() { Utility.lastAlert.okButton.SendMessage("OnClick"); Engine.Step(); }
+	/// <summary>The text of the newest notice (PopupAlert) on screen.</summary>
+	protected static string Notice { get { PopupAlert a = Popup<PopupAlert>(); return a != null ? a.label.text : null; } }
 }

@@ -1,7 +1,7 @@
-// The welfare events on a logged-in main scene, against the server stand-in: the welfare page and each of its
-// sub-pages (first-week sign-in, growing pack with its purchase and its pack buyers' tiers, daily top-up, item
-// exchange, double exp hidden), the seven-day mission, the main page's event banners, the online-time reward
-// and the wheel of fortune.
+// The welfare events on a logged-in main scene, through the device against the server stand-in: the welfare page
+// and each of its sub-pages (first-week sign-in, growing pack with its purchase and its pack buyers' tiers, daily
+// top-up, item exchange, double exp hidden), the seven-day mission, the main page's event banners, the
+// online-time reward and the wheel of fortune.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -10,8 +10,11 @@ using UniRx;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A logged-in main scene (its parts made when the scene has none) with the welfare settings loaded.</summary>
-public abstract class WelfareTestBase : LoginTestBase
+/// <summary>
+/// The welfare events' tests: each logs in to the main scene as the example builds it and reaches the event pages
+/// as a player does, through the device (the main page's banners and buttons).
+/// </summary>
+public abstract class WelfareTestBase : MainTestBase
 {
 	protected WelfareTestBase(LoginHost host) : base(host) { }
 
@@ -19,59 +22,55 @@ public abstract class WelfareTestBase : LoginTestBase
 
 	protected JObject User { get { return (JObject)Server.State["users"].First(u => (string)u["user_id"] == "1001"); } }
 
-	protected void LogIn()
+	protected int ServerGems { get { lock (Server.Lock) return (int?)User["gems"] ?? 0; } }
+
+	/// <summary>A tap on that object (by its path).</summary>
+	protected static void Tap(Component c)
 	{
-		FormToQuickLogin();
-		EnterGame();
-		if (MainSceneController.Instance == null) Engine.Create<MainSceneController>();
-		if (MainPageController.instance == null) Engine.Create<MainPageController>();
-		if (NavBar.shardedNavBar == null) Engine.Create<NavBar>().navTitleBar = Engine.Create<NavTitleBar>();
-		if (MainGameController.RunningGame.pageManager == null) Engine.Create<PagesManager>();
-		GameTime.Timezone = 0;
-		GameTime.ServerUnix = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds;
-		ServerSettingManager.sharedSettingManager = null;
-		ConsecutiveEventManager.userProgress = null;
-		MainGameController.RunningGame.battleBannerSetting = null;
-		// what the login loads (once the seed carries the welfare sections the login's own loads bring them)
-		MainGameController.GetWelfareSettings();
-		Until(() => ServerSettingManager.SharedManager.dict_AllSignInEventInfo.Count > 0);
-		MainGameController.GetBattleBannerSetting();
-		MainGameController.GetUserPackageGrowthRecord();
-		MainSceneController.Instance.StartCoroutine(ConsecutiveEventManager.QueryUserProgress());
-		Until(() => ConsecutiveEventManager.userProgress != null && MainGameController.RunningGame.battleBannerSetting != null);
-		WelfareScenes.WelfarePage();
-		lock (Server.Lock) ServerSettingManager.SharedManager.dict_MallPackageSetting[GameServer.GrowingPackId] = new MallPackageSetting(JSON.Parse(Server.Welfare["growing_pack"].ToString()));
+		string path = c.name;
+		for (Transform t = c.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+		Tap(path);
 	}
 
-	protected static void Click(GameObject go)
-	{
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Engine.Step();
-	}
-
+	/// <summary>Taps the welfare banner of the main page: the welfare page, on its first page with news.</summary>
 	protected WelfarePage OpenWelfare()
 	{
-		WelfarePage page = UnityEngine.Object.Instantiate(WelfareScenes.WelfarePage()).GetComponent<WelfarePage>();
-		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
-		Until(() => page.which != null && page.catalogBox.enabled);
+		Tap("Marquee(Clone)1");
+		WelfarePage page = null;
+		Until(() => (page = Pm._currentDisplayConetentLayer as WelfarePage) != null && page.which != null && page.catalogBox.enabled && !Pm.isChanging);
+		Engine.Run(0.5f);
 		return page;
 	}
 
-	protected static T Show<T>(WelfarePage page) where T : WelfareSub
+	/// <summary>Opens the welfare page until it opens on the sub-page of that type (each is news until seen, in the bar's order).</summary>
+	protected T OpenWelfareOn<T>() where T : WelfareSub
 	{
-		T sub = page.GetComponentInChildren<T>(true);
-		page.ShowCatalog(sub);
-		Until(() => page.which == sub && page.catalogBox.enabled);
-		Engine.Run(0.5f);
-		return sub;
+		for (WelfarePage page = OpenWelfare(); ; page = OpenWelfare())
+		{
+			if (page.which is T) return (T)page.which;
+			Do("back");
+			Until(() => Pm._currentDisplayConetentLayer is MainPageController && !Pm.isChanging);
+		}
 	}
 
-	protected static bool Popped(string text)
+	/// <summary>Taps the main page's seven-day mission button: its page with the first day's quests.</summary>
+	protected SevenDayMissionPage OpenSevenDay()
 	{
-		return Engine.Roots().Any(r => r.GetComponentsInChildren<PopupAlert>().Any(a => a.label.text == text));
+		EnterMain();
+		Tap("SevenDayMissionButton");
+		SevenDayMissionPage page = null;
+		Until(() => (page = Pm._currentDisplayConetentLayer as SevenDayMissionPage) != null && page.MissionGrid.transform.childCount > 0);
+		return page;
 	}
 
-	protected static string AlertText { get { return Utility.lastAlert != null ? Utility.lastAlert.messageLabel.text : null; } }
+	/// <summary>The text of the alert box, then a tap on its OK button.</summary>
+	protected static string Ok()
+	{
+		Until(() => Utility.lastAlert != null);
+		string text = Utility.lastAlert.messageLabel.text;
+		Tap("okButton");
+		return text;
+	}
 }
 
 public class WelfareJobTests : WelfareTestBase
@@ -81,9 +80,10 @@ public class WelfareJobTests : WelfareTestBase
 	[Fact]
 	public void WelfarePage_OpensOnTheFirstPageWithNews_DoubleExpStaysHidden()
 	{
-		LogIn();
-		PlayerPrefs.SetString("Welfare3", "1");	// the first week was seen: the growing pack is the first news
-		WelfarePage page = OpenWelfare();
+		EnterMain();
+		Assert.IsType<Welfare_FirstWeek>(OpenWelfare().which);
+		Do("back");
+		WelfarePage page = OpenWelfare();	// the first week was seen: the growing pack is the first news
 
 		Assert.IsType<Welfare_GrowingPack>(page.which);
 		Assert.Equal(new[] { "Welfare_FirstWeek", "Welfare_GrowingPack", "Welfare_DailyTopup", "Welfare_ExchangeItem" }, page.catalogActive.Select(c => c.GetType().Name));
@@ -95,16 +95,15 @@ public class WelfareJobTests : WelfareTestBase
 	[Fact]
 	public void FirstWeek_SignsTheNextDay_OnceADay()
 	{
-		LogIn();
-		WelfarePage page = OpenWelfare();
-		Welfare_FirstWeek week = Show<Welfare_FirstWeek>(page);
+		EnterMain();
+		Welfare_FirstWeek week = OpenWelfareOn<Welfare_FirstWeek>();
 		SignRewardElement[] rows = week.GetComponentsInChildren<SignRewardElement>();
 		Assert.Equal(8, rows.Length);	// seven days and the final reward
 		SignRewardElement next = rows.Single(r => r.data.isNext);
 		Assert.Equal(1, next.data.day.Value);
 		Assert.True(Welfare_FirstWeek.HadNew());
 
-		Click(next.m_BtnModule.Btn.gameObject);
+		Tap(next.m_BtnModule.Btn);
 		Until(() => Me.signInRecord["99"].count == "1");
 
 		rows = week.GetComponentsInChildren<SignRewardElement>();
@@ -112,22 +111,21 @@ public class WelfareJobTests : WelfareTestBase
 		Assert.True(rows.Last().data.isClaimed);
 		Assert.DoesNotContain(rows, r => r.data.isNext);	// signed today
 		Assert.False(Welfare_FirstWeek.HadNew());
-		lock (Server.Lock) Assert.Equal(10, (int)User["gems"]);
+		Assert.Equal(10, ServerGems);
 	}
 
 	[Fact]
 	public void GrowingPack_UnpaidPurchaseIsCancelled_APaidOneLetsReachedLevelsBeClaimed()
 	{
-		LogIn();
-		WelfarePage page = OpenWelfare();
-		Welfare_GrowingPack pack = Show<Welfare_GrowingPack>(page);
+		EnterMain();
+		Welfare_GrowingPack pack = OpenWelfareOn<Welfare_GrowingPack>();
 		LevelRewardElement[] rows = pack.GetComponentsInChildren<LevelRewardElement>();
 		Assert.Equal(new[] { 5, 10, 20, 40 }, rows.Select(r => r.data.TotalCount));
 		Assert.Equal(new[] { true, true, false, false }, rows.Select(r => r.m_BtnModule.Btn.isEnabled));
-		Click(rows[0].m_BtnModule.Btn.gameObject);
-		Assert.Equal("packageGrowBuy", AlertText);	// not bought: a notice, no claim
+		Tap(rows[0].m_BtnModule.Btn);
+		Assert.Equal("packageGrowBuy", Ok());	// not bought: a notice, no claim
 
-		pack.OnClick_BuyPack();
+		Tap("buyButton");
 		Assert.True(pack.isPurchase);
 		Until(() => !pack.isPurchase, 20f);
 		lock (Server.Lock) Assert.Equal("cancelled", (string)Server.State["orders"].Single()["status"]);
@@ -136,124 +134,114 @@ public class WelfareJobTests : WelfareTestBase
 		QuasaRiaDK.TestAnswerPaid = true;
 		try
 		{
-			pack.OnClick_BuyPack();
+			Tap("buyButton");
 			Until(() => pack.hasPurchase, 20f);
 		}
 		finally { QuasaRiaDK.TestAnswerPaid = false; }
-		Until(() => page.which == pack && page.catalogBox.enabled);
+		Until(() => pack.page.which == pack && pack.page.catalogBox.enabled);
 		Engine.Run(0.5f);
+		Assert.False(pack.buyButton.gameObject.activeSelf);
 
-		rows = pack.GetComponentsInChildren<LevelRewardElement>();
-		Click(rows.First(r => r.data.TotalCount == 10).m_BtnModule.Btn.gameObject);
+		Tap(pack.GetComponentsInChildren<LevelRewardElement>().First(r => r.data.TotalCount == 10).m_BtnModule.Btn);
 		Until(() => pack.GetComponentsInChildren<LevelRewardElement>().Any(r => r.data.Status == LevelMissionData.MissionStatus.Collected));
-		lock (Server.Lock)
-		{
-			Assert.Equal("2", (string)User["sections"]["package/growth_record"]["user_package_growth_record"]["reward_data_1"]);
-			Assert.Equal(1000, (int)User["gems"]);
-		}
+		lock (Server.Lock) Assert.Equal("2", (string)User["sections"]["package/growth_record"]["user_package_growth_record"]["reward_data_1"]);
+		Assert.Equal(1000, ServerGems);
 		Assert.Equal(new[] { 5, 20, 40, 10 }, pack.GetComponentsInChildren<LevelRewardElement>().Select(r => r.data.TotalCount));
 	}
 
 	[Fact]
 	public void GrowingPack_BuyersTiers_ShowTheCountAndClaimAReachedTier()
 	{
-		LogIn();
-		WelfarePage page = OpenWelfare();
-		Welfare_GrowingPack pack = Show<Welfare_GrowingPack>(page);
+		EnterMain();
+		Welfare_GrowingPack pack = OpenWelfareOn<Welfare_GrowingPack>();
 		Until(() => pack.ServerBounesBtnGroup.gameObject.activeSelf);
-		pack.ToServerBounes();
+		Tap("ShowServerBounesBtn");
 		SpendingRewardElement[] tiers = pack.ServerBounesScrollModule.GetComponentsInChildren<SpendingRewardElement>();
 		Assert.Equal(new[] { 10, 100, 1000 }, tiers.Select(t => t.data.howMuch.Value));
 		Assert.All(tiers, t => Assert.Equal(120, t.data.paid));
 		Assert.Equal(new[] { true, true, false }, tiers.Select(t => t.m_BtnModule.Btn.isEnabled));
 
-		Click(tiers[1].m_BtnModule.Btn.gameObject);
+		Tap(tiers[1].m_BtnModule.Btn);
 		Until(() => pack.ServerBounesScrollModule.GetComponentsInChildren<SpendingRewardElement>().Last().data.isClaimed);
 		Assert.Equal(new[] { 10, 1000, 100 }, pack.ServerBounesScrollModule.GetComponentsInChildren<SpendingRewardElement>().Select(t => t.data.howMuch.Value));
 		Assert.Equal(2u, Me.globalRewardProgress[5].progress1);
-		lock (Server.Lock) Assert.Equal(100, (int)User["gems"]);
+		Assert.Equal(100, ServerGems);
+		Assert.Equal(100, Me.GemsAmount);
 	}
 
 	[Fact]
 	public void DailyTopup_ShowsTheDaysReached_AndClaimsAReachedOne()
 	{
-		LogIn();
-		WelfarePage page = OpenWelfare();
-		Welfare_DailyTopup topup = Show<Welfare_DailyTopup>(page);
+		EnterMain();
+		Welfare_DailyTopup topup = OpenWelfareOn<Welfare_DailyTopup>();
 		Assert.Equal(new[] { RewardBoxModule.RewardBoxState.Opened, RewardBoxModule.RewardBoxState.Reached, RewardBoxModule.RewardBoxState.Closed, RewardBoxModule.RewardBoxState.Closed, RewardBoxModule.RewardBoxState.Closed },
 			topup.rewardBoxes.Select(b => b.BoxState));
 		Assert.Equal("dailyTopup_today", topup.selectedQuestTitle.text);	// today is day 2 (topped up already)
-		Assert.True(topup.claimBtn.activeSelf);
+		Assert.Equal("1/01 00:00 - 12/31 00:00", topup.timeSlot.text);
 		Assert.Equal(new[] { "100/100", "150/500" }, topup.topupMissions.Select(m => m.m_Progress.text));
 
-		topup.ClaimBtnClick();
+		Tap("claimBtn");
 		Until(() => topup.rewardBoxes[1].BoxState == RewardBoxModule.RewardBoxState.Opened);
 		Assert.True(topup.claimedIcon.gameObject.activeSelf);
+		Assert.False(topup.claimBtn.activeSelf);
 		Assert.True(topup.HadNewNotification());	// the first total target is reached
 
-		Click(topup.topupMissions[0].m_BtnModule.Btn.gameObject);
+		Tap(topup.topupMissions[0].m_BtnModule.Btn);
 		Until(() => topup.topupMissions[0].data.isClaimed);
 		Assert.False(topup.HadNewNotification());
-		lock (Server.Lock) Assert.Equal(160, (int)User["gems"]);
+		Assert.Equal(160, ServerGems);
 	}
 
 	[Fact]
 	public void ExchangeItem_TakesTheCostItems_UpToItsLimit()
 	{
-		LogIn();
-		WelfarePage page = OpenWelfare();
-		Welfare_ExchangeItem exchange = Show<Welfare_ExchangeItem>(page);
+		EnterMain();
+		Welfare_ExchangeItem exchange = OpenWelfareOn<Welfare_ExchangeItem>();
 		ExchangeItemElement[] rows = exchange.GetComponentsInChildren<ExchangeItemElement>();
 		Assert.Equal(new[] { 1, 2 }, rows.Select(r => r.data.SettingId));	// the one with enough items first
 		Assert.Equal("2/2", rows[0].m_Cost.text);
-		Assert.True(rows[0].m_BtnModule.Btn.isEnabled);
 		Assert.False(rows[1].m_BtnModule.Btn.isEnabled);	// 5 of 10 items
 		Assert.True(Welfare_ExchangeItem.HadNew());
 
-		Click(rows[0].m_BtnModule.Btn.gameObject);
+		Tap(rows[0].m_BtnModule.Btn);
 		Until(() => exchange.GetComponentsInChildren<ExchangeItemElement>().Any(r => r.data.IsClaimed()));
 		Assert.Equal(new[] { 2, 1 }, exchange.GetComponentsInChildren<ExchangeItemElement>().Select(r => r.data.SettingId));	// done goes last
 		Assert.False(Welfare_ExchangeItem.HadNew());
-		lock (Server.Lock)
-		{
-			Assert.Equal(0, (int)User["items"].First(i => (int)i["item_id"] == 7)["count"]);
-			Assert.Equal(50, (int)User["gems"]);
-		}
+		lock (Server.Lock) Assert.Equal(0, (int)User["items"].First(i => (int)i["item_id"] == 7)["count"]);
+		Assert.Equal(50, ServerGems);
 	}
 
-	SevenDayMissionPage OpenSevenDay()
-	{
-		bool loaded = false;
-		ManagerQuest.Instance.UpdateEventQuestData(() => loaded = true);
-		Until(() => loaded);
-		SevenDayMissionPage page = UnityEngine.Object.Instantiate(WelfareScenes.SevenDayPage()).GetComponent<SevenDayMissionPage>();
-		page.SetUp(ManagerQuest.Instance.CurrentSevenDayEvent);
-		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page);
-		Until(() => page.MissionGrid.transform.childCount > 0);
-		return page;
-	}
+	static SevenDayQuestCell_v2[] Quests(SevenDayMissionPage page) { return page.MissionGrid.GetComponentsInChildren<SevenDayQuestCell_v2>(); }
 
 	[Fact]
-	public void SevenDayMission_ShowsTheOpenDays_ClaimsAQuest()
+	public void SevenDayMission_ClaimsADaysQuest_ADayIsChosen_ALockedDaysClaimIsRefused()
 	{
-		LogIn();
 		SevenDayMissionPage page = OpenSevenDay();
 		Assert.Equal("1/7", page.claimAllProgressLabel.text);
 		Assert.False(page.claimAllMissionDoneButton.isEnabled);
-		SevenDayQuestCell_v2[] cells = page.MissionGrid.GetComponentsInChildren<SevenDayQuestCell_v2>();
+		SevenDayQuestCell_v2[] cells = Quests(page);
 		Assert.Equal(2, cells.Length);
 		Assert.True(page.DayNotice[0].gameObject.activeSelf);
 
-		Click(cells[0].m_ClaimBtnModule.Btn.gameObject);
+		Tap(cells[1].m_ClaimBtnModule.Btn);	// the cells share a name: a tap reaches the last one showing its claim button
+		Until(() => !cells[1].m_ClaimBtnModule.gameObject.activeSelf);
+		Tap(cells[0].m_ClaimBtnModule.Btn);
 		Until(() => !cells[0].m_ClaimBtnModule.gameObject.activeSelf);
 		Assert.True(cells[0].finishIcon.gameObject.activeSelf);
-		lock (Server.Lock) Assert.Equal(20, (int)User["gems"]);
+		Assert.Equal(20, ServerGems);
 
-		page.SelectDay(page.DaySelectButtons[1].gameObject);
-		Until(() => page.MissionGrid.GetComponentsInChildren<SevenDayQuestCell_v2>().All(c => c != cells[1]));
+		Tap("1");	// day 2
+		Until(() => Quests(page).All(c => c != cells[1]));
 		Assert.False(page.DaySelectButtons[1].isEnabled);
-		Assert.Equal(2, page.MissionGrid.GetComponentsInChildren<SevenDayQuestCell_v2>().Length);
-		Assert.DoesNotContain(page.MissionGrid.GetComponentsInChildren<SevenDayQuestCell_v2>(), c => c.m_ClaimBtnModule.gameObject.activeSelf);
+		Assert.Equal(new[] { "1/2", "0/1" }, Quests(page).Select(c => c.m_Progress.text));
+		Assert.DoesNotContain(Quests(page), c => c.m_ClaimBtnModule.gameObject.activeSelf);
+
+		Tap("3");	// day 4 opens tomorrow: its quest reached already, but not claimed yet
+		Assert.True(page.DaySelectMask[3].gameObject.activeSelf);
+		Until(() => Quests(page).Any(c => c.m_ClaimBtnModule.gameObject.activeSelf));
+		Tap(Quests(page).First(c => c.m_ClaimBtnModule.gameObject.activeSelf).m_ClaimBtnModule.Btn);
+		Assert.Equal("The day is not open yet", Ok());
+		Assert.Equal(20, ServerGems);
 	}
 
 	[Fact]
@@ -267,71 +255,88 @@ public class WelfareJobTests : WelfareTestBase
 			w["user"]["event_quest"] = new JObject(w["event_quest"].Where(q => (int)q["event_cat"] > 0)
 				.Select(q => new JProperty((string)q["id"], new JObject { ["count"] = q["total_count"], ["status"] = 0 })));
 		}
-		LogIn();
 		SevenDayMissionPage page = OpenSevenDay();
 		Assert.Equal("claim_reward", page.claimAllProgressLabel.text);
 		Assert.True(page.claimAllMissionDoneButton.isEnabled);
 
-		page.OnFinalFinshClaim();
+		Tap("claimAllMissionDoneButton");
 		Until(() => page.claimAllCollectedIcon.gameObject.activeSelf);
 		Assert.False(page.claimAllMissionDoneButton.isEnabled);
 		lock (Server.Lock) Assert.Equal(1, (int)User["welfare"]["event_quest"]["700"]["status"]);
 	}
 
 	[Fact]
-	public void EventBanners_TurnEveryFiveSeconds_AndEachOpensItsPage()
+	public void EventBanners_TurnEveryFiveSeconds_TheWelfareAndSummonBannersOpenTheirPages()
 	{
-		LogIn();
-		MainPageEventMarquee m = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
-		foreach (BattleBannerSetting b in BattleBannerSetting.Current(MainGameController.RunningGame.battleBannerSetting, GameTime.ServerUnixForCountDown)) m.Add(b);
-		Engine.Step();
+		EnterMain();
+		MainPageEventMarquee m = Msc.pageMain.GetComponent<MainPageController>().eventMarquee;
 		Assert.Equal(3, m.marquees.Count);
+		Assert.All(m.marquees, b => Assert.True(b.gameObject.activeSelf));
 		Assert.Equal("Dot_On", m.points[0].spriteName);
 		Assert.StartsWith("battleBeforeEndTime", m.marquees[0].timer.text);
-
-		Engine.Run(4.5f);
-		Assert.Equal("Dot_On", m.points[0].spriteName);
-		Engine.Run(1f);
+		Engine.Run(5.5f);
 		Assert.Equal("Dot_On", m.points[1].spriteName);
-		m.marquees[1].OnPress();
-		Engine.Run(6f);
-		Assert.Equal("Dot_On", m.points[1].spriteName);	// held: no turn
-		m.marquees[1].OnRelease();
+		Engine.Run(5f);
+		Assert.Equal("Dot_On", m.points[2].spriteName);
 
-		m.marquees[0].OnClick_Marquee();
-		WelfarePage welfare = null;
-		Until(() => (welfare = MainGameController.RunningGame.pageManager._currentDisplayConetentLayer as WelfarePage) != null && welfare.which != null);
-		var locks = MainGameController.RunningGame.dict_blockSysGuide;
-		locks[GameSystemBlocker.BlockedSystemType.Summon] = new BlockSysGuide(BlockSysGuide.BlockType.PlayerRank, 30, GameSystemBlocker.BlockedSystemType.Summon, "summon_locked", "");
-		locks[GameSystemBlocker.BlockedSystemType.Shop] = new BlockSysGuide(BlockSysGuide.BlockType.PlayerRank, 30, GameSystemBlocker.BlockedSystemType.Shop, "shop_locked", "");
-		m.marquees[1].OnClick_Marquee();
-		m.marquees[2].OnClick_Marquee();
-		Assert.True(Popped("summon_locked") && Popped("shop_locked"));
-		Assert.Same(welfare, MainGameController.RunningGame.pageManager._currentDisplayConetentLayer);
+		Assert.IsType<Welfare_FirstWeek>(OpenWelfare().which);
+		Do("back");
+		Until(() => Pm._currentDisplayConetentLayer is MainPageController && !Pm.isChanging);
+		Tap("Marquee(Clone)2");
+		Until(() => Pm._currentDisplayConetentLayer is SummonPageController && !Pm.isChanging);
 	}
 
 	[Fact]
-	public void OnlineReward_ClaimsADueStep_OnTheSocket()
+	public void MallBanner_OpensTheGemShop()
 	{
-		LogIn();
-		OnlineRewardManager.instance.SetOnlineDuration(ServerSettingManager.SharedManager.onlineEventStatus);
-		OnlineRewardEventSetting ev = ServerSettingManager.SharedManager.dict_OnlineRewardEventSetting["1"];
-		Assert.True(ev.IsEventActive());
-		Assert.True(ev.GetNextRewardTime() <= GameTime.ServerTime);	// 15 of 10 minutes online
+		EnterMain();
+		Tap("Marquee(Clone)3");
+		ShopController shop = Msc.pageShop.GetComponent<ShopController>();
+		Until(() => Pm._currentDisplayConetentLayer == shop && !Pm.isChanging && shop.coSwap == null);
+		Assert.False(shop.atShopMenu);
+		Assert.Equal(-640f, shop.contentContainer.transform.localPosition.x);
+	}
 
-		OnlineRewardManager.instance.ClaimOnlineReward("1", 0);
-		for (int i = 0; i < 300 && OnlineRewardManager.instance.GetEventStatus("1").completedStep == 0; i++) { System.Threading.Thread.Sleep(20); Engine.Step(); }
+	/// <summary>Runs frames in real time until the condition holds (an answer on the socket).</summary>
+	static void UntilAnswered(Func<bool> condition)
+	{
+		for (int i = 0; i < 300 && !condition(); i++) { System.Threading.Thread.Sleep(20); Engine.Step(); }
+		Assert.True(condition(), "no answer on the socket");
+	}
 
-		Assert.Equal(1, OnlineRewardManager.instance.GetEventStatus("1").completedStep);
+	[Fact]
+	public void OnlineReward_IsClaimedWhenDue_AndRefusedEarlyWithTheTimeLeft()
+	{
+		EnterMain();
+		GameObject button = Msc.pageMain.GetComponent<MainPageController>().onlineRewardButton;
+		Assert.True(button.activeSelf);
+		Tap("onlineRewardButton");	// 15 of 10 minutes online
+		UntilAnswered(() => OnlineRewardManager.instance.GetEventStatus("1").completedStep == 1);
 		Assert.Equal(5, Me.GemsAmount);
-		Assert.True(ev.GetNextRewardTime() > GameTime.ServerTime.AddMinutes(29));
-		lock (Server.Lock) Assert.Equal(5, (int)User["gems"]);
+		Assert.Equal(5, ServerGems);
+		Ok();
+
+		Tap("onlineRewardButton");	// the next step takes 30 minutes
+		UntilAnswered(() => Engine.Roots().SelectMany(r => r.GetComponentsInChildren<PopupAlert>()).Any());
+		Assert.Matches("^remain:00:(30:00|29:5\\d)$", Engine.Roots().SelectMany(r => r.GetComponentsInChildren<PopupAlert>()).Last().label.text);
+		Assert.Equal(1, OnlineRewardManager.instance.GetEventStatus("1").completedStep);
+		Assert.Equal(5, ServerGems);
+
+		lock (Server.Lock)	// half an hour on
+		{
+			JToken status = User["welfare"]["online_status"]["1"];
+			status["counted_at"] = (long)status["counted_at"] - 1800;
+			User["signed_in_at"] = (long)User["signed_in_at"] - 1800;
+		}
+		Tap("onlineRewardButton");
+		UntilAnswered(() => OnlineRewardManager.instance.GetEventStatus("1").completedStep == 2);
+		Assert.Equal(15, ServerGems);
 	}
 
 	[Fact]
 	public void Wheel_SpinTakesItsCost_AndAnswersTheRewards()
 	{
-		LogIn();
+		EnterMain();
 		WheelEventSetting wheel = WheelEventManager.Instance.GetCurrentEvent();
 		Assert.Equal("1", wheel.id);
 		SpinResult? result = null;

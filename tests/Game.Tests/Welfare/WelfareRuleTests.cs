@@ -49,10 +49,9 @@ public class WelfareRuleTests : WelfareTestBase
 		Assert.False(r.canSign(r.updateTime.Date.AddHours(23)));
 		Assert.True(new SignInRecord(JSON.Parse("{\"count\":\"\",\"update_time\":\"0000-00-00 00:00:00\"}")).canSign(GameTime.ServerTime));
 
-		LogIn();
-		Me.signInRecord["99"] = r;
-		WelfarePage page = OpenWelfare();
-		SignRewardElement[] rows = Show<Welfare_FirstWeek>(page).GetComponentsInChildren<SignRewardElement>();
+		lock (Server.Lock) Server.Welfare["user"]["sign_in_record"]["99"] = JObject.Parse("{\"count\":\"10\",\"update_time\":\"" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss") + "\"}");
+		EnterMain();
+		SignRewardElement[] rows = OpenWelfareOn<Welfare_FirstWeek>().GetComponentsInChildren<SignRewardElement>();
 		Assert.Equal(new[] { 2, 3, 4, 5, 6, 7, 8, 1 }, rows.Select(x => x.data.day.Value));
 		Assert.Equal(new[] { 3 }, rows.Where(x => x.data.isNext).Select(x => x.data.day.Value));
 		Assert.Equal(new[] { 1 }, rows.Where(x => x.data.isClaimed).Select(x => x.data.day.Value));
@@ -62,19 +61,16 @@ public class WelfareRuleTests : WelfareTestBase
 	[Fact]
 	public void SevenDay_DaysOpenAtMidnight_AndTheDoneCountIsCappedByTheDaysGone()
 	{
-		SetClock();
-		DateTime from = GameTime.ServerTime.Date.AddDays(-2).AddHours(10);
-		QuestEventSetting ev = new QuestEventSetting(JSON.Parse("{\"id\":\"70\",\"type\":0,\"timeslot_detail\":[{\"type\":3,\"start_datetime\":\"" + from.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"end_datetime\":\"2099-01-01 00:00:00\"}]}"));
-		var quests = new Dictionary<string, EventQuestSetting>();
-		foreach (int cat in new[] { 0, 1, 2, 3, 5 })
-			quests["q" + cat] = new EventQuestSetting(JSON.Parse("{\"id\":\"q" + cat + "\",\"event_id\":\"70\",\"event_cat\":" + cat + ",\"total_count\":4,\"reward_list\":[]}"));
-		quests["q0"].Data = new EventQuestSetting.QuestData(JSON.Parse("{\"count\":5,\"status\":0}"));
-		ServerSettingManager.SharedManager.dict_EventQuestSettings = new Dictionary<string, Dictionary<string, EventQuestSetting>> { { "70", quests } };
+		lock (Server.Lock)
+		{
+			JObject w = Server.Welfare;
+			w["quest_event"][0]["timeslot_detail"][0]["start_datetime"] = DateTime.Now.Date.AddDays(-2).AddHours(10).ToString("yyyy-MM-dd HH:mm:ss");
+			w["event_quest"] = new JArray(new[] { 0, 1, 2, 3, 5 }.Select(cat => JObject.Parse("{\"id\":\"q" + cat + "\",\"event_id\":\"7\",\"event_cat\":" + cat + ",\"total_count\":1,\"reward_list\":[]}")));
+			w["user"]["event_quest"] = JObject.Parse("{\"q1\":{\"count\":1,\"status\":0},\"q2\":{\"count\":1,\"status\":0},\"q3\":{\"count\":1,\"status\":0},\"q5\":{\"count\":1,\"status\":0}}");
+		}
+		SevenDayMissionPage page = OpenSevenDay();
 
-		SevenDayMissionPage page = UnityEngine.Object.Instantiate(WelfareScenes.SevenDayPage()).GetComponent<SevenDayMissionPage>();
-		page.SetUp(ev);
-
-		Assert.Equal("3/4", page.claimAllProgressLabel.text);	// 5 done, but only 3 days gone; 4 days have quests
+		Assert.Equal("3/4", page.claimAllProgressLabel.text);	// 4 days done, but only 3 days gone; 4 days have quests
 		// days 1..3 have opened (day 3 at midnight, before the start hour); day 4 has no quests, day 5 is not open
 		Assert.Equal(new[] { false, false, false, true, true, true, true }, page.DaySelectMask.Select(m => m.gameObject.activeSelf));
 	}
@@ -99,7 +95,7 @@ public class WelfareRuleTests : WelfareTestBase
 	[Fact]
 	public void OnlineReward_NextTimeIsTheStepsMinutesLessTheTimeCounted()
 	{
-		LogIn();
+		EnterMain();
 		OnlineRewardEventSetting ev = ServerSettingManager.SharedManager.dict_OnlineRewardEventSetting["1"];
 		OnlineEventStatus status = new OnlineEventStatus(JSON.Parse("{\"event_id\":\"1\",\"completed_step\":1,\"online_seconds\":600}"));
 		OnlineRewardManager.instance.SetOnlineDuration(new[] { status });
@@ -121,7 +117,7 @@ public class WelfareRuleTests : WelfareTestBase
 		Assert.Equal(4, spin.record.coin.Value);
 
 		lock (Server.Lock) Server.Welfare["user"]["wheel_purchase"]["1"] = new JObject { ["a"] = new JObject { ["setting_id"] = "1", ["purchase_count"] = 2 } };
-		LogIn();
+		EnterMain();
 		WheelEventManager.Instance.UserPurchaseRecord.Clear();
 		Dictionary<string, int> bought = null;
 		WheelService.instance.QueryUserPurchaseRecord("1").Subscribe(d => bought = d);
