@@ -101,6 +101,7 @@ public static class MainScenes
 			FieldInfo f = typeof(MainSceneController).GetField(field);
 			f.SetValue(msc, Prefab((GameObject)f.GetValue(msc), "Prefabs/Pages UI/" + field.Substring(6)));
 		}
+		PetScenes.Wire(msc);
 		GameObject tapFinger = Get<GameObject>(msc, "_tapFinger");
 		if (tapFinger != null) tapFinger.SetActive(false);
 		msc._GuideMask.SetActive(false);
@@ -181,7 +182,7 @@ public static class MainScenes
 		((GameObject)Resources.Load("Prefabs/Pages UI/Setting/CreditPage")).GetComponent<CreditPage>();
 	}
 
-	static GameObject PrefabOf<T>(string path) where T : Component
+	internal static GameObject PrefabOf<T>(string path) where T : Component
 	{
 		GameObject prefab = Resources.Load<GameObject>(path);
 		prefab.GetComponent<T>();
@@ -201,12 +202,12 @@ public static class MainScenes
 		UIEventListener.Get(go).onClick = onClick;
 	}
 
-	static T Get<T>(object o, string field) where T : class
+	internal static T Get<T>(object o, string field) where T : class
 	{
 		return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 	}
 
-	static void SetPrivate(object o, string field, object value)
+	internal static void SetPrivate(object o, string field, object value)
 	{
 		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 	}

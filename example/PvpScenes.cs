@@ -102,7 +102,7 @@ public static class PvpScenes
 	}
 
 	// A tab bar's buttons, of the type its list holds, each with its title label and button, when it has none.
-	static void Tabs(TabBar bar, int count)
+	internal static void Tabs(TabBar bar, int count)
 	{
 		IList tabs = (IList)Field(bar, "TabBtns");
 		if (tabs.Count > 0) return;

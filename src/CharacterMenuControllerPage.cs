@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The team tab's page: its buttons open the list of the summoned pets, the list of the kinds held
-/// as fragments and the list of the gods (each pushed over it as a page of the main scene).
+/// as fragments, the list of the gods (each pushed over it as a page of the main scene) and the
+/// team editor.
 /// </summary>
 public class CharacterMenuControllerPage : PageControllerBase
 {
@@ -25,6 +26,13 @@ public class CharacterMenuControllerPage : PageControllerBase
 	{
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
 		push(MainSceneController.Instance.GetGodList());
+	}
+
+	/// <summary>Opens the team editor (the player's teams, out of a battle).</summary>
+	public void OnClick_Team()
+	{
+		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
+		TeamArrangementPage.PushPage(TeamArrangementPage.TeamPageMode.TeamEditor);
 	}
 
 	void push(GameObject page)

@@ -172,7 +172,8 @@ public partial class PagesManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Puts the page on screen: under parent (the main scene's page container when null), over the
+	/// Puts the page on screen: under parent (the main scene's page container when null, or when
+	/// parent is in a popup, as a redirect popup's cell: a page outlives the popup), over the
 	/// page on screen, or, for a root page, in place of the whole stack. The page's steps run in
 	/// order (loading and willAppear, then didAppear) while the touch blocker is up.
 	/// </summary>
@@ -183,7 +184,7 @@ public partial class PagesManager : MonoBehaviour
 		PageControllerBase previous = _currentDisplayConetentLayer;
 		if (previous == page) return;
 
-		if (parent == null) parent = DefaultParent();
+		if (parent == null || parent.GetComponentInParent<PopupPageContainer>() != null) parent = DefaultParent();
 		if (page.transform.parent != parent)
 		{
 			page.transform.SetParent(parent, false);
@@ -261,14 +262,15 @@ public partial class PagesManager : MonoBehaviour
 	{
 		NavBar nav = NavBar.shardedNavBar;
 		if (nav == null) return;
+		// a page that set up its sort/filter button itself (its popup, its label) keeps it
+		if (page.startupTitleUIMode != NavBar.TtileBarUIMode._1SortFilterButton || nav.navTitleBar == null || nav.navTitleBar.mode != page.startupTitleUIMode)
+			nav.setupTitleBarMode(page.startupTitleUIMode, null, string.Empty);
+		// the page's own set-up of the title bar (its buttons, its title) comes after the default mode
 		page.TitleBarBeforeIn();
 		nav.SetUIMode(page.startupUIMode, animated);
 		bool titleBar = page.startupUIMode == NavBar.NavBarMode._0Normal || page.startupUIMode == NavBar.NavBarMode._1HiddenBottomBar;
 		if (nav.navTitleBar != null) nav.navTitleBar.Visible(titleBar && !string.IsNullOrEmpty(page.title), animated);
 		nav.SetTitleText(page.title);
-		// a page that set up its sort/filter button itself (its popup, its label) keeps it
-		if (page.startupTitleUIMode != NavBar.TtileBarUIMode._1SortFilterButton || nav.navTitleBar == null || nav.navTitleBar.mode != page.startupTitleUIMode)
-			nav.setupTitleBarMode(page.startupTitleUIMode, null, string.Empty);
 		ForceSetBackButton();
 		page.TitleBarAfterIn();
 	}

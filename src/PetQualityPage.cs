@@ -25,7 +25,12 @@ public class PetQualityPage : PopupPageContainer
     public void setupPetData(PetSerializedData_v2 pet)
     {
         Pet = pet;
-        System.Collections.Generic.List<string> lines = pet.QualityData.MaterialList.ConvertAll(i => i.ItemName + " x" + i.ItemQTY);
+        // each material by the name of its item's kind (the step lists only the item's id)
+        System.Collections.Generic.List<string> lines = pet.QualityData.MaterialList.ConvertAll(i =>
+        {
+            ItemData kind;
+            return (ServerSettingManager.SharedManager.dict_AllItemBaseInfo.TryGetValue(i.Item_id, out kind) ? kind.ItemName : i.ItemName) + " x" + i.ItemQTY;
+        });
         costLabel.text = string.Join("\n", lines.ToArray());
     }
 

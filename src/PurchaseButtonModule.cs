@@ -27,10 +27,12 @@ public class PurchaseButtonModule : MonoBehaviour
         Refresh();
     }
 
-    /// <summary>Whether the player holds the cost.</summary>
+    /// <summary>Whether the player holds the cost; gems too few show the gem shortage notice.</summary>
     public bool HasEnoughAsset()
     {
-        return MainGameController.RunningGame.playerInfo.HasEnoughAsset(assetType, assetId, value);
+        bool enough = MainGameController.RunningGame.playerInfo.HasEnoughAsset(assetType, assetId, value);
+        if (!enough && assetType == RewardType.Gem) Utility.ShowGemNotEnoughDialog();
+        return enough;
     }
 
     void Refresh()

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The draw result screen: one SummonResultIcon a reward (named "Result" + index) in its grid;
-/// "SummonResultClose" ends it: it runs the finish callback and goes away. isTicket marks a draw
-/// made from the item backpack with a ticket.
+/// "SummonResultClose" ends it: it runs the finish callback and goes away, and the page under it
+/// gets its nav bar back. isTicket marks a draw made from the item backpack with a ticket.
 /// </summary>
 public class SummonResultController : MonoBehaviour
 {
@@ -47,6 +47,14 @@ public class SummonResultController : MonoBehaviour
         onFinish = null;
         Destroy(gameObject);
         if (MainSceneController.Instance != null) MainSceneController.Instance.blockBackButton = false;
+        // the page under the result gets its bars back in its normal mode (the draw set it full screen)
+        PagesManager pm = MainGameController.RunningGame.pageManager;
+        if (pm != null && pm._currentDisplayConetentLayer != null && NavBar.shardedNavBar != null)
+        {
+            pm._currentDisplayConetentLayer.startupUIMode = NavBar.NavBarMode._0Normal;
+            NavBar.shardedNavBar.SetUIMode(NavBar.NavBarMode._0Normal, false);
+            NavBar.shardedNavBar.navTitleBar.Visible(true, false);
+        }
         if (done != null) done();
     }
 }

@@ -5,7 +5,8 @@
 // "items", "pet_souls" (fragments by pet id), "god_souls", "teams" (pet and god serials a slot),
 // "leader_pet", "gems", "coin", "spirit_point", "god_spirit_point" and "next_free_draw". Each call
 // answers what it changed in "updated" (pet rows, items, currencies) as pet/user shapes them; the item a
-// call spends is left out of it (the pages take it off themselves).
+// call spends is left out of it (the pages take it off themselves). The setting's "glyph_sets" give each
+// pet kind its glyph sets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,6 +73,7 @@ public partial class GameServer
 			""select_box"": { ""9001002"": [ { ""asset_type"": 3, ""asset_id"": ""1001"", ""value"": 10 }, { ""asset_type"": 1, ""asset_id"": """", ""value"": 50 } ] },
 			""recycle"": { ""summon"": { ""1"": 1, ""2"": 2, ""3"": 5, ""4"": 10 }, ""event"": { ""1"": 2, ""2"": 4, ""3"": 10, ""4"": 20 } },
 			""skills"": [], ""guild_buildings"": {}, ""kizuna"": [],
+			""glyph_sets"": [ { ""pet_id"": ""1001"" }, { ""pet_id"": ""1012"" }, { ""pet_id"": ""1020"" }, { ""pet_id"": ""1030"" }, { ""pet_id"": ""1048"" } ],
 			""quality"": { ""0"": { ""items"": [ { ""item_id"": ""7"", ""count"": 1 } ], ""coins"": 200 }, ""1"": { ""items"": [ { ""item_id"": ""7"", ""count"": 2 } ], ""coins"": 500 },
 				""2"": { ""items"": [ { ""item_id"": ""7"", ""count"": 4 } ], ""coins"": 1000 }, ""3"": { ""items"": [ { ""item_id"": ""7"", ""count"": 8 } ], ""coins"": 2000 },
 				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 } },
@@ -135,7 +137,8 @@ public partial class GameServer
 	/// <summary>
 	/// The user's pets as the client reads them (the kind's fields, the owned pet's, its fragments and
 	/// stats: base * (1 + (level-1)/10) * (1 + star/5)); a kind held only as fragments is a row of
-	/// serial "soul_" + pet_id and star -1. only: the pet ids to answer (null: all).
+	/// serial "soul_" + pet_id and star -1. Each row names its owner (user_id, as a god's does). only:
+	/// the pet ids to answer (null: all).
 	/// </summary>
 	JArray PetRows(JObject user, ICollection<string> only)
 	{
@@ -156,6 +159,7 @@ public partial class GameServer
 			JObject soulOnly = new JObject { ["serial"] = "soul_" + s.Name, ["pet_id"] = s.Name, ["level"] = 1, ["star_id"] = -1, ["quality"] = 0 };
 			rows.Add(Row(Kind("pets", s.Name), soulOnly, (int)s.Value, false));
 		}
+		foreach (JToken r in rows) r["user_id"] = user["user_id"];
 		return rows;
 	}
 
@@ -169,6 +173,7 @@ public partial class GameServer
 			if (only != null && !only.Contains(petId)) continue;
 			rows.Add(Row(Kind("gods", petId), g, (int?)souls[petId] ?? 0, false));
 		}
+		foreach (JToken r in rows) r["user_id"] = user["user_id"];
 		return rows;
 	}
 

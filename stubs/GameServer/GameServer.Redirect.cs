@@ -4,7 +4,8 @@
 // reward's type (3 pet fragment, 5 item, 8 god fragment, 18 glyph), its id, the game system (the numbers of
 // the game's GameSystem: 2 battle, 11 summon, 14 mall, 22 clock tower, 23 explore, 30 event shop...), the
 // sub-system and the entry: a battle (chapter/stage/battle ids and names) for the battle systems, else
-// {"id","stage_name"}; each with its "timeslot_settings" (type 1 daily, 2 weekly, 3 date range).
+// {"id","stage_name"}; each with its "timeslot_settings" (type 1 daily, 2 weekly, 3 date range). The pets'
+// system (15) has its spirit recycle as sub-system 9.
 using Newtonsoft.Json.Linq;
 
 public partial class GameServer
@@ -25,6 +26,8 @@ public partial class GameServer
   { ""reward_type"": 8, ""reward_id"": ""5001"", ""system"": 30, ""sub_system"": ""0"", ""entry"": {
     ""id"": ""9801"", ""stage_name"": ""event_shop_stage"", ""timeslot_settings"": [
       { ""type"": 3, ""regular_day"": 0, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2099-12-30 00:00:00"", ""start_time"": ""00:00:00"", ""end_time"": ""00:00:00"" } ] } },
+  { ""reward_type"": 3, ""reward_id"": ""1048"", ""system"": 15, ""sub_system"": ""9"", ""entry"": {
+    ""id"": ""9"", ""stage_name"": ""spirit_recycle"", ""timeslot_settings"": [] } },
   { ""reward_type"": 5, ""reward_id"": ""7"", ""system"": 14, ""sub_system"": ""1"", ""entry"": {
     ""id"": ""1"", ""stage_name"": """", ""timeslot_settings"": [] } },
   { ""reward_type"": 5, ""reward_id"": ""7"", ""system"": 23, ""sub_system"": ""0"", ""entry"": {

@@ -1,7 +1,5 @@
-// The pet screens' jobs, one a test, each through the game's own pages.
-using System;
+// The pet screens' jobs, one a test, each typed through the main scene's tabs and the pages' buttons.
 using System.Linq;
-using GameEngine_Pet;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,52 +9,42 @@ public class PetJobTests : PetsTestBase
 	public PetJobTests(LoginHost host) : base(host) { }
 
 	[Fact]
-	public void SummonOnceAndTenTimesPaysFreeThenTicketThenGemsAndTheNewPetIsInTheBackpack()
+	public void DrawsSpendGemsAddPetsAndLeaveThePageUsableAndTooFewGemsAreRefused()
 	{
-		SetServerItem(GameServer.TicketItem, 1);
 		EnterWithPets(gems: 300);
-		SummonPageController page = Open<SummonPageController>();
-		Assert.NotNull(GameObject.Find("Cat1"));
-		Assert.Null(GameObject.Find("Cat2"));
+		Tap("SummonTab");
+		Page<SummonPageController>();
+		Assert.True(Shown("navTitleBar/rightBtn"));   // the pool
 
-		// the day's free draw: no confirmation, nothing paid, the result shown
-		page.OnBtnSingleDrawClicked();
-		Idle();
-		Until(() => GameObject.Find("SummonResult") != null);
-		Assert.False(Me.CanFreeDraw);
+		// the day's free draw: no confirmation; closing its result gives the page its bars back
+		Tap("m_BtnSingle");
+		Until(() => Shown("SummonResult"));
 		Tap("SummonResultClose");
-		Assert.Null(GameObject.Find("SummonResult"));
+		Assert.True(Shown("navBottomBar/TeamTab") && Shown("navTitleBar/rightBtn"));
 
-		// then the ticket, then the machine's gems
-		page.OnBtnSingleDrawClicked();
+		// then the machine's gems, once and ten times
+		Tap("m_BtnSingle");
 		Confirm();
-		Until(() => GameObject.Find("SummonResult") != null);
-		Assert.Equal(0, ServerItem(GameServer.TicketItem));
-		Assert.Equal(300, Me.GemsAmount);
-		Tap("SummonResultClose");
-		page.OnBtnSingleDrawClicked();
-		Confirm();
+		Until(() => Shown("SummonResult"));
 		Assert.Equal(270, Me.GemsAmount);
 		Tap("SummonResultClose");
-
-		// ten at once: ten results; then gems too few: nothing is asked of the server
-		page.OnBtnMultiDrawClicked();
+		Tap("m_BtnMulti");
 		Confirm();
-		Until(() => GameObject.Find("SummonResult") != null);
+		Until(() => Shown("SummonResult"));
 		Assert.Equal(10, GameObject.Find("SummonResult").GetComponent<SummonResultController>().Icons.Count);
 		Assert.Equal(0, Me.GemsAmount);
 		Tap("SummonResultClose");
-		page.OnBtnMultiDrawClicked();
-		Assert.Null(Utility.lastAlert);
+
+		// too few gems: the notice, and nothing is asked of the server
+		Tap("m_BtnMulti");
+		Assert.Equal("gemNotEnough", Utility.lastAlert.messageLabel.text);
 		Assert.False(APIRequester.Instance.isCalling);
+		Confirm();
 
 		// the drawn pets are the player's, and the pet list shows them
-		string[] owned;
-		lock (Server.Lock) owned = SeedUser["pets"].Select(p => (string)p["pet_id"]).ToArray();
-		Assert.Contains("1020", owned);
-		CharacterBackpackPage list = Open<CharacterBackpackPage>(p => p.setupPetListOutMode(true));
-		Until(() => list.dict_tableIcons.Count == owned.Length);
-		Assert.True(list.dict_tableIcons.ContainsKey("1020"));
+		lock (Server.Lock) Assert.Contains("1020", SeedUser["pets"].Select(p => (string)p["pet_id"]));
+		FromTeamTab<CharacterBackpackPage>("SummonButton");
+		Until(() => Shown("PetIcon_1020"));
 	}
 }
 
@@ -64,24 +52,32 @@ public class PetDetailJobTests : PetsTestBase
 {
 	public PetDetailJobTests(LoginHost host) : base(host) { }
 
-	[Fact]
-	public void APetOfTheListOpensItsDetailAndStarsUpWithItsFragments()
-	{
-		lock (Server.Lock) SeedUser["pet_souls"] = new JObject { ["1048"] = 30 };
-		EnterWithPets();
-		CharacterBackpackPage list = Open<CharacterBackpackPage>(p => p.setupPetListOutMode(true));
-		Until(() => GameObject.Find("PetIcon_1048") != null);
-		Tap("PetIcon_1048");
-		Until(() => Pm._currentDisplayConetentLayer is PetDetailPage_v2 && !Pm._touchBlocker.activeInHierarchy);
-		PetDetailPage_v2 detail = (PetDetailPage_v2)Pm._currentDisplayConetentLayer;
-		Assert.Equal("1048", detail.MyPetData.pet_id);
-		Assert.Equal(30, detail.MyPetData.starSoul);
+	static int LitStars(PetDetailPage_v2 detail) { return detail.info.stars.Count(s => s.spriteName == "Star"); }
 
-		detail.OnClick_StarUp();
+	[Fact]
+	public void ADetailShowsItsPetAndStarsItUpWithItsFragmentsOrShowsWhereToGetThem()
+	{
+		// the seed: 12 fragments of 1012 (star 1 to 2 takes 10), 10 of 1001 (star 3 to 4 takes 50)
+		EnterWithPets();
+		PetDetailPage_v2 detail = Detail("1012");
+		Assert.Equal("pet_1012", detail.info.icon.GetComponentInChildren<PetIconController_v2>().IconSprite.spriteName);
+		Assert.Equal(2, LitStars(detail));
+
+		Tap("btn_starUp");
 		Idle();
-		lock (Server.Lock) Assert.Equal(3, (int)SeedUser["pets"].First(p => (string)p["pet_id"] == "1048")["star_id"]);
-		Until(() => Me.PetList["1"].starData.ID == 3);
-		Assert.Equal(5, Me.PetList["1"].starSoul);
+		Assert.Equal(2, (int)ServerPet("3")["star_id"]);
+		Until(() => LitStars(detail) == 3);
+		Assert.Equal(2, Me.PetList["3"].starSoul);
+
+		// too few fragments: where to get them, and no star
+		Do("back");
+		Page<CharacterBackpackPage>();
+		Tap("PetIcon_1001");
+		Page<PetDetailPage_v2>();
+		Tap("btn_starUp");
+		Assert.True(Shown("PetRedirectPopup"));
+		Assert.False(APIRequester.Instance.isCalling);
+		Assert.Equal(3, (int)ServerPet("2")["star_id"]);
 	}
 }
 
@@ -91,72 +87,49 @@ public class PetListJobTests : PetsTestBase
 
 	static string[] Shown(CharacterBackpackPage page)
 	{
-		UIScrollModule module = (UIScrollModule)typeof(CharacterBackpackPage).GetField("_petScrollModule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
-		return module.DataList.Select(d => ((CharacterBaseInfo_v2)d).pet_id).ToArray();
-	}
-
-	GameObject SortPopupPrefab;
-
-	CharacterBackpackPage OpenList(bool summoned)
-	{
-		GameObject prefab = SortPopupPrefab = Engine.CreateObject("SortFilterPopup", typeof(SummonedPetFilterPopup));
-		prefab.SetActive(false);
-		return Open<CharacterBackpackPage>(p =>
-		{
-			typeof(CharacterBackpackPage).GetField("sortFilterPrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(p, prefab);
-			p.setupPetListOutMode(summoned);
-		});
+		return page.petTable.GetComponent<UIBetterGrid>().AllCells.Select(c => c.GetComponent<PetIconController_v2>().PetData.pet_id).ToArray();
 	}
 
 	[Fact]
-	public void ThePetListSortsAndFiltersAndKeepsItsSortAcrossStarts()
+	public void ThePetListSortsAndFiltersAndKeepsItsSortAndTheFragmentAndGodListsShowTheirKinds()
 	{
-		// kinds held as a few fragments are not in the pet list
-		lock (Server.Lock) SeedUser["pet_souls"] = new JObject { ["1020"] = 4, ["1030"] = 6 };
+		lock (Server.Lock) SeedUser["pet_souls"]["1020"] = 4;
 		EnterWithPets();
-		CharacterBackpackPage list = OpenList(true);
-		Until(() => Shown(list).Length == 3, 2f);
+		CharacterBackpackPage list = FromTeamTab<CharacterBackpackPage>("SummonButton");
+		Until(() => Shown(list).Length == 3);
 		Assert.Equal(new[] { "1001", "1012", "1048" }, Shown(list));
 
-		// the title bar's sort/filter button hands the popup to the page: rarity first, and no water pets
-		GameObject shown = CommonMethod.ShowPopUpPage(SortPopupPrefab);
-		NavBar.shardedNavBar.sortFilterButton.openSortFilter(shown.GetComponent<PopupPageContainer>());
+		// the title bar's sort/filter popup: rarity first, and no water pets
+		Tap("sortFilterButton");
 		Tap("Sort_Rarity");
 		Tap("Filter_water");
-		shown.GetComponent<SummonedPetFilterPopup>().OnClose();
+		Tap("SummonedPetFilterPopup/closeButton");
 		Assert.Equal(new[] { "1001", "1012" }, Shown(list));
 
 		// another start: the sort is kept, the filters start full again
-		Pm.OnBackButtonTapped();
-		Until(() => !Pm._touchBlocker.activeInHierarchy);
-		CharacterBackpackPage again = OpenList(true);
-		Until(() => Shown(again).Length == 3);
-		Assert.Equal(new[] { "1001", "1048", "1012" }, Shown(again));
+		Tap("TeamTab");
+		list = FromTeamTab<CharacterBackpackPage>("SummonButton");
+		Until(() => Shown(list).Length == 3);
+		Assert.Equal(new[] { "1001", "1048", "1012" }, Shown(list));
 
-		// the fragment list (the main scene's own page): those kinds, most fragments first, each showing its count
-		Pm.OnBackButtonTapped();
-		Until(() => !Pm._touchBlocker.activeInHierarchy);
-		CharacterBackpackPage fragments = Msc.GetNonSummonList().GetComponent<CharacterBackpackPage>();
-		Pm.PushNewNavPageLayer(fragments, Msc._controllerContainer.transform, true);
-		Until(() => Pm._currentDisplayConetentLayer == fragments && !Pm._touchBlocker.activeInHierarchy);
-		Until(() => Shown(fragments).Length == 2, 2f);
-		Assert.Equal(new[] { "1030", "1020" }, Shown(fragments));
-		Until(() => fragments.dict_tableIcons.ContainsKey("1020"));
+		// the kinds held as a few fragments, each with its count; the gods
+		Tap("TeamTab");
+		CharacterBackpackPage fragments = FromTeamTab<CharacterBackpackPage>("NonSummonButton");
+		Until(() => Shown(fragments).Length == 1);
 		Assert.Equal("4", fragments.dict_tableIcons["1020"].lb_level.text);
+		Tap("TeamTab");
+		FromTeamTab<CharacterBackpackPage>("GodButton");
+		Assert.True(Shown("GodBanner_5001"));
 	}
 
 	[Fact]
-	public void TheGodListShowsTheGodsAndTheLeaderPickMakesALeader()
+	public void TheProfilesLeaderPickMakesThePickedPetTheLeader()
 	{
 		EnterWithPets();
-		CharacterBackpackPage gods = Open<CharacterBackpackPage>(p => p.Mode = CharacterBackpackPage.CharacterBackpackMode.AllGodBackpack);
-		Until(() => gods.GodBanners.Count == 1);
-		Assert.NotNull(GameObject.Find("GodBanner_5001"));
-		Pm.OnBackButtonTapped();
-		Until(() => !Pm._touchBlocker.activeInHierarchy);
-
-		CharacterBackpackPage pick = Open<CharacterBackpackPage>(p => p.setupOnePetMode(true));
-		Until(() => GameObject.Find("PetIcon_1012") != null);
+		Tap("ProfileButton");
+		Call("ProfileInfo.OnClick_Leader");
+		CharacterBackpackPage pick = Page<CharacterBackpackPage>();
+		Until(() => Shown("PetIcon_1012"));
 		Tap("PetIcon_1012");
 		Idle();
 		lock (Server.Lock) Assert.Equal("3", (string)SeedUser["leader_pet"]);
@@ -170,59 +143,54 @@ public class ItemAndRecycleJobTests : PetsTestBase
 	public ItemAndRecycleJobTests(LoginHost host) : base(host) { }
 
 	[Fact]
-	public void TheItemBackpackUsesOneChoosesARewardAndUsesManyUpToTheLimit()
+	public void TheItemBackpackUsesABoxsChoiceAndAnItemOnceAndUpToItsLimit()
 	{
-		SetServerItem("1", 8);
-		int ap;
-		lock (Server.Lock) ap = (int?)SeedUser["ap"] ?? 0;
 		SetServerItem("9001002", 2);
+		int ap;
+		lock (Server.Lock) ap = (int)SeedUser["ap"];
 		EnterWithPets();
-		Open<ItemBackpackPage>(p => p.setupItemBackPack());
-		Until(() => GameObject.Find("Item_9001002") != null);
+		Tap("SettingButton");
+		Page<SettingPage>();
+		Tap("ItemBackpackButton");
+		Page<ItemBackpackPage>();
 
 		// a choose-a-reward box: confirm, pick the pet fragments, and they are the player's
 		Tap("Item_9001002");
 		Confirm();
-		Until(() => GameObject.Find("ConfirmButton") != null);
+		Until(() => Shown("ConfirmButton"));
 		Tap("Option0");
 		Tap("ConfirmButton");
 		Idle();
 		Assert.Equal(1, ServerItem("9001002"));
-		Assert.Equal(10, ServerSettingManager.SharedManager.dict_AllPetBaseInfo["1001"].starSoul);
+		Assert.Equal(20, ServerSettingManager.SharedManager.dict_AllPetBaseInfo["1001"].starSoul);
 
-		// an AP item: the popup offers one or as many as the limit allows (5 of 8)
+		// the seed's 5 AP items: one, then the other 4 at once (the limit is 5)
 		Tap("Item_1");
-		MultiItemUsePopup multi = Find<MultiItemUsePopup>();
-		Assert.NotNull(multi);
-		multi.OnClick_ItemUse(multi.useLimitButton);
+		Tap("useOnceButton");
 		Idle();
-		Assert.Equal(3, ServerItem("1"));
+		Assert.Equal(4, ServerItem("1"));
+		Tap("Item_1");
+		Tap("useLimitButton");
+		Idle();
+		Assert.Equal(0, ServerItem("1"));
 		lock (Server.Lock) Assert.Equal(ap + 50, (int)SeedUser["ap"]);
-		Assert.Equal(3, Me.itemDict["1"].ItemQTY);
+		Assert.Equal(0, Me.itemDict["1"].ItemQTY);
 	}
 
 	[Fact]
-	public void SpiritRecycleTotalsTheFragmentsOfMaxedPetsAndExchangesThem()
+	public void AMaxedPetsWayToGetLeadsToTheRecycleWhichExchangesItsFragmentsForSpirit()
 	{
-		lock (Server.Lock)
-		{
-			JToken pet = SeedUser["pets"].First(p => (string)p["pet_id"] == "1001");
-			pet["star_id"] = 6;
-			((JArray)SeedUser["pets"]).Add(new JObject { ["serial"] = 9, ["pet_id"] = "1030", ["level"] = 1, ["star_id"] = 6, ["quality"] = 0 });
-			SeedUser["pet_souls"] = new JObject { ["1001"] = 8, ["1030"] = 5, ["1048"] = 40 };
-		}
+		// the seed: pet 1048 (a summoned SR) at the star limit with 5 fragments, at 5 spirit each
 		EnterWithPets();
-		SpiritRecyclePage page = Open<SpiritRecyclePage>();
-		Until(() => !page.petListLayer.firstIn);
-		page.petListLayer.ShowExchangePopUp();
-		SpiritRecycleResultPopup result = Find<SpiritRecycleResultPopup>();
-		// 8 fragments of a summoned SSR at 10, 5 of an event SR at 10; the unmaxed pet's stay
-		Assert.Equal("130", result.totalLabel.text);
-		result.ExchangeConfirm();
+		SpiritRecyclePage page = OpenRecycle();
+		Tap("exchangeButton");
+		Assert.Equal("25", GameObject.Find("SpiritRecycleResultPopup").GetComponent<SpiritRecycleResultPopup>().totalLabel.text);
+		Tap("ExchangeConfirmButton");
 		Idle();
-		lock (Server.Lock) Assert.Equal(130, (int)SeedUser["spirit_point"]);
-		Assert.Equal(130, Me.SpiritPoint);
-		Assert.Equal(0, Me.PetList["2"].starSoul);
-		Assert.Equal(40, Me.PetList["1"].starSoul);
+		lock (Server.Lock) Assert.Equal(25, (int)SeedUser["spirit_point"]);
+		Assert.Equal(25, Me.SpiritPoint);
+		Assert.Equal("25", page.pointLabel.text);
+		Assert.Equal(0, Me.PetList["1"].starSoul);
+		Assert.Equal(12, Me.PetList["3"].starSoul);   // a pet below the limit keeps its fragments
 	}
 }

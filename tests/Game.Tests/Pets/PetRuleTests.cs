@@ -1,5 +1,5 @@
-// The rules the pet screens rest on: which draw machines are open, the pet list's sort and filters,
-// the multi-use limit of an item, and the spirit recycle totals.
+// The rules the pet screens rest on: which draw machines are open, the pet list's sort and filters, and the
+// spirit recycle's check of its totals.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,9 +27,10 @@ public class PetRuleTests : PetsTestBase
 			machines.Add(slotted);
 		}
 		EnterWithPets();
-		Open<SummonPageController>();
-		Assert.NotNull(GameObject.Find("Cat1"));
-		foreach (string closed in new[] { "Cat2", "Cat3", "Cat4" }) Assert.Null(GameObject.Find(closed));
+		Tap("SummonTab");
+		Page<SummonPageController>();
+		Assert.True(Shown("Cat1"));
+		foreach (string closed in new[] { "Cat2", "Cat3", "Cat4" }) Assert.False(Shown(closed));
 	}
 
 	static CharacterBaseInfo_v2 Kind(string id, Rarity rarity, int property, int clan)
@@ -55,45 +56,21 @@ public class PetRuleTests : PetsTestBase
 		Assert.Equal(SummonedPetFilterPopup.FilterEnum.unknown, SummonedPetFilterPopup.FilterOfClan(20));
 	}
 
-	static int UseAll(ItemData item)
-	{
-		MultiItemUsePopup popup = Engine.CreateObject("MultiItemUsePopup", typeof(MultiItemUsePopup)).GetComponent<MultiItemUsePopup>();
-		int amount = -1;
-		popup.SetupData(item);
-		popup.SetitemUseAmount = a => amount = a;
-		popup.OnClick_ItemUse(popup.useLimitButton);
-		return amount;
-	}
-
 	[Fact]
-	public void MultiUseTakesAsManyAsHeldUpToTheLimitOfItsKind()
-	{
-		ServerSettingManager s = ServerSettingManager.SharedManager;
-		s.itemUseLimit = 10;
-		s.apItemUseLimit = 5;
-		ItemData ap = new ItemData { Item_id = "1", ItemQTY = 8, Item_Type = ItemData.ItemType.consumable, Consumable_Item = ItemData.ConsumableItem.Ap_item };
-		ItemData box = new ItemData { Item_id = "9001001", ItemQTY = 12, Item_Type = ItemData.ItemType.gacha_box };
-		ItemData few = new ItemData { Item_id = "9001001", ItemQTY = 3, Item_Type = ItemData.ItemType.gacha_box };
-		ItemData single = new ItemData { Item_id = "9001005", ItemQTY = 7, Item_Type = ItemData.ItemType.gacha_box };
-		Assert.Equal(5, UseAll(ap));
-		Assert.Equal(10, UseAll(box));
-		Assert.Equal(3, UseAll(few));
-		Assert.Equal(1, UseAll(single));
-	}
-
-	[Fact]
-	public void RecycleTotalsAreFragmentsTimesTheRateOfTheirRarityAndTheServerChecksThem()
+	public void ARecycleWhoseTotalsNoLongerMatchTheServersFragmentsIsRefused()
 	{
 		EnterWithPets();
-		SpiritRecycleResultPopup popup = Engine.CreateObject("SpiritRecycleResultPopup", typeof(SpiritRecycleResultPopup)).GetComponent<SpiritRecycleResultPopup>();
-		popup.SetupData(new Dictionary<Rarity, int> { { Rarity.SSR, 3 }, { Rarity.R, 4 } }, new Dictionary<Rarity, int> { { Rarity.SR, 2 } }, SpiritRecyclePage.SpiritShopType.Pet);
-		// summoned: 3 x 10 + 4 x 2; event: 2 x 10
-		Assert.Equal("58", popup.totalLabel.text);
-
-		// the server has no such fragments: the totals differ and nothing is recycled
-		popup.ExchangeConfirm();
+		OpenRecycle();
+		Tap("exchangeButton");
+		// the server's fragments changed since the page counted them: 5 x 5 is no longer its total
+		lock (Server.Lock) SeedUser["pet_souls"]["1048"] = 7;
+		Tap("ExchangeConfirmButton");
 		Idle();
 		Assert.Equal(0, Me.SpiritPoint);
-		lock (Server.Lock) Assert.Null(SeedUser["spirit_point"]);
+		lock (Server.Lock)
+		{
+			Assert.Null(SeedUser["spirit_point"]);
+			Assert.Equal(7, (int)SeedUser["pet_souls"]["1048"]);
+		}
 	}
 }

@@ -1,6 +1,6 @@
 // The pet screens' tests: each logs in (the seed's account) to the main scene, whose profile load brings the
-// pet setting and the player's pets, and opens the page through the page manager (PagesManager.PushNewNavPageLayer)
-// as the main scene's tabs do.
+// pet setting and the player's pets, and opens the pages as a player does: the bottom tabs, the team tab's
+// buttons, the pets' icons and the pages' buttons, tapped through the host's device.
 using System;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -13,30 +13,56 @@ public abstract class PetsTestBase : MainTestBase
 	protected JObject SeedUser { get { return (JObject)Server.State["users"][0]; } }
 	protected static PlayerData Me { get { return MainGameController.RunningGame.playerInfo; } }
 
-	/// <summary>Logs in with the seed's account holding these gems to the main scene (the profile load brings the pets).</summary>
-	protected void EnterWithPets(int gems = 0)
+	/// <summary>Logs in with the seed's account holding these gems and coins to the main scene (the profile load brings the pets).</summary>
+	protected void EnterWithPets(int gems = 0, int coins = 0)
 	{
-		lock (Server.Lock) SeedUser["gems"] = gems;
+		lock (Server.Lock)
+		{
+			SeedUser["gems"] = gems;
+			SeedUser["coin"] = coins;
+		}
 		EnterMain();
 	}
 
-	/// <summary>Opens the page T made as the scene's prefab would be (its references placeholders).</summary>
-	protected T Open<T>(Action<T> setup = null) where T : PageControllerBase
+	/// <summary>Waits for the page T on screen, done changing.</summary>
+	protected static T Page<T>() where T : PageControllerBase
 	{
-		T page = Engine.CreateObject(typeof(T).Name, typeof(T)).GetComponent<T>();
-		if (setup != null) setup(page);
-		Pm.PushNewNavPageLayer(page);
-		Until(() => Pm._currentDisplayConetentLayer == page && !Pm._touchBlocker.activeInHierarchy);
-		return page;
+		Until(() => Pm._currentDisplayConetentLayer is T && !Pm.isChanging && !APIRequester.Instance.isCalling);
+		return (T)Pm._currentDisplayConetentLayer;
 	}
 
-	/// <summary>The active component of that type on screen (null when none).</summary>
-	protected static T Find<T>() where T : Component
+	/// <summary>The team tab, then its button to a pet list or the team editor: the page it opens.</summary>
+	protected static T FromTeamTab<T>(string button) where T : PageControllerBase
 	{
-		foreach (GameObject root in Engine.Roots())
-			foreach (T c in root.GetComponentsInChildren<T>())
-				return c;
-		return null;
+		Tap("TeamTab");
+		Page<CharacterMenuControllerPage>();
+		Tap(button);
+		return Page<T>();
+	}
+
+	/// <summary>The detail of the pet, tapped in the summoned pets' list.</summary>
+	protected static PetDetailPage_v2 Detail(string petId)
+	{
+		FromTeamTab<CharacterBackpackPage>("SummonButton");
+		Until(() => Shown("PetIcon_" + petId));
+		Tap("PetIcon_" + petId);
+		return Page<PetDetailPage_v2>();
+	}
+
+	/// <summary>
+	/// The spirit recycle page, as the way-to-get popup of the seed's maxed pet 1048 leads to it; the popup is
+	/// closed over it.
+	/// </summary>
+	protected static SpiritRecyclePage OpenRecycle()
+	{
+		Until(() => RedirectSetting.SharedSetting.PetFragment.ContainsKey("1048"));
+		Detail("1048");
+		Tap("btn_getWay");
+		Tap("[Z]");
+		SpiritRecyclePage page = Page<SpiritRecyclePage>();
+		Tap("PetRedirectPopup/closeButton");
+		Assert.Same(page, Pm._currentDisplayConetentLayer);
+		return page;
 	}
 
 	protected static void Idle()
@@ -50,8 +76,7 @@ public abstract class PetsTestBase : MainTestBase
 	/// <summary>Confirms the alert on screen.</summary>
 	protected static void Confirm()
 	{
-		Assert.NotNull(Utility.lastAlert);
-		Utility.lastAlert.okButton.SendMessage("OnClick");
+		Tap("UIAlert/okButton");
 		Idle();
 	}
 
@@ -71,5 +96,12 @@ public abstract class PetsTestBase : MainTestBase
 			foreach (JToken i in SeedUser["items"]) if ((string)i["item_id"] == id) { i["count"] = count; return; }
 			((JArray)SeedUser["items"]).Add(new JObject { ["item_id"] = int.Parse(id), ["count"] = count });
 		}
+	}
+
+	protected JToken ServerPet(string serial)
+	{
+		lock (Server.Lock)
+			foreach (JToken p in SeedUser["pets"]) if ((string)p["serial"] == serial) return p.DeepClone();
+		return null;
 	}
 }

@@ -1,6 +1,6 @@
-// The team editor's job: a changed team is saved, and auto-team fills the team with the strongest pets.
+// The team editor's job, from the team tab: pets put in by hand are saved and shown again, and auto-team
+// fills the team with the strongest pets.
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class TeamJobTests : PetsTestBase
@@ -12,32 +12,36 @@ public class TeamJobTests : PetsTestBase
 		lock (Server.Lock) return SeedUser["teams"][index]["pets"].Select(s => (string)s).ToArray();
 	}
 
+	static string[] Places(TeamArrangementPage page)
+	{
+		return page.teamController.CurrentTeamInfoContainer.PetIconList.Select(i => i.name).ToArray();
+	}
+
 	[Fact]
-	public void TheTeamEditorSavesAChangedTeamAndAutoTeamPutsTheStrongestIn()
+	public void PetsPutInByHandAreSavedAndShownAgainAndAutoTeamTakesTheStrongest()
 	{
 		EnterWithPets();
-		// as the team editor is pushed (TeamArrangementPage.PushPage)
-		TeamArrangementPage page = Msc.GetTeamEditor().GetComponent<TeamArrangementPage>();
-		page.mode = page.modeOrigin = TeamArrangementPage.TeamPageMode.TeamEditor;
-		page.Visible(true);
-		Pm.PushNewNavPageLayer(page);
-		Until(() => Pm._currentDisplayConetentLayer == page && !Pm.isChanging);
-		PlayerBattleTeam team = page.teamController.currentTeamData;
-		Assert.Equal(new[] { "2" }, team.PetList.Select(p => p.SerialId));
+		TeamArrangementPage page = FromTeamTab<TeamArrangementPage>("TeamButton");
+		Assert.Equal(new[] { "PetIcon_1001", "PetIcon_empty", "PetIcon_empty", "PetIcon_empty" }, Places(page));
 
-		// a pet put in the team is saved as the team's
-		team.PetList.Add(Me.PetList["3"]);
-		page.SaveTeamPets();
+		// a tap on a place picks the team's pets in the pet list: two more
+		Tap("PetIcon_empty");
+		Page<CharacterBackpackPage>();
+		Tap("PetIcon_1012");
+		Tap("PetIcon_1048");
+		Tap("ConfirmButton");
+		Page<TeamArrangementPage>();
 		Idle();
-		Assert.Equal(new[] { "2", "3" }, ServerTeam(0));
+		Assert.Equal(new[] { "2", "3", "1" }, ServerTeam(0));
+		Tap("TeamTab");
+		page = FromTeamTab<TeamArrangementPage>("TeamButton");
+		Assert.Equal(new[] { "PetIcon_1001", "PetIcon_1012", "PetIcon_1048", "PetIcon_empty" }, Places(page));
 
-		// auto-team over a team with pets asks first, then takes the pets by their ability
+		// the title bar's auto-team asks first over a team with pets, then takes the pets by their ability
 		string[] strongest = Me.PetList.Values.OrderByDescending(p => p.ability).Select(p => p.SerialId).ToArray();
-		page.AutoSetTeam();
+		Tap("navTitleBar/rightBtn");
 		Confirm();
-		Until(() => ServerTeam(0).Length == 3 && !APIRequester.Instance.isCalling);
-		Assert.Equal(strongest, ServerTeam(0));
-		Until(() => page.teamController.currentTeamData.PetList.Count == 3);
-		Assert.Equal(strongest, page.teamController.currentTeamData.PetList.Select(p => p.SerialId));
+		Until(() => ServerTeam(0).SequenceEqual(strongest) && !APIRequester.Instance.isCalling);
+		Until(() => Places(page).Take(3).SequenceEqual(strongest.Select(s => "PetIcon_" + Me.PetList[s].pet_id)));
 	}
 }

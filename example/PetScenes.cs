@@ -1,0 +1,195 @@
+// The host's pet parts of the main scene, as the scene and the prefabs have them (neither is rebuilt). The summon
+// page: its single and ten draw buttons (each the purchase button of its cost) wired to their handlers, its title
+// bar's right button (the pool). The team tab's page: its buttons to the summoned pets, the fragments, the gods and
+// the team editor. The pet lists: their pet icons in their pet table, their sort/filter popup, the team pick's
+// confirm button. The pet detail: the pet icon it shows, its seven stars, its buttons (level-up and quality-up open
+// their popups, whose buttons are wired; star-up; where to get; the info pages' arrows), the redirect popup of a pet
+// with its route cells. The team editor: its four pet places. The settings page's item backpack button, the item
+// multi-use popup's buttons, the spirit recycle page's two tabs, its exchange button and its exchange popup. The
+// scene holds no team editor, pet or god detail or multi-summon result: they are made from their prefabs.
+using System.Reflection;
+using UnityEngine;
+
+public static class PetScenes
+{
+	public const string LevelUpPath = "Prefabs/Pages UI/PetLevelUpPopup";
+	public const string QualityPath = "Prefabs/Pages UI/PetQualityPopup";
+	public const string RedirectPath = "Prefabs/Pages UI/RedirectSys/PetRedirectPopup";
+	public const string MultiUsePath = "Prefabs/PageControllers/PetTablePage/MultiItemUsePopup";
+	public const string PetIconPath = "Prefabs/Icons/PetIcon";
+	public const string RecyclePath = "Prefabs/Pages UI/SpiritRecycle/SpiritRecyclePage";
+
+	/// <summary>Sets the main scene's pet parts up (the prefabs once: a reset engine loads them anew).</summary>
+	public static void Wire(MainSceneController msc)
+	{
+		foreach (string field in new[] { "teamEditor", "petDetail", "godDetail", "multiSummonResult" })
+		{
+			FieldInfo f = typeof(MainSceneController).GetField(field);
+			GameObject placeholder = (GameObject)f.GetValue(msc);
+			if (placeholder != null) Object.Destroy(placeholder);
+			f.SetValue(msc, null);
+		}
+		SummonPage(msc.pageSummon.GetComponent<SummonPageController>());
+		CharacterMenuControllerPage menu = msc.pageTeam.GetComponent<CharacterMenuControllerPage>();
+		foreach (string button in new[] { "OnClick_Summon", "OnClick_NonSummon", "OnClick_God", "OnClick_Team" })
+			Button(menu.gameObject, button.Substring(8) + "Button", "CharacterMenuControllerPage." + button);
+		PetList(msc.prefabPetBackPack);
+		PetList(msc.prefabBackPack);
+		PetDetail(msc.prefabPetDetail);
+		TeamEditor(msc.prefabTeamEditor);
+		MultiUse();
+		SpiritRecycle();
+		GameObject settings = MainScenes.Get<GameObject>(msc, "_settingPagePrefab");
+		if (settings.transform.Find("ItemBackpackButton") == null) Button(settings, "ItemBackpackButton", "SettingPage.onItemBackpackClicked");
+	}
+
+	/// <summary>
+	/// A button of a prefab wired to a handler ("Type.Method") of the part above it, as a prefab's serialized
+	/// onClick is: a copy's tap runs its own part's handler (a UIButton parameter gets this button).
+	/// </summary>
+	public class Wired : MonoBehaviour
+	{
+		public string handler;
+
+		void OnClick()
+		{
+			int dot = handler.LastIndexOf('.');
+			Component part = gameObject.GetComponentInParent(typeof(PageControllerBase).Assembly.GetType(handler.Substring(0, dot)));
+			if (part == null) return;
+			MethodInfo m = part.GetType().GetMethod(handler.Substring(dot + 1));
+			m.Invoke(part, m.GetParameters().Length == 0 ? null : new object[] { GetComponent<UIButton>() });
+		}
+	}
+
+	static void Wire(Component button, string handler)
+	{
+		button.gameObject.AddComponent<Wired>().handler = handler;
+	}
+
+	static void Button(GameObject parent, string name, string handler)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		Wire(go.transform, handler);
+	}
+
+	// the draw buttons: the single one (m_BtnSingle, its widget the tutorial's target) and the ten one (_btnMulti)
+	static void SummonPage(SummonPageController page)
+	{
+		page.startupTitleUIMode = NavBar.TtileBarUIMode.RightBtn;
+		PurchaseButtonModule single = MainScenes.Get<PurchaseButtonModule>(page, "m_BtnSingle");
+		PurchaseButtonModule multi = MainScenes.Get<PurchaseButtonModule>(page, "m_BtnMulti");
+		Replace(page, "_btnSingleDraw", single.gameObject);
+		Replace(page, "_btnMulti", multi.gameObject);
+		Object.Destroy(MainScenes.Get<UIWidget>(page, "_btnSingleDrawWidget").gameObject);
+		MainScenes.SetPrivate(page, "_btnSingleDrawWidget", single.gameObject.AddComponent<UIWidget>());
+		Wire(single, "SummonPageController.OnBtnSingleDrawClicked");
+		Wire(multi, "SummonPageController.OnBtnMultiDrawClicked");
+	}
+
+	// a serialized GameObject field of the page: the part given (its placeholder goes)
+	static void Replace(object owner, string field, GameObject part)
+	{
+		Object.Destroy(MainScenes.Get<GameObject>(owner, field));
+		MainScenes.SetPrivate(owner, field, part);
+	}
+
+	// a pet list: its pooled pet icons in its pet table, its sort/filter popup; in a team pick, the confirm
+	// button under the picked pets
+	static void PetList(GameObject prefab)
+	{
+		CharacterBackpackPage page = prefab.GetComponent<CharacterBackpackPage>();
+		if (page.petSelectionBaseSprite.transform.Find("ConfirmButton") != null) return;
+		UIScrollModule module = MainScenes.Get<UIScrollModule>(page, "_petScrollModule");
+		module.grid.gameObject.SetActive(false);
+		module.grid = page.petTable;
+		module.elementPrefab.SetActive(false);
+		module.elementPrefab = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		UIBetterGrid cells = page.petTable.gameObject.AddComponent<UIBetterGrid>();
+		Object.DestroyImmediate(cells.module.gameObject);
+		cells.module = module;
+		MainScenes.Get<GameObject>(page, "sortFilterPrefab").SetActive(false);
+		MainScenes.SetPrivate(page, "sortFilterPrefab", MainScenes.PrefabOf<SummonedPetFilterPopup>("Prefabs/Pages UI/SummonedPetFilterPopup"));
+		Button(page.petSelectionBaseSprite.gameObject, "ConfirmButton", "CharacterBackpackPage.ConfirmSelection");
+	}
+
+	static void PetDetail(GameObject prefab)
+	{
+		PetDetailPage_v2 page = prefab.GetComponent<PetDetailPage_v2>();
+		if (page.info.stars.Count > 0) return;
+		page.prefabIcon.SetActive(false);
+		page.prefabIcon = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		for (int i = 0; i <= 6; i++)
+		{
+			GameObject star = new GameObject("Star" + i);
+			star.transform.SetParent(page.info.starsGrid.transform, false);
+			page.info.stars.Add(star.AddComponent<UISprite>());
+		}
+		// the popups open from the level-up (right) and quality-up (middle) buttons; the page's own are out of sight
+		page.popupLevelUp.gameObject.SetActive(false);
+		page.popupQuality.gameObject.SetActive(false);
+		// each popup's pet detail is the page that opens it
+		GameObject levelUp = MainScenes.PrefabOf<LevelUpPageController_v2>(LevelUpPath);
+		levelUp.GetComponent<LevelUpPageController_v2>().parent.gameObject.SetActive(false);
+		Button(levelUp, "LevelUpButton", "LevelUpPageController_v2.OnClick_LevelUp");
+		page.btnR.gameObject.AddComponent<MenuButton>().connectPagePrefab = levelUp;
+		GameObject quality = MainScenes.PrefabOf<PetQualityPage>(QualityPath);
+		quality.GetComponent<PetQualityPage>().parent.gameObject.SetActive(false);
+		Button(quality, "QualityUpButton", "PetQualityPage.OnClick_QualityUp");
+		page.btnM.gameObject.AddComponent<MenuButton>().connectPagePrefab = quality;
+		Wire(page.btnR, "PetDetailPage_v2.OnClick_Right");
+		Wire(page.btnM, "PetDetailPage_v2.OnClick_Middle");
+		Wire(page.btn_getWay, "PetDetailPage_v2.OnClick_GetWay");
+		Wire(page.btn_starUp, "PetDetailPage_v2.OnClick_StarUp");
+		Wire(page.info.btnStarUp, "PetDetailPage_v2.OnClick_StarUp");
+		Wire(page.bottomUI.arrowLeft, "PetDetailBottomUI.OnClick_Left");
+		Wire(page.bottomUI.arrowRight, "PetDetailBottomUI.OnClick_Right");
+		// the redirect popup of a pet: a tap on a route's cell takes it
+		RedirectPopup redirect = MainScenes.PrefabOf<PetRedirectPopup>(RedirectPath).GetComponent<RedirectPopup>();
+		redirect.redirectCellPrefab.SetActive(false);
+		redirect.redirectCellPrefab = MainScenes.PrefabOf<RedirectCell>("Prefabs/Pages UI/RedirectSys/RedirectCell");
+		Wire(redirect.redirectCellPrefab.transform, "RedirectCell.clicked");
+	}
+
+	// the team editor's team: four pet places
+	static void TeamEditor(GameObject prefab)
+	{
+		TeamInfoContainer slot = prefab.GetComponent<TeamArrangementPage>().teamController.CurrentTeamInfoContainer;
+		if (slot.PetIconList.Count > 0) return;
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject icon = Engine.CreateObject("PetIcon_empty", typeof(PetIconController_v2));
+			icon.transform.SetParent(slot.transform, false);
+			slot.PetIconList.Add(icon.GetComponent<PetIconController_v2>());
+		}
+	}
+
+	// the spirit recycle page: its two tabs (exchange, shop), its pet cells and exchange button; the exchange
+	// popup's cells and confirm button
+	static void SpiritRecycle()
+	{
+		SpiritRecyclePage page = MainScenes.PrefabOf<SpiritRecyclePage>(RecyclePath).GetComponent<SpiritRecyclePage>();
+		SpiritRecycleListPage list = page.petListLayer;
+		if (list.exchangeButton.GetComponents<Wired>().Length > 0) return;
+		PvpScenes.Tabs(page.tabBar, 2);
+		Wire(list.exchangeButton, "SpiritRecycleListPage.ShowExchangePopUp");
+		list.petScroll.elementPrefab = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		SpiritRecycleResultPopup popup = MainScenes.PrefabOf<SpiritRecycleResultPopup>("Prefabs/Pages UI/SpiritRecycle/SpiritRecycleResultPopup").GetComponent<SpiritRecycleResultPopup>();
+		popup.ExchangePrefab.SetActive(false);
+		popup.ExchangePrefab = MainScenes.PrefabOf<SpiritExchangeElement>("Prefabs/Pages UI/SpiritRecycle/SpiritExchangeCell");
+		Button(popup.gameObject, "ExchangeConfirmButton", "SpiritRecycleResultPopup.ExchangeConfirm");
+	}
+
+	// the multi-use popup: use one, use as many as the limit allows, or cancel
+	static void MultiUse()
+	{
+		MultiItemUsePopup popup = MainScenes.PrefabOf<MultiItemUsePopup>(MultiUsePath).GetComponent<MultiItemUsePopup>();
+		if (popup.useOnceButton.GetComponents<Wired>().Length > 0) return;
+		Wire(popup.useOnceButton, "MultiItemUsePopup.OnClick_ItemUse");
+		Wire(popup.useLimitButton, "MultiItemUsePopup.OnClick_ItemUse");
+		Wire(popup.closeButton, "MultiItemUsePopup.OnCancelUse");
+		// its one close button is the popup's too
+		Object.DestroyImmediate(((PopupPageContainer)popup).closeButton);
+		((PopupPageContainer)popup).closeButton = popup.closeButton.gameObject;
+	}
+}
