@@ -6,7 +6,8 @@
 // The tutorial's map scene (MainGame_UserGuideScene, where a tutorial battle comes back to) holds the prologue's
 // chapter map, ChapterMap_UserGuide, with its four points 990 to 993 (the first is where a new player starts; a
 // tap on a point tells the map), the black mask kept over the next battle's entry (the battle finds it by its
-// name, BlackMask) and its story player.
+// name, BlackMask) and its story player (a tap shows a story's next page, as in the battle). The battle's pause,
+// auto and skip buttons are wired to the engine's handlers; its HP bars show their numbers.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -50,6 +51,13 @@ public static class BattleScenes
 		map.blackMask.gameObject.name = "BlackMask";
 		map._tapFinger.SetActive(false);
 		map.storyPlayer.gameObject.SetActive(false);
+		map.storyPlayer.gameObject.AddComponent<StoryTap>();
+	}
+
+	/// <summary>A story player on screen takes a tap: its next page (after the last one it ends).</summary>
+	public class StoryTap : MonoBehaviour
+	{
+		void OnClick() { GetComponent<StoryPlayer>().OnTapped(); }
 	}
 
 	/// <summary>A point of the tutorial's map: tells the map it was tapped.</summary>
@@ -91,5 +99,15 @@ public static class BattleScenes
 			}
 		// the battle field's background, where the waves come in
 		new GameObject("BattleBackground").transform.SetParent(core._top_field.transform, false);
+		core.ui.Story.gameObject.AddComponent<StoryTap>();
+		// the battle's buttons, wired as the prefab wires them; the HP bars show their numbers
+		EventDelegate.Set(core.ui.btnPause.onClick, core.OnPauseTapped);
+		EventDelegate.Set(core.ui.btnAuto.onClick, core.OnAutoTapped);
+		EventDelegate.Set(core.ui.btnSkipAni.onClick, core.OnClick_SkipAni);
+		foreach (HpBar bar in new[] { core.ui.playerHpBar, core.ui.enemyHpBar })
+		{
+			bar.label = new GameObject("label").AddComponent<UILabel>();
+			bar.label.transform.SetParent(bar.transform, false);
+		}
 	}
 }

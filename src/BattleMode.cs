@@ -111,8 +111,7 @@ public partial class BattleMode : MonoBehaviour
         int max = 0;
         foreach (var p in core._playerPets) max += Mathf.FloorToInt(p.GetMaxHP(true));
         playerHPMax = max;
-        playerHP = max;
-        phpDisplay = max;
+        SetPlayerHP(max);
         yield return null;
     }
 

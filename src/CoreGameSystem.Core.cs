@@ -670,7 +670,8 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         var holder = new GameObject("Pet " + data.pet_id);
         if (parent != null) holder.transform.parent = parent.transform;
-        var go = new GameObject("Pet");
+        // the pet's own object, where a finger's tap lands, bears its name too
+        var go = new GameObject(holder.name);
         go.transform.parent = holder.transform;
         go.AddComponent<UISprite>();
         var sk = go.AddComponent<SkeletonAnimation>();
@@ -754,6 +755,13 @@ public partial class CoreGameSystem : MonoBehaviour
         page.Open(this, _gameState);
         changeGameState(GameState.GAME_PAUSED);
         Time.timeScale = 0f;
+    }
+
+    /// <summary>The auto button: turns auto battle on or off where the mode allows it (the battle then makes its own moves).</summary>
+    public virtual void OnAutoTapped()
+    {
+        if (_gameEnd || mode == null || !mode.EnableAutoBattle) return;
+        isAutoBattleMode = !isAutoBattleMode;
     }
 
     /// <summary>Resumes from the pause into the state it had.</summary>

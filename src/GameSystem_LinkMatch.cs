@@ -6,7 +6,8 @@ using UnityEngine;
 /// The link input of the battle: the player presses a block, drags over adjacent blocks of its
 /// colour (dragging back onto the one before unlinks the last) and releases; three or more
 /// linked blocks are destroyed, the pets of that colour take them for their attack, the board
-/// refills, and when the round's moves are spent the pets attack.
+/// refills, and when the round's moves are spent the pets attack. In auto battle the battle
+/// makes the moves itself: a ready skill is cast, else a link is made.
 /// </summary>
 public class GameSystem_LinkMatch : CoreGameSystem
 {
@@ -78,8 +79,62 @@ public class GameSystem_LinkMatch : CoreGameSystem
     public override void onPetClicked(Pet pet)
     {
         if (pet == null || pet.IsEnemy || pet.IsGod || _gameEnd || _gameState != GameState.GAME_PLAYING || playingSkill) return;
-        if (!pet.InBattle() || !pet.runtimeSkill.HasSkill || pet.GetSkillCD() > 0 || pet.negative.Silenced) return;
-        PetSkillcast(pet);
+        if (SkillReady(pet)) PetSkillcast(pet);
+    }
+
+    /// <summary>Whether the pet's active skill is ready: in battle, cooled down, not silenced.</summary>
+    bool SkillReady(Pet pet)
+    {
+        return pet.InBattle() && pet.runtimeSkill.HasSkill && pet.runtimeSkill.skill.Type != GameEngine_Pet.Skill.SkillType.Passive
+            && pet.GetSkillCD() <= 0 && !pet.negative.Silenced;
+    }
+
+    /// <summary>Three linked blocks that can be linked, of a colour a pet in battle takes when the board has them; null when none.</summary>
+    public List<Block> FindLink()
+    {
+        List<Block> any = null;
+        foreach (var a in _tiles)
+            foreach (var b in Near(a))
+                foreach (var c in Near(b))
+                    if (c != a && b._type == a._type && c._type == a._type)
+                    {
+                        var link = new List<Block> { a, b, c };
+                        if (GetPlayerTeam(true).Exists(p => p.InBattle() && GameEngine_Pet.Skill.BuffExtraAccept.Takes(p, (BlockType)a._type))) return link;
+                        if (any == null) any = link;
+                    }
+        return any;
+    }
+
+    /// <summary>The blocks around b that can be linked to it (none when b itself can't be linked).</summary>
+    IEnumerable<Block> Near(Block b)
+    {
+        if (!CanLink(b)) yield break;
+        for (int x = b.posGrid.x - 1; x <= b.posGrid.x + 1; x++)
+            for (int y = b.posGrid.y - 1; y <= b.posGrid.y + 1; y++)
+                if (x >= 0 && y >= 0 && x < ECoreGame.GAME_TILE_COLUMN && y < ECoreGame.GAME_TILE_ROW && CanLink(_tiles[x, y]) && _tiles[x, y] != b)
+                    yield return _tiles[x, y];
+    }
+
+    public override void Update()
+    {
+        base.Update();
+        if (isAutoBattleMode) AutoMove();
+    }
+
+    /// <summary>Auto battle, between moves: a pet whose skill is ready casts it, else the battle links blocks.</summary>
+    void AutoMove()
+    {
+        if (_gameEnd || _gameState != GameState.GAME_PLAYING || refillingBlocks || playingSkill || coAttack != null || MoveGetRemain() <= 0) return;
+        foreach (var pet in GetPlayerTeam(true))
+            if (SkillReady(pet))
+            {
+                onPetClicked(pet);
+                return;
+            }
+        var link = FindLink();
+        if (link == null) return;
+        selectedBlocks = link;
+        DestroySelectedBlocks();
     }
 
     /// <summary>The board has refilled: the move ends; with no moves left the pets attack.</summary>

@@ -6,6 +6,16 @@ public class PausePage : MonoBehaviour
     CoreGameSystem core;
     GameState before;
 
+    public UIButton resumeButton;
+    public UIButton quitButton;
+
+    /// <summary>The buttons are wired as the page is made.</summary>
+    void Awake()
+    {
+        if (resumeButton != null) EventDelegate.Add(resumeButton.onClick, OnResumeTapped);
+        if (quitButton != null) EventDelegate.Add(quitButton.onClick, OnQuitTapped);
+    }
+
     public void Open(CoreGameSystem core, GameState before)
     {
         this.core = core;

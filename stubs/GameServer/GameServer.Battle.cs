@@ -1,12 +1,13 @@
 // Stands in for the game's server: a battle's start data and its end. Each battle the map hands out carries its
-// enemy waves (the battle's "waves" in the map settings, else the default waves below) and a fresh battle log id,
-// kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e" (the JSON
-// body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends the
-// battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
-// coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" moves the
-// tower's run on and answers its points and card draw. Each end is kept in the state's "battle_results".
-// "user/update_game_meta" keeps the player's best combo and damage.
+// enemy waves (the battle's "waves" in the map settings, else its own below, else the default waves) and a fresh
+// battle log id, kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e"
+// (the JSON body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends
+// the battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
+// coins and experience (what they changed as "updated"); "pvp/battle_end" moves the arena score and honour;
+// "pvp_tower/battle_end" moves the tower's run on and answers its points and card draw. Each end is kept in the
+// state's "battle_results". "user/update_game_meta" keeps the player's best combo and damage.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -21,10 +22,26 @@ public partial class GameServer
   { ""is_boss"": true, ""pets"": [ { ""pet_id"": ""2003"", ""property"": 4, ""attack"": 60, ""hp"": 200, ""cd"": 2, ""is_boss"": true } ] }
 ]";
 
+	// the elite battle 1003: sturdy enemies (a battle long enough for the pets' skills); battle 1006 (stage 3): enemies
+	// that beat the seed's team in a few moves
+	const string StageWaves = @"{
+  ""1003"": [ { ""pets"": [ { ""pet_id"": ""2004"", ""property"": 4, ""attack"": 150, ""hp"": 2500, ""cd"": 2 },
+                          { ""pet_id"": ""2005"", ""property"": 3, ""attack"": 150, ""hp"": 2500, ""cd"": 2 } ] } ],
+  ""1006"": [ { ""pets"": [ { ""pet_id"": ""2006"", ""property"": 5, ""attack"": 1200, ""hp"": 30000, ""cd"": 1 },
+                          { ""pet_id"": ""2007"", ""property"": 5, ""attack"": 1200, ""hp"": 30000, ""cd"": 1 } ] } ]
+}";
+
+	/// <summary>The battle's enemy waves: the map settings' own, else the battle's below, else the default waves.</summary>
+	JArray BattleWaves(string battleId)
+	{
+		JToken waves = MapSettings["battles"][battleId]?["waves"] ?? JObject.Parse(StageWaves)[battleId];
+		return waves != null ? (JArray)waves.DeepClone() : JArray.Parse(DefaultWaves);
+	}
+
 	/// <summary>Gives the battle (as the map hands it out) its waves and a new battle log id.</summary>
 	void BattleSetup(JObject battle, string battleId)
 	{
-		if (battle["waves"] == null) battle["waves"] = JArray.Parse(DefaultWaves);
+		if (battle["waves"] == null) battle["waves"] = BattleWaves(battleId);
 		if (State["battle_logs"] == null) State["battle_logs"] = new JObject();
 		string logId = "BL" + (((JObject)State["battle_logs"]).Count + 1) + "_" + battleId;
 		State["battle_logs"][logId] = battleId;
@@ -83,6 +100,7 @@ public partial class GameServer
 			user["exp"] = ((int?)user["exp"] ?? 0) + exp;
 			answer["rewards"] = rewards["reward_list"]["1"];
 			answer["items"] = rewards["items"];
+			answer["updated"] = RewardUpdate(user, (JArray)answer["rewards"], new List<string>());
 			answer["reward_coin"] = coins;
 			answer["reward_exp"] = exp;
 			answer["pet_reward_exp"] = exp;

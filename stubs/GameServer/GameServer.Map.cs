@@ -351,34 +351,28 @@ public partial class GameServer
 		return new JObject { ["item_id"] = itemId, ["count"] = MapItemCount(user, itemId) };
 	}
 
-	/// <summary>The battle's rewards pool once a run, given to the user: {"reward_list":{"1":[..],..}, "items":[changed item rows, the tickets first]}.</summary>
+	/// <summary>The battle's rewards pool once a run, given to the user as any reward is (coins, gems, items, pets and their
+	/// fragments): {"reward_list":{"1":[..],..}, "items":[changed item rows, the tickets first]}.</summary>
 	JObject MapRewards(JObject user, string battleId, int runs)
 	{
 		JObject byRun = new JObject();
 		JArray pool = (JArray)MapBattle(battleId)["meta"]["rewards_pool"] ?? new JArray();
 		var changed = new System.Collections.Generic.List<string> { SweepTicketId };
+		EnsurePetState(user);
 		for (int run = 1; run <= runs; run++)
 		{
 			byRun[run.ToString()] = pool.DeepClone();
 			foreach (JToken r in pool)
 			{
-				int value = (int)r["value"];
-				switch ((int)r["asset_type"])
-				{
-					case 0: user["coins"] = ((int?)user["coins"] ?? 0) + value; break;
-					case 1: user["gems"] = ((int?)user["gems"] ?? 0) + value; break;
-					case 5:
-						MapAddItem(user, (string)r["asset_id"], value);
-						if (!changed.Contains((string)r["asset_id"])) changed.Add((string)r["asset_id"]);
-						break;
-				}
+				GrantAny(user, r);
+				if ((int)r["asset_type"] == 5 && !changed.Contains((string)r["asset_id"])) changed.Add((string)r["asset_id"]);
 			}
 		}
 		return new JObject
 		{
 			["reward_list"] = byRun,
 			["items"] = new JArray(changed.Select(i => MapItemRow(user, i))),
-			["coins"] = (int?)user["coins"] ?? 0,
+			["coins"] = (int?)user["coin"] ?? 0,
 			["gems"] = (int?)user["gems"] ?? 0,
 		};
 	}

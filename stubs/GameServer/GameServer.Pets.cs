@@ -33,12 +33,14 @@ public partial class GameServer
 	{
 		return JObject.Parse(@"{
 			""pets"": [
-				{ ""pet_id"": ""1001"", ""name"": ""pet_1001"", ""rarity"": 4, ""property"": 1, ""clans"": [11], ""default_star"": 3, ""collect_type"": 1, ""attack"": 120, ""hp"": 900, ""rhp"": 30, ""speed"": 10 },
-				{ ""pet_id"": ""1012"", ""name"": ""pet_1012"", ""rarity"": 2, ""property"": 3, ""clans"": [12], ""default_star"": 1, ""collect_type"": 1, ""attack"": 60, ""hp"": 500, ""rhp"": 20, ""speed"": 12 },
+				{ ""pet_id"": ""1001"", ""name"": ""pet_1001"", ""rarity"": 4, ""property"": 1, ""clans"": [11], ""default_star"": 3, ""collect_type"": 1, ""attack"": 120, ""hp"": 900, ""rhp"": 30, ""speed"": 10,
+				  ""skill"": { ""skill_id"": ""6"", ""cd"": 3, ""properties"": [ { ""conditions"": [], ""affects"": [ { ""type"": ""50"", ""faction"": [5], ""characteristic"": [5], ""value"": [300], ""unit"": [1] } ] } ] } },
+				{ ""pet_id"": ""1012"", ""name"": ""pet_1012"", ""rarity"": 2, ""property"": 3, ""clans"": [12], ""default_star"": 1, ""collect_type"": 1, ""attack"": 60, ""hp"": 500, ""rhp"": 20, ""speed"": 12,
+				  ""skill"": { ""skill_id"": ""7"", ""cd"": 2, ""properties"": [ { ""conditions"": [], ""affects"": [ { ""type"": ""126"", ""faction"": [1], ""characteristic"": [2], ""value"": [100, 2], ""unit"": [1, 4] } ] } ] } },
 				{ ""pet_id"": ""1020"", ""name"": ""pet_1020"", ""rarity"": 1, ""property"": 2, ""clans"": [13], ""default_star"": 1, ""collect_type"": 1, ""attack"": 40, ""hp"": 400, ""rhp"": 15, ""speed"": 11 },
 				{ ""pet_id"": ""1030"", ""name"": ""pet_1030"", ""rarity"": 3, ""property"": 4, ""clans"": [14], ""default_star"": 2, ""collect_type"": 2, ""attack"": 90, ""hp"": 700, ""rhp"": 25, ""speed"": 9 },
 				{ ""pet_id"": ""1048"", ""name"": ""pet_1048"", ""rarity"": 3, ""property"": 2, ""clans"": [11], ""default_star"": 2, ""collect_type"": 1, ""attack"": 80, ""hp"": 650, ""rhp"": 25, ""speed"": 10,
-				  ""skill"": { ""skill_id"": ""5"", ""cd"": 3, ""properties"": [] } }
+				  ""skill"": { ""skill_id"": ""5"", ""cd"": 2, ""properties"": [ { ""conditions"": [], ""affects"": [ { ""type"": ""71"", ""faction"": [2], ""characteristic"": [8], ""value"": [300], ""unit"": [1] } ] } ] } }
 			],
 			""gods"": [
 				{ ""pet_id"": ""5001"", ""name"": ""god_5001"", ""rarity"": 3, ""property"": 1, ""clans"": [11], ""collect_type"": 1, ""attack"": 50, ""hp"": 800, ""rhp"": 40 },
