@@ -12,7 +12,7 @@ public static class MailScenes
 	{
 		GameObject button = new GameObject("MailButton");
 		button.transform.SetParent(main.transform, false);
-		MainScenes.OnTap<MainPageController>(button.transform, p => p.onMailClick(null));
+		Scenes.OnTap<MainPageController>(button.transform, p => p.onMailClick(null));
 		main.mailNotice.transform.SetParent(button.transform, false);
 		main.prefabMail.SetActive(false);
 		main.prefabMail = Resources.Load<GameObject>(MailBoxPath);

@@ -124,7 +124,7 @@ public static class MainScenes
 	// the main page's chapter button, its banner carousel, and the prefabs of the pages it opens
 	static void MainPage(MainPageController main)
 	{
-		OnTap<MainPageController>(main.chapterButton, p => p.OnChapterClicked(null));
+		Scenes.OnTap<MainPageController>(main.chapterButton, p => p.OnChapterClicked(null));
 		UnityEngine.Object.Destroy(main.eventMarquee.gameObject);
 		main.eventMarquee = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
 		main.eventMarquee.name = "EventMarquee";
@@ -137,16 +137,6 @@ public static class MainScenes
 		main.prefabWheel = Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
 		main.prefabWheel.GetComponent<WheelPage>();
 		MailScenes.Wire(main);
-	}
-
-	/// <summary>
-	/// Wires the part's button (a UIButton added if it has none) as a prefab's serialized handler is: a tap runs the
-	/// handler on the component of type T over the tapped copy (Unity points a copy's handler at the copy's part).
-	/// </summary>
-	public static void OnTap<T>(Component part, Action<T> handler) where T : Component
-	{
-		UIButton button = part.gameObject.AddMissingComponent<UIButton>();
-		EventDelegate.Set(button.onClick, () => handler(UIButton.current.GetComponentInParent<T>(true)));
 	}
 
 	static void Tab(MainSceneController msc, NavBar nav, string field, string name, MenuPageEnum page, UIEventListener.VoidDelegate onClick)

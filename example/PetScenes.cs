@@ -31,46 +31,16 @@ public static class PetScenes
 		}
 		SummonPage(msc.pageSummon.GetComponent<SummonPageController>());
 		CharacterMenuControllerPage menu = msc.pageTeam.GetComponent<CharacterMenuControllerPage>();
-		foreach (string button in new[] { "OnClick_Summon", "OnClick_NonSummon", "OnClick_God", "OnClick_Team" })
-			Button(menu.gameObject, button.Substring(8) + "Button", "CharacterMenuControllerPage." + button);
+		Scenes.OnTap<CharacterMenuControllerPage>(Scenes.Button(menu.gameObject, "SummonButton"), p => p.OnClick_Summon());
+		Scenes.OnTap<CharacterMenuControllerPage>(Scenes.Button(menu.gameObject, "NonSummonButton"), p => p.OnClick_NonSummon());
+		Scenes.OnTap<CharacterMenuControllerPage>(Scenes.Button(menu.gameObject, "GodButton"), p => p.OnClick_God());
+		Scenes.OnTap<CharacterMenuControllerPage>(Scenes.Button(menu.gameObject, "TeamButton"), p => p.OnClick_Team());
 		PetList(msc.prefabPetBackPack);
 		PetList(msc.prefabBackPack);
 		PetDetail(msc.prefabPetDetail);
 		TeamEditor(msc.prefabTeamEditor);
 		MultiUse();
 		SpiritRecycle();
-		GameObject settings = MainScenes.Get<GameObject>(msc, "_settingPagePrefab");
-		if (settings.transform.Find("ItemBackpackButton") == null) Button(settings, "ItemBackpackButton", "SettingPage.onItemBackpackClicked");
-	}
-
-	/// <summary>
-	/// A button of a prefab wired to a handler ("Type.Method") of the part above it, as a prefab's serialized
-	/// onClick is: a copy's tap runs its own part's handler (a UIButton parameter gets this button).
-	/// </summary>
-	public class Wired : MonoBehaviour
-	{
-		public string handler;
-
-		void OnClick()
-		{
-			int dot = handler.LastIndexOf('.');
-			Component part = gameObject.GetComponentInParent(typeof(PageControllerBase).Assembly.GetType(handler.Substring(0, dot)));
-			if (part == null) return;
-			MethodInfo m = part.GetType().GetMethod(handler.Substring(dot + 1));
-			m.Invoke(part, m.GetParameters().Length == 0 ? null : new object[] { GetComponent<UIButton>() });
-		}
-	}
-
-	static void Wire(Component button, string handler)
-	{
-		button.gameObject.AddComponent<Wired>().handler = handler;
-	}
-
-	static void Button(GameObject parent, string name, string handler)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		Wire(go.transform, handler);
 	}
 
 	// the draw buttons: the single one (m_BtnSingle, its widget the tutorial's target) and the ten one (_btnMulti)
@@ -83,8 +53,8 @@ public static class PetScenes
 		Replace(page, "_btnMulti", multi.gameObject);
 		Object.Destroy(MainScenes.Get<UIWidget>(page, "_btnSingleDrawWidget").gameObject);
 		MainScenes.SetPrivate(page, "_btnSingleDrawWidget", single.gameObject.AddComponent<UIWidget>());
-		Wire(single, "SummonPageController.OnBtnSingleDrawClicked");
-		Wire(multi, "SummonPageController.OnBtnMultiDrawClicked");
+		Scenes.OnTap<SummonPageController>(single, p => p.OnBtnSingleDrawClicked());
+		Scenes.OnTap<SummonPageController>(multi, p => p.OnBtnMultiDrawClicked());
 	}
 
 	// a serialized GameObject field of the page: the part given (its placeholder goes)
@@ -110,7 +80,7 @@ public static class PetScenes
 		cells.module = module;
 		MainScenes.Get<GameObject>(page, "sortFilterPrefab").SetActive(false);
 		MainScenes.SetPrivate(page, "sortFilterPrefab", MainScenes.PrefabOf<SummonedPetFilterPopup>("Prefabs/Pages UI/SummonedPetFilterPopup"));
-		Button(page.petSelectionBaseSprite.gameObject, "ConfirmButton", "CharacterBackpackPage.ConfirmSelection");
+		Scenes.OnTap<CharacterBackpackPage>(Scenes.Button(page.petSelectionBaseSprite.gameObject, "ConfirmButton"), p => p.ConfirmSelection());
 	}
 
 	static void PetDetail(GameObject prefab)
@@ -131,24 +101,24 @@ public static class PetScenes
 		// each popup's pet detail is the page that opens it
 		GameObject levelUp = MainScenes.PrefabOf<LevelUpPageController_v2>(LevelUpPath);
 		levelUp.GetComponent<LevelUpPageController_v2>().parent.gameObject.SetActive(false);
-		Button(levelUp, "LevelUpButton", "LevelUpPageController_v2.OnClick_LevelUp");
+		Scenes.OnTap<LevelUpPageController_v2>(Scenes.Button(levelUp, "LevelUpButton"), p => p.OnClick_LevelUp());
 		page.btnR.gameObject.AddComponent<MenuButton>().connectPagePrefab = levelUp;
 		GameObject quality = MainScenes.PrefabOf<PetQualityPage>(QualityPath);
 		quality.GetComponent<PetQualityPage>().parent.gameObject.SetActive(false);
-		Button(quality, "QualityUpButton", "PetQualityPage.OnClick_QualityUp");
+		Scenes.OnTap<PetQualityPage>(Scenes.Button(quality, "QualityUpButton"), p => p.OnClick_QualityUp());
 		page.btnM.gameObject.AddComponent<MenuButton>().connectPagePrefab = quality;
-		Wire(page.btnR, "PetDetailPage_v2.OnClick_Right");
-		Wire(page.btnM, "PetDetailPage_v2.OnClick_Middle");
-		Wire(page.btn_getWay, "PetDetailPage_v2.OnClick_GetWay");
-		Wire(page.btn_starUp, "PetDetailPage_v2.OnClick_StarUp");
-		Wire(page.info.btnStarUp, "PetDetailPage_v2.OnClick_StarUp");
-		Wire(page.bottomUI.arrowLeft, "PetDetailBottomUI.OnClick_Left");
-		Wire(page.bottomUI.arrowRight, "PetDetailBottomUI.OnClick_Right");
+		Scenes.OnTap<PetDetailPage_v2>(page.btnR, p => p.OnClick_Right());
+		Scenes.OnTap<PetDetailPage_v2>(page.btnM, p => p.OnClick_Middle());
+		Scenes.OnTap<PetDetailPage_v2>(page.btn_getWay, p => p.OnClick_GetWay());
+		Scenes.OnTap<PetDetailPage_v2>(page.btn_starUp, p => p.OnClick_StarUp());
+		Scenes.OnTap<PetDetailPage_v2>(page.info.btnStarUp, p => p.OnClick_StarUp());
+		Scenes.OnTap<PetDetailBottomUI>(page.bottomUI.arrowLeft, p => p.OnClick_Left());
+		Scenes.OnTap<PetDetailBottomUI>(page.bottomUI.arrowRight, p => p.OnClick_Right());
 		// the redirect popup of a pet: a tap on a route's cell takes it
 		RedirectPopup redirect = MainScenes.PrefabOf<PetRedirectPopup>(RedirectPath).GetComponent<RedirectPopup>();
 		redirect.redirectCellPrefab.SetActive(false);
 		redirect.redirectCellPrefab = MainScenes.PrefabOf<RedirectCell>("Prefabs/Pages UI/RedirectSys/RedirectCell");
-		Wire(redirect.redirectCellPrefab.transform, "RedirectCell.clicked");
+		Scenes.OnTap<RedirectCell>(redirect.redirectCellPrefab.transform, p => p.clicked());
 	}
 
 	// the team editor's team: four pet places
@@ -170,24 +140,24 @@ public static class PetScenes
 	{
 		SpiritRecyclePage page = MainScenes.PrefabOf<SpiritRecyclePage>(RecyclePath).GetComponent<SpiritRecyclePage>();
 		SpiritRecycleListPage list = page.petListLayer;
-		if (list.exchangeButton.GetComponents<Wired>().Length > 0) return;
+		if (list.petScroll.elementPrefab != null && list.petScroll.elementPrefab.name == "PetIcon") return;
 		PvpScenes.Tabs(page.tabBar, 2);
-		Wire(list.exchangeButton, "SpiritRecycleListPage.ShowExchangePopUp");
+		Scenes.OnTap<SpiritRecycleListPage>(list.exchangeButton, p => p.ShowExchangePopUp());
 		list.petScroll.elementPrefab = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
 		SpiritRecycleResultPopup popup = MainScenes.PrefabOf<SpiritRecycleResultPopup>("Prefabs/Pages UI/SpiritRecycle/SpiritRecycleResultPopup").GetComponent<SpiritRecycleResultPopup>();
 		popup.ExchangePrefab.SetActive(false);
 		popup.ExchangePrefab = MainScenes.PrefabOf<SpiritExchangeElement>("Prefabs/Pages UI/SpiritRecycle/SpiritExchangeCell");
-		Button(popup.gameObject, "ExchangeConfirmButton", "SpiritRecycleResultPopup.ExchangeConfirm");
+		Scenes.OnTap<SpiritRecycleResultPopup>(Scenes.Button(popup.gameObject, "ExchangeConfirmButton"), p => p.ExchangeConfirm());
 	}
 
 	// the multi-use popup: use one, use as many as the limit allows, or cancel
 	static void MultiUse()
 	{
 		MultiItemUsePopup popup = MainScenes.PrefabOf<MultiItemUsePopup>(MultiUsePath).GetComponent<MultiItemUsePopup>();
-		if (popup.useOnceButton.GetComponents<Wired>().Length > 0) return;
-		Wire(popup.useOnceButton, "MultiItemUsePopup.OnClick_ItemUse");
-		Wire(popup.useLimitButton, "MultiItemUsePopup.OnClick_ItemUse");
-		Wire(popup.closeButton, "MultiItemUsePopup.OnCancelUse");
+		if (((PopupPageContainer)popup).closeButton == popup.closeButton.gameObject) return;
+		Scenes.OnTap<MultiItemUsePopup>(popup.useOnceButton, p => p.OnClick_ItemUse(UIButton.current));
+		Scenes.OnTap<MultiItemUsePopup>(popup.useLimitButton, p => p.OnClick_ItemUse(UIButton.current));
+		Scenes.OnTap<MultiItemUsePopup>(popup.closeButton, p => p.OnCancelUse());
 		// its one close button is the popup's too
 		Object.DestroyImmediate(((PopupPageContainer)popup).closeButton);
 		((PopupPageContainer)popup).closeButton = popup.closeButton.gameObject;

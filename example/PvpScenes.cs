@@ -63,26 +63,26 @@ public static class PvpScenes
 		Group(page.m_BattlePage.freeRefreshOpponentCountLabel, "FreeRefreshGroup");
 		// the stage's buttons
 		PVPBattlePage b = page.m_BattlePage;
-		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnReward")), b, "OnBtnRewardClick");
-		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), b, "OnBtnBattleRecordClick");
-		Scenes.Wire(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), b, "OnBtnDefTeamClick");
-		Scenes.Wire((UIButton)Field(b, "m_BtnRefresh"), b, "OnBtnRefreshClick");
-		Scenes.Wire((UIButton)Field(b, "m_BtnRefillChallengeLimit"), b, "OnBtnRefillClick");
-		Scenes.Wire(b.m_BtnCdReduce, b, "OnChallengeCDReduceButtonClick");
+		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnReward")), p => p.OnBtnRewardClick());
+		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), p => p.OnBtnBattleRecordClick());
+		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), p => p.OnBtnDefTeamClick());
+		Scenes.OnTap<PVPBattlePage>((UIButton)Field(b, "m_BtnRefresh"), p => p.OnBtnRefreshClick());
+		Scenes.OnTap<PVPBattlePage>((UIButton)Field(b, "m_BtnRefillChallengeLimit"), p => p.OnBtnRefillClick());
+		Scenes.OnTap<PVPBattlePage>(b.m_BtnCdReduce, p => p.OnChallengeCDReduceButtonClick());
 		SetField(page.m_BattlePage, "m_RecordPopUpPref", Asset("PvPRecordPopup", typeof(PvPRecordPopup)));
 		SetField(page.m_BattlePage, "m_RewardPopUpPref", Asset("PVPRewardPopup", typeof(PopupPageContainer)));
 		page.m_SeasonRewardElePrefab = Replace(page.m_SeasonRewardElePrefab, "PvPSeasonRewardEle");
 		page.m_SeasonRewardElePrefab.m_RewardIconPrefab = Replace(page.m_SeasonRewardElePrefab.m_RewardIconPrefab, "RewardIcon");
 		page.m_ExchangeElePrefab = Replace(page.m_ExchangeElePrefab, "PvPRewardExchangeElement");
-		Scenes.Wire(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, page.m_ExchangeElePrefab, "OnBtnExchangeClicked");
+		Scenes.OnTap<PvPRewardExchangeElement>(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, p => p.OnBtnExchangeClicked());
 		page.m_SeasonRewardPanel.SetActive(false);
 		page.m_ExchangePanel.SetActive(false);
 
 		// the mode selection: the arena's button, the tower's picture and the death match's button
 		PVPModeSelection mode = Resources.Load<GameObject>(ModeSelectionPath).GetComponent<PVPModeSelection>();
-		Scenes.Wire(Child<UIButton>(mode.transform, "ArenaButton"), mode, "OnPVPClicked");
-		Scenes.Wire(mode.pvpTowerBtn, mode, "OnPVPTowerClicked");
-		Scenes.Wire(mode.deathMatchBtn, mode, "OnDeathMatchClicked");
+		Scenes.OnTap<PVPModeSelection>(Child<UIButton>(mode.transform, "ArenaButton"), p => p.OnPVPClicked());
+		Scenes.OnTap<PVPModeSelection>(mode.pvpTowerBtn, p => p.OnPVPTowerClicked());
+		Scenes.OnTap<PVPModeSelection>(mode.deathMatchBtn, p => p.OnDeathMatchClicked());
 		mode.difficultySelection = Swap(mode.difficultySelection, Resources.Load<GameObject>(DifficultyPath).GetComponent<PVPTowerDifficultySelection>());
 	}
 
@@ -98,7 +98,7 @@ public static class PvpScenes
 		// a room's enemy popup, its challenge button wired
 		tower.iconPrefab.enemyDetailPrefab = Prefab(tower.iconPrefab.enemyDetailPrefab, "Prefabs/PageControllers/PVPTowerUI/PVPTowerEnemyDetailPopup");
 		PVPTowerEnemyDetailPopup enemy = tower.iconPrefab.enemyDetailPrefab.GetComponent<PVPTowerEnemyDetailPopup>();
-		Scenes.Wire(enemy.challengeButton, enemy, "ConfirmClick");
+		Scenes.OnTap<PVPTowerEnemyDetailPopup>(enemy.challengeButton, p => p.ConfirmClick());
 
 		PVPTowerMemberSelectionPage member = Asset("PVPTowerMemberSelectionPage", typeof(PVPTowerMemberSelectionPage)).GetComponent<PVPTowerMemberSelectionPage>();
 		member.icons = new PVPTowerSelectPetIcon[5];
@@ -118,14 +118,14 @@ public static class PvpScenes
 		Tabs((TabBar)Field(page, "m_TabBar"), 3);
 		DeathMatchRankingPage ranking = (DeathMatchRankingPage)Field(page, "m_LeaderboardPanel");
 		Tabs(ranking.rankingTypeTab, 4);
-		Scenes.Wire(Btn(ranking.switchModeButton), ranking, "SwitchDisplayMode");
+		Scenes.OnTap<DeathMatchRankingPage>(Btn(ranking.switchModeButton), p => p.SwitchDisplayMode());
 		ranking.gameObject.SetActive(false);
 		((DeathMatchShopPage)Field(page, "m_ShopPanel")).gameObject.SetActive(false);
 		DeathMatchBattlePage battle = (DeathMatchBattlePage)Field(page, "m_BattlePanel");
 		battle.opponentCellPrefab = Replace(battle.opponentCellPrefab, "DeathMatchPlayerCell");
 		battle.finalsContainer.matchRowPrefab = Replace(battle.finalsContainer.matchRowPrefab, "MatchRow");
-		Scenes.Wire(Child<UIButton>(battle.transform, "RecordButton"), battle, "OnRecordClicked");
-		Scenes.Wire(Child<UIButton>(battle.transform, "RewardButton"), battle, "OnRewardClicked");
+		Scenes.OnTap<DeathMatchBattlePage>(Child<UIButton>(battle.transform, "RecordButton"), p => p.OnRecordClicked());
+		Scenes.OnTap<DeathMatchBattlePage>(Child<UIButton>(battle.transform, "RewardButton"), p => p.OnRewardClicked());
 		// the season's rewards: the arena's reward rows, the death match's places
 		battle.rewardPopupPrefab = Prefab(battle.rewardPopupPrefab, "Prefabs/Pages UI/DeathMatch/DeathMatchRewardPage");
 		UIScrollModule rewards = battle.rewardPopupPrefab.GetComponent<DeathMatchRewardPage>().rewardScroll;
@@ -133,21 +133,21 @@ public static class PvpScenes
 		rewards.elementPrefab = Resources.Load<GameObject>(ArenaPath).GetComponent<PVPMainNavPage>().m_SeasonRewardElePrefab.gameObject;
 		// a player's teams: the challenge (or the replay) and the cancel
 		DeathMatchRecordDetailPopup detail = Resources.Load<GameObject>(DetailPath).GetComponent<DeathMatchRecordDetailPopup>();
-		Scenes.Wire(detail.confirmButton, detail, "PlayRecord");
-		Scenes.Wire(detail.cancelButton, detail, "OnClose");
+		Scenes.OnTap<DeathMatchRecordDetailPopup>(detail.confirmButton, p => p.PlayRecord());
+		Scenes.OnTap<DeathMatchRecordDetailPopup>(detail.cancelButton, p => p.OnClose());
 		// the shop's cells: a tap on the cell or on its reward icon buys
 		ShopCellGroup group = ((DeathMatchShopPage)Field(page, "m_ShopPanel")).shopCellGroup;
 		UIScrollModule cells = group.scrollModule = Child<UIScrollModule>(group.transform, "scrollModule");
 		UnityEngine.Object.DestroyImmediate(cells.elementPrefab);
 		ShopItemCell cell = Asset("ShopItemCell", typeof(ShopItemCell)).GetComponent<ShopItemCell>();
 		cells.elementPrefab = cell.gameObject;
-		Scenes.Wire(cell, cell, "OnCellClick");
-		Scenes.Wire(cell.rewardIcon, cell, "OnCellClick");
+		Scenes.OnTap<ShopItemCell>(cell, p => p.OnCellClick());
+		Scenes.OnTap<ShopItemCell>(cell.rewardIcon, p => p.OnCellClick());
 
 		DeathMatchTeamArrangementPage team = Resources.Load<GameObject>(DeathMatchTeamPath).GetComponent<DeathMatchTeamArrangementPage>();
 		team.teamLabels = new UILabel[3];
 		for (int i = 0; i < 3; i++) team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
-		Scenes.Wire(Child<UIButton>(team.transform, "ChallengeButton"), team, "OnChallengeClicked");
+		Scenes.OnTap<DeathMatchTeamArrangementPage>(Child<UIButton>(team.transform, "ChallengeButton"), p => p.OnChallengeClicked());
 		team.recordDetailPrefab = Prefab(team.recordDetailPrefab, DetailPath);
 	}
 

@@ -1,5 +1,6 @@
 // The host's scene registry: what each scene holds. Scene files are not rebuilt; each scene is the code that
 // creates its root objects (their missing references get blank placeholders, see Engine.CreateObject).
+using System;
 using UnityEngine;
 
 static class Scenes
@@ -15,10 +16,22 @@ static class Scenes
 		ToolScenes.Register();
 	}
 
-	// Wires a button of a prefab to its handler as the prefab holds it (NGUI's serialized EventDelegate on the button:
-	// a copy of the prefab calls its own copy of the target).
-	public static void Wire(Component button, MonoBehaviour target, string method)
+	// A button: the object's own, or its new child of that name.
+	public static UIButton Button(GameObject parent, string name = null)
 	{
-		EventDelegate.Add(button.gameObject.AddMissingComponent<UIButton>().onClick, new EventDelegate(target, method));
+		GameObject go = parent;
+		if (name != null)
+		{
+			go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+		}
+		return go.AddMissingComponent<UIButton>();
+	}
+
+	// Wires a prefab's button to its handler as the prefab's serialized onClick is: a tap on the button of any copy
+	// runs the handler on that copy's own part of type T (the button's own, or the nearest above it).
+	public static void OnTap<T>(Component button, Action<T> handler) where T : Component
+	{
+		EventDelegate.Add(button.gameObject.AddMissingComponent<UIButton>().onClick, () => handler(UIButton.current.GetComponentInParent<T>(true)));
 	}
 }

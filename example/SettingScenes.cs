@@ -17,47 +17,47 @@ public static class SettingScenes
 	{
 		if (settingPrefab.transform.Find("BattleConfigButton") != null) return;   // wired at an earlier start
 		SettingPage page = settingPrefab.GetComponent<SettingPage>();
-		MainScenes.OnTap<SettingPage>(page.PerformanceBtn, p => p.OnPerformanceChanged());
-		MainScenes.OnTap<SettingPage>(page.giftCodeButton, p => p.GiftCodeInput());
-		MainScenes.OnTap<SettingPage>(page.creditButton, p => p.onCreditClicked());
-		MainScenes.OnTap<SettingPage>(page.facebookGameRequestButton, p => p.FacebookSendGameRequest());
-		MainScenes.OnTap<SettingPage>(page.accountBindingButton, p => p.onAccountBindingClicked());
-		MainScenes.OnTap<SettingPage>(page.csButton, p => p.onCSClicked());
-		MainScenes.OnTap<SettingPage>(page.userCenterButton, p => p.onUserCenterClicked());
-		MainScenes.OnTap<SettingPage>(page.languageButton, p => p.OnClick_ChangeLanguage());
+		Scenes.OnTap<SettingPage>(page.PerformanceBtn, p => p.OnPerformanceChanged());
+		Scenes.OnTap<SettingPage>(page.giftCodeButton, p => p.GiftCodeInput());
+		Scenes.OnTap<SettingPage>(page.creditButton, p => p.onCreditClicked());
+		Scenes.OnTap<SettingPage>(page.facebookGameRequestButton, p => p.FacebookSendGameRequest());
+		Scenes.OnTap<SettingPage>(page.accountBindingButton, p => p.onAccountBindingClicked());
+		Scenes.OnTap<SettingPage>(page.csButton, p => p.onCSClicked());
+		Scenes.OnTap<SettingPage>(page.userCenterButton, p => p.onUserCenterClicked());
+		Scenes.OnTap<SettingPage>(page.languageButton, p => p.OnClick_ChangeLanguage());
 		EventDelegate.Set(page.MusicVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnBGMChanged());
 		EventDelegate.Set(page.SoundVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnSFXChanged());
 		EventDelegate.Set(page.voiceVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnChange_Voice());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "BattleConfigButton"), p => p.OnBattleConfig());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "NotificationButton"), p => p.OnNotificationSetting());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "ItemBackpackButton"), p => p.onItemBackpackClicked());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "ChatTemplateButton"), p => p.onChatTemplateClicked());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "ResetVolumeButton"), p => p.OnClick_ResetVolumn());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "AnnouncementButton"), p => p.onAnnouncementClicked());
-		MainScenes.OnTap<SettingPage>(Child(settingPrefab, "GameWebPageButton"), p => p.onGameWebPageClicked());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "BattleConfigButton"), p => p.OnBattleConfig());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "NotificationButton"), p => p.OnNotificationSetting());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "ItemBackpackButton"), p => p.onItemBackpackClicked());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "ChatTemplateButton"), p => p.onChatTemplateClicked());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "ResetVolumeButton"), p => p.OnClick_ResetVolumn());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "AnnouncementButton"), p => p.onAnnouncementClicked());
+		Scenes.OnTap<SettingPage>(Child(settingPrefab, "GameWebPageButton"), p => p.onGameWebPageClicked());
 
 		AccountBindingPopupPage binding = page.accountBindingPrefab.GetComponent<AccountBindingPopupPage>();
-		MainScenes.OnTap<AccountBindingPopupPage>(binding.googleGamesIcon, p => p.BindGoogleGames());
-		MainScenes.OnTap<AccountBindingPopupPage>(binding.facebookIcon, p => p.BindFacebook());
-		MainScenes.OnTap<AccountBindingPopupPage>(binding.gameCenterIcon, p => p.BingGameCenter());
-		MainScenes.OnTap<AccountBindingPopupPage>(binding.twitterIcon, p => p.BindTwitter());
+		Scenes.OnTap<AccountBindingPopupPage>(binding.googleGamesIcon, p => p.BindGoogleGames());
+		Scenes.OnTap<AccountBindingPopupPage>(binding.facebookIcon, p => p.BindFacebook());
+		Scenes.OnTap<AccountBindingPopupPage>(binding.gameCenterIcon, p => p.BingGameCenter());
+		Scenes.OnTap<AccountBindingPopupPage>(binding.twitterIcon, p => p.BindTwitter());
 		GameObject credit = Resources.Load<GameObject>(CreditPath);
 		credit.GetComponent<CreditPage>();
-		MainScenes.OnTap<CreditPage>(Child(credit, "CloseButton"), p => p.ClosePage());
+		Scenes.OnTap<CreditPage>(Child(credit, "CloseButton"), p => p.ClosePage());
 		GiftCodeInputPage gift = Resources.Load<GameObject>(GiftCodePath).GetComponent<GiftCodeInputPage>();
-		MainScenes.OnTap<GiftCodeInputPage>(gift.claimButton, p => p.ClaimGift());
+		Scenes.OnTap<GiftCodeInputPage>(gift.claimButton, p => p.ClaimGift());
 
 		PlayerProfile profile = profilePrefab.GetComponent<PlayerProfile>();
-		MainScenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "RenameButton"), p => p.OnClick_Rename());
-		MainScenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "CloseButton"), p => p.OnClick_Close());
-		MainScenes.OnTap<ProfileInfo>(profile.info.btnChangeLeader, p => p.OnClick_Leader());
-		MainScenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "ItemPackButton"), p => p.OnClick_ItemPack());
-		MainScenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "ProgressButton"), p => p.ShowProgressPopup());
+		Scenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "RenameButton"), p => p.OnClick_Rename());
+		Scenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "CloseButton"), p => p.OnClick_Close());
+		Scenes.OnTap<ProfileInfo>(profile.info.btnChangeLeader, p => p.OnClick_Leader());
+		Scenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "ItemPackButton"), p => p.OnClick_ItemPack());
+		Scenes.OnTap<ProfileInfo>(Child(profile.info.gameObject, "ProgressButton"), p => p.ShowProgressPopup());
 		ProfileRename rename = profile.rename;
-		MainScenes.OnTap<ProfileRename>(rename.btnRename, p => p.OnClick_Yes());
-		MainScenes.OnTap<ProfileRename>(rename.btnConfirm, p => p.OnClick_Confirm());
-		MainScenes.OnTap<ProfileRename>(Child(rename.gameObject, "NoButton"), p => p.OnClick_No());
-		MainScenes.OnTap<ProfileRename>(Child(rename.gameObject, "RandomNameButton"), p => p.OnClick_RandomName());
+		Scenes.OnTap<ProfileRename>(rename.btnRename, p => p.OnClick_Yes());
+		Scenes.OnTap<ProfileRename>(rename.btnConfirm, p => p.OnClick_Confirm());
+		Scenes.OnTap<ProfileRename>(Child(rename.gameObject, "NoButton"), p => p.OnClick_No());
+		Scenes.OnTap<ProfileRename>(Child(rename.gameObject, "RandomNameButton"), p => p.OnClick_RandomName());
 		EventDelegate.Set(rename.inputField.onChange, () => UIInput.current.GetComponentInParent<ProfileRename>(true).OnInputName());
 	}
 

@@ -24,9 +24,9 @@ public static class ShopScenes
 		shop.carouselSlide.cellPrefab.SetActive(false);
 		shop.carouselSlide.cellPrefab = PackageBanner();
 
-		EventDelegate.Add(WelfareScenes.Button(shop.shopButtonGrid.gameObject, "GemShopButton").onClick, shop.GemShopOnClick);
-		EventDelegate.Add(WelfareScenes.Button(shop.guildShopButton.gameObject, null).onClick, shop.GuildShopOnClick);
-		EventDelegate.Add(WelfareScenes.Button(shop.pvpShopButton.gameObject, null).onClick, shop.PvPShopOnClick);
+		EventDelegate.Add(Scenes.Button(shop.shopButtonGrid.gameObject, "GemShopButton").onClick, shop.GemShopOnClick);
+		EventDelegate.Add(Scenes.Button(shop.guildShopButton.gameObject, null).onClick, shop.GuildShopOnClick);
+		EventDelegate.Add(Scenes.Button(shop.pvpShopButton.gameObject, null).onClick, shop.PvPShopOnClick);
 		if (shop.storeButton != null) EventDelegate.Add(shop.storeButton.onClick, shop.StoreOnClick);
 		shop.guildShopPrefab = MainScenes.Prefab(shop.guildShopPrefab, "Prefabs/Pages UI/Guild/GuildShopNavPage");
 		shop.pvpMainPanelPrefab = MainScenes.Prefab(shop.pvpMainPanelPrefab, PvpScenes.ArenaPath);
@@ -63,7 +63,7 @@ public static class ShopScenes
 		if (list.elementPrefab != null) UnityEngine.Object.Destroy(list.elementPrefab);
 		list.elementPrefab = WelfareScenes.Asset("ShopItemCell");
 		list.elementPrefab.GetComponent<ShopItemCell>();
-		WelfareScenes.Wire<ShopItemCell>(list.elementPrefab, c => c.OnCellClick());
+		Scenes.OnTap<ShopItemCell>(list.elementPrefab.transform, c => c.OnCellClick());
 	}
 
 	// A monthly banner in its slot of the monthly grid (the slot hides when the banner has no subscription).
@@ -88,15 +88,15 @@ public static class ShopScenes
 		GameObject prefab = WelfareScenes.Asset("PackageBanner");
 		prefab.GetComponent<UIButtonScale>();
 		PackageBanner banner = prefab.GetComponent<PackageBanner>();
-		WelfareScenes.Wire<PackageBanner>(prefab, b => b.ShowPackageDetail());
+		Scenes.OnTap<PackageBanner>(prefab.transform, b => b.ShowPackageDetail());
 
 		banner.packageDetailPrefab.transform.SetParent(null);
 		banner.packageDetailPrefab = WelfareScenes.Asset("PackageDetailPopup");
 		PackageDetailPopup popup = banner.packageDetailPrefab.GetComponent<PackageDetailPopup>();
 		WelfareScenes.Group(popup.extraValueLabel, "ExtraValueBadge");
 		WelfareScenes.Group(popup.oriCostLabel, "OriCostBadge");
-		WelfareScenes.Wire<PackageDetailPopup>(popup.purchaseBtn.gameObject, p => p.PurchasePackage());
-		WelfareScenes.Wire<PackageDetailPopup>(popup.cancelBtn.gameObject, p => p.OnClose());
+		Scenes.OnTap<PackageDetailPopup>(popup.purchaseBtn, p => p.PurchasePackage());
+		Scenes.OnTap<PackageDetailPopup>(popup.cancelBtn, p => p.OnClose());
 		popup.claimRewardResultPrefab.transform.SetParent(null);
 		popup.claimRewardResultPrefab = WelfareScenes.Asset("MailClaimAllPopup");
 		popup.claimRewardResultPrefab.GetComponent<MailClaimAllPopup>();

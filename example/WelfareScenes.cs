@@ -38,18 +38,18 @@ public static class WelfareScenes
 		Welfare_GrowingPack pack = Sub<Welfare_GrowingPack>(page);
 		Cells(pack.scrollModule, "LevelRewardCell");
 		Cells(pack.ServerBounesScrollModule, "ServerBonusCell");
-		Wire<Welfare_GrowingPack>(pack.buyButton.gameObject, p => p.OnClick_BuyPack());
+		Scenes.OnTap<Welfare_GrowingPack>(pack.buyButton, p => p.OnClick_BuyPack());
 		// the pack buyers' tab and the pack's, shown once the buyers' count has come
 		pack.ServerBounesBtnGroup.gameObject.SetActive(false);
 		pack.ShowGrowingPackBtn.transform.SetParent(pack.ServerBounesBtnGroup.transform, false);
 		pack.ShowServerBounesBtn.transform.SetParent(pack.ServerBounesBtnGroup.transform, false);
-		Wire<Welfare_GrowingPack>(pack.ShowGrowingPackBtn.gameObject, p => p.ToGrowingPack());
-		Wire<Welfare_GrowingPack>(pack.ShowServerBounesBtn.gameObject, p => p.ToServerBounes());
+		Scenes.OnTap<Welfare_GrowingPack>(pack.ShowGrowingPackBtn, p => p.ToGrowingPack());
+		Scenes.OnTap<Welfare_GrowingPack>(pack.ShowServerBounesBtn, p => p.ToServerBounes());
 		page.catalogs.Add(pack);
 		Welfare_DailyTopup topup = Sub<Welfare_DailyTopup>(page);
 		topup.rewardBoxes = Children<RewardBoxModule>(topup.content.transform, "RewardBox", 5);
 		topup.topupMissions = Children<SpendingRewardElement>(topup.content.transform, "TopupMission", 2);
-		Wire<Welfare_DailyTopup>(topup.claimBtn, t => t.ClaimBtnClick());
+		Scenes.OnTap<Welfare_DailyTopup>(topup.claimBtn.transform, t => t.ClaimBtnClick());
 		page.catalogs.Add(topup);
 		Welfare_ExchangeItem exchange = Sub<Welfare_ExchangeItem>(page);
 		Cells(exchange.scrollModule, "ExchangeItemCell");
@@ -80,9 +80,9 @@ public static class WelfareScenes
 			page.DayNotice[i] = Child<UISprite>(day.transform, "Notice");
 			EventDelegate.Add(page.DaySelectButtons[i].onClick, () => UIButton.current.GetComponentInParent<SevenDayMissionPage>().SelectDay(UIButton.current.gameObject));
 		}
-		Wire<SevenDayMissionPage>(page.NextDayButton.gameObject, p => p.NextDay());
-		Wire<SevenDayMissionPage>(page.PreviousDayButton.gameObject, p => p.PreviousDay());
-		Wire<SevenDayMissionPage>(page.claimAllMissionDoneButton.gameObject, p => p.OnFinalFinshClaim());
+		Scenes.OnTap<SevenDayMissionPage>(page.NextDayButton, p => p.NextDay());
+		Scenes.OnTap<SevenDayMissionPage>(page.PreviousDayButton, p => p.PreviousDay());
+		Scenes.OnTap<SevenDayMissionPage>(page.claimAllMissionDoneButton, p => p.OnFinalFinshClaim());
 		page.sevenDayProgressBar = Children<UISprite>(prefab.transform, "Progress", 7);
 		page.MissionGrid.maxPerLine = 1;	// a column of quest rows
 		UnityEngine.Object.DestroyImmediate(page.SevenDayQuestCellPrefab.gameObject);
@@ -104,7 +104,7 @@ public static class WelfareScenes
 		m.wrapUiCenter.transform.SetParent(null);
 		m.wrapUiCenter = m.bannerWrap.gameObject.AddComponent<UICenterOnChild>();
 		m.prefab = Asset("Marquee");
-		Wire<EventMarquee>(m.prefab, e => e.OnClick_Marquee());
+		Scenes.OnTap<EventMarquee>(m.prefab.transform, e => e.OnClick_Marquee());
 		m.prefabPoint = Asset("Point");
 		m.pointsTrans = m.pointsGrid.transform;
 		return prefab;
@@ -113,27 +113,9 @@ public static class WelfareScenes
 	/// <summary>The main page's event openers: the seven-day mission and carnival buttons, and the online reward button.</summary>
 	public static void MainPageButtons(MainPageController main)
 	{
-		EventDelegate.Add(Button(main.gameObject, "SevenDayMissionButton").onClick, main.OnClick_SevenDayMissionBtn);
-		EventDelegate.Add(Button(main.gameObject, "CarnivalButton").onClick, main.OnClick_CarnivalBtn);
-		EventDelegate.Add(Button(main.onlineRewardButton, null).onClick, main.OnClick_OnlineRewardBtn);
-	}
-
-	/// <summary>The button on the object, or on a new child of that name.</summary>
-	public static UIButton Button(GameObject parent, string name)
-	{
-		GameObject go = parent;
-		if (name != null)
-		{
-			go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-		}
-		return NGUITools.AddMissingComponent<UIButton>(go);
-	}
-
-	/// <summary>The button runs the handler on the part of type T that holds it (in a copy of the prefab, the copy's own).</summary>
-	public static void Wire<T>(GameObject button, Action<T> handler) where T : Component
-	{
-		EventDelegate.Add(NGUITools.AddMissingComponent<UIButton>(button).onClick, () => handler(UIButton.current.GetComponentInParent<T>()));
+		Scenes.OnTap<MainPageController>(Scenes.Button(main.gameObject, "SevenDayMissionButton"), p => p.OnClick_SevenDayMissionBtn());
+		Scenes.OnTap<MainPageController>(Scenes.Button(main.gameObject, "CarnivalButton"), p => p.OnClick_CarnivalBtn());
+		Scenes.OnTap<MainPageController>(main.onlineRewardButton.transform, p => p.OnClick_OnlineRewardBtn());
 	}
 
 	static T Sub<T>(WelfarePage page) where T : WelfareSub

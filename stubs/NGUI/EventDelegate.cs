@@ -1,32 +1,20 @@
 // Stand-in for NGUI's EventDelegate: a callback kept in a list (a button's onClick, an input's onSubmit, a
-// tween's onFinished, ...) and run by Execute; a callback whose behaviour was destroyed is skipped. One made of a
-// target behaviour and a method's name is what a prefab holds: it is serialized, so a copy of the prefab calls the
-// copy's behaviour.
+// tween's onFinished, ...) and run by Execute; a callback whose behaviour was destroyed is skipped.
 using System.Collections.Generic;
-using UnityEngine;
 
-[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	[SerializeField] MonoBehaviour mTarget;
-	[SerializeField] string mMethodName;
-	[System.NonSerialized] Callback mCallback;
+	Callback mCallback;
 
 	public EventDelegate(Callback call) { mCallback = call; }
-
-	public EventDelegate(MonoBehaviour target, string methodName)
-	{
-		mTarget = target;
-		mMethodName = methodName;
-	}
 
 	public bool isValid
 	{
 		get
 		{
-			if (mCallback == null) return mTarget != null && !string.IsNullOrEmpty(mMethodName);
+			if (mCallback == null) return false;
 			UnityEngine.Object owner = mCallback.Target as UnityEngine.Object;
 			return ReferenceEquals(owner, null) || owner != null;
 		}
@@ -35,20 +23,18 @@ public class EventDelegate
 	public bool Execute()
 	{
 		if (!isValid) return false;
-		if (mCallback != null) mCallback();
-		else Messages.CallByName(mTarget, mMethodName, null, false);
+		mCallback();
 		return true;
 	}
 
 	public override bool Equals(object obj)
 	{
-		if (obj == null) return mCallback == null && mTarget == null;
+		if (obj == null) return mCallback == null;
 		if (obj is Callback) return mCallback != null && mCallback.Equals(obj);
 		EventDelegate other = obj as EventDelegate;
 		if (other == null) return false;
 		if (ReferenceEquals(this, other)) return true;
-		if (mCallback == null) return mTarget == other.mTarget && mMethodName == other.mMethodName;
-		return mCallback.Equals(other.mCallback);
+		return mCallback != null && mCallback.Equals(other.mCallback);
 	}
 
 	public override int GetHashCode() { return mCallback == null ? 0 : mCallback.GetHashCode(); }
