@@ -62,7 +62,7 @@ public static class BattleScenes
 		}
 	}
 
-	static void BuildBattle(Type engine)
+	public static void BuildBattle(Type engine)
 	{
 		new GameObject("UI Root").AddComponent<UIRoot>();
 		GameObject go = Engine.CreateObject("CoreGameSystem", engine);

@@ -14,6 +14,7 @@ public static class MainScenes
 	public static void Register()
 	{
 		Engine.RegisterScene(LoginScenes.Main, BuildMain);
+		ChatScenes.Register();
 	}
 
 	static void BuildMain()
@@ -70,7 +71,6 @@ public static class MainScenes
 		msc.pageFriend = RootPage(msc, "FriendPage", "FriendPage");
 		// the main page's PvP prefabs, and the welfare page its event banners load
 		PvpScenes.Wire(msc.pageMain.GetComponent<MainPageController>());
-		msc.pageMain.GetComponent<MainPageController>().prefabCoopLobby = CoopLobby();
 		MainPage(msc.pageMain.GetComponent<MainPageController>());
 		MapScenes.WireMap(msc);
 		WelfareScenes.WelfarePage();
@@ -109,6 +109,7 @@ public static class MainScenes
 		// the back button pops the page on screen; the top bar's buttons open the settings and the profile
 		UIEventListener.Get(nav.navBackButton.gameObject).onClick = g => PagesManager.TapBackButton();
 		nav.navChatButton.chatGroupPagePrefab = Prefab(nav.navChatButton.chatGroupPagePrefab, "Prefabs/Pages UI/Chat/ChatGroupPage");
+		ChatScenes.Wire(nav, msc.pageMain.GetComponent<MainPageController>());
 		Button(nav.navTopBar.gameObject, "SettingButton", g => msc.ShowSettingPage());
 		Button(nav.navTopBar.gameObject, "ProfileButton", g => msc.ShowProfile());
 	}
@@ -150,17 +151,6 @@ public static class MainScenes
 		go.transform.SetParent(msc.pageStore, false);
 		go.SetActive(false);
 		return go;
-	}
-
-	// the co-op lobby's page with its filter, create-room and waiting-room prefabs
-	static GameObject CoopLobby()
-	{
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/Pages UI/CoopBattle/CoopLobbyNavPage");
-		CoopLobbyNavPage page = prefab.GetComponent<CoopLobbyNavPage>();
-		page.sortFilterPrefab = PrefabOf<CoopRoomFilterPopup>("Prefabs/Pages UI/CoopBattle/CoopRoomFilterPopup");
-		page.prefabPopupCreate = PrefabOf<CoopCreateRoomPopup>("Prefabs/Pages UI/CoopBattle/CoopCreateRoomPopup");
-		page.coopRoomPrefab = PrefabOf<CoopRoomWaitingNavPage>("Prefabs/Pages UI/CoopBattle/CoopRoomWaitingNavPage");
-		return prefab;
 	}
 
 	// the settings page's popups and pages, each prefab holding its class; the notification popup lists its switches

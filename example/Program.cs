@@ -1,6 +1,7 @@
-// The host's part (what Unity and the device do): sets the data folder, fills the scene registry, loads the first
-// scene (or the scene named as the first argument), runs the player loop and reads typed commands from standard input,
-// one a line, for the device (example/Device.cs):
+// The host's part (what Unity and the device do): sets the data folder, starts the server stand-in (unless
+// GAME_SERVER_URL names one: ServerHost.Use), fills the scene registry, loads the first scene (or the scene named
+// as the first argument), runs the player loop and reads typed commands from standard input, one a line, for the
+// device (example/Device.cs):
 //   tap NAME | call Type.Method [args] | type NAME TEXT | drag A B C.. | back | wait SECONDS | screen | quit
 using System;
 using System.Globalization;
@@ -16,7 +17,7 @@ static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
-		ServerHost.Start();
+		ServerHost.Use();
 		Scenes.Register();
 		// the first scene, or the one named on the command line
 		Engine.LoadScene(args.Length > 0 ? args[0] : Scenes.First);

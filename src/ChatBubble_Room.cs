@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -27,5 +28,24 @@ public class ChatBubble_Room : MonoBehaviour
 		messageLabel.text = message;
 		messageLabel.fontSize = UIEmojiLabel.HasEmoji(message) ? 44 : 22;
 		isReady = true;
+	}
+
+	/// <summary>Draws the messages in the table, one bubble each, oldest first (reusing the bubbles shown before).</summary>
+	public static void ShowAll(UITable table, GameObject bubblePrefab, List<ChatSocket.ChatMessage> messages)
+	{
+		int n = 0;
+		foreach (ChatBubble_Room shown in table.GetComponentsInChildren<ChatBubble_Room>(true))
+		{
+			if (n < messages.Count) shown.SetupBubble(messages[n++]);
+			else Destroy(shown.gameObject);
+		}
+		for (; n < messages.Count; n++)
+		{
+			GameObject go = Instantiate(bubblePrefab, table.transform);
+			go.name = "chatBubble_" + n;
+			go.SetActive(true);
+			go.GetComponent<ChatBubble_Room>().SetupBubble(messages[n]);
+		}
+		table.Reposition();
 	}
 }

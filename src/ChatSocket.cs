@@ -27,6 +27,8 @@ public partial class ChatSocket : MonoBehaviour
         public string who = string.Empty;
         public string message = string.Empty;
         public string iconPetId = string.Empty;
+        /// <summary>The user a private message went to.</summary>
+        public string target = string.Empty;
         public int seat;
         public long time;
 
@@ -39,6 +41,7 @@ public partial class ChatSocket : MonoBehaviour
             if (data["name"] != null) msg.who = data["name"].str ?? string.Empty;
             if (data["message"] != null) msg.message = data["message"].str ?? string.Empty;
             if (data["icon"] != null) msg.iconPetId = data["icon"].str ?? string.Empty;
+            if (data["target"] != null) msg.target = data["target"].str ?? string.Empty;
             if (data["seat"] != null) msg.seat = (int)data["seat"].i;
             if (data["time"] != null) msg.time = data["time"].i;
             return msg;
@@ -198,8 +201,8 @@ public partial class ChatSocket : MonoBehaviour
 
     /// <summary>
     /// Names the signed-in player on the chat socket, so that private messages reach it; from then
-    /// on each message received runs the main scene's receive callbacks, and a private one from
-    /// someone else raises the private unread mark.
+    /// on each message received runs the main scene's receive callbacks, and a private or guild one
+    /// from someone else raises the private or guild unread mark.
     /// </summary>
     public void Register()
     {
@@ -217,6 +220,8 @@ public partial class ChatSocket : MonoBehaviour
         ChatMessage msg = ChatMessage.FromJson(e.data);
         bool mine = msg.uid == MainGameController.RunningGame.playerInfo.UserID;
         if (msg.type == ChatType.FriendChat && !mine) hadNewPrivateMessage = true;
+        // a guild member wrote in the guild room (the server tells the guild's members)
+        if (msg.type == ChatType.GuildChat && !mine && NavBar.shardedNavBar != null) NavBar.shardedNavBar.hadNewGuildChatMessage = true;
         MainSceneController main = MainSceneController.Instance;
         if (main == null) return;
         if (msg.type == ChatType.FriendChat)

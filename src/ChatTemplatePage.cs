@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The settings' page of the chat's preset phrases: each input holds one phrase (the player's own,
-/// kept in the player prefs, or the default of the language); the phrases are saved when the page
-/// goes away.
+/// The settings' page of the chat's preset phrases: each input holds one of the presets the chat
+/// panel offers (the player's own, or the default of the language, as ChatSystemConfig keeps
+/// them); the phrases are saved when the page goes away.
 /// </summary>
 public class ChatTemplatePage : PageControllerBase
 {
-	public const int PhraseCount = 6;
+	/// <summary>The presets of the chat panel (ChatTemplateDisplayController's, 1..8).</summary>
+	public const int PhraseCount = 8;
 
 	public List<UIInput> phraseInputs = new List<UIInput>();
 
@@ -22,21 +23,15 @@ public class ChatTemplatePage : PageControllerBase
 		base.Start();
 		title = Localization.Get("chat_template_title");
 		for (int i = 0; i < phraseInputs.Count && i < PhraseCount; i++)
-			phraseInputs[i].value = GetPhrase(i);
-	}
-
-	/// <summary>The phrase of the slot: the player's own, or the default of the language.</summary>
-	public static string GetPhrase(int index)
-	{
-		string key = "chat_template_" + index;
-		return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetString(key) : Localization.Get("chat_template_default_" + index);
+			phraseInputs[i].value = ChatSystemConfig.loadTemplateString(i + 1);
 	}
 
 	public override void willDisappear(bool isPageIn = false, PageControllerBase nextPage = null)
 	{
 		base.willDisappear(isPageIn, nextPage);
+		// only a changed phrase is saved (a default left as it is stays the language's)
 		for (int i = 0; i < phraseInputs.Count && i < PhraseCount; i++)
-			PlayerPrefs.SetString("chat_template_" + i, phraseInputs[i].value);
-		PlayerPrefs.Save();
+			if (phraseInputs[i].value != ChatSystemConfig.loadTemplateString(i + 1))
+				ChatSystemConfig.saveTemplateString(i + 1, phraseInputs[i].value);
 	}
 }

@@ -116,6 +116,8 @@ public class CoopLobbyNavPage : PageControllerBase
 		CoopBattleRoomCell cell = go.GetComponent<CoopBattleRoomCell>();
 		cell.PageMode = _pageMode;
 		cell.OnPlay = onJoinRoom;
+		// a room listed by the password search passed SetDataList's check: its join carries that password
+		cell.roomPass = withPass ? popPass.password : string.Empty;
 		cell.ImportBattleNode((JSONNode)data);
 	}
 

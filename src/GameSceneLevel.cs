@@ -6,4 +6,5 @@ public enum GameSceneLevel
     Game_LinkMatch_UserGuide_v2,
     Game_PVP,
     Game_LinkMatch,
+    Game_Coop_LinkMatch,
 }

@@ -13,7 +13,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
     public const int MinLink = 3;
     public List<Block> selectedBlocks = new List<Block>();
 
-    bool CanLink(Block b)
+    protected virtual bool CanLink(Block b)
     {
         return b != null && _gameState == GameState.GAME_PLAYING && !refillingBlocks && !_gameEnd && b.CanSelect && b.isColor()
             && b.blockLock == null && (Mode == null || Mode.BlockAvailable(b));
@@ -39,7 +39,7 @@ public class GameSystem_LinkMatch : CoreGameSystem
         selectedBlocks.Add(b);
     }
 
-    public void OnReleaseBlock()
+    public virtual void OnReleaseBlock()
     {
         DestroySelectedBlocks();
     }

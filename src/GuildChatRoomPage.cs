@@ -6,11 +6,15 @@ using UnityEngine;
 /// <summary>
 /// The guild's chat room. Its messages come from the server's guild chat log (not the chat
 /// socket); each has a log id, and currentChatID is the newest one shown, so that a send asks
-/// only for what came after it.
+/// only for what came after it. They are drawn as chat bubbles (ChatBubble_Room, as in
+/// ChatRoomPage); a guild message told on the chat socket loads the ones after the newest.
 /// </summary>
 public partial class GuildChatRoomPage : MonoBehaviour
 {
     public int currentChatID = -1;
+
+    [SerializeField] UITable table;
+    [SerializeField] GameObject chatBubblePrefab;
 
     public readonly List<ChatSocket.ChatMessage> messages = new List<ChatSocket.ChatMessage>();
 
@@ -30,17 +34,26 @@ public partial class GuildChatRoomPage : MonoBehaviour
             messages.Add(msg);
             currentChatID = id;
         }
+        ChatBubble_Room.ShowAll(table, chatBubblePrefab, messages);
         yield return null;
     }
 
     /// <summary>Set while another channel is shown: a history answer that comes then is not shown.</summary>
     public bool forceStopSetup;
 
-    /// <summary>Loads the guild's chat log from the start and shows it.</summary>
+    /// <summary>Loads the guild's chat log from the start and shows it; new guild messages are loaded as they are told.</summary>
     public void Loading()
     {
         ClearBubbleList();
         gameObject.SetActive(true);
+        LoadAfterShown();
+        MainSceneController main = MainSceneController.Instance;
+        if (main != null) main.ReceviceCallBack = () => { if (!forceStopSetup) LoadAfterShown(); };
+    }
+
+    // asks for the log after the newest message shown
+    void LoadAfterShown()
+    {
         Hashtable param = new Hashtable();
         param.Add("log_id", currentChatID);
         APIRequest req = new APIRequest(APIPath.GuildChatRoom_GetMessage, NetworkHandler.HTTP_METHOD_GET, param);
@@ -55,5 +68,6 @@ public partial class GuildChatRoomPage : MonoBehaviour
     {
         messages.Clear();
         currentChatID = -1;
+        ChatBubble_Room.ShowAll(table, chatBubblePrefab, messages);
     }
 }

@@ -124,7 +124,11 @@ public partial class MainGameController : MonoBehaviour
     }
 
     public static void GetBattleBannerSetting() { Load(APIPath.GetBattleBannerSetting, (json) => RunningGame.battleBannerSetting = json); }
-    public static void GetGuildData() { Load(APIPath.GetGuildData, (json) => RunningGame.playerGuildData = json); }
+    /// <summary>The player's guild (null "guild": none), kept as the server's node and as the player's guild.</summary>
+    public static void GetGuildData()
+    {
+        Load(APIPath.GetGuildData, (json) => RunningGame.playerInfo.guildData = RunningGame.playerGuildData = json);
+    }
     public static void initQuestSettings() { Load(APIPath.GetQuestSetting, (json) => RunningGame.questSettings = json); }
     public static void GetGuilldRaidSkillSetting() { Load(APIPath.GetGuildRaidSkillSetting, (json) => RunningGame.guildRaidSkillSetting = json); }
     public static void GetPlayerExploreData() { Load(APIPath.GetPlayerExploreData, (json) => RunningGame.playerExploreData = json); }
@@ -227,7 +231,7 @@ public partial class MainGameController : MonoBehaviour
 	/// <summary>True from the start of a battle until the game is back at the main scene (the back key waits).</summary>
 	public static bool enterBattle;
 
-	/// <summary>Starts the prepared battle (BattleManager's current one): it is marked started and its scene (PvP ones Game_PVP) loads.</summary>
+	/// <summary>Starts the prepared battle (BattleManager's current one): it is marked started and its scene (PvP ones Game_PVP, co-op ones Game_Coop_LinkMatch) loads.</summary>
 	public static void StartBattle()
 	{
 		GameEngine_Battle.BattleObject battle = GameEngine_Battle.BattleManager.GetCurrentBattle();
@@ -247,7 +251,7 @@ public partial class MainGameController : MonoBehaviour
 			return;
 		}
 		GameEngine_Battle.BattleManager.StartBattle();
-		RunningGame.SwitchToLevelAsyncly(battle.IsPVPBattle ? GameSceneLevel.Game_PVP : GameSceneLevel.Game_LinkMatch);
+		RunningGame.SwitchToLevelAsyncly(battle.IsPVPBattle ? GameSceneLevel.Game_PVP : battle.IsCoopBattle ? GameSceneLevel.Game_Coop_LinkMatch : GameSceneLevel.Game_LinkMatch);
 	}
 
 	/// <summary>Loads the scene of that level (a battle scene, the tutorial's scenes, the main scene).</summary>

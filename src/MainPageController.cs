@@ -109,7 +109,8 @@ public partial class MainPageController : PageControllerBase
 
 	/// <summary>
 	/// Back from a battle: the page it was started from (a death match replay's next battle first). A stage battle goes
-	/// back to its chapter's map, which shows the stage again, or (a retry) offers its battle again.
+	/// back to its chapter's map, which shows the stage again, or (a retry) offers its battle again; a co-op battle to
+	/// the co-op lobby.
 	/// </summary>
 	void RestorePage()
 	{
@@ -136,6 +137,10 @@ public partial class MainPageController : PageControllerBase
 			case RestorePageId.Story:
 				if (restore.Info != null && !Equals(restore.Info["isRetry"], true)) restore.Info.Remove("battle");
 				MainSceneController.LoadChapterMap(PlayerPrefs.GetString("last_battle_chapter", "0"));
+				break;
+			case RestorePageId.CoopEvent:
+				MainGameController.RunningGame.RestorePageActionEnd();
+				coopBattleClicked(null);
 				break;
 			default:
 				break;
@@ -216,20 +221,25 @@ public partial class MainPageController : PageControllerBase
 
 	public void coopBattleClicked(GameObject sender)
 	{
+		if (ShowLock(GameSystemBlocker.BlockedSystemType.CoopBattle)) return;
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_nonFooter);
 		push(prefabCoopLobby, whichPage.Coop);
 	}
 
 	public void onMaterialStageClicked(GameObject sender)
 	{
+		if (ShowLock(GameSystemBlocker.BlockedSystemType.Explore)) return;
+		push(prefabExplore, whichPage.Explore);
+	}
+
+	// a system still locked tells what opens it (true), else false
+	static bool ShowLock(GameSystemBlocker.BlockedSystemType system)
+	{
 		var locks = MainGameController.RunningGame.dict_blockSysGuide;
 		BlockSysGuide guide;
-		if (locks != null && locks.TryGetValue(GameSystemBlocker.BlockedSystemType.Explore, out guide))
-		{
-			PopupAlert.ShowAlertMessage(guide.Tips, 2f, "eb3b1e", 10002, false);
-			return;
-		}
-		push(prefabExplore, whichPage.Explore);
+		if (locks == null || !locks.TryGetValue(system, out guide)) return false;
+		PopupAlert.ShowAlertMessage(guide.Tips, 2f, "eb3b1e", 10002, false);
+		return true;
 	}
 
 	/// <summary>Today's sign-in popup (the daily sign-in event of the settings).</summary>

@@ -309,7 +309,7 @@ public partial class PagesManager : MonoBehaviour
 		while (navPagesList.Count > 1) popTop(false);
 	}
 
-	// takes the top page away and shows the one under it again
+	// takes the top page away and shows the one under it again (it is back: WillBeBack, then didAppear as on a push)
 	void popTop(bool animated)
 	{
 		PageControllerBase top = _currentDisplayConetentLayer;
@@ -331,7 +331,11 @@ public partial class PagesManager : MonoBehaviour
 			top.didDisappear();
 			takeAway(top);
 		}
-		if (back != null) showBars(back, animated);
+		if (back != null)
+		{
+			showBars(back, animated);
+			back.didAppear();
+		}
 	}
 
 	// a page off the stack: destroyed, or kept inactive in the main scene's page store

@@ -4,7 +4,9 @@
 // first sends {"event":"connect","data":{"sid":...}}, then events {"event":NAME,"data":DATA} and, for a
 // frame with an id, the ack {"ack":N,"data":DATA}. Socket events are methods marked [SocketEvent("name")]
 // (any area file may add some); "talk" hands a chat message to the listeners of its channel. The guild
-// chat room is an API call: it keeps the guild's log in the state ("guild_chat").
+// chat room is an API call: it keeps each guild's log in the state ("guild_chat", by guild id), read and
+// written by the guild's members only (a user's guild is its "guild/user" section's); a message sent there
+// is told to the members' connections as a "talk" of the GuildChat channel.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +80,12 @@ public partial class GameServer
 				await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
 		}
 		catch (Exception) { }
-		lock (Lock) socketClients.Remove(client);
+		lock (Lock)
+		{
+			socketClients.Remove(client);
+			// a player gone from the server (no connection left) gives up its seat
+			if (client.Room != null && !socketClients.Any(c => c.UserId == client.UserId)) LeaveRoom(client, null);
+		}
 		socket.Dispose();
 	}
 
@@ -138,9 +145,9 @@ public partial class GameServer
 	// ----- chat on the socket -----
 
 	/// <summary>
-	/// A chat message {type, user_id, name, message, icon[, target]}: GlobalChat and LobbyChat go to every
-	/// connection, FriendChat to the target user's connections and the sender's, Battle to the connections
-	/// of the sender's co-op room (only the sender when it sits in none).
+	/// A chat message {type, user_id, name, message, icon[, target]}: GlobalChat goes to every connection,
+	/// FriendChat to the target user's connections and the sender's (with its target), LobbyChat and Battle
+	/// to the connections of the sender's co-op room (only the sender when it sits in none).
 	/// </summary>
 	[SocketEvent("talk")]
 	JToken Talk(SocketClient client, JToken data)
@@ -162,13 +169,14 @@ public partial class GameServer
 		switch (type)
 		{
 			case "GlobalChat":
-			case "LobbyChat":
 				to = socketClients;
 				break;
 			case "FriendChat":
 				string target = (string)data["target"];
+				msg["target"] = target;
 				to = socketClients.Where(c => c == client || (target != null && c.UserId == target));
 				break;
+			case "LobbyChat":
 			case "Battle":
 				to = socketClients.Where(c => c == client || (client.Room != null && c.Room == client.Room));
 				break;
@@ -181,28 +189,65 @@ public partial class GameServer
 
 	// ----- the guild chat room (API) -----
 
+	public const int NotInGuild = 5001;
+
 	/// <summary>
-	/// Adds the message to the log (with the next log id) and answers {"message":[...]}: the log's messages
-	/// after log_id, each {log_id, user_id, name, message, time}.
+	/// Adds the message to the guild's log (with the next log id), tells the guild's members, and answers
+	/// {"message":[...]}: the log's messages after log_id, each {log_id, user_id, name, message, time}.
 	/// </summary>
 	[Api("guild/chat/send")]
 	JToken GuildChatSend(Request req)
 	{
 		JObject user = SignedUser(req);
 		string text = req.Need("message");
-		int after;
-		if (!int.TryParse(req["log_id"], out after)) after = -1;
-		JArray log = State["guild_chat"] as JArray;
-		if (log == null) State["guild_chat"] = log = new JArray();
+		JArray log = GuildLog(user);
 		int next = log.Count == 0 ? 1 : (int)log.Last["log_id"] + 1;
-		log.Add(new JObject
+		JObject msg = new JObject
 		{
 			["log_id"] = next,
 			["user_id"] = user["user_id"],
 			["name"] = user["display_name"],
 			["message"] = text,
 			["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-		});
+		};
+		log.Add(msg);
+		JObject told = (JObject)msg.DeepClone();
+		told["type"] = "GuildChat";
+		string guild = GuildOf(user);
+		Emit(socketClients.Where(c => GuildOf(Users.FirstOrDefault(u => (string)u["user_id"] == c.UserId)) == guild), "talk", told);
+		return GuildChatAfter(req, log);
+	}
+
+	/// <summary>{"message":[...]}: the guild's chat log after log_id.</summary>
+	[Api("guild/chat/list")]
+	JToken GuildChatList(Request req)
+	{
+		return GuildChatAfter(req, GuildLog(SignedUser(req)));
+	}
+
+	static JObject GuildChatAfter(Request req, JArray log)
+	{
+		int after;
+		if (!int.TryParse(req["log_id"], out after)) after = -1;
 		return new JObject { ["message"] = new JArray(log.Where(m => (int)m["log_id"] > after)) };
+	}
+
+	/// <summary>The guild the user is in (its "guild/user" section's guild id); null when none.</summary>
+	static string GuildOf(JToken user)
+	{
+		JObject guild = user == null ? null : user.SelectToken("sections['guild/user'].guild") as JObject;
+		return guild == null ? null : (string)guild["guild_id"];
+	}
+
+	/// <summary>The chat log of the user's guild; a user in no guild is refused.</summary>
+	JArray GuildLog(JObject user)
+	{
+		string guild = GuildOf(user);
+		if (guild == null) throw new ApiError(NotInGuild, "Not in a guild");
+		JObject logs = State["guild_chat"] as JObject;
+		if (logs == null) State["guild_chat"] = logs = new JObject();
+		JArray log = logs[guild] as JArray;
+		if (log == null) logs[guild] = log = new JArray();
+		return log;
 	}
 }

@@ -1,8 +1,11 @@
 // Stands in for the game's server: the co-op lobby and the socket registration. On the socket (see GameServer.Chat.cs):
 // "register" names the user of a connection; "get_rooms" answers the open co-op rooms; "enter_room" creates a room
-// from a battle or enters one (with its password); "leave_room" leaves it. The members of a room get "room_update"
-// whenever it changes. Rooms live in the state ("coop_rooms"). The API answers the co-op battles open now
-// ("coop/battle_list") and the guild chat log ("guild/chat/list").
+// from a battle or enters one (with its password); "leave_room" leaves it; "room_ready" marks a member ready with its
+// team; the owner's "coop_start" starts the room's battle for its members, and "coop_move" hands a move of the battle
+// to every member (the sender too, so that each copy plays the moves in one order). The members of a room get
+// "room_update" whenever it changes. Rooms live in the state ("coop_rooms"), started battles in "coop_runs" (by
+// their battle_coop_id) until each member has posted its end ("coop/battle_end"). The API also answers the co-op
+// battles open now ("coop/battle_list").
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +48,7 @@ public partial class GameServer
 			["meta"] = new JObject
 			{
 				["ap_require"] = 8, ["ap_cost"] = 8, ["difficulty"] = difficulty,
-				["rewards"] = new JObject { ["coin"] = new JObject { ["asset_type"] = 2, ["asset_id"] = "coin", ["value"] = 100 } },
+				["rewards"] = new JObject { ["coin"] = new JObject { ["asset_type"] = 0, ["asset_id"] = "coin", ["value"] = 100 } },
 			},
 		};
 	}
@@ -59,17 +62,6 @@ public partial class GameServer
 		foreach (var g in CoopBattles().GroupBy(b => (string)b["chapter_id"]))
 			chapters.Add(new JObject { ["chapter_id"] = g.Key, ["battles"] = new JArray(g) });
 		return new JObject { ["stage_detail"] = chapters };
-	}
-
-	/// <summary>{"message":[...]}: the guild chat log after log_id.</summary>
-	[Api("guild/chat/list")]
-	JToken GuildChatList(Request req)
-	{
-		SignedUser(req);
-		int after;
-		if (!int.TryParse(req["log_id"], out after)) after = -1;
-		JArray log = State["guild_chat"] as JArray ?? new JArray();
-		return new JObject { ["message"] = new JArray(log.Where(m => (int)m["log_id"] > after)) };
 	}
 
 	/// <summary>{user_id, name, level}: who talks on this connection. Answers {"ok":true,"sid"}.</summary>
@@ -87,7 +79,7 @@ public partial class GameServer
 	[SocketEvent("get_rooms")]
 	JToken GetRooms(SocketClient client, JToken data)
 	{
-		return new JObject { ["rooms"] = new JArray(CoopRooms.Select(RoomForList)) };
+		return new JObject { ["rooms"] = new JArray(CoopRooms.Where(r => r["started"] == null).Select(RoomForList)) };
 	}
 
 	static JObject RoomForList(JToken room)
@@ -134,7 +126,7 @@ public partial class GameServer
 		else
 		{
 			room = (JObject)CoopRooms.FirstOrDefault(r => (int)r["lobby_id"] == ((int?)given["lobby_id"] ?? -1));
-			if (room == null || ((JArray)room["members"]).Count >= CoopRoomSize) return fail;
+			if (room == null || room["started"] != null || ((JArray)room["members"]).Count >= CoopRoomSize) return fail;
 			if (room["room_id"] != null && (string)room["room_id"] != pass) return fail;
 		}
 		JArray members = (JArray)room["members"];
@@ -167,6 +159,135 @@ public partial class GameServer
 			else EmitRoomUpdate(room);
 		}
 		return new JObject { ["ok"] = true };
+	}
+
+	/// <summary>The room the connection sits in (null when none).</summary>
+	JObject RoomOf(SocketClient client)
+	{
+		return (JObject)CoopRooms.FirstOrDefault(r => client.Room != null && ((int)r["lobby_id"]).ToString() == client.Room);
+	}
+
+	static JObject MemberOf(JObject room, string userId)
+	{
+		return (JObject)room["members"].FirstOrDefault(m => (string)m["user_id"] == userId);
+	}
+
+	/// <summary>{ready, team: [serial...]}: the member is ready (or no longer) with the pets of its team.</summary>
+	[SocketEvent("room_ready")]
+	JToken RoomReady(SocketClient client, JToken data)
+	{
+		JObject room = RoomOf(client);
+		if (room == null || data == null || data.Type != JTokenType.Object) return new JObject { ["ok"] = false };
+		JObject member = MemberOf(room, client.UserId);
+		member["ready"] = (bool?)data["ready"] ?? false;
+		if (data["team"] is JArray team) member["team"] = team.DeepClone();
+		EmitRoomUpdate(room);
+		return new JObject { ["ok"] = true };
+	}
+
+	/// <summary>
+	/// The owner starts the room's battle ({team}: its pets), once every other member is ready. The members get
+	/// "coop_start" {lobby_id, host, seed, battle, seats}: the battle with its waves and its battle_coop_id, the seed of
+	/// its random table, and each seat {seat, user_id, name, bot, pets} (two pets of the member's team; a seat without
+	/// a player is a bot, "BOT" and its seat, with the owner's pets). The room leaves the list.
+	/// </summary>
+	[SocketEvent("coop_start")]
+	JToken CoopStart(SocketClient client, JToken data)
+	{
+		JObject fail = new JObject { ["ok"] = false };
+		JObject room = RoomOf(client);
+		if (room == null || (string)room["owner_id"] != client.UserId || room["started"] != null) return fail;
+		JArray members = (JArray)room["members"];
+		if (members.Any(m => (string)m["user_id"] != client.UserId && (bool?)m["ready"] != true)) return fail;
+		if (data != null && data["team"] is JArray team) MemberOf(room, client.UserId)["team"] = team.DeepClone();
+		room["started"] = true;
+
+		string coopId = "C" + room["lobby_id"];
+		JObject battle = (JObject)room.DeepClone();
+		foreach (string roomKey in new[] { "members", "started", "lobby_id", "owner", "owner_id", "message", "lv", "room_id", "version_number" })
+			battle.Remove(roomKey);
+		BattleSetup(battle, (string)battle["battle_id"]);
+		battle["meta"]["battle_coop_id"] = coopId;
+		JArray seats = new JArray();
+		JArray ownerPets = SeatPets(client.UserId, MemberOf(room, client.UserId)["team"]);
+		for (int seat = 0; seat < CoopRoomSize; seat++)
+		{
+			JToken m = members.FirstOrDefault(x => (int)x["seat"] == seat);
+			if (m != null)
+			{
+				seats.Add(new JObject { ["seat"] = seat, ["user_id"] = m["user_id"], ["name"] = m["name"], ["bot"] = false, ["pets"] = SeatPets((string)m["user_id"], m["team"]) });
+				continue;
+			}
+			string bot = "BOT" + seat;
+			JArray pets = (JArray)ownerPets.DeepClone();
+			foreach (JToken pet in pets)
+			{
+				pet["serial"] = bot + "_" + pet["serial"];
+				pet["user_id"] = bot;
+			}
+			seats.Add(new JObject { ["seat"] = seat, ["user_id"] = bot, ["name"] = bot, ["bot"] = true, ["pets"] = pets });
+		}
+		if (State["coop_runs"] == null) State["coop_runs"] = new JObject();
+		State["coop_runs"][coopId] = new JObject
+		{
+			["battle_id"] = battle["battle_id"], ["meta"] = battle["meta"].DeepClone(), ["posted"] = new JArray(),
+			["members"] = new JArray(members.Select(m => m["user_id"])),
+		};
+		JObject start = new JObject { ["lobby_id"] = room["lobby_id"], ["host"] = client.UserId, ["seed"] = Guid.NewGuid().ToString("N"), ["battle"] = battle, ["seats"] = seats };
+		Emit(socketClients.Where(c => c.Room == client.Room), "coop_start", start);
+		return new JObject { ["ok"] = true };
+	}
+
+	/// <summary>Two pets of the user's team (the serials given, else its leader) as pet/user answers them, each with its user_id.</summary>
+	JArray SeatPets(string userId, JToken team)
+	{
+		JObject user = (JObject)Users.FirstOrDefault(u => (string)u["user_id"] == userId);
+		if (user == null) return new JArray();
+		EnsurePetState(user);
+		List<string> serials = team is JArray t && t.Count > 0 ? t.Select(x => (string)x).ToList() : new List<string> { (string)user["leader_pet"] };
+		JArray rows = PetRows(user, null);
+		JArray pets = new JArray(serials.Select(sr => rows.FirstOrDefault(r => (string)r["serial"] == sr)).Where(r => r != null).Take(2));
+		foreach (JToken pet in pets) pet["user_id"] = userId;
+		return pets;
+	}
+
+	/// <summary>A move of the room's battle ({seat, blocks: [[x, y]...]} or {seat, skill: serial}), handed to every member.</summary>
+	[SocketEvent("coop_move")]
+	JToken CoopMove(SocketClient client, JToken data)
+	{
+		if (client.Room != null && data != null) Emit(socketClients.Where(c => c.Room == client.Room), "coop_move", data);
+		return null;
+	}
+
+	/// <summary>
+	/// A member's end of a started co-op battle (posted as "e", with battle_coop_id and win): its AP is spent; a win
+	/// clears the battle and grants its rewards. Each member posts once.
+	/// </summary>
+	[Api("coop/battle_end")]
+	JToken CoopBattleEnd(Request req)
+	{
+		JObject user = SignedUser(req);
+		JObject body = BattleEndBody(req);
+		string userId = (string)user["user_id"];
+		JObject run = State["coop_runs"]?[(string)body["battle_coop_id"] ?? ""] as JObject;
+		if (run == null || !run["members"].Any(m => (string)m == userId) || run["posted"].Any(m => (string)m == userId))
+			throw new ApiError(BattleLogUnknown, "No such co-op battle");
+		((JArray)run["posted"]).Add(userId);
+		bool win = BattleWin(body);
+		user["ap"] = Math.Max(0, MapAP(user) - ((int?)run["meta"]["ap_cost"] ?? 0));
+		JArray rewards = new JArray();
+		if (win)
+		{
+			JObject completed = (JObject)(user["meta"]["completed_battle"] ?? (user["meta"]["completed_battle"] = new JObject()));
+			completed[(string)run["battle_id"]] = new JObject { ["completed"] = "True" };
+			foreach (JProperty r in ((JObject)run["meta"]["rewards"] ?? new JObject()).Properties())
+			{
+				AddAsset(user, r.Value);
+				rewards.Add(r.Value.DeepClone());
+			}
+		}
+		BattleRecord(user, req.Path, body, win);
+		return new JObject { ["win"] = win, ["ap"] = user["ap"], ["rewards"] = rewards, ["coins"] = (int?)user["coin"] ?? 0, ["gems"] = (int?)user["gems"] ?? 0 };
 	}
 
 	void EmitRoomUpdate(JObject room)
