@@ -5,9 +5,7 @@
 // room's friend cells. The settings' preset page with its eight phrase inputs. The co-op lobby (the main page's co-op
 // button opens it) with its room cells (their join and full buttons), its password search box, the create popup and
 // the waiting room: its seats, its chat (the input panel in its Lobby mode over a room of the lobby channel), its
-// ready, start and team buttons. The co-op battle's scene holds the co-op engine (Coop_LinkMatch). A button of a prefab
-// keeps its handler as NGUI's serialized EventDelegate does (a component type and a method, found again above each
-// copy): TapHandler runs it on a tap, SubmitHandler on an input's submit.
+// ready, start and team buttons. The co-op battle's scene holds the co-op engine (Coop_LinkMatch).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -28,7 +26,7 @@ public static class ChatScenes
 	{
 		nav.navChatButton.chatGroupPagePrefab = ChatGroupPage();
 		main.prefabCoopLobby = CoopLobby();
-		Button(main.gameObject, "CoopButton", "MainPageController", "coopBattleClicked");
+		Scenes.OnTap<MainPageController>(Scenes.Button(main.gameObject, "CoopButton"), p => p.coopBattleClicked(null));
 		TemplatePage();
 	}
 
@@ -41,9 +39,9 @@ public static class ChatScenes
 		page.globalTab.normalSprite = "tab_On";
 		page.guildTab.normalSprite = page.privateTab.normalSprite = "tab_Off";
 		page.channelTabs = new[] { page.globalTab, page.guildTab, page.privateTab };
-		Handler<TapHandler>(page.globalTab.gameObject, "ChatGroupPage", "SwitchToGlobalChannel");
-		Handler<TapHandler>(page.guildTab.gameObject, "ChatGroupPage", "SwitchToGuildChannel");
-		Handler<TapHandler>(page.privateTab.gameObject, "ChatGroupPage", "SwitchToPrivateChannel");
+		Scenes.OnTap<ChatGroupPage>(page.globalTab, p => p.SwitchToGlobalChannel());
+		Scenes.OnTap<ChatGroupPage>(page.guildTab, p => p.SwitchToGuildChannel());
+		Scenes.OnTap<ChatGroupPage>(page.privateTab, p => p.SwitchToPrivateChannel());
 		foreach (GameObject tips in new[] { page.newGlobalMessageTips, page.newGuildMessageTips, page.newPrivateMessageTips }) tips.SetActive(false);
 		Room(page.chatRoom);
 		Bubbles(page.guildChatRoopm);
@@ -64,10 +62,10 @@ public static class ChatScenes
 		Set(page, "messageControl", panel);
 		Set(panel, "coopgame", null);
 		Set(panel, "guildChatRoom", guildRoom);
-		Handler<SubmitHandler>(Get<UIInput>(panel, "inputField").gameObject, "MessagerControllerPanel", "onSubmit");
+		Scenes.OnSubmit<MessagerControllerPanel>(Get<UIInput>(panel, "inputField"), p => p.onSubmit());
 		GameObject inputs = Get<UIWidget>(panel, "TextInputContainer").gameObject;
-		Button(inputs, "TemplateButton", "MessagerControllerPanel", "OnClick_TemplateMsg");
-		Button(inputs, "EmojiButton", "MessagerControllerPanel", "OnClick_Emoji");
+		Scenes.OnTap<MessagerControllerPanel>(Scenes.Button(inputs, "TemplateButton"), p => p.OnClick_TemplateMsg());
+		Scenes.OnTap<MessagerControllerPanel>(Scenes.Button(inputs, "EmojiButton"), p => p.OnClick_Emoji());
 		ChatTemplateDisplayController cells = Get<UIWidget>(panel, "chatTemplateContainer").GetComponent<ChatTemplateDisplayController>();
 		Set(cells, "cellPrefab", Asset(ChatPath + "ChatTemplateCell", typeof(ChatTemplateDisplayButton)));
 		return panel;
@@ -111,8 +109,8 @@ public static class ChatScenes
 		Set(page, "createRoomPrefab", Cell("CoopBattleCreateCell"));
 		Set(prefab.GetComponent<UIScrollModule>(), "elementPrefab", page.joinRoomPrefab);
 		page.popPass.transform.SetParent(page.popup.transform, false);
-		Button(page.popup.gameObject, "SearchButton", "CoopLobbyNavPage", "OnClick_SearchRoom");
-		Button(page.popup.gameObject, "CloseButton", "CoopLobbyNavPage", "CloseSearchPopup");
+		Scenes.OnTap<CoopLobbyNavPage>(Scenes.Button(page.popup.gameObject, "SearchButton"), p => p.OnClick_SearchRoom());
+		Scenes.OnTap<CoopLobbyNavPage>(Scenes.Button(page.popup.gameObject, "CloseButton"), p => p.CloseSearchPopup());
 		page.popup.gameObject.SetActive(false);
 		return prefab;
 	}
@@ -122,9 +120,9 @@ public static class ChatScenes
 	{
 		GameObject prefab = PrefabOf<CoopBattleRoomCell>(CoopPath + name);
 		CoopBattleRoomCell cell = prefab.GetComponent<CoopBattleRoomCell>();
-		if (cell.btnJoin.GetComponents<TapHandler>().Length > 0) return prefab;
-		Handler<TapHandler>(cell.btnJoin.gameObject, "CoopBattleRoomCell", "OnPlayButtonClicked");
-		Handler<TapHandler>(cell.btnFull.gameObject, "CoopBattleRoomCell", "OnClick_RoomisFull");
+		if (!cell.btnFull.gameObject.activeSelf) return prefab;
+		Scenes.OnTap<CoopBattleRoomCell>(cell.btnJoin, p => p.OnPlayButtonClicked());
+		Scenes.OnTap<CoopBattleRoomCell>(cell.btnFull, p => p.OnClick_RoomisFull());
 		cell.btnFull.gameObject.SetActive(false);
 		return prefab;
 	}
@@ -144,58 +142,13 @@ public static class ChatScenes
 		}
 		Panel(page, null).mode = MessagerControllerPanel.DisplayMode.Lobby;
 		Room(page.chatRoom);
-		Handler<TapHandler>(page.readyButton.gameObject, "CoopRoomWaitingNavPage", "OnClick_Ready");
-		Handler<TapHandler>(page.startButton.gameObject, "CoopRoomWaitingNavPage", "OnClick_Start");
-		Button(prefab, "TeamButton", "CoopRoomWaitingNavPage", "OnClick_Team");
+		Scenes.OnTap<CoopRoomWaitingNavPage>(page.readyButton, p => p.OnClick_Ready());
+		Scenes.OnTap<CoopRoomWaitingNavPage>(page.startButton, p => p.OnClick_Start());
+		Scenes.OnTap<CoopRoomWaitingNavPage>(Scenes.Button(prefab, "TeamButton"), p => p.OnClick_Team());
 		return prefab;
 	}
 
 	// ----- prefab parts -----
-
-	/// <summary>A handler a prefab keeps for its button or input: a component type above it and its method.</summary>
-	public abstract class PrefabHandler : MonoBehaviour
-	{
-		public string type;
-		public string method;
-
-		protected void Run()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				Component c = t.gameObject.GetComponent(type);
-				if (c == null) continue;
-				MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { gameObject });
-				return;
-			}
-		}
-	}
-
-	/// <summary>A button's handler: a tap runs it.</summary>
-	public class TapHandler : PrefabHandler
-	{
-		void OnClick() { Run(); }
-	}
-
-	/// <summary>An input's handler: its submit runs it.</summary>
-	public class SubmitHandler : PrefabHandler
-	{
-		void Start() { EventDelegate.Add(GetComponent<UIInput>().onSubmit, Run); }
-	}
-
-	static void Handler<T>(GameObject go, string type, string method) where T : PrefabHandler
-	{
-		T handler = go.AddComponent<T>();
-		handler.type = type;
-		handler.method = method;
-	}
-
-	static void Button(GameObject parent, string name, string type, string method)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		Handler<TapHandler>(go, type, method);
-	}
 
 	// a prefab of the path holding the component (and its parts)
 	static GameObject Asset(string path, Type component)

@@ -34,4 +34,10 @@ static class Scenes
 	{
 		EventDelegate.Add(button.gameObject.AddMissingComponent<UIButton>().onClick, () => handler(UIButton.current.GetComponentInParent<T>(true)));
 	}
+
+	// Wires a prefab's input to its submit handler in the same way.
+	public static void OnSubmit<T>(UIInput input, Action<T> handler) where T : Component
+	{
+		EventDelegate.Add(input.onSubmit, () => handler(UIInput.current.GetComponentInParent<T>(true)));
+	}
 }
