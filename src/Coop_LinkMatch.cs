@@ -235,31 +235,8 @@ public class Coop_LinkMatch : GameSystem_LinkMatch
     // the host plays a bot's round: three blocks of one colour, each next to the one before
     void BotMove()
     {
-        foreach (Block a in _tiles)
-        {
-            if (!base.CanLink(a)) continue;
-            foreach (Block b in Around(a))
-            {
-                if (b._type != a._type || !base.CanLink(b)) continue;
-                foreach (Block c in Around(b))
-                    if (c != a && c._type == a._type && base.CanLink(c))
-                    {
-                        SendLink(new List<Block> { a, b, c });
-                        return;
-                    }
-            }
-        }
-    }
-
-    IEnumerable<Block> Around(Block b)
-    {
-        for (int dx = -1; dx <= 1; dx++)
-            for (int dy = -1; dy <= 1; dy++)
-            {
-                int x = b.posGrid.x + dx, y = b.posGrid.y + dy;
-                if ((dx != 0 || dy != 0) && x >= 0 && y >= 0 && x < _tiles.GetLength(0) && y < _tiles.GetLength(1) && _tiles[x, y] != null)
-                    yield return _tiles[x, y];
-            }
+        List<Block> link = FindLink();
+        if (link != null) SendLink(link);
     }
 
     #endregion

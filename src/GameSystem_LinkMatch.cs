@@ -14,7 +14,14 @@ public class GameSystem_LinkMatch : CoreGameSystem
     public const int MinLink = 3;
     public List<Block> selectedBlocks = new List<Block>();
 
+    /// <summary>Whether the player may link the block now.</summary>
     protected virtual bool CanLink(Block b)
+    {
+        return Linkable(b);
+    }
+
+    /// <summary>Whether the block can be linked on the board as it is (whoever's move it is).</summary>
+    protected bool Linkable(Block b)
     {
         return b != null && _gameState == GameState.GAME_PLAYING && !refillingBlocks && !_gameEnd && b.CanSelect && b.isColor()
             && b.blockLock == null && (Mode == null || Mode.BlockAvailable(b));
@@ -108,10 +115,10 @@ public class GameSystem_LinkMatch : CoreGameSystem
     /// <summary>The blocks around b that can be linked to it (none when b itself can't be linked).</summary>
     IEnumerable<Block> Near(Block b)
     {
-        if (!CanLink(b)) yield break;
+        if (!Linkable(b)) yield break;
         for (int x = b.posGrid.x - 1; x <= b.posGrid.x + 1; x++)
             for (int y = b.posGrid.y - 1; y <= b.posGrid.y + 1; y++)
-                if (x >= 0 && y >= 0 && x < ECoreGame.GAME_TILE_COLUMN && y < ECoreGame.GAME_TILE_ROW && CanLink(_tiles[x, y]) && _tiles[x, y] != b)
+                if (x >= 0 && y >= 0 && x < ECoreGame.GAME_TILE_COLUMN && y < ECoreGame.GAME_TILE_ROW && Linkable(_tiles[x, y]) && _tiles[x, y] != b)
                     yield return _tiles[x, y];
     }
 
@@ -121,20 +128,23 @@ public class GameSystem_LinkMatch : CoreGameSystem
         if (isAutoBattleMode) AutoMove();
     }
 
-    /// <summary>Auto battle, between moves: a pet whose skill is ready casts it, else the battle links blocks.</summary>
+    /// <summary>
+    /// Auto battle, in the player's move: a pet whose skill is ready casts it, else the battle links blocks, as a
+    /// finger's tap and link would (in a co-op battle they go to the room).
+    /// </summary>
     void AutoMove()
     {
         if (_gameEnd || _gameState != GameState.GAME_PLAYING || refillingBlocks || playingSkill || coAttack != null || MoveGetRemain() <= 0) return;
+        var link = FindLink();
+        if (link == null || !CanLink(link[0])) return;
         foreach (var pet in GetPlayerTeam(true))
             if (SkillReady(pet))
             {
                 onPetClicked(pet);
-                return;
+                if (playingSkill || !CanLink(link[0])) return;
             }
-        var link = FindLink();
-        if (link == null) return;
         selectedBlocks = link;
-        DestroySelectedBlocks();
+        OnReleaseBlock();
     }
 
     /// <summary>The board has refilled: the move ends; with no moves left the pets attack.</summary>
