@@ -3,28 +3,40 @@
 // first visit, and any id out of range, load index 0): index 0 holds chapter 1's map again. A map holds ten
 // stage icons, as many as ChapterMap.updateMapContent counts on (it marks the icon after the last cleared
 // stage while fewer than ten are cleared); an icon shows once the chapter gives it a stage. An icon is a widget
-// (the tutorial's finger points at it) with a collider, and a tap on it opens its stage; the map's world-map
-// button opens the world map. The stage's battle cell gets its lock layer.
+// (the tutorial's finger points at it) with a collider, and a tap on it opens its stage; the clock tower's point
+// opens the clock tower (its page has a tab a chapter and hides its stage button, a template), the world-map
+// button the world map. The map leaves its expedition button empty (it makes the icon from its prefab, a tap on
+// which shows or claims the expedition). The stage's battle cell: its crowns on its details, its mission crowns
+// and lines on its missions, its lock layer. The expedition popup holds that cell; its slider tells it of each
+// change, its step, max, min and confirm buttons run its handlers. A "where to get it" cell takes taps.
+using System;
+using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public static class MapScenes
 {
 	public const string ChapterPath = "Prefabs/Pages UI/Chapter/ChapterMap_";
+	public const string ClockTowerPath = "Prefabs/Pages UI/ClockTower/ClockTowerChapter";
+	public const string ExpeditionIconPath = "Prefabs/Pages UI/Expedition/ExpeditionMapIcon";
 	public const int StageIcons = 10;
 
-	/// <summary>The main scene's chapter maps (chapters 1 and 2) and the stage's battle cell.</summary>
+	/// <summary>The main scene's chapter maps (chapters 1 and 2), the stage's battle cell, the expedition's and the redirect's prefabs.</summary>
 	public static void WireMap(MainSceneController msc)
 	{
 		if (msc.uiRoot.GetComponent<UIPanel>() == null) msc.uiRoot.gameObject.AddComponent<UIPanel>();
 		GameObject chapter1 = Chapter("1");
 		msc.prefabChapter = new[] { chapter1, chapter1, Chapter("2") };
 		Cell();
+		Expedition();
+		Redirect();
 	}
 
 	static GameObject Chapter(string id)
 	{
 		GameObject prefab = Resources.Load<GameObject>(ChapterPath + id);
 		ChapterMap map = prefab.GetComponent<ChapterMap>();
+		if (map._stageSelectionPanel.GetComponentsInChildren<StageSelectionIcon>(true).Length > 0) return prefab;
 		map.ChapterId = id;
 		ArrowController arrows = map.m_ArrowController;
 		if (arrows.leftArrow == null)
@@ -34,8 +46,11 @@ public static class MapScenes
 			arrows.rightArrow = new GameObject("rightArrow");
 			arrows.rightArrow.transform.SetParent(arrows.transform, false);
 		}
-		if (map._worldMapBtn.GetComponent<WorldMapTap>() == null) map._worldMapBtn.gameObject.AddComponent<WorldMapTap>();
-		if (map._stageSelectionPanel.GetComponentsInChildren<StageSelectionIcon>(true).Length > 0) return prefab;
+		On(map._worldMapBtn.gameObject, "OnMapTapped");
+		map._eventPoint.AddComponent<StageIconTap>();
+		Object.DestroyImmediate(map.expeditionButton);
+		map.expeditionButton = null;
+		map.prefabClockTower = Asset(map.prefabClockTower, ClockTowerPath);
 		for (int i = 0; i < StageIcons; i++)
 		{
 			GameObject icon = Engine.CreateObject("StageIcon" + (i + 1), typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider), typeof(StageIconTap));
@@ -46,7 +61,8 @@ public static class MapScenes
 		return prefab;
 	}
 
-	// The battle cell: its lock sprite and labels sit on a lock layer of their own (a tap on it opens the lock).
+	// The battle cell: its crowns on its details, its mission crowns and lines on its missions; its lock sprite and
+	// labels sit on a lock layer of their own (a tap on it opens the lock).
 	static void Cell()
 	{
 		GameObject prefab = Resources.Load<GameObject>(StageSelectionLayer.CellPrefabPath);
@@ -54,14 +70,85 @@ public static class MapScenes
 		if (cell.m_LockSprite.transform.parent != prefab.transform) return;
 		for (int i = 0; i < 3; i++)
 		{
-			cell.Crowns.Add(Child<UISprite>(prefab, "Crown" + i));
-			cell.MissionCrowns.Add(Child<UISprite>(prefab, "MissionCrown" + i));
-			cell.MissionDescLabels.Add(Child<UILabel>(prefab, "MissionDesc" + i));
+			cell.Crowns.Add(Child<UISprite>(cell.DetailContainerObj, "Crown" + i));
+			cell.MissionCrowns.Add(Child<UISprite>(cell.MissionContainerObj, "MissionCrown" + i));
+			cell.Crowns[i].spriteName = cell.MissionCrowns[i].spriteName = "Crown_Off";
+			cell.MissionDescLabels.Add(Child<UILabel>(cell.MissionContainerObj, "MissionDesc" + i));
 		}
+		cell.raidResultPopupPrefab = Asset(cell.raidResultPopupPrefab, "Prefabs/Pages UI/StageSelection/RaidResultPopup");
 		GameObject lockLayer = new GameObject("LockLayer");
 		lockLayer.transform.SetParent(prefab.transform, false);
 		foreach (Component c in new Component[] { cell.m_LockSprite, cell.m_KeyLabel, cell.keyIcon, cell.m_LevelUnlockLabel })
 			c.transform.SetParent(lockLayer.transform, false);
+	}
+
+	// The expedition popup, holding the battle cell, with its confirm button; the map's expedition icon and its result page.
+	static void Expedition()
+	{
+		ExpeditionPopupPage popup = Resources.Load<GameObject>(StageSelectionLayer.ExpeditionPopupPath).GetComponent<ExpeditionPopupPage>();
+		if (popup.transform.Find("confirmButton") != null) return;
+		popup.battleCellPrefab = Asset(popup.battleCellPrefab, StageSelectionLayer.CellPrefabPath);
+		popup.confirmLabel.transform.SetParent(Child<UIButton>(popup.gameObject, "confirmButton").transform, false);
+		On(popup.confirmLabel.transform.parent.gameObject, "StartExpedition");
+		On(popup.AddBtn.gameObject, "AddExpeditionFreq");
+		On(popup.PrevBtn.gameObject, "PrevExpeditionFreq");
+		On(popup.maxBtn.gameObject, "MaxFreq");
+		On(popup.minBtn.gameObject, "MinFreq");
+		popup.slider.value = 0f;
+		popup.gameObject.AddComponent<ExpeditionSlider>();
+		ExpeditionMapIcon icon = Resources.Load<GameObject>(ExpeditionIconPath).GetComponent<ExpeditionMapIcon>();
+		On(icon.gameObject, "PopUpExpedition");
+		icon.ExpeditionResultPrefab = Asset(icon.ExpeditionResultPrefab, "Prefabs/Pages UI/Expedition/ExpeditonResultPage");
+	}
+
+	// The "where to get it" popups (of an item or glyph, of a pet) list their routes as cells that take taps; a
+	// battle route's confirm popups and the clock tower page are prefabs.
+	static void Redirect()
+	{
+		GameObject cell = Resources.Load<GameObject>("Prefabs/Pages UI/RedirectSys/RedirectCell");
+		if (cell.GetComponents<Handler>().Length > 0) return;
+		RedirectCell redirect = cell.GetComponent<RedirectCell>();
+		On(cell, "clicked");
+		Replace(redirect, "battleConfirmPopupPrefab", "Prefabs/Pages UI/RedirectSys/RedirectBattleConfirmPopup");
+		Replace(redirect, "CoopBattleConfirmPopupPrefab", "Prefabs/Pages UI/RedirectSys/CoopRedirectBattleConfirmPopup");
+		Replace(redirect, "prefabClockTower", ClockTowerPath);
+		foreach (string popup in new[] { "ItemRedirectPopup", "PetRedirectPopup" })
+		{
+			RedirectPopup page = Resources.Load<GameObject>("Prefabs/Pages UI/RedirectSys/" + popup).GetComponent<RedirectPopup>();
+			page.redirectCellPrefab = Asset(page.redirectCellPrefab, "Prefabs/Pages UI/RedirectSys/RedirectCell");
+		}
+	}
+
+	// The clock tower page: a tab for its daily chapter and one for its event chapter; its stage button is a template.
+	static GameObject ClockTower()
+	{
+		GameObject prefab = Resources.Load<GameObject>(ClockTowerPath);
+		ClockTowerChapter page = prefab.GetComponent<ClockTowerChapter>();
+		if (prefab.transform.Find("TabDaily") != null) return prefab;
+		page.stageButtonPrefab.SetActive(false);
+		On(Child<UIButton>(prefab, "TabDaily").gameObject, "OnClick_TabDaily");
+		On(Child<UIButton>(prefab, "TabEvent").gameObject, "OnClick_TabEvent");
+		return prefab;
+	}
+
+	// The prefab of that path (the clock tower's set up) in place of a placeholder one (which goes).
+	static GameObject Asset(GameObject placeholder, string path)
+	{
+		if (placeholder != null) Object.DestroyImmediate(placeholder);
+		return path == ClockTowerPath ? ClockTower() : Resources.Load<GameObject>(path);
+	}
+
+	// The private prefab field of the part: the prefab of that path.
+	static void Replace(Component part, string field, string path)
+	{
+		FieldInfo f = part.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
+		f.SetValue(part, Asset((GameObject)f.GetValue(part), path));
+	}
+
+	// The button runs the handler of that name (as a prefab's onClick names its target's method).
+	static void On(GameObject button, string method)
+	{
+		button.AddComponent<Handler>().method = method;
 	}
 
 	static T Child<T>(GameObject parent, string name) where T : Component
@@ -71,7 +158,7 @@ public static class MapScenes
 		return go.AddComponent<T>();
 	}
 
-	/// <summary>A stage icon's button: tells its map it was tapped.</summary>
+	/// <summary>A stage icon's button (and the clock tower's point): tells its map it was tapped.</summary>
 	public class StageIconTap : MonoBehaviour
 	{
 		void OnClick()
@@ -81,13 +168,33 @@ public static class MapScenes
 		}
 	}
 
-	/// <summary>The map's world-map button: tells its map it was tapped.</summary>
-	public class WorldMapTap : MonoBehaviour
+	/// <summary>A prefab's button: a tap runs the named handler of the first part, from the button up, that has it.</summary>
+	public class Handler : MonoBehaviour
 	{
+		public string method;
+
 		void OnClick()
 		{
-			ChapterMap map = GetComponentInParent<ChapterMap>();
-			if (map != null) map.OnMapTapped();
+			for (Transform t = transform; t != null; t = t.parent)
+				foreach (MonoBehaviour b in t.GetComponents<MonoBehaviour>())
+				{
+					MethodInfo m = b.GetType().GetMethod(method, Type.EmptyTypes);
+					if (m != null && !(b is Handler))
+					{
+						m.Invoke(b, null);
+						return;
+					}
+				}
+		}
+	}
+
+	/// <summary>The expedition popup's slider tells the popup of each change (as the prefab's onChange does).</summary>
+	public class ExpeditionSlider : MonoBehaviour
+	{
+		void Awake()
+		{
+			ExpeditionPopupPage popup = GetComponent<ExpeditionPopupPage>();
+			EventDelegate.Set(popup.slider.onChange, popup.SliderChange);
 		}
 	}
 }

@@ -134,6 +134,8 @@ public static partial class APIPath
 
 	// pets: the setting and the player's pets, gods, items and teams
 	public const string GetPetSetting = "setting/pet";
+	/// <summary>The system config (battle missions, progression levels, expedition time), kept as the settings' sys_config.</summary>
+	public const string GetSysConfig = "setting/sys_config";
 	public const string GetUserPetData = "pet/user";
 	public const string SummonPet = "pet/summon";
 	public const string PetStarUp = "pet/star_up";

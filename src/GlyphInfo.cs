@@ -1,7 +1,7 @@
 using SimpleJSON;
 
 /// <summary>The setting of one glyph (a rune a pet wears): its id, its name and its icon.</summary>
-public class GlyphInfo
+public class GlyphInfo : IStructWithKey
 {
 	public string id = string.Empty;
 	public string name = string.Empty;
@@ -16,4 +16,6 @@ public class GlyphInfo
 		name = Localization.Get(node["name"].Value);
 		iconPath = node["icon_path"].Value;
 	}
+
+	public string GenKey() { return id; }
 }

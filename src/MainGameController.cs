@@ -87,7 +87,8 @@ public partial class MainGameController : MonoBehaviour
     }
 
     // What the profile load needs beside the profile, one after the other: the welfare settings, the pet
-    // setting, then the player's pets; the load ends with the last of them (or with the first that fails).
+    // setting, the player's pets, then the system config; the load ends with the last of them (or with the
+    // first that fails).
     static void LoadProfileSettings()
     {
         LoadForProfile(APIPath.GetWelfareSetting, (welfare) =>
@@ -99,7 +100,11 @@ public partial class MainGameController : MonoBehaviour
                 LoadForProfile(APIPath.GetUserPetData, (pets) =>
                 {
                     RunningGame.playerInfo.SetPetData(pets);
-                    _isInitingMainGameScene = false;
+                    LoadForProfile(APIPath.GetSysConfig, (sys) =>
+                    {
+                        ServerSettingManager.SharedManager.SetSysConfig(sys);
+                        _isInitingMainGameScene = false;
+                    });
                 });
             });
         });
@@ -139,8 +144,17 @@ public partial class MainGameController : MonoBehaviour
     public static void GetUserSingleConsumerEventRecord() { Load(APIPath.GetUserSingleConsumerEventRecord, (json) => RunningGame.singleConsumerEventRecord = json); }
     public static void GetEventQuestSettings() { Load(APIPath.GetEventQuestSetting, (json) => RunningGame.eventQuestSetting = json); }
     public static void GetUseCollectAndExchangeItemEventRecord() { Load(APIPath.GetCollectAndExchangeItemRecord, (json) => RunningGame.collectAndExchangeItemRecord = json); }
-    public static void GetUserGlyphData() { Load(APIPath.GetUserGlyphData, (json) => RunningGame.glyphData = json); }
-    public static void GetExpeditionData() { Load(APIPath.GetExpeditionRecord, (json) => RunningGame.expeditionRecord = json["expedition_record"]); }
+    /// <summary>Loads the player's glyphs ({"glyphs": [..]}) into the glyph manager.</summary>
+    public static void GetUserGlyphData() { Load(APIPath.GetUserGlyphData, (json) => { RunningGame.glyphData = json; RunningGame.playerInfo.UpdatePlayerData(json); }); }
+    /// <summary>Loads the running expedition's record (the player's ExpeditionRecord).</summary>
+    public static void GetExpeditionData()
+    {
+        Load(APIPath.GetExpeditionRecord, (json) =>
+        {
+            RunningGame.expeditionRecord = json["expedition_record"];
+            RunningGame.playerInfo.ExpeditionRecord = new ExpeditionData(json["expedition_record"]);
+        });
+    }
 
     public static void GetPlayerLastPvpData()
     {

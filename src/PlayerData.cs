@@ -16,7 +16,7 @@ public partial class PlayerData
     public string PlayerName = string.Empty;
     /// <summary>The user's meta data as the server keeps it (guide progress and the like).</summary>
     public JSONNode MetaNode = new JSONClass();
-    /// <summary>True while an expedition runs.</summary>
+    /// <summary>True while an expedition runs (from the profile, then as ExpeditionRecord is set or cleared).</summary>
     public bool IsExpedition;
 
     /// <summary>Reads the profile of the game's init answer.</summary>
@@ -227,8 +227,13 @@ public partial class PlayerData
 	public long NextFreeDraw;
 	public bool CanFreeDraw { get { return NextFreeDraw <= GameTime.ServerUnixForCountDown; } }
 
-	/// <summary>The running expedition (endTime 0 when none runs).</summary>
-	public ExpeditionRecord ExpeditionRecord = new ExpeditionRecord();
+	/// <summary>The running expedition (endTime 0 when none runs): set when one starts, null once claimed; IsExpedition follows it.</summary>
+	public ExpeditionRecord ExpeditionRecord
+	{
+		get { return expeditionRecord; }
+		set { expeditionRecord = value; IsExpedition = value != null; }
+	}
+	ExpeditionRecord expeditionRecord = new ExpeditionRecord();
 
 	/// <summary>The player's mails by mail id, and the rewards attached to each.</summary>
 	public Dictionary<int, MailData> MailList = new Dictionary<int, MailData>();

@@ -112,7 +112,8 @@ public partial class ServerSettingManager
 	/// <summary>
 	/// Reads the pet setting: "pets"/"gods" (kinds), "rarity" ({rarity: {star: {pet, god}}}),
 	/// "draw_machines", "select_box" ({item_id: [reward..]}), "recycle" ({"summon": {rarity: pts},
-	/// "event": {..}}), "skills", "guild_buildings", "limits", "quality" ({id: [item..]}), "items" (the item kinds by item id).
+	/// "event": {..}}), "skills", "guild_buildings", "limits", "quality" ({id: [item..]}), "items" (the item kinds by item id),
+	/// "glyphs" (the glyph kinds).
 	/// </summary>
 	public void SetPetSetting(JSONNode s)
 	{
@@ -170,6 +171,7 @@ public partial class ServerSettingManager
 		List<PetGlyphSetting> glyphSettings = new List<PetGlyphSetting>();
 		foreach (JSONNode g in s["glyph_sets"].AsArray) glyphSettings.Add(new PetGlyphSetting(g));
 		InfoManagerOf<PetGlyphSetting>.instance.Set(glyphSettings);
+		InfoManagerOf<GlyphInfo>.instance.Set(s["glyphs"].AsArray.Childs.Select(g => new GlyphInfo(g)));
 		JSONNode limits = s["limits"];
 		if (limits["pet_star"] != null) pet_star_limit = limits["pet_star"].AsInt;
 		if (limits["god_star"] != null) god_star_limit = limits["god_star"].AsInt;
@@ -219,6 +221,19 @@ public partial class ServerSettingManager
 
 	/// <summary>Seconds an expedition takes for each AP it spends.</summary>
 	public int expeditionTimePerAP = 6;
+
+	/// <summary>
+	/// Reads the system config, kept as the settings' sys_config: "battle_mission_setting" (each battle
+	/// mission's description by mission id), "progression_setting" (what each progression level allows)
+	/// and "expedition_time_per_ap".
+	/// </summary>
+	public void SetSysConfig(JSONNode json)
+	{
+		Config.CurrentSetting[ConfigKey.kSysConfig] = json;
+		dict_ProgressionSetting.Clear();
+		foreach (JSONNode p in json["progression_setting"].AsArray) dict_ProgressionSetting[p["level"].AsInt] = new ProgressionSetting(p);
+		if (json["expedition_time_per_ap"] != null) expeditionTimePerAP = json["expedition_time_per_ap"].AsInt;
+	}
 
 	/// <summary>Sweep tickets one purchase brings, and its gem price by the purchases made today (the n-th purchase costs sweepPurchaseCost[n]).</summary>
 	public int sweepPurchaseValue = 10;

@@ -2,9 +2,10 @@
 // enemy waves (the battle's "waves" in the map settings, else the default waves below) and a fresh battle log id,
 // kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e" (the JSON
 // body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends the
-// battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle"), grants its rewards pool,
-// coins and experience; "pvp/battle_end" moves the arena score and honour; "pvp_tower/battle_end" moves the
-// tower's run on and answers its points and card draw. Each end is kept in the state's "battle_results".
+// battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle_id"), keeps the missions done
+// (MapMissionsDone), grants its rewards pool, coins and experience; "pvp/battle_end" moves the arena score and
+// honour; "pvp_tower/battle_end" moves the tower's run on and answers its points and card draw. Each end is kept
+// in the state's "battle_results".
 // "user/update_game_meta" keeps the player's best combo and damage.
 using System;
 using System.Linq;
@@ -74,7 +75,7 @@ public partial class GameServer
 		JObject answer = new JObject { ["win"] = win, ["ap"] = user["ap"], ["rewards"] = new JArray() };
 		if (win)
 		{
-			JObject completed = (JObject)(user["meta"]["completed_battle"] ?? (user["meta"]["completed_battle"] = new JObject()));
+			JObject completed = (JObject)(user["meta"]["completed_battle_id"] ?? (user["meta"]["completed_battle_id"] = new JObject()));
 			int count = (int?)completed[battleId]?["count"] ?? 0;
 			completed[battleId] = new JObject { ["completed"] = "True", ["count"] = count + 1 };
 			JObject rewards = MapRewards(user, battleId, 1);
@@ -88,7 +89,10 @@ public partial class GameServer
 			answer["pet_reward_exp"] = exp;
 			answer["user_add_exp"] = new JObject { ["exp"] = exp, ["level"] = user["level"] };
 			if (body["mission"] is JObject missions)
+			{
 				answer["completed_missions"] = new JArray(missions.Properties().Where(p => p.Value.Type == JTokenType.Boolean ? (bool)p.Value : (string)p.Value == "true").Select(p => p.Name));
+				MapMissionsDone(user, battleId, (JArray)answer["completed_missions"]);
+			}
 		}
 		answer["coins"] = (int?)user["coin"] ?? 0;
 		answer["gems"] = (int?)user["gems"] ?? 0;

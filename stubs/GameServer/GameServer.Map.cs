@@ -1,11 +1,13 @@
-// Stands in for the game's server: the chapter map. Chapters and their stages, each stage's battles, the
-// battles themselves, key-locked battles unlocked with key items, sweeps (a sweep ticket and the battle's AP a
-// run, its rewards pool a run), sweep tickets bought with gems, expeditions (started on a won battle, over after
-// the battle's AP times expedition_time_per_ap seconds a run, then claimed for the runs' rewards and experience),
-// the guild raid's battles and the opening tutorial's stories. The map's settings are the state's "map" (the
-// defaults below when the seed has none); what the player did is kept on the user: "meta"."completed_battle",
-// "items", "ap", "gems", "event_battles" (the records of the limited battles) and the expedition, kept as the
-// user's "expedition/record" section (the login's loader of that path answers it).
+// Stands in for the game's server: the chapter map. Chapters (the story's 1, 2, ..., the clock tower's 997 daily
+// and 998 event) and their stages, each stage's battles, the battles themselves, key-locked battles unlocked with
+// key items, sweeps (a sweep ticket and the battle's AP a run, its rewards pool a run), sweep tickets bought with
+// gems, expeditions (started on a won battle, over after the battle's AP times expedition_time_per_ap seconds a
+// run, then claimed for the runs' rewards and experience), the system config (the battle missions' descriptions,
+// the progression levels), the guild raid's battles and the opening tutorial's stories. The map's settings are the
+// state's "map" (the defaults below when the seed has none); what the player did is kept on the user:
+// "meta"."completed_battle_id", "meta"."battle_mission" and "event_battle_mission" (the missions done), "items",
+// "ap", "gems", "event_battles" (the records of the limited battles) and the expedition, kept as the user's
+// "expedition/record" section (the login's loader of that path answers it).
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -19,12 +21,18 @@ public partial class GameServer
 
 	const string DefaultMap = @"{
   ""expedition_time_per_ap"": 6, ""expedition_exp_per_ap"": 10, ""sweep_purchase_value"": 10, ""sweep_purchase_cost"": [ 20, 40, 80 ],
+  ""battle_mission_setting"": { ""1"": { ""description"": ""battle_mission_1"" } },
+  ""progression_setting"": [ { ""level"": 0, ""total_expeditions"": 5 }, { ""level"": 1, ""total_expeditions"": 10 } ],
   ""chapters"": {
     ""1"": { ""chapter_name"": ""chapter_1"", ""chapter_crown_rewards"": { ""crown_required_1"": 2, ""crown_required_2"": 4, ""crown_required_3"": 6 },
       ""stages"": [ { ""stage_id"": ""1"", ""name"": ""stage_1"", ""position"": 1, ""battle_ids"": [ ""1001"", ""1002"", ""1003"" ], ""meta"": {} },
                     { ""stage_id"": ""2"", ""name"": ""stage_2"", ""position"": 2, ""battle_ids"": [ ""1004"", ""1005"" ], ""meta"": {} },
                     { ""stage_id"": ""3"", ""name"": ""stage_3"", ""position"": 3, ""battle_ids"": [ ""1006"" ], ""meta"": {} } ] },
-    ""2"": { ""chapter_name"": ""chapter_2"", ""stages"": [ { ""stage_id"": ""4"", ""name"": ""stage_4"", ""position"": 1, ""battle_ids"": [ ""2001"" ], ""meta"": {} } ] }
+    ""2"": { ""chapter_name"": ""chapter_2"", ""stages"": [ { ""stage_id"": ""4"", ""name"": ""stage_4"", ""position"": 1, ""battle_ids"": [ ""2001"" ], ""meta"": {} } ] },
+    ""997"": { ""chapter_name"": ""clock_tower"", ""stages"": [ { ""stage_id"": ""9701"", ""name"": ""stage_9701"", ""position"": 1, ""battle_ids"": [ ""97001"" ], ""meta"": {},
+      ""timeslot_detail"": [ { ""type"": 3, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2099-12-30 00:00:00"" } ] } ] },
+    ""998"": { ""chapter_name"": ""event_chapter"", ""stages"": [ { ""stage_id"": ""9801"", ""name"": ""event_shop_stage"", ""position"": 1, ""battle_ids"": [ ""98001"" ], ""meta"": { ""has_event_shop"": 1 },
+      ""timeslot_detail"": [ { ""type"": 3, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2099-12-30 00:00:00"" } ] } ] }
   },
   ""battles"": {
     ""1001"": { ""name"": ""battle_1001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 5, ""missions"": [ { ""mission_id"": ""1"", ""serial"": ""10011"" } ], ""rewards_pool"": [ { ""asset_type"": 0, ""asset_id"": ""coin"", ""value"": 100 } ] } },
@@ -33,7 +41,9 @@ public partial class GameServer
     ""1004"": { ""name"": ""battle_1004"", ""number"": ""2-1"", ""ss_type"": ""evo"", ""meta"": { ""ap_cost"": 8, ""need_unlock"": 1, ""key_type"": ""9004001"", ""key_amount"": 1, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] } },
     ""1005"": { ""name"": ""battle_1005"", ""number"": ""2-2"", ""ss_type"": ""coop"", ""meta"": { ""ap_cost"": 10, ""daily_entering"": 3, ""missions"": [], ""rewards_pool"": [] } },
     ""1006"": { ""name"": ""battle_1006"", ""number"": ""3-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
-    ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } }
+    ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
+    ""97001"": { ""name"": ""battle_97001"", ""number"": ""1"", ""ss_type"": ""normal"", ""meta"": { ""ap_cost"": 8, ""missions"": [ { ""mission_id"": ""1"", ""serial"": ""970011"" } ], ""rewards_pool"": [ { ""asset_type"": 8, ""asset_id"": ""5001"", ""value"": 1 } ] } },
+    ""98001"": { ""name"": ""battle_98001"", ""number"": ""1"", ""ss_type"": ""normal"", ""meta"": { ""ap_cost"": 8, ""missions"": [], ""rewards_pool"": [] } }
   },
   ""guide_battles"": {
     ""990"": { ""waves"": [
@@ -179,6 +189,18 @@ public partial class GameServer
 		return new JObject { ["gems"] = user["gems"], ["sweep_purchase_count"] = user["sweep_purchase_count"], ["items"] = new JArray(MapItemRow(user, SweepTicketId)) };
 	}
 
+	/// <summary>The system config: each battle mission's description by mission id, what each progression level allows, the seconds an expedition takes an AP.</summary>
+	[Api("setting/sys_config")]
+	JToken MapSysConfig(Request req)
+	{
+		return new JObject
+		{
+			["battle_mission_setting"] = MapSettings["battle_mission_setting"].DeepClone(),
+			["progression_setting"] = MapSettings["progression_setting"].DeepClone(),
+			["expedition_time_per_ap"] = MapSettings["expedition_time_per_ap"],
+		};
+	}
+
 	// ----- expeditions -----
 
 	/// <summary>Sends a won battle on an expedition of "amount" runs: takes their AP; it ends after AP x expedition_time_per_ap seconds.</summary>
@@ -267,23 +289,41 @@ public partial class GameServer
 	{
 		JObject battle = (JObject)MapBattle(id).DeepClone();
 		battle["battle_id"] = id;
-		JProperty chapter = MapSettings["chapters"].Children<JProperty>().FirstOrDefault(c => c.Value["stages"].Any(s => s["battle_ids"].Any(b => (string)b == id)));
+		JProperty chapter = MapChapterOf(id);
 		if (chapter != null)
 		{
 			battle["chapter_id"] = chapter.Name;
 			battle["stage_id"] = chapter.Value["stages"].First(s => s["battle_ids"].Any(b => (string)b == id))["stage_id"];
 		}
-		JToken won = user["meta"]["completed_battle"]?[id];
+		JToken won = user["meta"]["completed_battle_id"]?[id];
 		battle["battle_count"] = won != null ? (int?)won["count"] ?? 1 : 0;
 		BattleSetup(battle, id);
 		return battle;
+	}
+
+	JProperty MapChapterOf(string battleId)
+	{
+		return MapSettings["chapters"].Children<JProperty>().FirstOrDefault(c => c.Value["stages"].Any(s => s["battle_ids"].Any(b => (string)b == battleId)));
+	}
+
+	/// <summary>Keeps the missions done in a won battle (their serials) in the user's "meta": "battle_mission"
+	/// ({chapter: {battle: [serials]}}), "event_battle_mission" for the clock tower's chapters (997, 998).</summary>
+	void MapMissionsDone(JObject user, string battleId, JArray serials)
+	{
+		string chapter = MapChapterOf(battleId)?.Name;
+		if (chapter == null) return;
+		string key = chapter == "997" || chapter == "998" ? "event_battle_mission" : "battle_mission";
+		JObject byChapter = Child((JObject)user["meta"], key), byBattle = Child(byChapter, chapter);
+		JArray done = (JArray)(byBattle[battleId] ?? (byBattle[battleId] = new JArray()));
+		foreach (JToken serial in serials) if (!done.Any(d => (string)d == (string)serial)) done.Add(serial);
 	}
 
 	/// <summary>The user's progress on the map, kept in "meta": "completed_chapter", the chapters (1, 2, ...) whose
 	/// battles are all won, and "current_chapter_id", the chapter after them (the last one when all are won).</summary>
 	void MapProgress(JObject user)
 	{
-		int completed = 0, count = MapSettings["chapters"].Count();
+		int completed = 0, count = 0;
+		while (MapSettings["chapters"][(count + 1).ToString()] != null) count++;
 		while (completed < count && MapSettings["chapters"][(completed + 1).ToString()] is JObject chapter
 			&& chapter["stages"].All(s => s["battle_ids"].All(b => MapWon(user, (string)b))))
 			completed++;
@@ -294,7 +334,7 @@ public partial class GameServer
 
 	static bool MapWon(JObject user, string battleId)
 	{
-		JToken record = user["meta"]?["completed_battle"]?[battleId];
+		JToken record = user["meta"]?["completed_battle_id"]?[battleId];
 		return record != null && string.Equals((string)record["completed"], "true", StringComparison.OrdinalIgnoreCase);
 	}
 

@@ -72,6 +72,7 @@ public partial class GameServer
 			""select_box"": { ""9001002"": [ { ""asset_type"": 3, ""asset_id"": ""1001"", ""value"": 10 }, { ""asset_type"": 1, ""asset_id"": """", ""value"": 50 } ] },
 			""recycle"": { ""summon"": { ""1"": 1, ""2"": 2, ""3"": 5, ""4"": 10 }, ""event"": { ""1"": 2, ""2"": 4, ""3"": 10, ""4"": 20 } },
 			""skills"": [], ""guild_buildings"": {}, ""kizuna"": [],
+			""glyphs"": [ { ""id"": ""3001"", ""name"": ""glyph_3001"", ""icon_path"": ""/glyph/3001.png"" } ],
 			""quality"": { ""0"": { ""items"": [ { ""item_id"": ""7"", ""count"": 1 } ], ""coins"": 200 }, ""1"": { ""items"": [ { ""item_id"": ""7"", ""count"": 2 } ], ""coins"": 500 },
 				""2"": { ""items"": [ { ""item_id"": ""7"", ""count"": 4 } ], ""coins"": 1000 }, ""3"": { ""items"": [ { ""item_id"": ""7"", ""count"": 8 } ], ""coins"": 2000 },
 				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 } },

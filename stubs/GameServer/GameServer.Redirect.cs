@@ -29,7 +29,16 @@ public partial class GameServer
     ""id"": ""1"", ""stage_name"": """", ""timeslot_settings"": [] } },
   { ""reward_type"": 5, ""reward_id"": ""7"", ""system"": 23, ""sub_system"": ""0"", ""entry"": {
     ""id"": ""1"", ""stage_name"": ""explore"", ""timeslot_settings"": [
-      { ""type"": 1, ""regular_day"": 0, ""start_datetime"": ""0000-00-00 00:00:00"", ""end_datetime"": ""0000-00-00 00:00:00"", ""start_time"": ""08:00:00"", ""end_time"": ""20:00:00"" } ] } }
+      { ""type"": 1, ""regular_day"": 0, ""start_datetime"": ""0000-00-00 00:00:00"", ""end_datetime"": ""0000-00-00 00:00:00"", ""start_time"": ""08:00:00"", ""end_time"": ""20:00:00"" } ] } },
+  { ""reward_type"": 18, ""reward_id"": ""3001"", ""system"": 2, ""sub_system"": ""0"", ""entry"": {
+    ""chapter_id"": ""1"", ""chapter_name"": ""chapter_1"", ""stage_id"": ""1"", ""battle_id"": ""1003"", ""pre_battle_id"": ""1002"",
+    ""battle_name"": ""battle_1003"", ""battle_number"": ""3"", ""battle_type"": ""normal"", ""stage_position"": ""1"", ""position"": ""3"",
+    ""timeslot_settings"": [] } },
+  { ""reward_type"": 18, ""reward_id"": ""3001"", ""system"": 11, ""sub_system"": ""1"", ""entry"": {
+    ""id"": ""1"", ""stage_name"": ""summon_normal"", ""timeslot_settings"": [] } },
+  { ""reward_type"": 18, ""reward_id"": ""3001"", ""system"": 14, ""sub_system"": ""1"", ""entry"": {
+    ""id"": ""1"", ""stage_name"": """", ""timeslot_settings"": [
+      { ""type"": 3, ""regular_day"": 0, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2020-01-02 00:00:00"", ""start_time"": ""00:00:00"", ""end_time"": ""00:00:00"" } ] } }
 ]";
 
 	JArray ItemSources

@@ -8,6 +8,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject owner;
+		// Its null references got placeholders (Placeholders.Fill): a copy keeps what the host left in it.
+		internal bool filled;
 
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner == null ? null : owner.transform; } }

@@ -1,7 +1,8 @@
 // Part of the engine stand-in: Instantiate. Copies an object with its children and components. As Unity's
 // serializer does, a copy of a game component gets its serialized fields (others keep their initial values);
 // a stand-in component gets all its fields; delegates are not copied. Arrays, lists and [Serializable] objects are
-// copied, and references to objects inside the copied hierarchy point to the copies.
+// copied, and references to objects inside the copied hierarchy point to the copies. A copy of a placeholder's
+// component gets placeholders only when the original had none yet: a field the host left null stays null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +57,7 @@ namespace UnityEngine
 					else root.transform.SetParent(parent, false);
 				}
 				foreach (KeyValuePair<Component, Component> p in pairs)
-					if (p.Value.gameObject.isPlaceholder) Placeholders.Fill(p.Value);
+					if (p.Value.gameObject.isPlaceholder && !p.Key.filled) Placeholders.Fill(p.Value);
 				foreach (KeyValuePair<Component, Component> p in pairs) Engine.Activate(p.Value);
 			}
 			finally { Engine.Resume(); }
@@ -85,6 +86,7 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
 				nc.owner = copy;
+				nc.filled = c.filled;
 				copy.components.Add(nc);
 				if (nc is MonoBehaviour) Engine.AddBehaviour((MonoBehaviour)nc);
 				map[c] = nc;

@@ -63,6 +63,7 @@ namespace UnityEngine
 					object value = Blank(f.FieldType, f.Name, c.gameObject);
 					if (value != null) f.SetValue(c, value);
 				}
+				c.filled = true;
 			}
 			catch (Exception e) { Debug.LogException(e); }
 			finally { depth--; }

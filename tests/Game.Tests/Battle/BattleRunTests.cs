@@ -73,7 +73,7 @@ public class BattleRunTests : LoginTestBase
 	}
 
 	/// <summary>Links blocks (the player's pet's colour first) until the battle ends, then waits for the result page.</summary>
-	static ResultPage PlayToResult(GameSystem_LinkMatch core)
+	internal static ResultPage PlayToResult(GameSystem_LinkMatch core)
 	{
 		int colour = (int)core._playerPets[0].GetProperty();
 		for (int move = 0; move < 40 && !core._gameEnd; move++) Drag(core, FindLink(core, colour));
@@ -101,7 +101,7 @@ public class BattleRunTests : LoginTestBase
 		Assert.True(page.IsWin);
 		Assert.Equal("battle_1001", page.StageNameLabel.text);
 		Assert.True(page.AddCoinValue > 0);
-		lock (Server.Lock) Assert.Equal("True", (string)User["meta"]["completed_battle"]["1001"]["completed"]);
+		lock (Server.Lock) Assert.Equal("True", (string)User["meta"]["completed_battle_id"]["1001"]["completed"]);
 
 		// confirmed: back to the main scene with the coins won, on the stage's map with the stage shown again
 		page.confirmButton.SendMessage("OnClick");
@@ -127,7 +127,7 @@ public class BattleRunTests : LoginTestBase
 		lock (Server.Lock)
 		{
 			Assert.True((int)User["ap"] < ap);
-			Assert.Null(User["meta"]["completed_battle"]?["1001"]);
+			Assert.Null(User["meta"]["completed_battle_id"]?["1001"]);
 		}
 		page.confirmButton.SendMessage("OnClick");
 		try { Until(() => ActiveScene == LoginScenes.Main, 20f); } catch { throw new System.Exception("scene " + ActiveScene); }

@@ -19,7 +19,7 @@ public abstract class MainSceneTestBase : LoginTestBase
 	protected void LogIn()
 	{
 		// the player is past the battles that open the friends (1006) and the guild (1013)
-		lock (Server.Lock) Server.State["users"][0]["meta"]["completed_battle"] = JObject.Parse("{\"1006\":{\"completed\":\"True\"},\"1013\":{\"completed\":\"True\"}}");
+		lock (Server.Lock) Server.State["users"][0]["meta"]["completed_battle_id"] = JObject.Parse("{\"1006\":{\"completed\":\"True\"},\"1013\":{\"completed\":\"True\"}}");
 		FormToQuickLogin();
 		EnterGame();
 		if (MainSceneController.Instance == null) Engine.Create<MainSceneController>();

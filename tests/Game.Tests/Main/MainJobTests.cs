@@ -17,7 +17,7 @@ public class MainJobTests : MainTestBase
 		// a player still in the tutorial: the main tab is locked once no step is left
 		lock (Server.Lock)
 		{
-			((JObject)SeedUser["meta"]["completed_battle"]).Remove("14");
+			((JObject)SeedUser["meta"]["completed_battle_id"]).Remove("14");
 			SeedUser["meta"]["tutorial_step_record"] = "{}";
 		}
 		EnterMain();
@@ -28,7 +28,7 @@ public class MainJobTests : MainTestBase
 		Assert.Equal(MenuPageEnum.Main, Msc.currentPage);
 		Assert.Equal(Msc.lockSummon.Tips, GameObject.Find("PopupAlert").GetComponent<UILabel>().text);
 
-		MainGameController.RunningGame.playerInfo.MetaNode["completed_battle"]["14"]["completed"] = "True";
+		MainGameController.RunningGame.playerInfo.MetaNode["completed_battle_id"]["14"]["completed"] = "True";
 		Msc.UpdateBottomButton();
 		Tap("SummonTab");
 		Until(() => !Pm.isChanging);
@@ -102,7 +102,7 @@ public class MainJobTests : MainTestBase
 	[Fact]
 	public void NewPlayersFirstFingerPointsAtTheChapterThenTheMapTakesOver()
 	{
-		lock (Server.Lock) SeedUser["meta"]["completed_battle"] = new JObject();
+		lock (Server.Lock) SeedUser["meta"]["completed_battle_id"] = new JObject();
 		EnterMain();
 		MainPageController main = (MainPageController)Pm._currentDisplayConetentLayer;
 		Assert.Same(main.chapterButton, Pm.TutorialControl.Target);

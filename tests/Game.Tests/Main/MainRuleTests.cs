@@ -24,7 +24,7 @@ public class MainRuleTests : LoginTestBase
 	[Fact]
 	public void BattlesAndRankUnlockSystems()
 	{
-		PlayerData p = Player(25, "{\"completed_battle\":{\"14\":{\"completed\":\"True\"}}}");
+		PlayerData p = Player(25, "{\"completed_battle_id\":{\"14\":{\"completed\":\"True\"}}}");
 		var locked = GameSystemBlocker.checkSystemIsBlock(p);
 
 		Assert.DoesNotContain(GameSystemBlocker.BlockedSystemType.Summon, locked.Keys);
@@ -36,7 +36,7 @@ public class MainRuleTests : LoginTestBase
 		var ori = MainGameController.RunningGame.dict_oriBlockSysGuide;
 		Assert.Contains(GameSystemBlocker.BlockedSystemType.PetLevelUp, ori.Keys);
 		Assert.DoesNotContain(GameSystemBlocker.BlockedSystemType.Kizuna, ori.Keys);
-		p.MetaNode["completed_battle"]["1006"]["completed"] = "True";
+		p.MetaNode["completed_battle_id"]["1006"]["completed"] = "True";
 		Assert.DoesNotContain(GameSystemBlocker.BlockedSystemType.PetLevelUp, GameSystemBlocker.checkSystemIsBlock(p).Keys);
 		Assert.Contains(GameSystemBlocker.BlockedSystemType.PetLevelUp, ori.Keys);
 	}
@@ -48,9 +48,9 @@ public class MainRuleTests : LoginTestBase
 		TutorialManager t = TutorialManager.CurrentTutorial;
 		Player(5, "{}");
 		Assert.Equal(TutorialStepID.Stage1Battle1, t.CurrentTutorialStep());
-		Player(5, "{\"completed_battle\":{\"14\":{\"completed\":\"True\"}},\"gacha_draw_count\":0}");
+		Player(5, "{\"completed_battle_id\":{\"14\":{\"completed\":\"True\"}},\"gacha_draw_count\":0}");
 		Assert.Equal(TutorialStepID.DrawPet, t.CurrentTutorialStep());
-		Player(5, "{\"completed_battle\":{\"14\":{\"completed\":\"True\"}},\"gacha_draw_count\":1,\"tutorial_step_record\":\"{\\\"TeamEdit\\\":\\\"True\\\"}\"}");
+		Player(5, "{\"completed_battle_id\":{\"14\":{\"completed\":\"True\"}},\"gacha_draw_count\":1,\"tutorial_step_record\":\"{\\\"TeamEdit\\\":\\\"True\\\"}\"}");
 		Assert.Equal(TutorialStepID.SetRepresent, t.CurrentTutorialStep());
 		// the exploration's intro goes first once the player reaches its rank
 		MainGameController.RunningGame.playerInfo.Level = 20;

@@ -1,5 +1,6 @@
-// The chapter map's jobs through its pages, on a logged-in player, against the server stand-in.
+// The chapter map's jobs, typed through the main scene as the example builds it, against the server stand-in.
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,12 +11,11 @@ public class MapJobTests : MapTestBase
 	[Fact]
 	public void ChapterMapShowsStagesClearedCurrentLockedWithCrownsAndDropTips()
 	{
-		LoggedIn();
-		Until(() => RedirectSetting.SharedSetting.Battle.ContainsKey("1003"));
-		ChapterMap map = OpenChapter1();
+		lock (Server.Lock) User["meta"]["completed_battle_id"] = JObject.Parse("{\"1001\":{\"completed\":\"True\"},\"1002\":{\"completed\":\"True\"},\"1003\":{\"completed\":\"True\"}}");
+		ChapterMap map = OpenMap();
 
 		Assert.Equal(new[] { StageSelectionStatus.StatusCleared, StageSelectionStatus.StatusCurrent, StageSelectionStatus.StatusLocked },
-			map._stageIcons.Select(i => i.Status));
+			map._stageIcons.Take(3).Select(i => i.Status));
 		Assert.False(map._stageIcons[2].GetComponent<BoxCollider>().enabled);
 		// the arrow waits on the current stage; stage 1 has one crown (not won yet), stage 2 none
 		Assert.NotNull(map._stageIcons[1]._currentStageCursorObj);
@@ -30,183 +30,198 @@ public class MapJobTests : MapTestBase
 	}
 
 	[Fact]
-	public void StageCellsShowDetailsMissionsAndRestrictions()
+	public void StageCellShowsItsDetailsThenItsMissionsWithTheirTextThenItsRestrictions()
 	{
-		LoggedIn();
-		StageSelectionLayer layer = OpenStage(OpenChapter1(), 0);
-		BattleSelectionCell cell = Cell(layer, "1001");
+		OpenMap();
+		BattleSelectionCell cell = Cell(OpenStage(1), "1001");
 		Assert.Equal("1-1", cell.NumberLabel.text);
 		Assert.Equal("5", cell.ApCostLabel.text);
 		Assert.True(cell.Crowns[0].gameObject.activeSelf);
 		Assert.False(cell.Crowns[1].gameObject.activeSelf);
-		Assert.Equal("12", layer.ticketLabel.text);
+		Assert.Equal("12", GameObject.Find("ticketLabel").GetComponent<UILabel>().text);
 
-		TapOn(cell.gameObject);
+		Tap("Battle_1001");
 		Assert.True(cell.MissionContainerObj.activeSelf);
 		Assert.False(cell.battleButton.gameObject.activeSelf);
-		TapOn(cell.gameObject);
+		Assert.Equal(new[] { "battle_mission_1", "none", "none" }, cell.MissionDescLabels.Select(l => l.text));
+		Tap("Battle_1001");
 		Assert.True(cell.PetRestrictionContainer.activeSelf);
-		TapOn(cell.gameObject);
+		Tap("Battle_1001");
 		Assert.True(cell.DetailContainerObj.activeSelf);
 	}
 
 	[Fact]
-	public void SweepOnceThenTenTimesThenTooFewTickets()
+	public void WinningABattleWithItsMissionsDoneLightsItsCrownsAndOpensItsSweep()
 	{
-		LoggedIn();
-		StageSelectionLayer layer = OpenStage(OpenChapter1(), 0);
-		BattleSelectionCell cell = Cell(layer, "1002");
+		lock (Server.Lock) Server.MapSettings["battles"]["1001"]["waves"] = WeakWave;
+		OpenMap();
+		Assert.Equal("Crown_Off", Cell(OpenStage(1), "1001").Crowns[0].spriteName);
 
-		TapOn(cell.raidOneButton.gameObject);
+		WinTheBattle(EnterBattle("Battle_1001"));
+		BattleSelectionCell cell = Cell(Page<StageSelectionLayer>(l => l.cells.Count == 3), "1001");
+		lock (Server.Lock) Assert.Equal("10011", (string)User["meta"]["battle_mission"]["1"]["1001"].Single());
+		Assert.Equal("Crown_On", cell.Crowns[0].spriteName);
+		Assert.Equal("Clear", cell.stageSprite.spriteName);
+		Assert.Equal(Color.white, cell.raidOneButton.defaultColor);
+		Do("back");
+		ChapterMap map = Page<ChapterMap>(m => true);
+		Assert.Equal("Crown_On", map._stageIcons[0].missionCrown.spriteName);
+	}
+
+	[Fact]
+	public void AWonBattleIsSweptOnceThenTenTimesThenRefusedWithTooFewTickets()
+	{
+		OpenMap();
+		OpenStage(1);
+		Tap("Battle_1002/raidOneButton");
 		Confirm();
-		Until(() => Shown<RaidResultPopup>() != null);
+		Until(() => Find<RaidResultPopup>()?.runs == 1);
 		Assert.Equal(11, ServerItem("9004004"));
 		Assert.Equal(11, Me.itemDict["9004004"].ItemQTY);
-		Assert.Equal(195, Me.APAmount);
-		Assert.Equal(1, Shown<RaidResultPopup>().runs);
-		Shown<RaidResultPopup>().OnClose();
-		Engine.Step();
+		Assert.Equal(55, Me.APAmount);
+		Tap("closeButton");
 
-		TapOn(cell.raidTenButton.gameObject);
+		Tap("Battle_1002/raidTenButton");
 		Confirm();
 		Until(() => Me.itemDict["9004004"].ItemQTY == 1);
 		Assert.Equal(1, ServerItem("9004004"));
 		Assert.Equal(13, ServerItem("7"));
+		Assert.Equal("1", GameObject.Find("ticketLabel").GetComponent<UILabel>().text);
+		Tap("closeButton");
 
 		// one ticket left: ten sweeps are refused on the spot
-		TapOn(cell.raidTenButton.gameObject);
-		Assert.True(Shown("PopupAlert"));
+		Tap("Battle_1002/raidTenButton");
+		Assert.Equal("raidWarnig", GameObject.Find("PopupAlert").GetComponent<UILabel>().text);
 		Assert.Equal(1, ServerItem("9004004"));
 	}
 
 	[Fact]
-	public void KeyLockedBattleUnlocksWithItsKey()
+	public void AKeyLockedBattleIsUnlockedWithItsKey()
 	{
-		LoggedIn();
-		StageSelectionLayer layer = OpenStage(OpenChapter1(), 1);
-		BattleSelectionCell cell = Cell(layer, "1004");
-		GameObject lockLayer = cell.m_LockSprite.transform.parent.gameObject;
-		Assert.True(lockLayer.activeSelf);
+		OpenMap();
+		BattleSelectionCell cell = Cell(OpenStage(2), "1004");
+		Assert.True(Shown("Battle_1004/LockLayer"));
 		Assert.Equal("x 1", cell.m_KeyLabel.text);
 
-		TapOn(lockLayer);
+		Tap("Battle_1004/LockLayer");
 		Confirm();
-		Until(() => !lockLayer.activeSelf);
+		Until(() => !Shown("Battle_1004/LockLayer"));
 		Assert.Equal(0, ServerItem("9004001"));
 		Assert.Equal(0, Me.itemDict["9004001"].ItemQTY);
+		lock (Server.Lock) Assert.False((bool)User["event_battles"]["1004"]["is_locked"]);
 	}
 
 	[Fact]
-	public void ExpeditionStartsCountsDownAndIsClaimed()
+	public void WithoutKeysOrTicketsTheUnlockAndTheSweepAreRefused()
 	{
-		LoggedIn();
-		ServerSettingManager.SharedManager.dict_ProgressionSetting[Me.progressionLevel] = new ProgressionSetting(SimpleJSON.JSON.Parse("{\"total_expeditions\":5}"));
-		StageSelectionLayer layer = OpenStage(OpenChapter1(), 0);
-		ExpeditionPopupPage popup = layer.OpenExpedition(Cell(layer, "1002"));
-		Wire(popup);
-		Engine.Step();
-		Assert.Equal(" / 05", popup.LimitNumlabel.text);
+		lock (Server.Lock) User["items"] = JArray.Parse("[ { \"item_id\": 9004001, \"count\": 0 }, { \"item_id\": 9004004, \"count\": 0 } ]");
+		OpenMap();
+		OpenStage(2);
+		Tap("Battle_1004/LockLayer");
+		Assert.Equal("asset_not_enough", GameObject.Find("messageLabel").GetComponent<UILabel>().text);
+		Tap("okButton");
+		Tap("Battle_1004/raidOneButton");
+		Assert.Equal("raidWarnig", GameObject.Find("PopupAlert").GetComponent<UILabel>().text);
+		Engine.Run(1f);
+		Assert.True(Shown("Battle_1004/LockLayer"));
+		lock (Server.Lock) Assert.Null(User["event_battles"]["1004"]);
+	}
 
-		popup.AddExpeditionFreq();
+	[Fact]
+	public void AnExpeditionOfTwoRunsIsStartedFromThePopupItsIconShowsAtOnceAndItIsClaimedWhenOver()
+	{
+		lock (Server.Lock) Server.MapSettings["expedition_time_per_ap"] = 0;   // over as soon as it starts
+		OpenMap();
+		OpenStage(1);
+		Tap("Battle_1002/AddCountButton");
+		Until(() => Find<ExpeditionPopupPage>()?.LimitNumlabel.text == " / 05");
+		ExpeditionPopupPage popup = Find<ExpeditionPopupPage>();
+		Assert.Equal("01", popup.CurrentNumlabel.text);
+		Tap("AddBtn");
 		Assert.Equal("02", popup.CurrentNumlabel.text);
 		Assert.Equal("10", popup.ExpectAplabel.text);
-		Assert.Equal("00:01:00", popup.Countdownlabel.text);
+		Tap("confirmButton");
+		Until(() => Find<ExpeditionStatusPopupPage>() != null);
+		Assert.Equal("2", Find<ExpeditionStatusPopupPage>().amountLabel.text);
+		Assert.True(Me.IsExpedition);
+		lock (Server.Lock) Assert.Equal(50, (int)User["ap"]);
 
-		popup.StartExpedition();
-		Until(() => Shown<ExpeditionStatusPopupPage>() != null);
-		ExpeditionStatusPopupPage status = Shown<ExpeditionStatusPopupPage>();
-		Assert.Equal("2", status.amountLabel.text);
-		Assert.Equal(60, Me.ExpeditionRecord.endTime - ((ExpeditionData)Me.ExpeditionRecord).startTime);
-		Assert.NotEqual("finish!", status.countdownLabel.text);
-		Assert.Equal("1002", Me.ExpeditionRecord.battleID);
-		Assert.Equal(190, (int)User["ap"]);
-
-		// its time over (the server's clock), the map's icon claims it
-		lock (Server.Lock) User["sections"]["expedition/record"]["expedition_record"]["end_time"] = 0;
-		Me.ExpeditionRecord.endTime = GameTime.ServerUnixForCountDown - 1;
-		MainScene();
-		ExpeditionMapIcon icon = Engine.Create<ExpeditionMapIcon>("ExpeditionMapIcon");
-		Engine.Run(0.5f);
-		icon.UpdateFinishTime();
-		Assert.Equal("finish!", icon.TimeLabel.text);
-		icon.PopUpExpedition();
-		Transform beside = MainSceneController.Instance._controllerContainer.transform.parent;   // beside the page container
-		Until(() => beside.GetComponentInChildren<ExpeditonResultPage>() != null);
-		ExpeditonResultPage result = beside.GetComponentInChildren<ExpeditonResultPage>();
+		Tap("closeButton");
+		Do("back");
+		Page<ChapterMap>(m => true);
+		Tap("ExpeditionMapIcon(Clone)");
+		Until(() => Find<ExpeditonResultPage>() != null);
+		ExpeditonResultPage result = Find<ExpeditonResultPage>();
 		Engine.Step();
 		Assert.Equal(100, result.AddExpValue);
 		Assert.Equal(new[] { "7", "7" }, result.rewards.Select(r => r.AssetId));
-		Assert.False((bool)User["is_expedition"]);
-		result.OnConfirm();
-		Assert.Null(Me.ExpeditionRecord);
+		lock (Server.Lock) Assert.False((bool)User["is_expedition"]);
+		Tap("ConfirmButton");
+		Engine.Step();
+		Assert.False(Me.IsExpedition);
+		Assert.False(Shown("ExpeditionMapIcon(Clone)"));
 	}
 
 	[Fact]
-	public void RedirectRoutesOpenTheirPagesAndAClosedSlotIsRefused()
+	public void AnExpeditionRunningAtLoginShowsItsIconWhichShowsItsStatus()
 	{
-		LoggedIn();
-		Until(() => RedirectSetting.SharedSetting.Item.ContainsKey("7"));
-		foreach (string battle in new[] { "14", "1006" }) Me.MetaNode["completed_battle"][battle]["completed"] = "True";
-		Me.Level = 20;
-		MainSceneController.Instance.UpdateBottomButton();   // summon, shop and explore open
-		RedirectCell Route(RewardType type, string id, GameSystem system)
+		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		lock (Server.Lock)
 		{
-			RedirectPopup popup = CommonMethod.ShowPopUpPage(Resources.Load<GameObject>("Prefabs/Pages UI/RedirectSys/ItemRedirectPopup"), false).GetComponent<RedirectPopup>();
-			popup.setupPopup(RedirectSetting.SharedSetting.getRedirectDataBy(type, id));
-			return popup.GetComponentsInChildren<RedirectCell>(true).Single(c => c.targetSystem == system);
+			User["is_expedition"] = true;
+			User["sections"]["expedition/record"] = JObject.Parse("{\"expedition_record\":{\"battle_id\":\"1002\",\"amount\":3,\"start_time\":" + now
+				+ ",\"end_time\":" + (now + 600) + ",\"status\":\"processing\"}}");
 		}
-		Route(RewardType.PetFragment, "1048", GameSystem.Summon).clicked();
-		Until(() => Pages._currentDisplayConetentLayer is SummonPageController);
-		RedirectCell shop = Route(RewardType.GodFragment, "5001", GameSystem.EventShop);   // shut with the clock tower (battle 1012)
-		Assert.True(shop.transform.Find("blockedLayerContainer").gameObject.activeSelf);
-		Route(RewardType.Item, "7", GameSystem.Mall).clicked();
-		Until(() => Pages._currentDisplayConetentLayer is ShopController);
-		// the item's explore route is open at 10:00 (08:00-20:00); a slot closed since is refused on the tap
-		GameTime.ServerUnix = new System.DateTimeOffset(System.DateTime.Today.AddHours(10)).ToUnixTimeSeconds();
-		RedirectCell explore = Route(RewardType.Item, "7", GameSystem.Explore);
-		Assert.False(explore.transform.Find("blockedLayerContainer").gameObject.activeSelf);
-		explore.timeSlotList[0] = new RedirectTimeSlot(SimpleJSON.JSON.Parse("{\"type\":3,\"start_datetime\":\"2020-01-01 00:00:00\",\"end_datetime\":\"2020-01-02 00:00:00\"}"));
-		explore.clicked();
-		Engine.Run(0.3f);
-		Assert.True(explore.transform.Find("blockedLayerContainer").gameObject.activeSelf);
+		ChapterMap map = OpenMap();
+		Assert.Equal("ExpeditionMapIcon(Clone)", map.expeditionButton.name);
+		Tap("ExpeditionMapIcon(Clone)");
+		Until(() => Find<ExpeditionStatusPopupPage>() != null);
+		Engine.Step();
+		Assert.Equal("3", Find<ExpeditionStatusPopupPage>().amountLabel.text);
+		Assert.StartsWith("00:", Find<ExpeditionMapIcon>().TimeLabel.text);   // not over (its record came with the login)
+		Tap("closeButton");
+		Engine.Step();
+		Assert.Null(Find<ExpeditionStatusPopupPage>());
+		Assert.True(Shown("ExpeditionMapIcon(Clone)"));
+	}
+
+	[Fact]
+	public void TheClockTowerPointOpensItsChapterWhoseBattleIsWonWithItsMission()
+	{
+		lock (Server.Lock) Server.MapSettings["battles"]["97001"]["waves"] = Server.MapSettings["battles"]["1001"]["waves"] = WeakWave;
+		OpenMap();
+		Tap("_eventPoint");
+		Page<ClockTowerChapter>(c => c.stageButtons.Count > 0);
+		Tap("TabEvent");
+		Until(() => Shown("Stage_9801"));
+		Tap("TabDaily");
+		Until(() => Shown("Stage_9701"));
+		Tap("Stage_9701");
+		Page<ClockTowerStagePage>(p => p.cells.Count == 1);
+		GameSystem_LinkMatch core = EnterBattle("Battle_97001");
+		Assert.Equal("97001", core.Mode.battle.BattleId);
+		WinTheBattle(core);
+		lock (Server.Lock) Assert.Equal("970011", (string)User["meta"]["event_battle_mission"]["997"]["97001"].Single());
 	}
 
 	[Fact]
 	public void ArrowsMoveBetweenChaptersAndTheWorldMapOpensOne()
 	{
-		// the seed's player1 won all of chapter 1 (chapter 2 opens, and the world map); the main scene as the example builds it
-		GameTime.Timezone = 0;
-		GameTime.ServerUnix = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-		MainGameController.RunningGame.dict_oriBlockSysGuide = null;
-		MainGameController.RunningGame.dict_Chapters.Clear();   // the chapters an earlier test's player loaded
-		FormToQuickLogin();
-		EnterGame();
-		Until(() => MainGameController.RunningGame.pageManager?._currentDisplayConetentLayer is MainPageController);
-		Pages = MainGameController.RunningGame.pageManager;
-		Tap("chapterButton");
-		ChapterMap map = MapOf("1");
+		ChapterMap map = OpenMap();
 		Assert.True(map._stageIcons.Take(3).All(i => i.Status == StageSelectionStatus.StatusCleared));
 		Assert.False(map.m_ArrowController.leftArrow.activeSelf);
 
-		TapOn(map.m_ArrowController.rightArrow);
-		map = MapOf("2");
+		Tap("ChapterMap_1(Clone)/m_ArrowController/rightArrow");
+		map = Page<ChapterMap>(m => m.ChapterId == "2" && m.chapterData != null);
 		Assert.Equal(StageSelectionStatus.StatusCurrent, map._stageIcons[0].Status);
 		Assert.False(map.m_ArrowController.rightArrow.activeSelf);
-		TapOn(map.m_ArrowController.leftArrow);
-		map = MapOf("1");
+		Tap("ChapterMap_2(Clone)/m_ArrowController/leftArrow");
+		Page<ChapterMap>(m => m.ChapterId == "1");
 
-		TapOn(map._worldMapBtn.gameObject);
-		Until(() => Pages._currentDisplayConetentLayer is WorldMap && !Pages.isChanging);
-		WorldMap world = (WorldMap)Pages._currentDisplayConetentLayer;
+		Tap("_worldMapBtn");
+		WorldMap world = Page<WorldMap>(w => true);
 		Assert.Equal(new[] { "Chapter_1", "Chapter_2" }, world.chapterButtons.Select(b => b.name));
-		TapOn(world.chapterButtons[1]);
-		MapOf("2");
-	}
-
-	ChapterMap MapOf(string chapterId)
-	{
-		Until(() => Pages._currentDisplayConetentLayer is ChapterMap m && m.ChapterId == chapterId && m.chapterData != null && !Pages.isChanging);
-		Engine.Run(0.5f);
-		return (ChapterMap)Pages._currentDisplayConetentLayer;
+		Tap("Chapter_2");
+		Page<ChapterMap>(m => m.ChapterId == "2");
 	}
 }

@@ -1,5 +1,6 @@
 // The rules the map's jobs rest on: when a "where to get it" route is open, the order of the routes, an
-// expedition's limit and step, and when a battle can be swept.
+// expedition's limit (from the battle's caps, else the player's progression level) and step, and when a battle
+// can be swept.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,30 +51,10 @@ public class MapRuleTests : MapTestBase
 	}
 
 	[Fact]
-	public void ClosedSlotRefusesTheRoute()
-	{
-		LoggedIn();
-		RedirectCell cell = Engine.Create<RedirectCell>();
-		GameTime.ServerUnix = LocalUnix(2024, 5, 4, 11, 0);
-		cell.setupCell(GameSystem.Summon, null, "1", new RedirectData.TimeSlotData("1", new List<RedirectTimeSlot> { Slot(1, 0, "10:00:00", "12:00:00") }, ""));
-		Assert.False(cell.GetComponentInChildren<UIWidget>(true) == null);
-		GameTime.ServerUnix = LocalUnix(2024, 5, 4, 13, 0);
-		cell.clicked();
-		Engine.Run(0.3f);
-		Assert.False(Utility.IS_CLICKED);
-		Assert.True(GetBlocked(cell).activeSelf);
-	}
-
-	static GameObject GetBlocked(RedirectCell cell)
-	{
-		return cell.transform.Find("blockedLayerContainer").gameObject;
-	}
-
-	[Fact]
 	public void RedirectRoutesSortSummonShopsBattlesThenOthers()
 	{
-		LoggedIn();
-		RedirectPopup popup = Engine.Create<RedirectPopup>();
+		EnterMain();
+		RedirectPopup popup = CommonMethod.ShowPopUpPage(Resources.Load<GameObject>("Prefabs/Pages UI/RedirectSys/ItemRedirectPopup")).GetComponent<RedirectPopup>();
 		RedirectBattleInfo Battle(string chapter, string type, string id) { return new RedirectBattleInfo(JSON.Parse("{\"chapter_id\":\"" + chapter + "\",\"battle_id\":\"" + id + "\",\"battle_type\":\"" + type + "\",\"stage_position\":\"2\",\"position\":\"3\",\"pre_battle_id\":\"-1\"}"), "0"); }
 		popup.AddCell(GameSystem.PvP);
 		popup.AddCell(GameSystem.BATTLE, null, Battle("1", "story", "1003"));
@@ -99,7 +80,6 @@ public class MapRuleTests : MapTestBase
 	{
 		GameObject go = CommonMethod.ShowPopUpPage(Resources.Load<GameObject>(StageSelectionLayer.ExpeditionPopupPath), false);
 		ExpeditionPopupPage popup = go.GetComponent<ExpeditionPopupPage>();
-		Wire(popup);
 		popup.SetBattle(battle);
 		Engine.Run(0.1f);
 		return popup;
@@ -108,8 +88,8 @@ public class MapRuleTests : MapTestBase
 	[Fact]
 	public void ExpeditionLimitComesFromTheBattlesCapsElseTheProgression()
 	{
-		LoggedIn();
-		ServerSettingManager.SharedManager.dict_ProgressionSetting[Me.progressionLevel] = new ProgressionSetting(JSON.Parse("{\"total_expeditions\":8}"));
+		lock (Server.Lock) Server.MapSettings["progression_setting"][0]["total_expeditions"] = 8;
+		EnterMain();
 		Assert.Equal(" / 08", Expedition(Battle("{\"ap_cost\":5}")).LimitNumlabel.text);
 		Assert.Equal(" / 01", Expedition(Battle("{\"ap_cost\":5,\"need_unlock\":1}")).LimitNumlabel.text);
 		Me.DataEventBattleList["1002"] = new DataEventBattle(JSON.Parse("{\"battle_id\":\"1002\",\"complete_count\":2,\"daily_complete_count\":1}"));
@@ -120,9 +100,7 @@ public class MapRuleTests : MapTestBase
 	[Fact]
 	public void ExpeditionStepsOneRunAtATimeWithItsAPAndTime()
 	{
-		LoggedIn();
-		ServerSettingManager.SharedManager.dict_ProgressionSetting[Me.progressionLevel] = new ProgressionSetting(JSON.Parse("{\"total_expeditions\":5}"));
-		ServerSettingManager.SharedManager.expeditionTimePerAP = 6;
+		EnterMain();
 		ExpeditionPopupPage popup = Expedition(Battle("{\"ap_cost\":10}"));
 		popup.slider.value = 0.5f;
 		Assert.Equal("03", popup.CurrentNumlabel.text);
@@ -142,8 +120,8 @@ public class MapRuleTests : MapTestBase
 	[Fact]
 	public void SweepNeedsEveryCrownAndOneTicketARun()
 	{
-		LoggedIn();
-		GameObject prefab = ShapePrefabs();
+		EnterMain();
+		GameObject prefab = Resources.Load<GameObject>(StageSelectionLayer.CellPrefabPath);
 		BattleSelectionCell Cell(int tickets, bool missionDone)
 		{
 			Me.itemDict["9004004"].ItemQTY = tickets;

@@ -1,0 +1,41 @@
+// "Where to get it" typed through the main scene: the seed's glyph in the item backpack lists its routes (a battle,
+// the summon page, the mall in a closed time slot).
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RedirectJobTests : MapTestBase
+{
+	public RedirectJobTests(LoginHost host) : base(host) { }
+
+	[Fact]
+	public void AGlyphsRoutesOpenTheBattleConfirmAndTheSummonPage_AClosedSlotIsRefused()
+	{
+		EnterMain();
+		Until(() => RedirectSetting.SharedSetting.glyph.ContainsKey("3001"));
+		Tap("SettingButton");
+		Call("SettingPage.onItemBackpackClicked");
+		Until(() => Shown("Tab2"));
+		Tap("Tab2");
+		Until(() => Shown("Glyph_gl1"));
+		Tap("Glyph_gl1");
+		Until(() => Find<RedirectCell>() != null);
+		Assert.Equal(new[] { "[A]", "[C]", "[N]010001000300001003" }, Find<RedirectPopup>().GetComponentsInChildren<RedirectCell>().Select(c => c.name).OrderBy(n => n));
+
+		// the mall's one slot is long over: its cell is shut, a tap on it opens nothing
+		RedirectCell mall = Find<RedirectCell>(c => c.name == "[C]");
+		Assert.False(mall.IsOpenTime());
+		Assert.True(Shown("[C]/blockedLayerContainer"));
+		Tap("[C]");
+		Engine.Run(0.5f);
+		Assert.Null(Find<ShopController>());
+
+		Tap("[N]010001000300001003");
+		Until(() => Find<RedirectBattleConfirmPopup>() != null);
+		Assert.Equal("1-3 battle_1003", Find<RedirectBattleConfirmPopup>().battleNameLabel.text);
+		Tap("RedirectBattleConfirmPopup/closeButton");
+
+		Tap("[A]");
+		Page<SummonPageController>(p => true);
+	}
+}
