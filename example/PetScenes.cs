@@ -114,11 +114,6 @@ public static class PetScenes
 		Scenes.OnTap<PetDetailPage_v2>(page.info.btnStarUp, p => p.OnClick_StarUp());
 		Scenes.OnTap<PetDetailBottomUI>(page.bottomUI.arrowLeft, p => p.OnClick_Left());
 		Scenes.OnTap<PetDetailBottomUI>(page.bottomUI.arrowRight, p => p.OnClick_Right());
-		// the redirect popup of a pet: a tap on a route's cell takes it
-		RedirectPopup redirect = MainScenes.PrefabOf<PetRedirectPopup>(RedirectPath).GetComponent<RedirectPopup>();
-		redirect.redirectCellPrefab.SetActive(false);
-		redirect.redirectCellPrefab = MainScenes.PrefabOf<RedirectCell>("Prefabs/Pages UI/RedirectSys/RedirectCell");
-		Scenes.OnTap<RedirectCell>(redirect.redirectCellPrefab.transform, p => p.clicked());
 	}
 
 	// the team editor's team: four pet places

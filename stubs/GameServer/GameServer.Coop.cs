@@ -278,7 +278,7 @@ public partial class GameServer
 		JArray rewards = new JArray();
 		if (win)
 		{
-			JObject completed = (JObject)(user["meta"]["completed_battle"] ?? (user["meta"]["completed_battle"] = new JObject()));
+			JObject completed = (JObject)(user["meta"]["completed_battle_id"] ?? (user["meta"]["completed_battle_id"] = new JObject()));
 			completed[(string)run["battle_id"]] = new JObject { ["completed"] = "True" };
 			foreach (JProperty r in ((JObject)run["meta"]["rewards"] ?? new JObject()).Properties())
 			{

@@ -76,6 +76,7 @@ public partial class GameServer
 			""recycle"": { ""summon"": { ""1"": 1, ""2"": 2, ""3"": 5, ""4"": 10 }, ""event"": { ""1"": 2, ""2"": 4, ""3"": 10, ""4"": 20 } },
 			""skills"": [], ""guild_buildings"": {}, ""kizuna"": [],
 			""glyph_sets"": [ { ""pet_id"": ""1001"" }, { ""pet_id"": ""1012"" }, { ""pet_id"": ""1020"" }, { ""pet_id"": ""1030"" }, { ""pet_id"": ""1048"" } ],
+			""glyphs"": [ { ""id"": ""3001"", ""name"": ""glyph_3001"", ""icon_path"": ""/glyph/3001.png"" } ],
 			""quality"": { ""0"": { ""items"": [ { ""item_id"": ""7"", ""count"": 1 } ], ""coins"": 200 }, ""1"": { ""items"": [ { ""item_id"": ""7"", ""count"": 2 } ], ""coins"": 500 },
 				""2"": { ""items"": [ { ""item_id"": ""7"", ""count"": 4 } ], ""coins"": 1000 }, ""3"": { ""items"": [ { ""item_id"": ""7"", ""count"": 8 } ], ""coins"": 2000 },
 				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 } },

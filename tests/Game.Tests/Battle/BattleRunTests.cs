@@ -63,7 +63,7 @@ public class BattleRunTests : MainTestBase
 	}
 
 	/// <summary>Links blocks until the battle ends, then waits for the result page.</summary>
-	static ResultPage PlayToResult(GameSystem_LinkMatch core)
+	internal static ResultPage PlayToResult(GameSystem_LinkMatch core)
 	{
 		for (int move = 0; move < 60 && !core._gameEnd; move++) Link(core);
 		Assert.True(core._gameEnd);

@@ -108,7 +108,7 @@ public class ChatRuleTests : ChatTestBase
 			Assert.Equal(52, (int)answer["data"]["ap"]);
 			Assert.Equal(GameServer.BattleLogUnknown, (int)ally.Api("coop/battle_end", "e=" + end)["code"]);
 			Assert.Equal(GameServer.BattleLogUnknown, (int)stranger.Api("coop/battle_end", "e=" + end)["code"]);
-			lock (Server.Lock) Assert.Equal("True", (string)Server.State["users"][1]["meta"]["completed_battle"]["10103"]["completed"]);
+			lock (Server.Lock) Assert.Equal("True", (string)Server.State["users"][1]["meta"]["completed_battle_id"]["10103"]["completed"]);
 		}
 	}
 }

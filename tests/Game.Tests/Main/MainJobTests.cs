@@ -19,7 +19,7 @@ public class MainJobTests : MainTestBase
 	public void ALockedTabTellsWhy()
 	{
 		// summon waits for the first battle
-		lock (Server.Lock) ((JObject)SeedUser["meta"]["completed_battle"]).Remove("14");
+		lock (Server.Lock) ((JObject)SeedUser["meta"]["completed_battle_id"]).Remove("14");
 		EnterMain();
 		Tap("SummonTab");
 		Assert.Equal(MenuPageEnum.Main, Msc.currentPage);
@@ -107,7 +107,7 @@ public class MainJobTests : MainTestBase
 	[Fact]
 	public void NewPlayersFirstFingerPointsAtTheChapterThenTheMapTakesOver()
 	{
-		lock (Server.Lock) SeedUser["meta"]["completed_battle"] = new JObject();
+		lock (Server.Lock) SeedUser["meta"]["completed_battle_id"] = new JObject();
 		EnterMain();
 		MainPageController main = (MainPageController)Pm._currentDisplayConetentLayer;
 		Assert.Same(main.chapterButton, Pm.TutorialControl.Target);
