@@ -42,8 +42,9 @@ public static class BattleScenes
 		ChapterMap_UserGuide map = go.GetComponent<ChapterMap_UserGuide>();
 		foreach (string id in GuidePoints)
 		{
-			GameObject icon = Engine.CreateObject(id, typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider), typeof(GuidePointTap));
+			GameObject icon = Engine.CreateObject(id, typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider));
 			icon.transform.SetParent(map._stageSelectionPanel.transform, false);
+			Scenes.OnTap<ChapterMap_UserGuide>(icon.transform, m => m.OnStageIconSelected(UIButton.current.gameObject));
 			icon.GetComponent<StageSelectionIcon>().dropTips.gameObject.SetActive(false);
 		}
 		typeof(ChapterMap_UserGuide).GetField("_firstBattlePoint", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -51,23 +52,7 @@ public static class BattleScenes
 		map.blackMask.gameObject.name = "BlackMask";
 		map._tapFinger.SetActive(false);
 		map.storyPlayer.gameObject.SetActive(false);
-		map.storyPlayer.gameObject.AddComponent<StoryTap>();
-	}
-
-	/// <summary>A story player on screen takes a tap: its next page (after the last one it ends).</summary>
-	public class StoryTap : MonoBehaviour
-	{
-		void OnClick() { GetComponent<StoryPlayer>().OnTapped(); }
-	}
-
-	/// <summary>A point of the tutorial's map: tells the map it was tapped.</summary>
-	public class GuidePointTap : MonoBehaviour
-	{
-		void OnClick()
-		{
-			ChapterMap_UserGuide map = GetComponentInParent<ChapterMap_UserGuide>();
-			if (map != null) map.OnStageIconSelected(gameObject);
-		}
+		Scenes.OnTap<StoryPlayer>(map.storyPlayer, p => p.OnTapped());   // a tap turns the story's page
 	}
 
 	public static void BuildBattle(Type engine)
@@ -99,7 +84,7 @@ public static class BattleScenes
 			}
 		// the battle field's background, where the waves come in
 		new GameObject("BattleBackground").transform.SetParent(core._top_field.transform, false);
-		core.ui.Story.gameObject.AddComponent<StoryTap>();
+		Scenes.OnTap<StoryPlayer>(core.ui.Story, p => p.OnTapped());
 		// the battle's buttons, wired as the prefab wires them; the HP bars show their numbers
 		EventDelegate.Set(core.ui.btnPause.onClick, core.OnPauseTapped);
 		EventDelegate.Set(core.ui.btnAuto.onClick, core.OnAutoTapped);

@@ -113,6 +113,7 @@ public static class MainScenes
 		if (tapFinger != null) tapFinger.SetActive(false);
 		msc._GuideMask.SetActive(false);
 		msc.storyPlayer.gameObject.SetActive(false);
+		Scenes.OnTap<StoryPlayer>(msc.storyPlayer, p => p.OnTapped());
 
 		// the back button pops the page on screen; the top bar's buttons open the settings and the profile
 		UIEventListener.Get(nav.navBackButton.gameObject).onClick = g => PagesManager.TapBackButton();

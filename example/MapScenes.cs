@@ -47,14 +47,15 @@ public static class MapScenes
 			arrows.rightArrow.transform.SetParent(arrows.transform, false);
 		}
 		Scenes.OnTap<ChapterMap>(map._worldMapBtn, p => p.OnMapTapped());
-		map._eventPoint.AddComponent<StageIconTap>();
+		Scenes.OnTap<ChapterMap>(map._eventPoint.transform, m => m.OnStageIconSelected(UIButton.current.gameObject));
 		Object.DestroyImmediate(map.expeditionButton);
 		map.expeditionButton = null;
 		map.prefabClockTower = Asset(map.prefabClockTower, ClockTowerPath);
 		for (int i = 0; i < StageIcons; i++)
 		{
-			GameObject icon = Engine.CreateObject("StageIcon" + (i + 1), typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider), typeof(StageIconTap));
+			GameObject icon = Engine.CreateObject("StageIcon" + (i + 1), typeof(UIWidget), typeof(StageSelectionIcon), typeof(BoxCollider));
 			icon.transform.SetParent(map._stageSelectionPanel.transform, false);
+			Scenes.OnTap<ChapterMap>(icon.transform, m => m.OnStageIconSelected(UIButton.current.gameObject));
 			icon.GetComponent<StageSelectionIcon>().dropTips.gameObject.SetActive(false);
 			icon.SetActive(false);
 		}
@@ -95,7 +96,7 @@ public static class MapScenes
 		Scenes.OnTap<ExpeditionPopupPage>(popup.maxBtn, p => p.MaxFreq());
 		Scenes.OnTap<ExpeditionPopupPage>(popup.minBtn, p => p.MinFreq());
 		popup.slider.value = 0f;
-		popup.gameObject.AddComponent<ExpeditionSlider>();
+		EventDelegate.Set(popup.slider.onChange, () => UIProgressBar.current.GetComponentInParent<ExpeditionPopupPage>(true).SliderChange());
 		ExpeditionMapIcon icon = Resources.Load<GameObject>(ExpeditionIconPath).GetComponent<ExpeditionMapIcon>();
 		Scenes.OnTap<ExpeditionMapIcon>(icon, p => p.PopUpExpedition());
 		icon.ExpeditionResultPrefab = Asset(icon.ExpeditionResultPrefab, "Prefabs/Pages UI/Expedition/ExpeditonResultPage");
@@ -151,25 +152,5 @@ public static class MapScenes
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
 		return go.AddComponent<T>();
-	}
-
-	/// <summary>A stage icon's button (and the clock tower's point): tells its map it was tapped.</summary>
-	public class StageIconTap : MonoBehaviour
-	{
-		void OnClick()
-		{
-			ChapterMap map = GetComponentInParent<ChapterMap>();
-			if (map != null) map.OnStageIconSelected(gameObject);
-		}
-	}
-
-	/// <summary>The expedition popup's slider tells the popup of each change (as the prefab's onChange does).</summary>
-	public class ExpeditionSlider : MonoBehaviour
-	{
-		void Awake()
-		{
-			ExpeditionPopupPage popup = GetComponent<ExpeditionPopupPage>();
-			EventDelegate.Set(popup.slider.onChange, popup.SliderChange);
-		}
 	}
 }
