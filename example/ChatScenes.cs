@@ -101,7 +101,7 @@ public static class ChatScenes
 	{
 		GameObject prefab = Resources.Load<GameObject>(CoopPath + "CoopLobbyNavPage");
 		CoopLobbyNavPage page = prefab.GetComponent<CoopLobbyNavPage>();
-		if (page.joinRoomPrefab.transform.parent != prefab.transform) return prefab;
+		if (page.joinRoomPrefab.name != "joinRoomPrefab") return prefab;
 		Set(page, "sortFilterPrefab", PrefabOf<CoopRoomFilterPopup>(CoopPath + "CoopRoomFilterPopup"));
 		Set(page, "prefabPopupCreate", PrefabOf<CoopCreateRoomPopup>(CoopPath + "CoopCreateRoomPopup"));
 		Set(page, "coopRoomPrefab", WaitingRoom());

@@ -2,7 +2,8 @@
 // A serialized field of the game's components (public or [SerializeField]) that is null gets a placeholder named
 // after the field: a child GameObject (holding the field's component type), or a blank asset; strings, arrays and
 // lists get empty values, as Unity's serializer gives them. A field of a game type that the object or one above it
-// holds points at that part instead. A placeholder GameObject adds the component asked of it.
+// holds points at that part instead; a field named as a prefab gets a placeholder prefab (an asset, out of the
+// scene). A placeholder GameObject adds the component asked of it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -74,10 +75,11 @@ namespace UnityEngine
 			if (t == typeof(string)) return "";
 			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
-			if (t == typeof(GameObject)) return NewChild(name, owner);
+			if (t == typeof(GameObject)) return IsPrefab(name) ? Prefab(name) : NewChild(name, owner);
 			if (typeof(Component).IsAssignableFrom(t))
 			{
 				if (t.IsAbstract || t.IsGenericTypeDefinition) return null;
+				if (IsPrefab(name)) return Asset(t, name);
 				Component held = Held(t, owner);
 				if (held != null) return held;
 				GameObject child = NewChild(name, owner);
@@ -90,6 +92,12 @@ namespace UnityEngine
 				catch (Exception) { return null; }
 			}
 			return null;
+		}
+
+		// A field named as a prefab holds an asset, not a part of the scene.
+		static bool IsPrefab(string name)
+		{
+			return name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 		}
 
 		// A part of the game's own type that the object or one above it already holds (the prefab's page, the part
