@@ -74,7 +74,14 @@ public class LoginJobTests : LoginTestBase
 	public void GuestSignIn()
 	{
 		int accounts = Count("accounts");
-		GuestToQuickLogin();
+		// the sign-in buttons take no touch while they are at zero scale, before the tap to start
+		StartAndChooseLanguage();
+		Assert.StartsWith("nothing to touch", Do("tap guestLoginButton"));
+		Assert.Equal(accounts, Count("accounts"));
+		Until(() => Shown("TaptoStartObj"));
+		Tap("TaptoStartObj");
+		Tap("guestLoginButton");
+		Until(() => Shown("QuickLoginObj"));
 		Assert.Equal(accounts + 1, Count("accounts"));
 		Assert.Equal(QuasaRiaDK.instance.r2Name, Config.CurrentUserData[ConfigKey.kUsername].Value);
 		Assert.Equal("0", Config.CurrentUserData[ConfigKey.kAccountType].Value);
