@@ -26,7 +26,7 @@ public partial class GameServer
   ""chapters"": {
     ""1"": { ""chapter_name"": ""chapter_1"", ""chapter_crown_rewards"": { ""crown_required_1"": 2, ""crown_required_2"": 4, ""crown_required_3"": 6 },
       ""stages"": [ { ""stage_id"": ""1"", ""name"": ""stage_1"", ""position"": 1, ""battle_ids"": [ ""1001"", ""1002"", ""1003"" ], ""meta"": {} },
-                    { ""stage_id"": ""2"", ""name"": ""stage_2"", ""position"": 2, ""battle_ids"": [ ""1004"", ""1005"" ], ""meta"": {} },
+                    { ""stage_id"": ""2"", ""name"": ""stage_2"", ""position"": 2, ""battle_ids"": [ ""1004"", ""1005"", ""1008"" ], ""meta"": {} },
                     { ""stage_id"": ""3"", ""name"": ""stage_3"", ""position"": 3, ""battle_ids"": [ ""1006"" ], ""meta"": {} } ] },
     ""2"": { ""chapter_name"": ""chapter_2"", ""stages"": [ { ""stage_id"": ""4"", ""name"": ""stage_4"", ""position"": 1, ""battle_ids"": [ ""2001"" ], ""meta"": {} } ] },
     ""997"": { ""chapter_name"": ""clock_tower"", ""stages"": [ { ""stage_id"": ""9701"", ""name"": ""stage_9701"", ""position"": 1, ""battle_ids"": [ ""97001"" ], ""meta"": {},
@@ -40,6 +40,7 @@ public partial class GameServer
     ""1003"": { ""name"": ""battle_1003"", ""number"": ""1-3"", ""ss_type"": ""elite"", ""meta"": { ""ap_cost"": 6, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 3, ""asset_id"": ""1048"", ""value"": 2 } ] } },
     ""1004"": { ""name"": ""battle_1004"", ""number"": ""2-1"", ""ss_type"": ""evo"", ""meta"": { ""ap_cost"": 8, ""need_unlock"": 1, ""key_type"": ""9004001"", ""key_amount"": 1, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] } },
     ""1005"": { ""name"": ""battle_1005"", ""number"": ""2-2"", ""ss_type"": ""coop"", ""meta"": { ""ap_cost"": 10, ""daily_entering"": 3, ""missions"": [], ""rewards_pool"": [] } },
+    ""1008"": { ""name"": ""battle_1008"", ""number"": ""2-3"", ""ss_type"": ""evo"", ""meta"": { ""ap_cost"": 8, ""need_unlock"": 1, ""key_type"": ""9004001"", ""key_amount"": 1, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] } },
     ""1006"": { ""name"": ""battle_1006"", ""number"": ""3-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
     ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
     ""97001"": { ""name"": ""battle_97001"", ""number"": ""1"", ""ss_type"": ""normal"", ""meta"": { ""ap_cost"": 8, ""missions"": [ { ""mission_id"": ""1"", ""serial"": ""970011"" } ], ""rewards_pool"": [ { ""asset_type"": 8, ""asset_id"": ""5001"", ""value"": 1 } ] } },
