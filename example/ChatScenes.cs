@@ -7,7 +7,6 @@
 // the waiting room: its seats, its chat (the input panel in its Lobby mode over a room of the lobby channel), its
 // ready, start and team buttons. The co-op battle's scene holds the co-op engine (Coop_LinkMatch).
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public static class ChatScenes
@@ -47,7 +46,7 @@ public static class ChatScenes
 		Bubbles(page.guildChatRoopm);
 		page.guildChatRoopm.gameObject.SetActive(false);
 		Bubbles(page.prviatePage);
-		Set(page.prviatePage, "friendCellPrefab", Asset(ChatPath + "ChatFriendCell", typeof(UILabel)));
+		Scenes.Set(page.prviatePage, "friendCellPrefab", Scenes.PrefabOf<UILabel>(ChatPath + "ChatFriendCell"));
 		page.prviatePage.gameObject.SetActive(false);
 		return prefab;
 	}
@@ -59,15 +58,15 @@ public static class ChatScenes
 		GameObject go = Engine.CreateObject("messageControl", typeof(MessagerControllerPanel));
 		go.transform.SetParent(page.transform, false);
 		MessagerControllerPanel panel = go.GetComponent<MessagerControllerPanel>();
-		Set(page, "messageControl", panel);
-		Set(panel, "coopgame", null);
-		Set(panel, "guildChatRoom", guildRoom);
-		Scenes.OnSubmit<MessagerControllerPanel>(Get<UIInput>(panel, "inputField"), p => p.onSubmit());
-		GameObject inputs = Get<UIWidget>(panel, "TextInputContainer").gameObject;
+		Scenes.Set(page, "messageControl", panel);
+		Scenes.Set(panel, "coopgame", null);
+		Scenes.Set(panel, "guildChatRoom", guildRoom);
+		Scenes.OnSubmit<MessagerControllerPanel>(Scenes.Get<UIInput>(panel, "inputField"), p => p.onSubmit());
+		GameObject inputs = Scenes.Get<UIWidget>(panel, "TextInputContainer").gameObject;
 		Scenes.OnTap<MessagerControllerPanel>(Scenes.Button(inputs, "TemplateButton"), p => p.OnClick_TemplateMsg());
 		Scenes.OnTap<MessagerControllerPanel>(Scenes.Button(inputs, "EmojiButton"), p => p.OnClick_Emoji());
-		ChatTemplateDisplayController cells = Get<UIWidget>(panel, "chatTemplateContainer").GetComponent<ChatTemplateDisplayController>();
-		Set(cells, "cellPrefab", Asset(ChatPath + "ChatTemplateCell", typeof(ChatTemplateDisplayButton)));
+		ChatTemplateDisplayController cells = Scenes.Get<UIWidget>(panel, "chatTemplateContainer").GetComponent<ChatTemplateDisplayController>();
+		Scenes.Set(cells, "cellPrefab", Scenes.PrefabOf<ChatTemplateDisplayButton>(ChatPath + "ChatTemplateCell"));
 		return panel;
 	}
 
@@ -75,12 +74,12 @@ public static class ChatScenes
 	static void Room(ChatRoomPage room)
 	{
 		Bubbles(room);
-		Set(room, "manageMessagePrefab", null);
+		Scenes.Set(room, "manageMessagePrefab", null);
 	}
 
 	static void Bubbles(Component room)
 	{
-		Set(room, "chatBubblePrefab", Asset(ChatPath + "ChatBubble_Room", typeof(ChatBubble_Room)));
+		Scenes.Set(room, "chatBubblePrefab", Scenes.PrefabOf<ChatBubble_Room>(ChatPath + "ChatBubble_Room"));
 	}
 
 	// the settings' preset page: an input for each preset the chat panel offers
@@ -102,12 +101,12 @@ public static class ChatScenes
 		GameObject prefab = Resources.Load<GameObject>(CoopPath + "CoopLobbyNavPage");
 		CoopLobbyNavPage page = prefab.GetComponent<CoopLobbyNavPage>();
 		if (page.joinRoomPrefab.name != "joinRoomPrefab") return prefab;
-		Set(page, "sortFilterPrefab", PrefabOf<CoopRoomFilterPopup>(CoopPath + "CoopRoomFilterPopup"));
-		Set(page, "prefabPopupCreate", PrefabOf<CoopCreateRoomPopup>(CoopPath + "CoopCreateRoomPopup"));
-		Set(page, "coopRoomPrefab", WaitingRoom());
-		Set(page, "joinRoomPrefab", Cell("CoopBattleRoomCell"));
-		Set(page, "createRoomPrefab", Cell("CoopBattleCreateCell"));
-		Set(prefab.GetComponent<UIScrollModule>(), "elementPrefab", page.joinRoomPrefab);
+		Scenes.Set(page, "sortFilterPrefab", Scenes.PrefabOf<CoopRoomFilterPopup>(CoopPath + "CoopRoomFilterPopup"));
+		Scenes.Set(page, "prefabPopupCreate", Scenes.PrefabOf<CoopCreateRoomPopup>(CoopPath + "CoopCreateRoomPopup"));
+		Scenes.Set(page, "coopRoomPrefab", WaitingRoom());
+		Scenes.Set(page, "joinRoomPrefab", Cell("CoopBattleRoomCell"));
+		Scenes.Set(page, "createRoomPrefab", Cell("CoopBattleCreateCell"));
+		Scenes.Set(prefab.GetComponent<UIScrollModule>(), "elementPrefab", page.joinRoomPrefab);
 		page.popPass.transform.SetParent(page.popup.transform, false);
 		Scenes.OnTap<CoopLobbyNavPage>(Scenes.Button(page.popup.gameObject, "SearchButton"), p => p.OnClick_SearchRoom());
 		Scenes.OnTap<CoopLobbyNavPage>(Scenes.Button(page.popup.gameObject, "CloseButton"), p => p.CloseSearchPopup());
@@ -118,7 +117,7 @@ public static class ChatScenes
 	// a room cell (the lobby loads the create tab's by its path): its join button, or the full room's
 	static GameObject Cell(string name)
 	{
-		GameObject prefab = PrefabOf<CoopBattleRoomCell>(CoopPath + name);
+		GameObject prefab = Scenes.PrefabOf<CoopBattleRoomCell>(CoopPath + name);
 		CoopBattleRoomCell cell = prefab.GetComponent<CoopBattleRoomCell>();
 		if (!cell.btnFull.gameObject.activeSelf) return prefab;
 		Scenes.OnTap<CoopBattleRoomCell>(cell.btnJoin, p => p.OnPlayButtonClicked());
@@ -130,9 +129,9 @@ public static class ChatScenes
 	// the waiting room: four seats, the room's chat, the ready, start and team buttons
 	static GameObject WaitingRoom()
 	{
-		GameObject prefab = PrefabOf<CoopRoomWaitingNavPage>(CoopPath + "CoopRoomWaitingNavPage");
+		GameObject prefab = Scenes.PrefabOf<CoopRoomWaitingNavPage>(CoopPath + "CoopRoomWaitingNavPage");
 		CoopRoomWaitingNavPage page = prefab.GetComponent<CoopRoomWaitingNavPage>();
-		System.Collections.Generic.List<UILabel> seats = Get<System.Collections.Generic.List<UILabel>>(page, "seatLabels");
+		System.Collections.Generic.List<UILabel> seats = Scenes.Get<System.Collections.Generic.List<UILabel>>(page, "seatLabels");
 		if (seats.Count > 0) return prefab;
 		for (int i = 0; i < 4; i++)
 		{
@@ -146,45 +145,5 @@ public static class ChatScenes
 		Scenes.OnTap<CoopRoomWaitingNavPage>(page.startButton, p => p.OnClick_Start());
 		Scenes.OnTap<CoopRoomWaitingNavPage>(Scenes.Button(prefab, "TeamButton"), p => p.OnClick_Team());
 		return prefab;
-	}
-
-	// ----- prefab parts -----
-
-	// a prefab of the path holding the component (and its parts)
-	static GameObject Asset(string path, Type component)
-	{
-		GameObject prefab = Resources.Load<GameObject>(path);
-		prefab.GetComponent(component);
-		return prefab;
-	}
-
-	static GameObject PrefabOf<T>(string path) where T : Component
-	{
-		return Asset(path, typeof(T));
-	}
-
-	static T Get<T>(object o, string field) where T : class
-	{
-		return (T)Field(o, field).GetValue(o);
-	}
-
-	// sets a serialized field; the placeholder it held before goes
-	static void Set(object o, string field, object value)
-	{
-		FieldInfo f = Field(o, field);
-		Component old = f.GetValue(o) as Component;
-		GameObject oldObject = old != null ? old.gameObject : f.GetValue(o) as GameObject;
-		if (oldObject != null && oldObject != (object)value && oldObject.transform.parent != null) UnityEngine.Object.DestroyImmediate(oldObject);
-		f.SetValue(o, value);
-	}
-
-	static FieldInfo Field(object o, string field)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) return f;
-		}
-		return null;
 	}
 }

@@ -23,12 +23,12 @@ public static class LoginScenes
 		LoginManager lm = go.GetComponent<LoginManager>();
 
 		// prefabs are assets, not objects of the scene (the placeholders made for them are left out of sight)
-		lm.serverListPrefab = Prefab(lm.serverListPrefab, "Prefabs/ServerListPopup");
-		lm.announcementPagePrefab = Prefab(lm.announcementPagePrefab, "Prefabs/AnnouncementPage");
+		lm.serverListPrefab = Scenes.Prefab(lm.serverListPrefab, "Prefabs/ServerListPopup");
+		lm.announcementPagePrefab = Scenes.Prefab(lm.announcementPagePrefab, "Prefabs/AnnouncementPage");
 		lm.announcementPagePrefab.GetComponent<AnnouncementPage>();
-		lm.guestRegisterNoticePopupPrefab = Prefab(lm.guestRegisterNoticePopupPrefab, "Prefabs/GuestRegisterNoticePopup");
-		lm.r2dSDKPrefab = Prefab(lm.r2dSDKPrefab, "Prefabs/QuasaRiaDK");
-		lm.doubleConfirmPopup = Prefab(lm.doubleConfirmPopup, "Prefabs/DoubleConfirmPopup");
+		lm.guestRegisterNoticePopupPrefab = Scenes.Prefab(lm.guestRegisterNoticePopupPrefab, "Prefabs/GuestRegisterNoticePopup");
+		lm.r2dSDKPrefab = Scenes.Prefab(lm.r2dSDKPrefab, "Prefabs/QuasaRiaDK");
+		lm.doubleConfirmPopup = Scenes.Prefab(lm.doubleConfirmPopup, "Prefabs/DoubleConfirmPopup");
 
 		// the account form holds its inputs and buttons
 		lm.loginAccount.gameObject.SetActive(false);
@@ -68,12 +68,6 @@ public static class LoginScenes
 		Button(lm.announcementBtn, lm.OnAnnouncementClick);
 		Button(lm.customerServiceBtn, g => lm.onCSClicked());
 		Button(lm.userCenterBtn, g => lm.onUserCenterClicked());
-	}
-
-	static GameObject Prefab(GameObject placeholder, string path)
-	{
-		placeholder.SetActive(false);
-		return Resources.Load<GameObject>(path);
 	}
 
 	static void Under(GameObject parent, params GameObject[] children)

@@ -91,25 +91,25 @@ public static class MainScenes
 		msc.godList = msc.summonedList = msc.nonSummonList = null;
 
 		// prefabs are assets (the placeholders made for them are left out of sight)
-		msc.prefabGuild = Prefab(msc.prefabGuild, "Prefabs/Pages UI/Guild/GuildPage");
-		msc.prefabCreateGuild = Prefab(msc.prefabCreateGuild, "Prefabs/Pages UI/Guild/CreateGuildPage");
-		msc.prefabProfile = Prefab(msc.prefabProfile, "Prefabs/Pages UI/Profile/PlayerProfile");
+		msc.prefabGuild = Scenes.Prefab(msc.prefabGuild, "Prefabs/Pages UI/Guild/GuildPage");
+		msc.prefabCreateGuild = Scenes.Prefab(msc.prefabCreateGuild, "Prefabs/Pages UI/Guild/CreateGuildPage");
+		msc.prefabProfile = Scenes.Prefab(msc.prefabProfile, "Prefabs/Pages UI/Profile/PlayerProfile");
 		// the profile's leader icon is made by the info popup itself on its first show
 		ProfileInfo info = msc.prefabProfile.GetComponent<PlayerProfile>().info;
 		if (info.leaderIcon != null) UnityEngine.Object.DestroyImmediate(info.leaderIcon.gameObject);
 		info.leaderIcon = null;
-		SetPrivate(msc, "_settingPagePrefab", Prefab(Get<GameObject>(msc, "_settingPagePrefab"), "Prefabs/Pages UI/Setting/SettingPage"));
-		SettingPrefabs(Get<GameObject>(msc, "_settingPagePrefab"));
-		SettingScenes.Wire(Get<GameObject>(msc, "_settingPagePrefab"), msc.prefabProfile);
-		SetPrivate(msc, "_DailySigninPrefab", Prefab(Get<GameObject>(msc, "_DailySigninPrefab"), "Prefabs/Pages UI/DailySignIn"));
+		Scenes.Set(msc, "_settingPagePrefab", Scenes.Prefab(Scenes.Get<GameObject>(msc, "_settingPagePrefab"), "Prefabs/Pages UI/Setting/SettingPage"));
+		SettingPrefabs(Scenes.Get<GameObject>(msc, "_settingPagePrefab"));
+		SettingScenes.Wire(Scenes.Get<GameObject>(msc, "_settingPagePrefab"), msc.prefabProfile);
+		Scenes.Set(msc, "_DailySigninPrefab", Scenes.Prefab(Scenes.Get<GameObject>(msc, "_DailySigninPrefab"), "Prefabs/Pages UI/DailySignIn"));
 		foreach (string field in new[] { "prefabTeamEditor", "prefabExploreTeamEditor", "prefabDeathMatchTeamEditor", "prefabBackPack",
 			"prefabPetBackPack", "prefabFriends", "prefabGodDetail", "prefabPetDetail", "prefabItemPack", "prefabMultiSummonResult" })
 		{
 			FieldInfo f = typeof(MainSceneController).GetField(field);
-			f.SetValue(msc, Prefab((GameObject)f.GetValue(msc), "Prefabs/Pages UI/" + field.Substring(6)));
+			f.SetValue(msc, Scenes.Prefab((GameObject)f.GetValue(msc), "Prefabs/Pages UI/" + field.Substring(6)));
 		}
 		PetScenes.Wire(msc);
-		GameObject tapFinger = Get<GameObject>(msc, "_tapFinger");
+		GameObject tapFinger = Scenes.Get<GameObject>(msc, "_tapFinger");
 		if (tapFinger != null) tapFinger.SetActive(false);
 		msc._GuideMask.SetActive(false);
 		msc.storyPlayer.gameObject.SetActive(false);
@@ -117,7 +117,7 @@ public static class MainScenes
 
 		// the back button pops the page on screen; the top bar's buttons open the settings and the profile
 		UIEventListener.Get(nav.navBackButton.gameObject).onClick = g => PagesManager.TapBackButton();
-		nav.navChatButton.chatGroupPagePrefab = Prefab(nav.navChatButton.chatGroupPagePrefab, "Prefabs/Pages UI/Chat/ChatGroupPage");
+		nav.navChatButton.chatGroupPagePrefab = Scenes.Prefab(nav.navChatButton.chatGroupPagePrefab, "Prefabs/Pages UI/Chat/ChatGroupPage");
 		ChatScenes.Wire(nav, msc.pageMain.GetComponent<MainPageController>());
 		Button(nav.navTopBar.gameObject, "SettingButton", g => msc.ShowSettingPage());
 		Button(nav.navTopBar.gameObject, "ProfileButton", g => msc.ShowProfile());
@@ -131,19 +131,19 @@ public static class MainScenes
 		main.eventMarquee = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
 		main.eventMarquee.name = "EventMarquee";
 		main.eventMarquee.transform.SetParent(main.transform, false);
-		main.prefabSevenDayMission = Prefab(main.prefabSevenDayMission, WelfareScenes.SevenDayPagePath);
+		main.prefabSevenDayMission = Scenes.Prefab(main.prefabSevenDayMission, WelfareScenes.SevenDayPagePath);
 		WelfareScenes.SevenDayPage();
 		WelfareScenes.MainPageButtons(main);
-		main.prefabCarnivalShop = Prefab(main.prefabCarnivalShop, ShopScenes.CarnivalShopPath);
+		main.prefabCarnivalShop = Scenes.Prefab(main.prefabCarnivalShop, ShopScenes.CarnivalShopPath);
 		ShopScenes.CarnivalShop();
-		main.prefabWheel = Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
+		main.prefabWheel = Scenes.Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
 		main.prefabWheel.GetComponent<WheelPage>();
 		MailScenes.Wire(main);
 	}
 
 	static void Tab(MainSceneController msc, NavBar nav, string field, string name, MenuPageEnum page, UIEventListener.VoidDelegate onClick)
 	{
-		UIButton button = Get<UIButton>(msc, field);
+		UIButton button = Scenes.Get<UIButton>(msc, field);
 		button.name = name;
 		button.transform.SetParent(nav.navBottomBar.transform, false);
 		MenuButton menu = button.gameObject.AddComponent<MenuButton>();
@@ -170,31 +170,19 @@ public static class MainScenes
 	{
 		SettingPage page = prefab.GetComponent<SettingPage>();
 		foreach (string field in new[] { "accountBindingPrefab", "_battleConfigPrefab", "itemBackpackPrefab", "chatTemplateSettingPrefab", "_notificationSettingPrefab" })
-			Get<GameObject>(page, field).SetActive(false);
-		page.accountBindingPrefab = PrefabOf<AccountBindingPopupPage>("Prefabs/Pages UI/Setting/AccountBindingPopup");
-		SetPrivate(page, "_battleConfigPrefab", PrefabOf<BattleConfigurePopupPage>("Prefabs/Pages UI/Setting/BattleConfigurePopup"));
-		SetPrivate(page, "itemBackpackPrefab", PrefabOf<ItemBackpackPage>("Prefabs/Pages UI/Item/ItemBackpackPage"));
-		SetPrivate(page, "chatTemplateSettingPrefab", PrefabOf<ChatTemplatePage>("Prefabs/Pages UI/Chat/ChatTemplatePage"));
-		GameObject notifications = PrefabOf<PushNotificationPopupPage>("Prefabs/Pages UI/Setting/PushNotificationPopup");
+			Scenes.Get<GameObject>(page, field).SetActive(false);
+		page.accountBindingPrefab = Scenes.PrefabOf<AccountBindingPopupPage>("Prefabs/Pages UI/Setting/AccountBindingPopup");
+		Scenes.Set(page, "_battleConfigPrefab", Scenes.PrefabOf<BattleConfigurePopupPage>("Prefabs/Pages UI/Setting/BattleConfigurePopup"));
+		Scenes.Set(page, "itemBackpackPrefab", Scenes.PrefabOf<ItemBackpackPage>("Prefabs/Pages UI/Item/ItemBackpackPage"));
+		Scenes.Set(page, "chatTemplateSettingPrefab", Scenes.PrefabOf<ChatTemplatePage>("Prefabs/Pages UI/Chat/ChatTemplatePage"));
+		GameObject notifications = Scenes.PrefabOf<PushNotificationPopupPage>("Prefabs/Pages UI/Setting/PushNotificationPopup");
 		PushNotificationPopupPage n = notifications.GetComponent<PushNotificationPopupPage>();
 		n.switchButtonList = new[] { n._apSwitch, n._dailyLoginSwitch, n._dailyBossSwitch, n._freeDrawSwitch, n._fdCoopRoomSwitch,
 			n._guildCoopRoomSwitch, n._skillConfirmSwitch, n._expeditonSwitch, n._exploreSwitch };
-		SetPrivate(page, "_notificationSettingPrefab", notifications);
+		Scenes.Set(page, "_notificationSettingPrefab", notifications);
 		((GameObject)Resources.Load("Prefabs/Pages UI/Setting/CreditPage")).GetComponent<CreditPage>();
 	}
 
-	internal static GameObject PrefabOf<T>(string path) where T : Component
-	{
-		GameObject prefab = Resources.Load<GameObject>(path);
-		prefab.GetComponent<T>();
-		return prefab;
-	}
-
-	public static GameObject Prefab(GameObject placeholder, string path)
-	{
-		if (placeholder != null) placeholder.SetActive(false);
-		return Resources.Load<GameObject>(path);
-	}
 
 	static void Button(GameObject parent, string name, UIEventListener.VoidDelegate onClick)
 	{
@@ -203,13 +191,4 @@ public static class MainScenes
 		UIEventListener.Get(go).onClick = onClick;
 	}
 
-	internal static T Get<T>(object o, string field) where T : class
-	{
-		return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-	}
-
-	internal static void SetPrivate(object o, string field, object value)
-	{
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-	}
 }

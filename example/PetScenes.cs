@@ -47,12 +47,12 @@ public static class PetScenes
 	static void SummonPage(SummonPageController page)
 	{
 		page.startupTitleUIMode = NavBar.TtileBarUIMode.RightBtn;
-		PurchaseButtonModule single = MainScenes.Get<PurchaseButtonModule>(page, "m_BtnSingle");
-		PurchaseButtonModule multi = MainScenes.Get<PurchaseButtonModule>(page, "m_BtnMulti");
+		PurchaseButtonModule single = Scenes.Get<PurchaseButtonModule>(page, "m_BtnSingle");
+		PurchaseButtonModule multi = Scenes.Get<PurchaseButtonModule>(page, "m_BtnMulti");
 		Replace(page, "_btnSingleDraw", single.gameObject);
 		Replace(page, "_btnMulti", multi.gameObject);
-		Object.Destroy(MainScenes.Get<UIWidget>(page, "_btnSingleDrawWidget").gameObject);
-		MainScenes.SetPrivate(page, "_btnSingleDrawWidget", single.gameObject.AddComponent<UIWidget>());
+		Object.Destroy(Scenes.Get<UIWidget>(page, "_btnSingleDrawWidget").gameObject);
+		Scenes.Set(page, "_btnSingleDrawWidget", single.gameObject.AddComponent<UIWidget>());
 		Scenes.OnTap<SummonPageController>(single, p => p.OnBtnSingleDrawClicked());
 		Scenes.OnTap<SummonPageController>(multi, p => p.OnBtnMultiDrawClicked());
 	}
@@ -60,8 +60,8 @@ public static class PetScenes
 	// a serialized GameObject field of the page: the part given (its placeholder goes)
 	static void Replace(object owner, string field, GameObject part)
 	{
-		Object.Destroy(MainScenes.Get<GameObject>(owner, field));
-		MainScenes.SetPrivate(owner, field, part);
+		Object.Destroy(Scenes.Get<GameObject>(owner, field));
+		Scenes.Set(owner, field, part);
 	}
 
 	// a pet list: its pooled pet icons in its pet table, its sort/filter popup; in a team pick, the confirm
@@ -70,16 +70,16 @@ public static class PetScenes
 	{
 		CharacterBackpackPage page = prefab.GetComponent<CharacterBackpackPage>();
 		if (page.petSelectionBaseSprite.transform.Find("ConfirmButton") != null) return;
-		UIScrollModule module = MainScenes.Get<UIScrollModule>(page, "_petScrollModule");
+		UIScrollModule module = Scenes.Get<UIScrollModule>(page, "_petScrollModule");
 		module.grid.gameObject.SetActive(false);
 		module.grid = page.petTable;
 		module.elementPrefab.SetActive(false);
-		module.elementPrefab = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		module.elementPrefab = Scenes.PrefabOf<PetIconController_v2>(PetIconPath);
 		UIBetterGrid cells = page.petTable.gameObject.AddComponent<UIBetterGrid>();
 		Object.DestroyImmediate(cells.module.gameObject);
 		cells.module = module;
-		MainScenes.Get<GameObject>(page, "sortFilterPrefab").SetActive(false);
-		MainScenes.SetPrivate(page, "sortFilterPrefab", MainScenes.PrefabOf<SummonedPetFilterPopup>("Prefabs/Pages UI/SummonedPetFilterPopup"));
+		Scenes.Get<GameObject>(page, "sortFilterPrefab").SetActive(false);
+		Scenes.Set(page, "sortFilterPrefab", Scenes.PrefabOf<SummonedPetFilterPopup>("Prefabs/Pages UI/SummonedPetFilterPopup"));
 		Scenes.OnTap<CharacterBackpackPage>(Scenes.Button(page.petSelectionBaseSprite.gameObject, "ConfirmButton"), p => p.ConfirmSelection());
 	}
 
@@ -88,7 +88,7 @@ public static class PetScenes
 		PetDetailPage_v2 page = prefab.GetComponent<PetDetailPage_v2>();
 		if (page.info.stars.Count > 0) return;
 		page.prefabIcon.SetActive(false);
-		page.prefabIcon = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		page.prefabIcon = Scenes.PrefabOf<PetIconController_v2>(PetIconPath);
 		for (int i = 0; i <= 6; i++)
 		{
 			GameObject star = new GameObject("Star" + i);
@@ -99,11 +99,11 @@ public static class PetScenes
 		page.popupLevelUp.gameObject.SetActive(false);
 		page.popupQuality.gameObject.SetActive(false);
 		// each popup's pet detail is the page that opens it
-		GameObject levelUp = MainScenes.PrefabOf<LevelUpPageController_v2>(LevelUpPath);
+		GameObject levelUp = Scenes.PrefabOf<LevelUpPageController_v2>(LevelUpPath);
 		levelUp.GetComponent<LevelUpPageController_v2>().parent.gameObject.SetActive(false);
 		Scenes.OnTap<LevelUpPageController_v2>(Scenes.Button(levelUp, "LevelUpButton"), p => p.OnClick_LevelUp());
 		page.btnR.gameObject.AddComponent<MenuButton>().connectPagePrefab = levelUp;
-		GameObject quality = MainScenes.PrefabOf<PetQualityPage>(QualityPath);
+		GameObject quality = Scenes.PrefabOf<PetQualityPage>(QualityPath);
 		quality.GetComponent<PetQualityPage>().parent.gameObject.SetActive(false);
 		Scenes.OnTap<PetQualityPage>(Scenes.Button(quality, "QualityUpButton"), p => p.OnClick_QualityUp());
 		page.btnM.gameObject.AddComponent<MenuButton>().connectPagePrefab = quality;
@@ -133,22 +133,22 @@ public static class PetScenes
 	// popup's cells and confirm button
 	static void SpiritRecycle()
 	{
-		SpiritRecyclePage page = MainScenes.PrefabOf<SpiritRecyclePage>(RecyclePath).GetComponent<SpiritRecyclePage>();
+		SpiritRecyclePage page = Scenes.PrefabOf<SpiritRecyclePage>(RecyclePath).GetComponent<SpiritRecyclePage>();
 		SpiritRecycleListPage list = page.petListLayer;
 		if (list.petScroll.elementPrefab != null && list.petScroll.elementPrefab.name == "PetIcon") return;
 		PvpScenes.Tabs(page.tabBar, 2);
 		Scenes.OnTap<SpiritRecycleListPage>(list.exchangeButton, p => p.ShowExchangePopUp());
-		list.petScroll.elementPrefab = MainScenes.PrefabOf<PetIconController_v2>(PetIconPath);
-		SpiritRecycleResultPopup popup = MainScenes.PrefabOf<SpiritRecycleResultPopup>("Prefabs/Pages UI/SpiritRecycle/SpiritRecycleResultPopup").GetComponent<SpiritRecycleResultPopup>();
+		list.petScroll.elementPrefab = Scenes.PrefabOf<PetIconController_v2>(PetIconPath);
+		SpiritRecycleResultPopup popup = Scenes.PrefabOf<SpiritRecycleResultPopup>("Prefabs/Pages UI/SpiritRecycle/SpiritRecycleResultPopup").GetComponent<SpiritRecycleResultPopup>();
 		popup.ExchangePrefab.SetActive(false);
-		popup.ExchangePrefab = MainScenes.PrefabOf<SpiritExchangeElement>("Prefabs/Pages UI/SpiritRecycle/SpiritExchangeCell");
+		popup.ExchangePrefab = Scenes.PrefabOf<SpiritExchangeElement>("Prefabs/Pages UI/SpiritRecycle/SpiritExchangeCell");
 		Scenes.OnTap<SpiritRecycleResultPopup>(Scenes.Button(popup.gameObject, "ExchangeConfirmButton"), p => p.ExchangeConfirm());
 	}
 
 	// the multi-use popup: use one, use as many as the limit allows, or cancel
 	static void MultiUse()
 	{
-		MultiItemUsePopup popup = MainScenes.PrefabOf<MultiItemUsePopup>(MultiUsePath).GetComponent<MultiItemUsePopup>();
+		MultiItemUsePopup popup = Scenes.PrefabOf<MultiItemUsePopup>(MultiUsePath).GetComponent<MultiItemUsePopup>();
 		if (((PopupPageContainer)popup).closeButton == popup.closeButton.gameObject) return;
 		Scenes.OnTap<MultiItemUsePopup>(popup.useOnceButton, p => p.OnClick_ItemUse(UIButton.current));
 		Scenes.OnTap<MultiItemUsePopup>(popup.useLimitButton, p => p.OnClick_ItemUse(UIButton.current));

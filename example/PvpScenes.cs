@@ -11,7 +11,6 @@
 // death match team page to be made from its prefab on first use.
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 
 public static class PvpScenes
@@ -46,7 +45,7 @@ public static class PvpScenes
 	static void Arena()
 	{
 		PVPMainNavPage page = Resources.Load<GameObject>(ArenaPath).GetComponent<PVPMainNavPage>();
-		IList list = (IList)Field(page.m_BattlePage, "m_OpponentList");
+		IList list = Scenes.Get<IList>(page.m_BattlePage, "m_OpponentList");
 		if (list.Count > 0) return;
 		Tabs(page.m_TabBar, 3);
 		// the arena's page manager is the scene's (set when the page loads): its placeholder stays asleep
@@ -63,18 +62,18 @@ public static class PvpScenes
 		Group(page.m_BattlePage.freeRefreshOpponentCountLabel, "FreeRefreshGroup");
 		// the stage's buttons
 		PVPBattlePage b = page.m_BattlePage;
-		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnReward")), p => p.OnBtnRewardClick());
-		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnBattleRecord")), p => p.OnBtnBattleRecordClick());
-		Scenes.OnTap<PVPBattlePage>(Btn((UIButtonModule)Field(b, "m_BtnDefTeam")), p => p.OnBtnDefTeamClick());
-		Scenes.OnTap<PVPBattlePage>((UIButton)Field(b, "m_BtnRefresh"), p => p.OnBtnRefreshClick());
-		Scenes.OnTap<PVPBattlePage>((UIButton)Field(b, "m_BtnRefillChallengeLimit"), p => p.OnBtnRefillClick());
+		Scenes.OnTap<PVPBattlePage>(Btn(Scenes.Get<UIButtonModule>(b, "m_BtnReward")), p => p.OnBtnRewardClick());
+		Scenes.OnTap<PVPBattlePage>(Btn(Scenes.Get<UIButtonModule>(b, "m_BtnBattleRecord")), p => p.OnBtnBattleRecordClick());
+		Scenes.OnTap<PVPBattlePage>(Btn(Scenes.Get<UIButtonModule>(b, "m_BtnDefTeam")), p => p.OnBtnDefTeamClick());
+		Scenes.OnTap<PVPBattlePage>(Scenes.Get<UIButton>(b, "m_BtnRefresh"), p => p.OnBtnRefreshClick());
+		Scenes.OnTap<PVPBattlePage>(Scenes.Get<UIButton>(b, "m_BtnRefillChallengeLimit"), p => p.OnBtnRefillClick());
 		Scenes.OnTap<PVPBattlePage>(b.m_BtnCdReduce, p => p.OnChallengeCDReduceButtonClick());
-		SetField(page.m_BattlePage, "m_RecordPopUpPref", Asset("PvPRecordPopup", typeof(PvPRecordPopup)));
-		SetField(page.m_BattlePage, "m_RewardPopUpPref", Asset("PVPRewardPopup", typeof(PopupPageContainer)));
+		Scenes.Set(page.m_BattlePage, "m_RecordPopUpPref", Asset("PvPRecordPopup", typeof(PvPRecordPopup)));
+		Scenes.Set(page.m_BattlePage, "m_RewardPopUpPref", Asset("PVPRewardPopup", typeof(PopupPageContainer)));
 		page.m_SeasonRewardElePrefab = Replace(page.m_SeasonRewardElePrefab, "PvPSeasonRewardEle");
 		page.m_SeasonRewardElePrefab.m_RewardIconPrefab = Replace(page.m_SeasonRewardElePrefab.m_RewardIconPrefab, "RewardIcon");
 		page.m_ExchangeElePrefab = Replace(page.m_ExchangeElePrefab, "PvPRewardExchangeElement");
-		Scenes.OnTap<PvPRewardExchangeElement>(((BtnExchange)Field(page.m_ExchangeElePrefab, "m_BtnExchange")).Btn, p => p.OnBtnExchangeClicked());
+		Scenes.OnTap<PvPRewardExchangeElement>(Scenes.Get<BtnExchange>(page.m_ExchangeElePrefab, "m_BtnExchange").Btn, p => p.OnBtnExchangeClicked());
 		page.m_SeasonRewardPanel.SetActive(false);
 		page.m_ExchangePanel.SetActive(false);
 
@@ -96,7 +95,7 @@ public static class PvpScenes
 		tower.roadDock = Replace(tower.roadDock, "RoadDot");
 		tower.pvpTowerShopPrefab = Replace(tower.pvpTowerShopPrefab, "PVPTowerShopPage");
 		// a room's enemy popup, its challenge button wired
-		tower.iconPrefab.enemyDetailPrefab = Prefab(tower.iconPrefab.enemyDetailPrefab, "Prefabs/PageControllers/PVPTowerUI/PVPTowerEnemyDetailPopup");
+		tower.iconPrefab.enemyDetailPrefab = Scenes.Prefab(tower.iconPrefab.enemyDetailPrefab, "Prefabs/PageControllers/PVPTowerUI/PVPTowerEnemyDetailPopup");
 		PVPTowerEnemyDetailPopup enemy = tower.iconPrefab.enemyDetailPrefab.GetComponent<PVPTowerEnemyDetailPopup>();
 		Scenes.OnTap<PVPTowerEnemyDetailPopup>(enemy.challengeButton, p => p.ConfirmClick());
 
@@ -114,20 +113,20 @@ public static class PvpScenes
 	static void DeathMatch()
 	{
 		DeathMatchMainPage page = Resources.Load<GameObject>(DeathMatchPath).GetComponent<DeathMatchMainPage>();
-		if (((DeathMatchBattlePage)Field(page, "m_BattlePanel")).opponentCellPrefab.name == "DeathMatchPlayerCell") return;
-		Tabs((TabBar)Field(page, "m_TabBar"), 3);
-		DeathMatchRankingPage ranking = (DeathMatchRankingPage)Field(page, "m_LeaderboardPanel");
+		if (Scenes.Get<DeathMatchBattlePage>(page, "m_BattlePanel").opponentCellPrefab.name == "DeathMatchPlayerCell") return;
+		Tabs(Scenes.Get<TabBar>(page, "m_TabBar"), 3);
+		DeathMatchRankingPage ranking = Scenes.Get<DeathMatchRankingPage>(page, "m_LeaderboardPanel");
 		Tabs(ranking.rankingTypeTab, 4);
 		Scenes.OnTap<DeathMatchRankingPage>(Btn(ranking.switchModeButton), p => p.SwitchDisplayMode());
 		ranking.gameObject.SetActive(false);
-		((DeathMatchShopPage)Field(page, "m_ShopPanel")).gameObject.SetActive(false);
-		DeathMatchBattlePage battle = (DeathMatchBattlePage)Field(page, "m_BattlePanel");
+		Scenes.Get<DeathMatchShopPage>(page, "m_ShopPanel").gameObject.SetActive(false);
+		DeathMatchBattlePage battle = Scenes.Get<DeathMatchBattlePage>(page, "m_BattlePanel");
 		battle.opponentCellPrefab = Replace(battle.opponentCellPrefab, "DeathMatchPlayerCell");
 		battle.finalsContainer.matchRowPrefab = Replace(battle.finalsContainer.matchRowPrefab, "MatchRow");
 		Scenes.OnTap<DeathMatchBattlePage>(Child<UIButton>(battle.transform, "RecordButton"), p => p.OnRecordClicked());
 		Scenes.OnTap<DeathMatchBattlePage>(Child<UIButton>(battle.transform, "RewardButton"), p => p.OnRewardClicked());
 		// the season's rewards: the arena's reward rows, the death match's places
-		battle.rewardPopupPrefab = Prefab(battle.rewardPopupPrefab, "Prefabs/Pages UI/DeathMatch/DeathMatchRewardPage");
+		battle.rewardPopupPrefab = Scenes.Prefab(battle.rewardPopupPrefab, "Prefabs/Pages UI/DeathMatch/DeathMatchRewardPage");
 		UIScrollModule rewards = battle.rewardPopupPrefab.GetComponent<DeathMatchRewardPage>().rewardScroll;
 		UnityEngine.Object.DestroyImmediate(rewards.elementPrefab);
 		rewards.elementPrefab = Resources.Load<GameObject>(ArenaPath).GetComponent<PVPMainNavPage>().m_SeasonRewardElePrefab.gameObject;
@@ -136,7 +135,7 @@ public static class PvpScenes
 		Scenes.OnTap<DeathMatchRecordDetailPopup>(detail.confirmButton, p => p.PlayRecord());
 		Scenes.OnTap<DeathMatchRecordDetailPopup>(detail.cancelButton, p => p.OnClose());
 		// the shop's cells: a tap on the cell or on its reward icon buys
-		ShopCellGroup group = ((DeathMatchShopPage)Field(page, "m_ShopPanel")).shopCellGroup;
+		ShopCellGroup group = Scenes.Get<DeathMatchShopPage>(page, "m_ShopPanel").shopCellGroup;
 		UIScrollModule cells = group.scrollModule = Child<UIScrollModule>(group.transform, "scrollModule");
 		UnityEngine.Object.DestroyImmediate(cells.elementPrefab);
 		ShopItemCell cell = Asset("ShopItemCell", typeof(ShopItemCell)).GetComponent<ShopItemCell>();
@@ -148,13 +147,13 @@ public static class PvpScenes
 		team.teamLabels = new UILabel[3];
 		for (int i = 0; i < 3; i++) team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
 		Scenes.OnTap<DeathMatchTeamArrangementPage>(Child<UIButton>(team.transform, "ChallengeButton"), p => p.OnChallengeClicked());
-		team.recordDetailPrefab = Prefab(team.recordDetailPrefab, DetailPath);
+		team.recordDetailPrefab = Scenes.Prefab(team.recordDetailPrefab, DetailPath);
 	}
 
 	// A tab bar's buttons, of the type its list holds, each with its title label and button, when it has none.
 	internal static void Tabs(TabBar bar, int count)
 	{
-		IList tabs = (IList)Field(bar, "TabBtns");
+		IList tabs = Scenes.Get<IList>(bar, "TabBtns");
 		if (tabs.Count > 0) return;
 		Type type = tabs.GetType().GetGenericArguments()[0];
 		for (int i = 0; i < count; i++)
@@ -162,8 +161,8 @@ public static class PvpScenes
 			GameObject go = Asset("Tab" + i, null);
 			go.transform.SetParent(bar.transform, false);
 			object tab = typeof(Component).IsAssignableFrom(type) ? (object)go.GetComponent(type) : Activator.CreateInstance(type);
-			if (Field(tab, "TitleLabel") == null) SetField(tab, "TitleLabel", go.GetComponent<UILabel>());
-			if (Field(tab, "Button") == null) SetField(tab, "Button", go.GetComponent<UIButton>());
+			if (Scenes.Get<object>(tab, "TitleLabel") == null) Scenes.Set(tab, "TitleLabel", go.GetComponent<UILabel>());
+			if (Scenes.Get<object>(tab, "Button") == null) Scenes.Set(tab, "Button", go.GetComponent<UIButton>());
 			tabs.Add(tab);
 		}
 	}
@@ -178,12 +177,6 @@ public static class PvpScenes
 	{
 		if (placeholder != null) UnityEngine.Object.DestroyImmediate(placeholder.gameObject);
 		return part;
-	}
-
-	static GameObject Prefab(GameObject placeholder, string path)
-	{
-		UnityEngine.Object.DestroyImmediate(placeholder);
-		return Resources.Load<GameObject>(path);
 	}
 
 	// A button module's button (made when the placeholders stopped short of it).
@@ -214,30 +207,5 @@ public static class PvpScenes
 		go.name = name;
 		if (component != null) go.GetComponent(component);
 		return go;
-	}
-
-	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
-	static object Field(object owner, string name)
-	{
-		for (Type t = owner.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, Any);
-			if (f != null) return f.GetValue(owner);
-			PropertyInfo p = t.GetProperty(name, Any);
-			if (p != null) return p.GetValue(owner);
-		}
-		return null;
-	}
-
-	static void SetField(object owner, string name, object value)
-	{
-		for (Type t = owner.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, Any);
-			if (f != null) { f.SetValue(owner, value); return; }
-			PropertyInfo p = t.GetProperty(name, Any);
-			if (p != null && p.CanWrite) { p.SetValue(owner, value); return; }
-		}
 	}
 }

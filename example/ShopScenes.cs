@@ -28,11 +28,11 @@ public static class ShopScenes
 		EventDelegate.Add(Scenes.Button(shop.guildShopButton.gameObject, null).onClick, shop.GuildShopOnClick);
 		EventDelegate.Add(Scenes.Button(shop.pvpShopButton.gameObject, null).onClick, shop.PvPShopOnClick);
 		if (shop.storeButton != null) EventDelegate.Add(shop.storeButton.onClick, shop.StoreOnClick);
-		shop.guildShopPrefab = MainScenes.Prefab(shop.guildShopPrefab, "Prefabs/Pages UI/Guild/GuildShopNavPage");
-		shop.pvpMainPanelPrefab = MainScenes.Prefab(shop.pvpMainPanelPrefab, PvpScenes.ArenaPath);
-		shop.packageListPagePrefab = MainScenes.Prefab(shop.packageListPagePrefab, "Prefabs/Pages UI/Shop/PackageListPage");
+		shop.guildShopPrefab = Scenes.Prefab(shop.guildShopPrefab, "Prefabs/Pages UI/Guild/GuildShopNavPage");
+		shop.pvpMainPanelPrefab = Scenes.Prefab(shop.pvpMainPanelPrefab, PvpScenes.ArenaPath);
+		shop.packageListPagePrefab = Scenes.Prefab(shop.packageListPagePrefab, "Prefabs/Pages UI/Shop/PackageListPage");
 		shop.packageListPagePrefab.GetComponent<PackageListPage>();
-		shop.storePagePrefab = MainScenes.Prefab(shop.storePagePrefab, StorePagePath);
+		shop.storePagePrefab = Scenes.Prefab(shop.storePagePrefab, StorePagePath);
 		List(shop.storePagePrefab.GetComponent<StorePage>().shopCellGroup, true);
 	}
 
