@@ -1,12 +1,13 @@
 // The host's pet parts of the main scene, as the scene and the prefabs have them (neither is rebuilt). The summon
 // page: its single and ten draw buttons (each the purchase button of its cost) wired to their handlers, its title
 // bar's right button (the pool). The team tab's page: its buttons to the summoned pets, the fragments, the gods and
-// the team editor. The pet lists: their pet icons in their pet table, their sort/filter popup, the team pick's
-// confirm button. The pet detail: the pet icon it shows, its seven stars, its buttons (level-up and quality-up open
-// their popups, whose buttons are wired; star-up; where to get; the info pages' arrows), the redirect popup of a pet
-// with its route cells. The team editor: its four pet places. The settings page's item backpack button, the item
-// multi-use popup's buttons, the spirit recycle page's two tabs, its exchange button and its exchange popup. The
-// scene holds no team editor, pet or god detail or multi-summon result: they are made from their prefabs.
+// the team editor. The pet lists: their pet icons in their pet table, their sort/filter popup, the team pick's and
+// the tower pool pick's confirm buttons. The pet detail: the pet icon it shows, its seven stars, its buttons
+// (level-up and quality-up open their popups, whose buttons are wired; star-up; where to get; the info pages'
+// arrows), the redirect popup of a pet with its route cells. The team editor: its four pet places, its battle
+// button. The settings page's item backpack button, the item multi-use popup's buttons, the spirit recycle page's two
+// tabs, its exchange button and its exchange popup. The scene holds no team editor, pet or god detail or multi-summon
+// result: they are made from their prefabs.
 using System.Reflection;
 using UnityEngine;
 
@@ -64,8 +65,8 @@ public static class PetScenes
 		Scenes.Set(owner, field, part);
 	}
 
-	// a pet list: its pooled pet icons in its pet table, its sort/filter popup; in a team pick, the confirm
-	// button under the picked pets
+	// a pet list: its pooled pet icons in its pet table, its sort/filter popup; in a team pick and in a tower
+	// pool pick, the confirm button under the picked pets
 	static void PetList(GameObject prefab)
 	{
 		CharacterBackpackPage page = prefab.GetComponent<CharacterBackpackPage>();
@@ -81,6 +82,7 @@ public static class PetScenes
 		Scenes.Get<GameObject>(page, "sortFilterPrefab").SetActive(false);
 		Scenes.Set(page, "sortFilterPrefab", Scenes.PrefabOf<SummonedPetFilterPopup>("Prefabs/Pages UI/SummonedPetFilterPopup"));
 		Scenes.OnTap<CharacterBackpackPage>(Scenes.Button(page.petSelectionBaseSprite.gameObject, "ConfirmButton"), p => p.ConfirmSelection());
+		Scenes.OnTap<CharacterBackpackPage>(Scenes.Button(page.pvpTowerPetPoolSelectionBaseSprite.gameObject, "ConfirmButton"), p => p.ConfirmSelection());
 	}
 
 	static void PetDetail(GameObject prefab)
@@ -116,11 +118,13 @@ public static class PetScenes
 		Scenes.OnTap<PetDetailBottomUI>(page.bottomUI.arrowRight, p => p.OnClick_Right());
 	}
 
-	// the team editor's team: four pet places
+	// the team editor's team: four pet places; its battle button
 	static void TeamEditor(GameObject prefab)
 	{
-		TeamInfoContainer slot = prefab.GetComponent<TeamArrangementPage>().teamController.CurrentTeamInfoContainer;
+		TeamArrangementPage page = prefab.GetComponent<TeamArrangementPage>();
+		TeamInfoContainer slot = page.teamController.CurrentTeamInfoContainer;
 		if (slot.PetIconList.Count > 0) return;
+		Scenes.OnTap<TeamArrangementPage>(page.btn_battle, p => p.btnBattleClicked());
 		for (int i = 0; i < 4; i++)
 		{
 			GameObject icon = Engine.CreateObject("PetIcon_empty", typeof(PetIconController_v2));

@@ -1,14 +1,15 @@
 // The host's PvP prefabs: prefab files are not rebuilt; the prefabs the PvP code loads by path are the placeholder
 // prefabs of those paths, set up on first use as the prefabs have them: the arena page's three opponent slots, its
-// refresh price groups and its tabs (its page manager is the scene's); the tower map's background tiles, room icon
-// and road dot, and the difficulty page's member page (its pool slots) leading to the tower map; the death match
-// page's tabs, its ranking's four phase tabs, its leaderboard and shop panels starting hidden, and the death match
-// team page's three team labels; the death match's reward page (its season reward rows) and its stage tab's record
-// and reward buttons. A tab bar gets its tab buttons (of the type its list holds) when it has none. A prefab's
-// own part in a field replaces the placeholder made for it. Buttons a prefab wires to a handler (the mode selection's
-// three modes, the exchange rows', the death match shop cells' and the popups' buttons) run it on their copy's part.
-// Wire gives the main page its arena and mode selection prefabs (for the main scene to call), and leaves the scene's
-// death match team page to be made from its prefab on first use.
+// refresh price groups and its tabs (its page manager is the scene's); the tower map's background tiles, room icon and
+// road dot, and the difficulty page (its normal and hard buttons) with its member page (its pool slots, its team,
+// battle and enter buttons) leading to the tower map; the death match page's tabs, its ranking's four phase tabs, its
+// leaderboard and shop panels starting hidden, and the death match team page's three teams (a label a tap chooses, the
+// team's pets) and the player's pets (pet icons); the death match's reward page (its season reward rows) and its stage
+// tab's record and reward buttons. A tab bar gets its tab buttons (of the type its list holds) when it has none. A
+// prefab's own part in a field replaces the placeholder made for it. Buttons a prefab wires to a handler (the mode
+// selection's three modes, the exchange rows', the death match shop cells' and the popups' buttons) run it on their
+// copy's part. Wire gives the main page its arena and mode selection prefabs (for the main scene to call), and leaves
+// the scene's death match team page to be made from its prefab on first use.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -104,8 +105,13 @@ public static class PvpScenes
 		for (int i = 0; i < member.icons.Length; i++) member.icons[i] = Child<PVPTowerSelectPetIcon>(member.transform, "PoolSlot" + (i + 1));
 		member.pvpTower = Swap(member.pvpTower, tower);
 		member.pvpTowerShopPrefab = Swap(member.pvpTowerShopPrefab, tower.pvpTowerShopPrefab);
+		Scenes.OnTap<PVPTowerMemberSelectionPage>(Scenes.Button(member.gameObject, "teamButton"), p => p.OpenTeamEdit());
+		Scenes.OnTap<PVPTowerMemberSelectionPage>(Scenes.Button(member.gameObject, "battleButton"), p => p.OnBattleBtnSelected());
+		Scenes.OnTap<PVPTowerMemberSelectionPage>(Scenes.Button(member.gameObject, "enterButton"), p => p.OnEnterGame());
 
 		PVPTowerDifficultySelection difficulty = Resources.Load<GameObject>(DifficultyPath).GetComponent<PVPTowerDifficultySelection>();
+		Scenes.OnTap<PVPTowerDifficultySelection>(Scenes.Button(difficulty.gameObject, "normalButton"), p => p.OnNormalSelected());
+		Scenes.OnTap<PVPTowerDifficultySelection>(difficulty.hardButton, p => p.OnHardSelected());
 		difficulty.pvpTowerMemberSelectionPage = Swap(difficulty.pvpTowerMemberSelectionPage, member);
 		difficulty.pvpTowerShopPrefab = Swap(difficulty.pvpTowerShopPrefab, tower.pvpTowerShopPrefab);
 	}
@@ -144,8 +150,17 @@ public static class PvpScenes
 		Scenes.OnTap<ShopItemCell>(cell.rewardIcon, p => p.OnCellClick());
 
 		DeathMatchTeamArrangementPage team = Resources.Load<GameObject>(DeathMatchTeamPath).GetComponent<DeathMatchTeamArrangementPage>();
+		// its three teams: a label (a tap chooses the team) and the team's pets; the player's pets
 		team.teamLabels = new UILabel[3];
-		for (int i = 0; i < 3; i++) team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
+		team.teamGrids = new UIGrid[3];
+		for (int i = 0; i < 3; i++)
+		{
+			int chosen = i;
+			team.teamLabels[i] = Child<UILabel>(team.transform, "Team" + (i + 1));
+			Scenes.OnTap<DeathMatchTeamArrangementPage>(team.teamLabels[i], p => p.ChooseTeam(chosen));
+			team.teamGrids[i] = Child<UIGrid>(team.transform, "Team" + (i + 1) + "Pets");
+		}
+		team.petIconPrefab = Swap(team.petIconPrefab, Scenes.PrefabOf<PetIconController_v2>(PetScenes.PetIconPath).GetComponent<PetIconController_v2>());
 		Scenes.OnTap<DeathMatchTeamArrangementPage>(Child<UIButton>(team.transform, "ChallengeButton"), p => p.OnChallengeClicked());
 		team.recordDetailPrefab = Scenes.Prefab(team.recordDetailPrefab, DetailPath);
 	}

@@ -5,7 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The death match's team page: the player's three teams (pet serials; a pet in one team at most,
 /// every team with a pet) to challenge an opponent with. The challenge fights it out on the server;
-/// the page then goes back and shows the fight's record (with its replay).
+/// the page then goes back and shows the fight's record (with its replay). Each team's pets and the
+/// player's pets show as icons: a tap on a team's label chooses it, on a pet of the player's puts it
+/// into the chosen team, on a team's pet takes it out.
 /// </summary>
 public class DeathMatchTeamArrangementPage : PageControllerBase
 {
@@ -13,6 +15,10 @@ public class DeathMatchTeamArrangementPage : PageControllerBase
 
 	public UILabel opponentLabel;
 	public UILabel[] teamLabels = new UILabel[0];
+	public UIGrid[] teamGrids = new UIGrid[0];
+	public UIGrid petGrid;
+	public PetIconController_v2 petIconPrefab;
+	public int chosenTeam;
 	public GameObject recordDetailPrefab;
 
 	public DeathMatchPlayer opponent;
@@ -27,6 +33,7 @@ public class DeathMatchTeamArrangementPage : PageControllerBase
 	public void Setup(DeathMatchPlayer opponent)
 	{
 		this.opponent = opponent;
+		chosenTeam = 0;
 		opponentLabel.text = opponent.name;
 		Dictionary<string, GameEngine_Pet.PetSerializedData_v2> owned = MainGameController.RunningGame.playerInfo.PetList;
 		teams = DeathMatchManager.instance.myTeams.Select(t => t.Where(owned.ContainsKey).ToList()).ToList();
@@ -67,10 +74,45 @@ public class DeathMatchTeamArrangementPage : PageControllerBase
 		ShowTeams();
 	}
 
+	/// <summary>A team's label: the team the player's pets go into.</summary>
+	public void ChooseTeam(int team)
+	{
+		chosenTeam = team;
+		ShowTeams();
+	}
+
 	void ShowTeams()
 	{
 		for (int i = 0; i < teamLabels.Length && i < teams.Count; i++)
-			teamLabels[i].text = Localization.Format("DeathMatch_Team", i + 1) + ": " + teams[i].Count + "/" + TeamSize;
+			teamLabels[i].text = (i == chosenTeam ? "> " : "") + Localization.Format("DeathMatch_Team", i + 1) + ": "
+				+ teams[i].Count + "/" + TeamSize;
+		for (int i = 0; i < teamGrids.Length && i < teams.Count; i++)
+		{
+			int team = i;
+			ShowPets(teamGrids[i], teams[i], serial => RemovePet(team, serial));
+		}
+		ShowPets(petGrid, MainGameController.RunningGame.playerInfo.PetList.Keys.ToList(), serial =>
+		{
+			if (!AssignPet(chosenTeam, serial)) PopupAlert.ShowAlertMessage(Localization.Get("team_full"), 2f, "ff0000");
+		});
+	}
+
+	// The grid's icons, one a pet (its team's name on it), each tap handing its pet on; icons left over hide.
+	void ShowPets(UIGrid grid, List<string> serials, System.Action<string> tapped)
+	{
+		Dictionary<string, GameEngine_Pet.PetSerializedData_v2> owned = MainGameController.RunningGame.playerInfo.PetList;
+		for (int i = grid.transform.childCount; i < serials.Count; i++) Instantiate(petIconPrefab.gameObject, grid.transform);
+		for (int i = 0; i < grid.transform.childCount; i++)
+		{
+			PetIconController_v2 icon = grid.transform.GetChild(i).GetComponent<PetIconController_v2>();
+			icon.gameObject.SetActive(i < serials.Count);
+			if (i >= serials.Count) continue;
+			string serial = serials[i];
+			int team = teams.FindIndex(t => t.Contains(serial));
+			string label = team < 0 ? string.Empty : Localization.Format("DeathMatch_Team", team + 1);
+			icon.setupIcon(owned[serial], x => tapped(serial), null, null, true, label);
+		}
+		grid.Reposition();
 	}
 
 	/// <summary>The challenge button: every team needs a pet; then the fight, back, and its record.</summary>

@@ -43,7 +43,7 @@ public class BattleRunTests : MainTestBase
 		Until(() => Shown("okButton"));
 		Tap("okButton");
 		Until(() => !Utility.IsLoading);   // the team is saved
-		Call("TeamArrangementPage.btnBattleClicked");
+		Tap("btn_battle");
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
 		Until(() => core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);

@@ -68,7 +68,7 @@ public abstract class MapTestBase : MainTestBase
 		Until(() => Shown("startButton"));
 		Tap("startButton");
 		Page<TeamArrangementPage>(p => true);
-		Call("TeamArrangementPage.btnBattleClicked");
+		Tap("btn_battle");
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = null;
 		Until(() => (core = Find<GameSystem_LinkMatch>(c => c.Mode != null)) != null && core._gameState == GameState.GAME_PLAYING && core._enemyPets.Count > 0, 20f);

@@ -44,9 +44,9 @@ public class PvpJobTests : PvpTestBase
 	[Fact]
 	public void ArenaStandingOpponentsRefreshRefillCooldownRecordsRewardsAndAttack()
 	{
-		// the attack and defence teams (slots 5 and 6) hold pet 1
+		// the defence team (slot 6) holds pet 1, the attack team (slot 5) none
 		lock (Server.Lock)
-			User["teams"] = new JArray(Enumerable.Range(0, 8).Select(i => new JObject { ["pets"] = new JArray(i == 0 || i >= 5 ? new[] { "1" } : new string[0]), ["gods"] = new JArray() }));
+			User["teams"] = new JArray(Enumerable.Range(0, 8).Select(i => new JObject { ["pets"] = new JArray(i == 0 || i == 6 ? new[] { "1" } : new string[0]), ["gods"] = new JArray() }));
 		LoggedIn();
 		Mode("ArenaButton");
 		PVPMainNavPage arena = TopAs<PVPMainNavPage>();
@@ -107,7 +107,14 @@ public class PvpJobTests : PvpTestBase
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_attack, TopAs<TeamArrangementPage>().mode);
 		Assert.Equal(slots[1].playerData.UserID, BattleManager.CurrentBattle.OpponentUserId);
 		Assert.Equal(PlayerData.PlayerBattleMode.PVP_ATK, Me.currentBattleMode);
-		Call("TeamArrangementPage.btnBattleClicked");
+		Assert.Contains("disabled", Do("tap btn_battle"));   // no pet in the attack team
+		Tap("PetIcon_empty");
+		TopAs<CharacterBackpackPage>();
+		Tap("PetIcon_1048");
+		Tap("ConfirmButton");
+		TopAs<TeamArrangementPage>();
+		Do("wait 1");   // the team page shows the team anew
+		Tap("btn_battle");
 		Until(() => ActiveScene == "Game_PVP", 20f);
 		ResultPage result = ResultShown();
 		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
@@ -164,11 +171,11 @@ public class PvpJobTests : PvpTestBase
 	// The tower's normal difficulty with the player's three first pets as its pool (picked in the pet backpack).
 	static void PickPool()
 	{
-		Call("PVPTowerMemberSelectionPage.OpenTeamEdit");
+		Tap("teamButton");
 		TopAs<CharacterBackpackPage>();
 		Until(() => Shown("PetIcon_1048"));
 		foreach (string pet in new[] { "1001", "1012", "1048" }) Tap("PetIcon_" + pet);
-		Call("CharacterBackpackPage.ConfirmSelection");
+		Tap("pvpTowerPetPoolSelectionBaseSprite/ConfirmButton");
 		TopAs<PVPTowerMemberSelectionPage>();
 	}
 
@@ -181,12 +188,13 @@ public class PvpJobTests : PvpTestBase
 		Assert.True(difficulty.hardLockLayer.activeSelf);
 		Assert.Equal("PVPTower_UnlockByNormal", difficulty.hardUnlockLabel.text);
 
-		Call("PVPTowerDifficultySelection.OnNormalSelected");
+		Assert.Contains("no such object", Do("tap hardButton"));   // locked
+		Tap("normalButton");
 		TopAs<PVPTowerMemberSelectionPage>();
-		Call("PVPTowerMemberSelectionPage.OnEnterGame");   // the pool is below its minimum
+		Tap("enterButton");   // the pool is below its minimum
 		Assert.Equal("popup_pvp_tower_pet_pool_not_enough", LastPopupAlert());
 		PickPool();
-		Call("PVPTowerMemberSelectionPage.OnEnterGame");
+		Tap("enterButton");
 		PVPTowerPage map = TopAs<PVPTowerPage>();
 		PVPTowerRoomIcon[] rooms = map.iconGroup.GetComponentsInChildren<PVPTowerRoomIcon>();
 		Assert.Equal(5, rooms.Length);
@@ -206,6 +214,8 @@ public class PvpJobTests : PvpTestBase
 		Assert.Equal(TeamArrangementPage.TeamPageMode.PVP_Tower, TopAs<TeamArrangementPage>().mode);
 		Assert.True(BattleManager.CurrentBattle.IsPVPTower);
 		Assert.Equal("311", BattleManager.CurrentBattle.OpponentUserId);
+		Tap("btn_battle");   // the tower's team is empty
+		Assert.Equal("popup_at_least_one_pet", LastPopupAlert());
 		Do("back");
 
 		// the first reset of the day is free and leads back to the difficulty
@@ -243,7 +253,7 @@ public class PvpJobTests : PvpTestBase
 		TopAs<TeamArrangementPage>();
 
 		// the battle: the tower's team against the level's, the end posted, the card draw of its rewards
-		Call("TeamArrangementPage.btnBattleClicked");
+		Tap("btn_battle");
 		Until(() => ActiveScene == "Game_PVP", 20f);
 		ResultPage result = ResultShown();
 		CoreGameSystem core = result.GetComponentInParent<CoreGameSystem>();
@@ -328,6 +338,37 @@ public class PvpJobTests : PvpTestBase
 		TopAs<DeathMatchMainPage>();
 		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
 		Assert.False(SceneLoading.isShowLoading);
+	}
+
+	[Fact]
+	public void DeathMatchTeamPagePutsPetsInTheChosenTeamTakesThemOutRefusesAFullTeamAndChallengesWithThem()
+	{
+		// three more pets (4: 1020, 5: 1030, 6: 1020), dealt into the teams in turn: 1 4, 2 5, 3 6
+		lock (Server.Lock)
+			foreach (int[] p in new[] { new[] { 4, 1020 }, new[] { 5, 1030 }, new[] { 6, 1020 } })
+				((JArray)User["pets"]).Add(new JObject { ["serial"] = p[0], ["pet_id"] = p[1], ["level"] = 1, ["star_id"] = 1, ["quality"] = 1, ["property"] = 2, ["rarity"] = 1 });
+		LoggedIn();
+		Mode("deathMatchBtn");
+		TopAs<DeathMatchMainPage>();
+		Tap("Player_3001");
+		Tap("DeathMatchRecordDetailPopup/confirmButton");
+		DeathMatchTeamArrangementPage page = TopAs<DeathMatchTeamArrangementPage>();
+		Assert.Equal(6, page.petGrid.GetComponentsInChildren<PetIconController_v2>().Length);
+		Assert.Equal(new[] { "PetIcon_1048", "PetIcon_1020" }, Shown<PetIconController_v2>().Where(i => i.transform.parent.name == "Team1Pets").Select(i => i.name));
+
+		// into the first team (chosen at first) until it is full, then the sixth is refused
+		foreach (string pet in new[] { "1001", "1012", "1020", "1030" }) Tap("petGrid/PetIcon_" + pet);
+		Assert.Equal("team_full", LastPopupAlert());
+		Assert.Equal("> DeathMatch_Team: 5/5", page.teamLabels[0].text);
+		// pet 1048 out of the first team, into the third
+		Tap("Team1Pets/PetIcon_1048");
+		Tap("Team3");
+		Tap("petGrid/PetIcon_1048");
+		Assert.Equal(new[] { "4", "2", "3", "6" }, page.teams[0]);
+		Tap("ChallengeButton");
+		TopAs<DeathMatchMainPage>();
+		lock (Server.Lock)
+			Assert.Equal("[[\"4\",\"2\",\"3\",\"6\"],[\"5\"],[\"1\"]]", User["death_match"]["my_teams"].ToString(Newtonsoft.Json.Formatting.None));
 	}
 
 	[Fact]
