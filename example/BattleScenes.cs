@@ -7,7 +7,8 @@
 // chapter map, ChapterMap_UserGuide, with its four points 990 to 993 (the first is where a new player starts; a
 // tap on a point tells the map), the black mask kept over the next battle's entry (the battle finds it by its
 // name, BlackMask) and its story player (a tap shows a story's next page, as in the battle). The battle's pause,
-// auto and skip buttons are wired to the engine's handlers; its HP bars show their numbers.
+// auto and skip buttons and the god's ball (a button with its collider) are wired to the engine's handlers; its HP
+// bars show their numbers.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -89,6 +90,8 @@ public static class BattleScenes
 		EventDelegate.Set(core.ui.btnPause.onClick, core.OnPauseTapped);
 		EventDelegate.Set(core.ui.btnAuto.onClick, core.OnAutoTapped);
 		EventDelegate.Set(core.ui.btnSkipAni.onClick, core.OnClick_SkipAni);
+		core.godball.gameObject.AddComponent<BoxCollider>();
+		EventDelegate.Set(Scenes.Button(core.godball.gameObject).onClick, core.OnGodBallTapped);
 		foreach (HpBar bar in new[] { core.ui.playerHpBar, core.ui.enemyHpBar })
 		{
 			bar.label = new GameObject("label").AddComponent<UILabel>();

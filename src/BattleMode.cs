@@ -108,6 +108,13 @@ public partial class BattleMode : MonoBehaviour
                 pet.listIndex = i++;
                 core._playerPets.Add(pet);
             }
+        // the team's god (where the mode has gods), and its ball, shown with it
+        if (HasGodAbiliy && team != null && team.GodList.Count > 0) core._godPet = core.CreateGod(team.GodList[0], core._PetHoldPanel);
+        if (core.godball != null)
+        {
+            core.godball.gameObject.SetActive(core._godPet != null);
+            if (core._godPet != null) core.godball.Fill(core._godPet);
+        }
         int max = 0;
         foreach (var p in core._playerPets) max += Mathf.FloorToInt(p.GetMaxHP(true));
         playerHPMax = max;

@@ -883,6 +883,7 @@ public partial class CoreGameSystem : MonoBehaviour
             {
                 HitFinish(sender);
                 skipCutScene = false;
+                godCutScene = false;
                 StartCoroutine(AfterSkillCast (sender));
             }
         }

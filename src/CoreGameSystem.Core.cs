@@ -316,6 +316,12 @@ public partial class CoreGameSystem : MonoBehaviour
             if (p.PetData != null && _petIconControllers.TryGetValue(p.PetData.SerialId, out icon) && !m_IsQuickPVPMode)
                 icon.SetSkillCDValue(p.GetSkillCD(), p.GetSkillMaxCD());
         }
+        // the god's cooldown too: its ball fills
+        if (_godPet != null)
+        {
+            _godPet.IncSkillCD(-1);
+            godball.Fill(_godPet);
+        }
         checkPlayerPetsSkillReady();
     }
 
@@ -665,17 +671,34 @@ public partial class CoreGameSystem : MonoBehaviour
         yield return null;
     }
 
-    /// <summary>Makes a pet object for data on one side, under parent.</summary>
-    public Pet CreatePet(PetSerializedData_v2 data, bool isEnemy, GameObject parent)
+    /// <summary>A pet's object, with its animation, in a holder of its name under parent.</summary>
+    Pet NewPet(string name, GameObject parent)
     {
-        var holder = new GameObject("Pet " + data.pet_id);
+        var holder = new GameObject(name);
         if (parent != null) holder.transform.parent = parent.transform;
         // the pet's own object, where a finger's tap lands, bears its name too
         var go = new GameObject(holder.name);
         go.transform.parent = holder.transform;
         go.AddComponent<UISprite>();
-        var sk = go.AddComponent<SkeletonAnimation>();
         var pet = go.AddComponent<Pet>();
+        pet.SkeletonAnim = go.AddComponent<SkeletonAnimation>();
+        return pet;
+    }
+
+    /// <summary>The team's god: its holder is hidden except while it casts (godPetSkillPlay, which a tap on its ball starts).</summary>
+    public Pet CreateGod(GodSerializedData data, GameObject parent)
+    {
+        Pet god = NewPet("God " + data.pet_id, parent);
+        god.transform.parent.gameObject.SetActive(false);
+        god.Setup(this, data, false);
+        return god;
+    }
+
+    /// <summary>Makes a pet object for data on one side, under parent.</summary>
+    public Pet CreatePet(PetSerializedData_v2 data, bool isEnemy, GameObject parent)
+    {
+        var pet = NewPet("Pet " + data.pet_id, parent);
+        var go = pet.gameObject;
         // the pet's HP bar (shown when it stands idle)
         pet.HPBarObject = new GameObject("HPBarObject");
         pet.HPBarObject.transform.parent = go.transform;
@@ -685,7 +708,6 @@ public partial class CoreGameSystem : MonoBehaviour
         pet._hpBarGuage.MidSprite.transform.parent = pet.HPBarObject.transform;
         pet._hpBarGuage.MidSprite2 = new GameObject("Mid2").AddComponent<UISprite>();
         pet._hpBarGuage.MidSprite2.transform.parent = pet.HPBarObject.transform;
-        pet.SkeletonAnim = sk;
         // an enemy's skill-turn count, on a badge that shows when it has a skill
         if (isEnemy)
         {
@@ -762,6 +784,11 @@ public partial class CoreGameSystem : MonoBehaviour
     {
         if (_gameEnd || mode == null || !mode.EnableAutoBattle) return;
         isAutoBattleMode = !isAutoBattleMode;
+    }
+
+    /// <summary>A tap on the god's ball (the link battles cast the god's skill when it is ready).</summary>
+    public virtual void OnGodBallTapped()
+    {
     }
 
     /// <summary>Resumes from the pause into the state it had.</summary>

@@ -50,6 +50,17 @@ public class FriendSelectionPage : PageControllerBase
 		helperGrid.Reposition();
 	}
 
+	/// <summary>
+	/// Left without a battle (popped, or the stack replaced by a tab's page; the team page only covers it): the restore
+	/// set for this battle on the way in (StageSelectionLayer.enterBattle, a retry) ends, so the map does not open the
+	/// page again and the back key works.
+	/// </summary>
+	public override void didDisappear()
+	{
+		base.didDisappear();
+		if (!MainGameController.RunningGame.pageManager.navPagesList.Contains(this)) MainGameController.RunningGame.RestorePageActionEnd();
+	}
+
 	/// <summary>Goes on to the team page for the prepared battle (and the helper chosen), whose battle button starts it.</summary>
 	public void OnStartBattle()
 	{

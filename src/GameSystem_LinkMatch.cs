@@ -89,6 +89,19 @@ public class GameSystem_LinkMatch : CoreGameSystem
         if (SkillReady(pet)) PetSkillcast(pet);
     }
 
+    /// <summary>
+    /// A tap on the god's ball when it is full casts the god's skill (godPetSkillPlay), between moves: its cut scene
+    /// plays (the skip button skips it) unless the battle setting skips it.
+    /// </summary>
+    public override void OnGodBallTapped()
+    {
+        if (_godPet == null || !godball.PrimarySkillActive || !canCastGodSkill || _gameEnd || _gameState != GameState.GAME_PLAYING || playingSkill) return;
+        godSkill = _godPet;
+        godCutScene = true;
+        ui.btnSkipAni.gameObject.SetActive(true);
+        godPetSkillPlay(_godPet);
+    }
+
     /// <summary>Whether the pet's active skill is ready: in battle, cooled down, not silenced.</summary>
     bool SkillReady(Pet pet)
     {

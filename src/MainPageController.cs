@@ -136,6 +136,8 @@ public partial class MainPageController : PageControllerBase
 				break;
 			case RestorePageId.Story:
 				if (restore.Info != null && !Equals(restore.Info["isRetry"], true)) restore.Info.Remove("battle");
+				// the retry's flag is read once: the battle retried ends back on its stage, as the first did
+				if (restore.Info != null) restore.Info.Remove("isRetry");
 				MainSceneController.LoadChapterMap(PlayerPrefs.GetString("last_battle_chapter", "0"));
 				break;
 			case RestorePageId.CoopEvent:

@@ -583,11 +583,13 @@ public partial class Pet : MonoBehaviour
         PlayThen(ECoreGameComp.ANI_NAME_KEY_SKILLCAST, _skillCastAnimatinTrackIndex, "SkillEffectShow", "Hit", "SkillCastEnd");
     }
 
+    /// <summary>The cast as its animation plays it: its effect, its hits, the effect's end; a god's ends its cast (its holder hides).</summary>
     public void SkillCastAnimationPlay(bool skip)
     {
         skillPlaying = true;
         effectPlayed = false;
-        PlayThen(ECoreGameComp.ANI_NAME_KEY_SKILLCAST, _skillCastAnimatinTrackIndex, "SkillEffectShow", "Hit", "EffectShowEnd");
+        if (IsGod) PlayThen(ECoreGameComp.ANI_NAME_KEY_SKILLCAST, _skillCastAnimatinTrackIndex, "SkillEffectShow", "Hit", "EffectShowEnd", "SkillCastEnd");
+        else PlayThen(ECoreGameComp.ANI_NAME_KEY_SKILLCAST, _skillCastAnimatinTrackIndex, "SkillEffectShow", "Hit", "EffectShowEnd");
     }
 
     public void SkipSkillCastPlay()

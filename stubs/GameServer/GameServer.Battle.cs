@@ -1,6 +1,7 @@
 // Stands in for the game's server: a battle's start data and its end. Each battle the map hands out carries its
 // enemy waves (the battle's "waves" in the map settings, else its own below, else the default waves) and a fresh
-// battle log id, kept in the state's "battle_logs" until its end is posted. An end is posted as the single field "e"
+// battle log id, kept in the state's "battle_logs": a retry plays the battle the game holds again, with its id (the
+// game asks for no new one), so an id stays good for each end of its battle. An end is posted as the single field "e"
 // (the JSON body XOR the key "ThreadSave", in Base64) with battle_log_id and win: "battle/end" (a stage battle) spends
 // the battle's AP and, on a win, clears the battle (the user's "meta"."completed_battle_id"), keeps the missions done
 // (MapMissionsDone), grants its rewards pool, coins and experience (what they changed as "updated"); "pvp/battle_end"
@@ -83,7 +84,6 @@ public partial class GameServer
 		string logId = (string)body["battle_log_id"];
 		string battleId = logId != null ? (string)State["battle_logs"]?[logId] : null;
 		if (battleId == null) throw new ApiError(BattleLogUnknown, "No such battle log");
-		((JObject)State["battle_logs"]).Remove(logId);
 		bool win = BattleWin(body);
 		JObject battle = MapBattle(battleId);
 		int ap = (int?)battle["meta"]["ap_cost"] ?? 0;

@@ -44,7 +44,8 @@ public partial class GameServer
 				  ""skill"": { ""skill_id"": ""5"", ""cd"": 2, ""properties"": [ { ""conditions"": [], ""affects"": [ { ""type"": ""71"", ""faction"": [2], ""characteristic"": [8], ""value"": [300], ""unit"": [1] } ] } ] } }
 			],
 			""gods"": [
-				{ ""pet_id"": ""5001"", ""name"": ""god_5001"", ""rarity"": 3, ""property"": 1, ""clans"": [11], ""collect_type"": 1, ""attack"": 50, ""hp"": 800, ""rhp"": 40 },
+				{ ""pet_id"": ""5001"", ""name"": ""god_5001"", ""rarity"": 3, ""property"": 1, ""clans"": [11], ""collect_type"": 1, ""attack"": 50, ""hp"": 800, ""rhp"": 40,
+				  ""skill"": { ""skill_id"": ""8"", ""cd"": 3, ""properties"": [ { ""conditions"": [], ""affects"": [ { ""type"": ""71"", ""faction"": [2], ""characteristic"": [9], ""value"": [200], ""unit"": [1] } ] } ] } },
 				{ ""pet_id"": ""5002"", ""name"": ""god_5002"", ""rarity"": 2, ""property"": 5, ""clans"": [15], ""collect_type"": 2, ""attack"": 30, ""hp"": 600, ""rhp"": 30 }
 			],
 			""rarity"": {

@@ -1,7 +1,7 @@
 // Stands in for the game's server: the check of a battle's round records. On the socket (see GameServer.Chat.cs),
 // "verify" takes {"battle_id", "record"} (the round record as the client writes it: Base64 of the LZ4 MessagePack of its
 // JSON) and answers {"valid"}: valid when the record reads back as a round record (each side's god and pets before the
-// round, the round's skills, hits and heals) of a battle the server handed out whose end is not posted yet, its enemies
+// round, the round's skills, hits and heals) of a battle the server handed out, its enemies
 // no more and no stronger (HP) than those of one of that battle's waves. The records checked valid are counted in the
 // state ("verified_rounds").
 using System;

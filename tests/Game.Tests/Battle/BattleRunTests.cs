@@ -37,12 +37,21 @@ public class BattleRunTests : MainTestBase
 		Until(() => Shown("Battle_" + battleId), 20f);
 		Tap("Battle_" + battleId + "/battleButton");
 		Until(() => Shown("startButton"));
+		return HelperToBattle(true);
+	}
+
+	/// <summary>From the helper page (its startButton) through the team page (auto-team first when asked) into the battle.</summary>
+	GameSystem_LinkMatch HelperToBattle(bool autoTeam)
+	{
 		Tap("startButton");
 		Until(() => Find<TeamArrangementPage>() != null && !Pm.isChanging);
-		Call("TeamArrangementPage.AutoSetTeam");
-		Until(() => Shown("okButton"));
-		Tap("okButton");
-		Until(() => !Utility.IsLoading);   // the team is saved
+		if (autoTeam)
+		{
+			Call("TeamArrangementPage.AutoSetTeam");
+			Until(() => Shown("okButton"));
+			Tap("okButton");
+			Until(() => !Utility.IsLoading);   // the team is saved
+		}
 		Call("TeamArrangementPage.btnBattleClicked");
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = Find<GameSystem_LinkMatch>();
@@ -111,6 +120,66 @@ public class BattleRunTests : MainTestBase
 		Until(() => Shown("Battle_1001") && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None, 20f);
 		Assert.False(SceneLoading.Instance.gameObject.activeSelf);
 		Assert.Equal(coin + 150, Me.CoinsAmount);
+	}
+
+	[Fact]
+	public void ARetriedBattleEndsOnItsResultPageWithItsRewardsAsTheFirstDid()
+	{
+		GameSystem_LinkMatch core = EnterStageBattle("1001");
+		int coin = ServerCount("coin");
+		PlayToResult(core);
+		string logId = (string)LastResult()["battle_log_id"];
+
+		// the retry plays the battle again, with its battle log id, through the helper and team pages
+		Tap("retryButton");
+		Until(() => Shown("startButton") && ActiveScene == LoginScenes.Main, 20f);
+		ResultPage page = PlayToResult(HelperToBattle(false));
+		Assert.True(page.IsWin);
+		Assert.Equal(50, page.AddCoinValue);
+		Assert.Equal(logId, (string)LastResult()["battle_log_id"]);
+		Assert.Equal(coin + 300, ServerCount("coin"));
+		Tap("confirmButton");
+		Until(() => ActiveScene == LoginScenes.Main && Shown("Battle_1001"), 20f);
+	}
+
+	/// <summary>player1 on the helper page of battle 1001, from the main page through the chapter map and the stage.</summary>
+	void ToHelperPage()
+	{
+		Call("MainPageController.OnChapterClicked");
+		Until(() => Shown("StageIcon1") && !Pm.isChanging, 20f);
+		Tap("StageIcon1");
+		Until(() => Shown("Battle_1001"), 20f);
+		Tap("Battle_1001/battleButton");
+		Until(() => Pm._currentDisplayConetentLayer is FriendSelectionPage && !Pm.isChanging);
+		Assert.Equal(RestorePageId.Story, MainGameController.RunningGame.RestorePageAction.PageId);
+	}
+
+	/// <summary>The page on screen once the pages have settled (a second more).</summary>
+	static PageControllerBase Settled()
+	{
+		Until(() => !Pm.isChanging);
+		Do("wait 1");
+		return Pm._currentDisplayConetentLayer;
+	}
+
+	[Fact]
+	public void LeavingTheHelperPageEndsItsRestoreSoTheStageTheMapAndTheMainPageFollow()
+	{
+		EnterMain();
+		ToHelperPage();
+		Tap("navBackButton");
+		Assert.IsType<StageSelectionLayer>(Settled());
+		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
+		Tap("navBackButton");
+		Assert.IsAssignableFrom<ChapterMap>(Settled());
+		Do("back");
+		Assert.IsType<MainPageController>(Settled());
+
+		// left by a tab: the stack goes down to the map, which opens no helper page
+		ToHelperPage();
+		Tap("MainTab");
+		Assert.IsAssignableFrom<ChapterMap>(Settled());
+		Assert.Null(Find<FriendSelectionPage>());
 	}
 
 	[Fact]
@@ -240,6 +309,41 @@ public class BattleRunTests : MainTestBase
 		Link(core);
 		Assert.All(core._playerPets, p => Assert.Empty(p.GetAllBuffs<BuffAttackDamage.Up>()));
 		NoStrayPets();
+	}
+
+	[Fact]
+	public void TheGodsBallFillsAndATapCastsItsSkillWhoseCutSceneTheSkipButtonSkips()
+	{
+		lock (Server.Lock) Server.MapSettings["battles"]["1003"]["waves"] = JArray.Parse(@"[ { ""pets"": [
+			{ ""pet_id"": ""2004"", ""property"": 4, ""attack"": 150, ""hp"": 20000, ""cd"": 2 }, { ""pet_id"": ""2005"", ""property"": 3, ""attack"": 150, ""hp"": 20000, ""cd"": 2 } ] } ]");
+		GameSystem_LinkMatch core = EnterStageBattle("1003");
+		Pet god = core._godPet;
+		Assert.Equal("5001", god.GodData.pet_id);
+		Assert.False(Shown("God 5001"));
+		// not full yet: the ball takes no tap; it fills a round at a time
+		Assert.StartsWith("nothing to touch", Do("tap godball"));
+		Assert.Equal("3", core.godball.cdLabel.text);
+		LinkUntil(core, () => core.godball.PrimarySkillActive);
+		Assert.Equal("0", core.godball.cdLabel.text);
+
+		// a tap casts its skill: the cut scene (the god shown) until the skip button skips it, then its hits on the first four
+		float[] before = core._enemyPets.Select(e => e.GetHP()).ToArray();
+		Tap("godball");
+		Assert.True(Shown("God 5001") && Shown("btnSkipAni"));
+		float cast = Time.time;
+		Tap("btnSkipAni");
+		Until(() => core._gameState == GameState.GAME_PLAYING, 5f);
+		Assert.True(god.skipCutScene && Time.time - cast < 0.25f);
+		Assert.False(Shown("God 5001") || Shown("btnSkipAni"));
+		for (int i = 0; i < before.Length; i++)
+		{
+			Pet e = core._enemyPets[i];
+			float hit = Mathf.Floor(2 * god.GetAttack()) * CoreGameSystem.ElementMultiplier(god.GetProperty(), e.GetProperty());
+			Assert.InRange(before[i] - e.GetHP(), hit - 1, hit + 1);
+		}
+		Assert.True(((BattleMode_Normal)core.Mode).missionMarker.hasUseGodSkill);
+		Assert.False(core.godball.PrimarySkillActive);
+		Assert.Equal(god.GetSkillMaxCD(), god.GetSkillCD());
 	}
 
 	// ----- the tutorial -----

@@ -8,6 +8,7 @@ public abstract class MainTestBase : LoginTestBase
 	{
 		MainSceneController.goRelogin = false;
 		MainSceneController.goBattle = false;
+		MainGameController.enterBattle = false;   // an earlier test may have ended in a battle
 		Utility.lastAlert = null;
 		LoginManager.AUTO_LOGIN = false;
 		// the systems locked at the login are the player's of this test (not an earlier test's)
