@@ -130,6 +130,7 @@ public partial class APIRequester : MonoBehaviour
             // an answer that changed the player's currencies carries them
             player.SyncAssets(data);
             if (onSuccess != null) onSuccess(body["data"]);
+            HideLoadingWhenIdle();
             yield break;
         }
 
@@ -137,6 +138,7 @@ public partial class APIRequester : MonoBehaviour
         if (onModified != null && body != null && body["modified"] != null)
         {
             onModified(body["modified"]);
+            HideLoadingWhenIdle();
             yield break;
         }
         if (!req.dontShowError)
@@ -144,6 +146,16 @@ public partial class APIRequester : MonoBehaviour
             Utility.ShowAlertMessageBox(Localization.Get("notice"), error.message);
         }
         if (onFail != null) onFail(www, error);
+        HideLoadingWhenIdle();
+    }
+
+    /// <summary>
+    /// The loading indicator a caller put up for its call is taken down once the call's answer is handled and
+    /// no other call (one the callbacks sent on) is on its way; a caller need not hide it itself.
+    /// </summary>
+    void HideLoadingWhenIdle()
+    {
+        if (pending == 0) Utility.hideHalfLoadingIndicator();
     }
 
     /// <summary>As the five-argument call; showErrorDlg false keeps a failure from showing the error alert.</summary>

@@ -50,6 +50,8 @@ public class LevelUpPageController_v2 : PopupPageContainer
             Pet.setupData(row);
             setUpTargetPetInfo(Pet);
             if (onLevelUpFinished != null) onLevelUpFinished(row, true);
+            // the detail under the popup shows the pet's new level and stats
+            if (parent != null) parent.setupPetData(true);
         }, () => Utility.hideHalfLoadingIndicator());
     }
 

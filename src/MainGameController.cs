@@ -91,6 +91,8 @@ public partial class MainGameController : MonoBehaviour
     // first that fails).
     static void LoadProfileSettings()
     {
+        // the routes ("where to get it") start loading with the profile: the pages read them at their first look
+        RedirectSetting routes = RedirectSetting.SharedSetting;
         LoadForProfile(APIPath.GetWelfareSetting, (welfare) =>
         {
             ServerSettingManager.SharedManager.SetWelfareSettings(welfare);

@@ -793,6 +793,7 @@ public class PetDetailPage_v2 : PageControllerBase
 		int beforeAtk = (int)this.myPet.SerialPetData.Attack;
 		int beforeHp = (int)this.myPet.SerialPetData.CurrentHP;
 		int beforeRecover = (int)this.myPet.SerialPetData.RecoveryHP;
+		GameEngine_Pet.PetSerializedData_v2 beforePetData = new GameEngine_Pet.PetSerializedData_v2 { starData = this.myPet.SerialPetData.starData };
 		GameEngine_Pet.PetSerializedData_v2 newPetData = new GameEngine_Pet.PetSerializedData_v2(newPetNode);
 		this.isStarUpFinish = true;
 		GameObject statusObj = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/PetQuality/PopupPetQualityResultPanel") as GameObject, false);
@@ -802,9 +803,9 @@ public class PetDetailPage_v2 : PageControllerBase
 		{
 			GameObject go = CommonMethod.ShowPopUpPage(Resources.Load("Prefabs/Pages UI/PetLimitBreak/PetLimitBreakResultPopup") as GameObject, false);
 			PetLimitBreakResultPopup component = go.GetComponent<PetLimitBreakResultPopup>();
-			// myPet still holds the pre-star-up data at popup creation. The popup is only created
-			// when the status popup closes, after myPet.setupData has run below.
-			component.setUpTargetPetInfo((GameEngine_Pet.PetSerializedData_v2)this.myPet, newPetData);
+			// The popup is only created when the status popup closes, after myPet.setupData has run
+			// below: the star before comes from beforePetData, kept with the old stats.
+			component.setUpTargetPetInfo(beforePetData, newPetData);
 			component.onCloseDelegate = delegate()
 			{
 				if (!TutorialManager.CurrentTutorial.GetTutorialStep(TutorialStepID.PetStarUp).AsBool())

@@ -58,6 +58,8 @@ public class PetQualityPage : PopupPageContainer
             Pet.setupData(row);
             setupPetData(Pet);
             if (onQualityUp != null) onQualityUp(row, true);
+            // the detail under the popup shows the pet's new level and stats
+            if (parent != null) parent.setupPetData(true);
         }, () => Utility.hideHalfLoadingIndicator());
     }
 

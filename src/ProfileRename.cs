@@ -34,7 +34,9 @@ public class ProfileRename : MonoBehaviour {
 		UILocalize.Set(confirmCost, "rename_confirm", new object[]{Config.renameCost});
 		
 		panelConfirm.gameObject.SetActive(false);
+		btnConfirm.gameObject.SetActive(false);
 		panelRename.gameObject.SetActive(true);
+		btnRename.gameObject.SetActive(true);
 		gameObject.SetActive(true);
 		tweenScale.PlayForward();
 		tweenAlpha.PlayForward();
@@ -158,6 +160,7 @@ public class ProfileRename : MonoBehaviour {
 		
 		if(!fail){
 			GA.SetName(name);
+			MainGameController.RunningGame.playerInfo.PlayerName = name;
 			parent.info.playerName.text = name;
 			NavBar.shardedNavBar.navTopBar.playerName.text=name;
 			// The socket is rebuilt after a rename.

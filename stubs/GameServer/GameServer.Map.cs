@@ -42,7 +42,7 @@ public partial class GameServer
     ""1005"": { ""name"": ""battle_1005"", ""number"": ""2-2"", ""ss_type"": ""coop"", ""meta"": { ""ap_cost"": 10, ""daily_entering"": 3, ""missions"": [], ""rewards_pool"": [] } },
     ""1008"": { ""name"": ""battle_1008"", ""number"": ""2-3"", ""ss_type"": ""evo"", ""meta"": { ""ap_cost"": 8, ""need_unlock"": 1, ""key_type"": ""9004001"", ""key_amount"": 1, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 5, ""asset_id"": ""7"", ""value"": 2 } ] } },
     ""1006"": { ""name"": ""battle_1006"", ""number"": ""3-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
-    ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [] } },
+    ""2001"": { ""name"": ""battle_2001"", ""number"": ""1-1"", ""ss_type"": ""story"", ""meta"": { ""ap_cost"": 10, ""missions"": [], ""rewards_pool"": [ { ""asset_type"": 3, ""asset_id"": ""1001"", ""value"": 2 } ] } },
     ""97001"": { ""name"": ""battle_97001"", ""number"": ""1"", ""ss_type"": ""normal"", ""meta"": { ""ap_cost"": 8, ""missions"": [ { ""mission_id"": ""1"", ""serial"": ""970011"" } ], ""rewards_pool"": [ { ""asset_type"": 8, ""asset_id"": ""5001"", ""value"": 1 } ] } },
     ""98001"": { ""name"": ""battle_98001"", ""number"": ""1"", ""ss_type"": ""normal"", ""meta"": { ""ap_cost"": 8, ""missions"": [], ""rewards_pool"": [] } }
   },

@@ -343,7 +343,8 @@ public partial class GameServer
 
 	/// <summary>
 	/// A star-up of pet "pet_serial_id" at star "star" (its current one): takes the fragments the
-	/// rarity's star step costs and raises the star. Answers the pet row as "pet"."pet_serial".
+	/// rarity's star step costs and raises the star. Answers the pet row as "pet"."pet_serial" only, no
+	/// "updated": the detail page sets the pet from it after its effect, once it read the stats before.
 	/// </summary>
 	[Api("pet/star_up")]
 	JToken PetStarUp(Request req)
@@ -363,8 +364,7 @@ public partial class GameServer
 		souls[petId] = have - need;
 		pet["star_id"] = star + 1;
 		pet["update_time"] = Now();
-		JArray rows = PetRows(user, new[] { petId });
-		return new JObject { ["pet"] = new JObject { ["pet_serial"] = rows[0].DeepClone() }, ["updated"] = Updated(user, rows, new JArray(), new JArray()) };
+		return new JObject { ["pet"] = new JObject { ["pet_serial"] = PetRows(user, new[] { petId })[0].DeepClone() } };
 	}
 
 	/// <summary>Coins a pet's level-up costs from that level.</summary>

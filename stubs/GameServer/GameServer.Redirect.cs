@@ -18,6 +18,12 @@ public partial class GameServer
   { ""reward_type"": 3, ""reward_id"": ""1048"", ""system"": 11, ""sub_system"": ""1"", ""entry"": {
     ""id"": ""1"", ""stage_name"": ""summon_normal"", ""timeslot_settings"": [
       { ""type"": 3, ""regular_day"": 0, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2099-12-31 00:00:00"", ""start_time"": ""00:00:00"", ""end_time"": ""00:00:00"" } ] } },
+  { ""reward_type"": 3, ""reward_id"": ""1012"", ""system"": 11, ""sub_system"": ""1"", ""entry"": {
+    ""id"": ""1"", ""stage_name"": ""summon_normal"", ""timeslot_settings"": [] } },
+  { ""reward_type"": 3, ""reward_id"": ""1001"", ""system"": 2, ""sub_system"": ""0"", ""entry"": {
+    ""chapter_id"": ""2"", ""chapter_name"": ""chapter_2"", ""stage_id"": ""4"", ""battle_id"": ""2001"", ""pre_battle_id"": ""1006"",
+    ""battle_name"": ""battle_2001"", ""battle_number"": ""1"", ""battle_type"": ""normal"", ""stage_position"": ""1"", ""position"": ""1"",
+    ""timeslot_settings"": [] } },
   { ""reward_type"": 8, ""reward_id"": ""5001"", ""system"": 22, ""sub_system"": ""0"", ""entry"": {
     ""chapter_id"": ""997"", ""chapter_name"": ""clock_tower"", ""stage_id"": ""9701"", ""battle_id"": ""97001"", ""pre_battle_id"": ""0"",
     ""battle_name"": ""battle_97001"", ""battle_number"": ""1"", ""battle_type"": ""normal"",

@@ -181,6 +181,16 @@ public class SettingsJobTests : MainTestBase
 			Assert.Equal(name, (string)SeedUser["display_name"]);
 			Assert.Equal(gems - 100, (int)SeedUser["gems"]);
 		}
+
+		// the profile opened again says the new name, and a second rename starts at its edit step
+		Until(() => !rename.gameObject.activeSelf);
+		Tap("CloseButton");
+		Tap("ProfileButton");
+		Assert.Equal(name, profile.info.playerName.text);
+		Tap("RenameButton");
+		Assert.Equal(name, rename.inputField.value);
+		Assert.True(Shown("btnRename"));
+		Assert.False(Shown("btnConfirm"));
 	}
 
 	[Fact]

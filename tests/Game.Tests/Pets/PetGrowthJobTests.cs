@@ -11,7 +11,7 @@ public class PetGrowthJobTests : PetsTestBase
 	{
 		// pet 1012 (serial 3): quality 1 to 2 takes the seed's 2 stones and 500 coins, level 4 to 5 400 coins
 		EnterWithPets(coins: 900);
-		Detail("1012");
+		PetDetailPage_v2 detail = Detail("1012");
 		Tap("btnM");
 		PetQualityPage quality = Pm.popUpPageList.Find(p => p is PetQualityPage) as PetQualityPage;
 		Assert.Equal("item_stone x2", quality.costLabel.text);
@@ -34,6 +34,9 @@ public class PetGrowthJobTests : PetsTestBase
 		Idle();
 		Assert.Equal(5, (int)ServerPet("3")["level"]);
 		Assert.Equal("5 / 20", levelUp.levelLabel.text);
+		// the detail under the popup shows the new level and stats
+		Assert.Equal("5", detail.info.levelCur.text);
+		Assert.Equal("100", detail.info.atk.text);
 		Assert.Equal(0, Me.CoinsAmount);
 		// 500 coins for the next level are not there: nothing is asked
 		Tap("LevelUpButton");

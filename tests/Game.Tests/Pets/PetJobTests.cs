@@ -57,28 +57,44 @@ public class PetDetailJobTests : PetsTestBase
 	[Fact]
 	public void ADetailShowsItsPetAndStarsItUpWithItsFragmentsOrShowsWhereToGetThem()
 	{
-		// the seed: 12 fragments of 1012 (star 1 to 2 takes 10), 10 of 1001 (star 3 to 4 takes 50)
+		// the seed: 12 fragments of 1012 (star 1 to 2 takes 10), 10 of 1001 (star 3 to 4 takes 50); the routes are
+		// not loaded before the login
+		RedirectSetting.clearRedirectData();
 		EnterWithPets();
 		PetDetailPage_v2 detail = Detail("1012");
 		Assert.Equal("pet_1012", detail.info.icon.GetComponentInChildren<PetIconController_v2>().IconSprite.spriteName);
 		Assert.Equal(2, LitStars(detail));
 
+		// the results show the stats and the star before and after
 		Tap("btn_starUp");
 		Idle();
 		Assert.Equal(2, (int)ServerPet("3")["star_id"]);
+		Until(() => Shown("PopupPetQualityResultPanel"));
+		Assert.Equal("93 > 109", GameObject.Find("PopupPetQualityResultPanel").GetComponent<PetQualityUpSuccessPage>().atkLabel.text);
+		Engine.Step();   // its close button is wired at its first frame
+		Tap("PopupPetQualityResultPanel/closeButton");
+		Until(() => Shown("PetLimitBreakResultPopup"));
+		Assert.Equal("1 > 2", GameObject.Find("PetLimitBreakResultPopup").GetComponent<PetLimitBreakResultPopup>().starLabel.text);
+		Tap("PetLimitBreakResultPopup/closeButton");
 		Until(() => LitStars(detail) == 3);
 		Assert.Equal(2, Me.PetList["3"].starSoul);
+		// its fragments' route at the first look: the summon
+		Tap("btn_getWay");
+		Assert.Equal(new[] { "[A]" }, Routes());
+		Tap("PetRedirectPopup/closeButton");
 
-		// too few fragments: where to get them, and no star
+		// too few fragments: where to get them (chapter 2's battle), and no star
 		Do("back");
 		Page<CharacterBackpackPage>();
 		Tap("PetIcon_1001");
 		Page<PetDetailPage_v2>();
 		Tap("btn_starUp");
-		Assert.True(Shown("PetRedirectPopup"));
+		Assert.Equal(new[] { "[N]020001000100002001" }, Routes());
 		Assert.False(APIRequester.Instance.isCalling);
 		Assert.Equal(3, (int)ServerPet("2")["star_id"]);
 	}
+
+	static string[] Routes() { return GameObject.Find("PetRedirectPopup").GetComponentsInChildren<RedirectCell>().Select(c => c.name).ToArray(); }
 }
 
 public class PetListJobTests : PetsTestBase

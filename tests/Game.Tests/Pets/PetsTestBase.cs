@@ -55,7 +55,6 @@ public abstract class PetsTestBase : MainTestBase
 	/// </summary>
 	protected static SpiritRecyclePage OpenRecycle()
 	{
-		Until(() => RedirectSetting.SharedSetting.PetFragment.ContainsKey("1048"));
 		Detail("1048");
 		Tap("btn_getWay");
 		Tap("[Z]");

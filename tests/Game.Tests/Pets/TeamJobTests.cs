@@ -33,8 +33,12 @@ public class TeamJobTests : PetsTestBase
 		Page<TeamArrangementPage>();
 		Idle();
 		Assert.Equal(new[] { "2", "3", "1" }, ServerTeam(0));
-		Tap("TeamTab");
-		page = FromTeamTab<TeamArrangementPage>("TeamButton");
+		// the save leaves no loading up: the back key leaves the page
+		Assert.False(Utility.IsLoading);
+		Do("back");
+		Page<CharacterMenuControllerPage>();
+		Tap("TeamButton");
+		page = Page<TeamArrangementPage>();
 		Assert.Equal(new[] { "PetIcon_1001", "PetIcon_1012", "PetIcon_1048", "PetIcon_empty" }, Places(page));
 
 		// the title bar's auto-team asks first over a team with pets, then takes the pets by their ability
