@@ -5,8 +5,8 @@
 // confirm button. The pet detail: the pet icon it shows, its seven stars, its buttons (level-up and quality-up open
 // their popups, whose buttons are wired; star-up; where to get; the info pages' arrows), the redirect popup of a pet
 // with its route cells. The team editor: its four pet places. The settings page's item backpack button, the item
-// multi-use popup's buttons, the spirit recycle page's two tabs, its exchange button and its exchange popup. The
-// scene holds no team editor, pet or god detail or multi-summon result: they are made from their prefabs.
+// multi-use popup's buttons, the spirit recycle page's two tabs, its exchange button and its exchange popup, its shop's
+// list. The scene holds no team editor, pet or god detail or multi-summon result: they are made from their prefabs.
 using System.Reflection;
 using UnityEngine;
 
@@ -130,7 +130,7 @@ public static class PetScenes
 	}
 
 	// the spirit recycle page: its two tabs (exchange, shop), its pet cells and exchange button; the exchange
-	// popup's cells and confirm button
+	// popup's cells and confirm button; the shop's list of cells
 	static void SpiritRecycle()
 	{
 		SpiritRecyclePage page = Scenes.PrefabOf<SpiritRecyclePage>(RecyclePath).GetComponent<SpiritRecyclePage>();
@@ -143,6 +143,8 @@ public static class PetScenes
 		popup.ExchangePrefab.SetActive(false);
 		popup.ExchangePrefab = Scenes.PrefabOf<SpiritExchangeElement>("Prefabs/Pages UI/SpiritRecycle/SpiritExchangeCell");
 		Scenes.OnTap<SpiritRecycleResultPopup>(Scenes.Button(popup.gameObject, "ExchangeConfirmButton"), p => p.ExchangeConfirm());
+		ShopScenes.List(page.shopLayer.shopCellGroup, true);
+		page.title = Localization.Get("SpiritExchange");	// its first tab's: the title bar (with the button to the other shop) shows
 	}
 
 	// the multi-use popup: use one, use as many as the limit allows, or cancel

@@ -147,6 +147,9 @@ public static partial class APIPath
 	public const string UpdateGodTeam = "team/update_god";
 	public const string RecyclePetSpirit = "spirit/recycle_pet";
 	public const string RecycleGodSpirit = "spirit/recycle_god";
+	// the spirit shops ("type" pet or god): their goods, a purchase with the spirit points
+	public const string SpiritShop = "spirit/shop";
+	public const string SpiritShopPurchase = "spirit/shop_purchase";
 	public const string SetLeaderPet = "pet/set_leader";
 
 	// the chapter map and its stages (the id goes in the query)

@@ -117,15 +117,16 @@ public partial class GameServer
 		return answer;
 	}
 
-	/// <summary>A battle's record of the player's (max_combo, highest_dmg): kept in the user's "meta" when higher.</summary>
+	/// <summary>A battle's record of the player's (max_combo, highest_dmg): kept in the user's "meta"."game_meta" (where the profile reads it) when higher.</summary>
 	[Api("user/update_game_meta")]
 	JToken UpdateGameMeta(Request req)
 	{
 		JObject user = SignedUser(req);
 		string key = req.Need("key");
 		long value = long.Parse(req.Need("value"));
-		if (value > ((long?)user["meta"][key] ?? 0)) user["meta"][key] = value;
-		return new JObject { [key] = user["meta"][key] };
+		JObject game = (JObject)(user["meta"]["game_meta"] ?? (user["meta"]["game_meta"] = new JObject()));
+		if (value > ((long?)game[key] ?? 0)) game[key] = value;
+		return new JObject { [key] = game[key] };
 	}
 
 	/// <summary>An arena battle's end: a win adds 10 to the score and 20 honour, a loss takes 10 off the score; its pvp_data is kept as an attack record.</summary>

@@ -271,18 +271,25 @@ public partial class GameServer
 		return new JObject { ["server_prefix"] = user["server_prefix"], ["user_id"] = user["user_id"], ["token"] = user["token"] };
 	}
 
-	/// <summary>The game's init after the login: the profile, and when the carnival ends.</summary>
+	/// <summary>The experience a level starts at (each level L takes 100 * L more to the next).</summary>
+	public static int LevelBaseExp(int level) { return 50 * level * (level - 1); }
+
+	/// <summary>The game's init after the login: the profile (its experience with the totals its level and the next start at), and when the carnival ends.</summary>
 	[Api("user/init_game")]
 	JToken InitGame(Request req)
 	{
 		JObject user = SignedUser(req);
 		MapProgress(user);
+		int level = (int?)user["level"] ?? 1;
 		return new JObject
 		{
 			["user"] = new JObject
 			{
 				["display_name"] = user["display_name"],
 				["level"] = user["level"],
+				["exp"] = (int?)user["exp"] ?? LevelBaseExp(level),
+				["level_base_exp"] = LevelBaseExp(level),
+				["next_level_base_exp"] = LevelBaseExp(level + 1),
 				["meta"] = user["meta"],
 				["is_expedition"] = user["is_expedition"],
 				["gems"] = (int?)user["gems"] ?? 0,

@@ -7,6 +7,7 @@
 // has come (the billing stand-in's QuasaRiaDK.PaidNotice, sent only when it answers paid); until then a
 // collect answers retry "1".
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -64,7 +65,7 @@ public partial class GameServer
 
 	/// <summary>
 	/// A package priced in gems ("asset_type" 1, "price" gems) is bought at once: the gems taken, the
-	/// rewards and the purchase record granted. Any other package opens an order for the store.
+	/// rewards and the purchase record granted (what they changed as "updated"). Any other package opens an order for the store.
 	/// </summary>
 	[Api("mall/purchase_package")]
 	JToken PurchasePackage(Request req)
@@ -80,7 +81,7 @@ public partial class GameServer
 		foreach (JToken r in rewards) AddAsset(user, r);
 		JObject record = PackageRecord(user, package, true);
 		record["purchase_count"] = ((int?)record["purchase_count"] ?? 0) + 1;
-		return new JObject { ["gems"] = Gems(user), ["reward_list"] = rewards };
+		return new JObject { ["gems"] = Gems(user), ["reward_list"] = rewards, ["updated"] = RewardUpdate(user, rewards, new List<string>()) };
 	}
 
 	[Api("mall/purchase_subscribe")]

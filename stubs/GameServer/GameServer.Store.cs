@@ -50,7 +50,8 @@ public partial class GameServer
 			""carnival"": { ""currency_id"": ""carnival_coin"", ""products"": [
 				{ ""id"": 1, ""asset_type"": 0, ""asset_id"": ""0"", ""value"": 500, ""cost"": 30, ""purchase_limit"": 2, ""sort"": 2 },
 				{ ""id"": 2, ""asset_type"": 3, ""asset_id"": ""1048"", ""value"": 10, ""cost"": 50, ""purchase_limit"": 0, ""sort"": 1 },
-				{ ""id"": 3, ""asset_type"": 18, ""asset_id"": ""101"", ""value"": 1, ""cost"": 80, ""purchase_limit"": 1, ""sort"": 3 } ] },
+				{ ""id"": 3, ""asset_type"": 18, ""asset_id"": ""101"", ""value"": 1, ""cost"": 80, ""purchase_limit"": 1, ""sort"": 3 },
+				{ ""id"": 4, ""asset_type"": 5, ""asset_id"": ""1"", ""value"": 2, ""cost"": 20, ""purchase_limit"": 0, ""sort"": 4 } ] },
 			""show_addon_banner"": false
 		}");
 	}
@@ -139,7 +140,7 @@ public partial class GameServer
 	/// <summary>
 	/// Buys "amount" of a good of the store's slot at "cost" gems each: the cost must be the good's
 	/// price now (its discounted price, or the unit price times the amount it gives, rounded up) and
-	/// the purchases stay within its limit.
+	/// the purchases stay within its limit. What the good changed comes as "updated".
 	/// </summary>
 	[Api("store/purchase")]
 	JToken StorePurchase(Request req)
@@ -159,9 +160,12 @@ public partial class GameServer
 		if (bought + amount > (int)deal["purchase_limit"]) throw new ApiError(SoldOut, "Sold out");
 		if (Gems(user) < price * amount) throw new ApiError(NotEnoughGems, "Not enough gems");
 		user["gems"] = Gems(user) - price * amount;
-		AddAsset(user, Reward((int)item["asset_type"], (string)item["asset_id"], units * amount));
+		JObject reward = Reward((int)item["asset_type"], (string)item["asset_id"], units * amount);
+		AddAsset(user, reward);
 		record["purchase_record"][good] = bought + amount;
-		return StoreAnswer(user, record);
+		JObject answer = StoreAnswer(user, record);
+		answer["updated"] = RewardUpdate(user, new JArray(reward), new List<string>());
+		return answer;
 	}
 
 	/// <summary>Redraws the slot's goods for the next cost of the store's list (the n-th refresh of the slot costs its n-th entry).</summary>
@@ -213,7 +217,7 @@ public partial class GameServer
 		return Store["carnival"].DeepClone();
 	}
 
-	/// <summary>Buys "amount" of a carnival product with the user's carnival points, within its limit (0: none).</summary>
+	/// <summary>Buys "amount" of a carnival product with the user's carnival points, within its limit (0: none); what it changed as "updated".</summary>
 	[Api("carnival/purchase")]
 	JToken CarnivalPurchase(Request req)
 	{
@@ -232,7 +236,8 @@ public partial class GameServer
 		if (points < cost) throw new ApiError(NotEnoughPoints, "Not enough points");
 		section["currency"] = points - cost;
 		section["record"][id] = bought + amount;
-		AddAsset(user, Reward((int)product["asset_type"], (string)product["asset_id"], (int)product["value"] * amount));
-		return new JObject { ["currency"] = section["currency"], ["bought"] = bought + amount };
+		JObject reward = Reward((int)product["asset_type"], (string)product["asset_id"], (int)product["value"] * amount);
+		AddAsset(user, reward);
+		return new JObject { ["currency"] = section["currency"], ["bought"] = bought + amount, ["updated"] = RewardUpdate(user, new JArray(reward), new List<string>()) };
 	}
 }

@@ -8,6 +8,7 @@
 // check what they claim is due, mark it and grant its rewards (answered with the player's gems). Dates are the
 // server's wall clock.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -324,7 +325,7 @@ public partial class GameServer
 
 	// ----- item exchange -----
 
-	/// <summary>Makes an exchange: takes its cost items (which the user must hold) and grants its rewards, up to its limit.</summary>
+	/// <summary>Makes an exchange: takes its cost items (which the user must hold) and grants its rewards, up to its limit; what both changed as "updated".</summary>
 	[Api("exchange/exchangeItem")]
 	JToken ExchangeItem(Request req)
 	{
@@ -347,7 +348,9 @@ public partial class GameServer
 		}
 		record["count"] = (int)record["count"] + 1;
 		if (limit > 0 && (int)record["count"] >= limit) record["status"] = 1;
-		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = WelfareGrant(user, item["reward_list"]), ["gems"] = Gems(user) };
+		JArray rewards = WelfareGrant(user, item["reward_list"]);
+		List<string> spent = item["cost_list"].Select(c => (string)c["asset_id"]).ToList();
+		return new JObject { ["user_record"] = record.DeepClone(), ["owned"] = WelfareOwned(user), ["reward_list"] = rewards, ["gems"] = Gems(user), ["updated"] = RewardUpdate(user, rewards, spent) };
 	}
 
 	// ----- quest events (seven-day mission) -----

@@ -111,6 +111,14 @@ public class BattleRunTests : MainTestBase
 		Until(() => Shown("Battle_1001") && MainGameController.RunningGame.RestorePageAction.PageId == RestorePageId.None, 20f);
 		Assert.False(SceneLoading.Instance.gameObject.activeSelf);
 		Assert.Equal(coin + 150, Me.CoinsAmount);
+
+		// the profile shows the battle's records and the experience to the next level (12 to 13: 7800)
+		Tap("ProfileButton");
+		ProfileInfo info = Msc.pageProfile.GetComponent<PlayerProfile>().info;
+		Assert.NotEqual("0", info.highestDamage.text);
+		Assert.Equal(((long)core.Mode.damageHighest).ToString(), info.highestDamage.text);
+		Assert.Equal(((int)core.Mode.comboHighest).ToString(), info.highestCombo.text);
+		Assert.Equal(ServerCount("exp") + "/7800", info.expPercent.text);
 	}
 
 	[Fact]

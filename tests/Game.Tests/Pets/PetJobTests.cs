@@ -193,4 +193,39 @@ public class ItemAndRecycleJobTests : PetsTestBase
 		Assert.Equal(0, Me.PetList["1"].starSoul);
 		Assert.Equal(12, Me.PetList["3"].starSoul);   // a pet below the limit keeps its fragments
 	}
+
+	[Fact]
+	public void TheSpiritShopsSellForTheirPointsAndRefuseWhenShort()
+	{
+		lock (Server.Lock) SeedUser["spirit_point"] = 25;
+		EnterWithPets();
+		SpiritRecyclePage page = OpenRecycle();
+		ShopCellGroup cells = page.shopLayer.shopCellGroup;
+		Tap("Tab1");
+		Until(() => cells.dataList != null);
+		ShopItemData[] goods = cells.dataList.Cast<ShopItemData>().ToArray();
+		Assert.All(goods, g => Assert.Equal(ShopItemData.ItemPayment.SpiritPoint, g.itemPayment));
+
+		Tap("grid/Cell0");	// 5 fragments of 1012 for 20
+		Until(() => Shown("UIAlert"));
+		Confirm();
+		Assert.Equal("5", page.pointLabel.text);
+		Assert.Equal(17, Me.PetList["3"].starSoul);
+		Assert.True(page.shopLayer.refreshPetList);
+		Assert.Equal(2, goods[0].currentAmount);
+		lock (Server.Lock) Assert.Equal(5, (int)SeedUser["spirit_point"]);
+
+		Tap("grid/Cell1");	// a stone for 10
+		Engine.Run(0.5f);
+		Assert.False(Shown("UIAlert"));
+		Assert.Equal("notEnough", Engine.Roots().SelectMany(r => r.GetComponentsInChildren<PopupAlert>()).Last().label.text);
+
+		Tap("leftBtn");	// the god spirit shop, its points the seed's 40
+		Until(() => cells.dataList.Cast<ShopItemData>().All(g => g.itemPayment == ShopItemData.ItemPayment.GodSpiritPoint));
+		Tap("grid/Cell0");
+		Until(() => Shown("UIAlert"));
+		Confirm();
+		Assert.Equal("10", page.pointLabel.text);
+		Assert.Equal(5, Me.GodPetList["g1"].starSoul);
+	}
 }

@@ -101,6 +101,12 @@ public class ShopJobTests : ShopTestBase
 		Assert.Equal(50, ServerGems);
 		Assert.False(MainGameController.RunningGame.packageNormal.ContainsKey("13"));
 		Assert.Empty(Orders);
+
+		// the package's 5 AP items show in the item backpack at once
+		Tap("SettingButton");
+		Tap("ItemBackpackButton");
+		Until(() => Shown("Item_1/CountLabel"));
+		Assert.Equal("10", GameObject.Find("Item_1/CountLabel").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -144,6 +150,7 @@ public class ShopJobTests : ShopTestBase
 		Until(() => good().currentAmount == 1);
 		Assert.Equal(260, ServerGems);
 		lock (Server.Lock) Assert.Equal(9, (int)User["items"].First(i => (int)i["item_id"] == 1)["count"]);
+		Assert.Equal(9, Me.itemDict["1"].ItemQTY);	// as the item backpack shows it
 		Tap(s1());
 		Until(() => Popup<MultiPurchasePopup>() != null);
 		Tap("confirmButton");
@@ -173,7 +180,7 @@ public class ShopJobTests : ShopTestBase
 		CarnivalShopPage page = null;
 		Until(() => (page = Pm._currentDisplayConetentLayer as CarnivalShopPage) != null && page.pointLabel.text != "");
 		ShopItemData[] goods = page.shopCellGroup.dataList.Cast<ShopItemData>().ToArray();
-		Assert.Equal(new[] { 2, 1, 3 }, goods.Select(d => ((CarnivalShopItem)d.oriDataObject).id));
+		Assert.Equal(new[] { 2, 1, 3, 4 }, goods.Select(d => ((CarnivalShopItem)d.oriDataObject).id));
 		Assert.Equal("100", page.pointLabel.text);
 
 		Tap("grid/Cell2");	// the glyph, 80 points, one only
@@ -192,6 +199,12 @@ public class ShopJobTests : ShopTestBase
 		Assert.Equal("Not enough points", Ok());
 		Assert.Equal("20", page.pointLabel.text);
 		lock (Server.Lock) Assert.Equal(20, (int)User["sections"]["carnival/purchase_record"]["currency"]);
+
+		Tap("grid/Cell3");	// 2 AP items for the 20 points: the item backpack counts them at once
+		Until(() => Popup<MultiPurchasePopup>() != null);
+		Tap("confirmButton");
+		Until(() => page.pointLabel.text == "0");
+		Assert.Equal(7, Me.itemDict["1"].ItemQTY);
 	}
 
 	[Fact]

@@ -209,6 +209,7 @@ public class WelfareJobTests : WelfareTestBase
 		Assert.Equal(new[] { 2, 1 }, exchange.GetComponentsInChildren<ExchangeItemElement>().Select(r => r.data.SettingId));	// done goes last
 		Assert.False(Welfare_ExchangeItem.HadNew());
 		lock (Server.Lock) Assert.Equal(0, (int)User["items"].First(i => (int)i["item_id"] == 7)["count"]);
+		Assert.Equal(0, Me.itemDict["7"].ItemQTY);	// as the item backpack shows it
 		Assert.Equal(50, ServerGems);
 	}
 
