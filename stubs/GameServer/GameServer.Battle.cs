@@ -97,7 +97,7 @@ public partial class GameServer
 			JObject rewards = MapRewards(user, battleId, 1);
 			int coins = ap * 10, exp = ap * 10;
 			user["coin"] = ((int?)user["coin"] ?? 0) + coins;
-			user["exp"] = ((int?)user["exp"] ?? 0) + exp;
+			GainExp(user, exp);
 			answer["rewards"] = rewards["reward_list"]["1"];
 			answer["items"] = rewards["items"];
 			answer["updated"] = RewardUpdate(user, (JArray)answer["rewards"], new List<string>());

@@ -274,6 +274,15 @@ public partial class GameServer
 	/// <summary>The experience a level starts at (each level L takes 100 * L more to the next).</summary>
 	public static int LevelBaseExp(int level) { return 50 * level * (level - 1); }
 
+	/// <summary>Adds experience: the user goes up a level each time it reaches the next level's start.</summary>
+	static void GainExp(JObject user, int exp)
+	{
+		user["exp"] = ((int?)user["exp"] ?? 0) + exp;
+		int level = (int?)user["level"] ?? 1;
+		while ((int)user["exp"] >= LevelBaseExp(level + 1)) level++;
+		user["level"] = level;
+	}
+
 	/// <summary>The game's init after the login: the profile (its experience with the totals its level and the next start at), and when the carnival ends.</summary>
 	[Api("user/init_game")]
 	JToken InitGame(Request req)

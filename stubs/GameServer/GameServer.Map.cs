@@ -241,7 +241,7 @@ public partial class GameServer
 		int exp = amount * (int)MapBattle(id)["meta"]["ap_cost"] * (int)MapSettings["expedition_exp_per_ap"];
 		for (int run = 1; run <= amount; run++)
 			((JArray)answer["reward_list"][run.ToString()]).Add(new JObject { ["asset_type"] = 11, ["asset_id"] = "exp", ["value"] = exp / amount });
-		user["exp"] = ((int?)user["exp"] ?? 0) + exp;
+		GainExp(user, exp);
 		answer["user_add_exp"] = new JObject { ["exp"] = exp, ["level"] = user["level"] };
 		record["status"] = "finished";
 		((JObject)user["sections"]).Remove("expedition/record");

@@ -328,17 +328,8 @@ public partial class GameServer
 	JObject GrantAny(JObject user, JToken reward)
 	{
 		int t = (int)reward["asset_type"];
-		string id = (string)reward["asset_id"];
-		int value = (int)reward["value"];
-		if (t == 4 || t == 7) return GrantPetOrGod(user, t, id);
-		if (t == 3 || t == 8)
-		{
-			JObject souls = (JObject)user[t == 8 ? "god_souls" : "pet_souls"];
-			souls[id] = ((int?)souls[id] ?? 0) + value;
-		}
-		else if (t == 17) user["spirit_point"] = ((int?)user["spirit_point"] ?? 0) + value;
-		else if (t == 19) user["god_spirit_point"] = ((int?)user["god_spirit_point"] ?? 0) + value;
-		else AddAsset(user, reward);
+		if (t == 4 || t == 7) return GrantPetOrGod(user, t, (string)reward["asset_id"]);
+		AddAsset(user, reward);
 		return (JObject)reward.DeepClone();
 	}
 

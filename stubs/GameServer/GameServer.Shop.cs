@@ -201,7 +201,10 @@ public partial class GameServer
 		return new JObject { ["asset_type"] = type, ["asset_id"] = assetId, ["value"] = value };
 	}
 
-	/// <summary>Adds a reward to the user: gems (1), coins (0), items (5: "items" by item_id); other kinds in "assets" by "type:id".</summary>
+	/// <summary>
+	/// Adds a reward to the user: gems (1), coins (0), items (5: "items" by item_id), pet and god fragments (3, 8: "pet_souls",
+	/// "god_souls" by pet id), spirit points (17, 19); other kinds in "assets" by "type:id".
+	/// </summary>
 	static void AddAsset(JObject user, JToken reward)
 	{
 		int type = (int)reward["asset_type"];
@@ -216,6 +219,14 @@ public partial class GameServer
 			if (item == null) ((JArray)user["items"]).Add(new JObject { ["item_id"] = int.Parse(assetId), ["count"] = value });
 			else item["count"] = (int)item["count"] + value;
 		}
+		else if (type == 3 || type == 8)
+		{
+			string kind = type == 8 ? "god_souls" : "pet_souls";
+			if (user[kind] == null) user[kind] = new JObject();
+			user[kind][assetId] = ((int?)user[kind][assetId] ?? 0) + value;
+		}
+		else if (type == 17) user["spirit_point"] = ((int?)user["spirit_point"] ?? 0) + value;
+		else if (type == 19) user["god_spirit_point"] = ((int?)user["god_spirit_point"] ?? 0) + value;
 		else
 		{
 			if (user["assets"] == null) user["assets"] = new JObject();
