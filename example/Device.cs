@@ -83,15 +83,7 @@ public static class Device
 		return all;
 	}
 
-	// The active object whose name, or path, ends with NAME; of several, the last in the tree (the one on top).
-	static GameObject FindObject(string name)
-	{
-		GameObject found = null;
-		foreach (GameObject go in AllActive())
-			if (Matches(go, name)) found = go;
-		return found;
-	}
-
+	// Whether the object's name, or path, ends with NAME.
 	static bool Matches(GameObject go, string name)
 	{
 		string path = PathOf(go);
@@ -111,7 +103,8 @@ public static class Device
 		return null;
 	}
 
-	// The object a finger reaches at NAME: the last matching one that takes a touch; null (and said why) when none.
+	// The object a finger reaches at NAME (its name or path ends with NAME): of several, the last in the tree (the one
+	// on top) that takes a touch; null (and said why) when none.
 	static GameObject FindTouchable(string name)
 	{
 		GameObject found = null, blocked = null;
@@ -168,12 +161,8 @@ public static class Device
 			Say("usage: type NAME TEXT");
 			return;
 		}
-		GameObject go = FindObject(parts[0]);
-		if (go == null)
-		{
-			Say("no such object: " + parts[0]);
-			return;
-		}
+		GameObject go = FindTouchable(parts[0]);
+		if (go == null) return;
 		string text = parts.Length > 1 ? parts[1] : "";
 		if (Widgets.Type(go, text)) Say("typed into " + PathOf(go));
 		else Say("no input on " + PathOf(go));

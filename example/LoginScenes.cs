@@ -1,5 +1,5 @@
 // The host's scenes of the game's start: what the login scene ("RegisterScene", the name the game loads it by)
-// holds, and the main scene (example/MainScenes.cs). Scene files are
+// holds (with the reminders' manager, "Notification"), and the main scene (example/MainScenes.cs). Scene files are
 // not rebuilt: the login scene is LoginManager created as the host creates components (its missing references
 // become placeholders named after its fields), then set as the scene would have it: prefabs as assets, the
 // panels that start hidden, the widgets under their groups, and the buttons wired to their handlers.
@@ -19,6 +19,8 @@ public static class LoginScenes
 	static void BuildLogin()
 	{
 		new GameObject("UI Root").AddComponent<UIRoot>();
+		// the reminders' manager (its start schedules the daily ones, and keeps it across scenes): one, the first time
+		if (GameObject.Find("Notification") == null) Engine.CreateObject("Notification", typeof(NotificationManager));
 		GameObject go = Engine.CreateObject("LoginManager", typeof(LoginManager));
 		LoginManager lm = go.GetComponent<LoginManager>();
 

@@ -136,8 +136,8 @@ public static class MainScenes
 		WelfareScenes.MainPageButtons(main);
 		main.prefabCarnivalShop = Scenes.Prefab(main.prefabCarnivalShop, ShopScenes.CarnivalShopPath);
 		ShopScenes.CarnivalShop();
-		main.prefabWheel = Scenes.Prefab(main.prefabWheel, "Prefabs/Pages UI/Wheel/WheelPage");
-		main.prefabWheel.GetComponent<WheelPage>();
+		main.prefabWheel = Scenes.Prefab(main.prefabWheel, WelfareScenes.Wheel());
+		main.prefabWheelShop = Scenes.Prefab(main.prefabWheelShop, WelfareScenes.WheelShop());
 		MailScenes.Wire(main);
 	}
 

@@ -50,7 +50,7 @@ public static class ShopScenes
 	}
 
 	// A shop list: its scroll module, the cell prefab a ShopItemCell whose tap is the cell's (once: a prefab is set up on first use).
-	static void List(ShopCellGroup group, bool inPrefab)
+	public static void List(ShopCellGroup group, bool inPrefab)
 	{
 		UIScrollModule list = group.scrollModule;
 		if (list == null)

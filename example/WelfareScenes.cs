@@ -3,13 +3,16 @@
 // it by): its sub-pages under it in the bar's order (first week, growing pack, daily top-up, item exchange, double
 // exp), each pointing at the page; the time labels under their group; the lists' cell prefabs; the growing pack's
 // buy button and its two tabs (in the buyers' tab group, hidden until the buyers' count comes); the daily
-// top-up's five reward boxes, two target rows and its claim button; the catalog button prefab. The seven-day
+// top-up's five reward boxes, two target rows and its claim button; the catalog bar (its view, grid and arrows)
+// and its button prefab, each wired to the page's handler (a tap steps the bar a slot; the sub-page of the slot
+// it rests on shows). The seven-day
 // mission page: its seven day buttons (named 0..6, as SelectDay reads them, each selecting its day) with their
 // labels, masks and notices, the next/previous day and final reward buttons, the quest grid's one column, the
 // progress bar's seven parts, the quest cell prefab and its claim popup. The main page's banner carousel: the wrap
 // with its centring inside the scroll view, the banner (a tap opens its event's page) and dot prefabs; the main
-// page's seven-day mission, carnival and online reward buttons. A prefab's button runs the handler of the part
-// that holds it, in each copy its own (Wire).
+// page's seven-day mission, carnival and online reward buttons. The wheel's page with its spin buttons, and the
+// wheel shop's page with its list of packs. A prefab's button runs the handler of the part that holds it, in each
+// copy its own (Wire).
 using System;
 using UnityEngine;
 
@@ -27,6 +30,17 @@ public static class WelfareScenes
 
 		page.prefabCatalogBtn = Asset("CatalogBtn");
 		page.prefabCatalogBtn.GetComponent<WelfareCatalog>().noticeIcon.SetActive(false);
+		// the catalog bar: its view with the grid of buttons (its wrap, a slot as wide as the page steps it) and arrows
+		page.catalogView.transform.SetParent(page.bottom.transform, false);
+		GameObject grid = new GameObject("catalogGrid");
+		grid.transform.SetParent(page.catalogView.transform, false);
+		Scenes.Set(page, "catalogGrid", grid.transform);
+		Scenes.Set(page, "catalogWrap", grid.AddComponent<UIWrapContent>());
+		page.catalogWrap.itemSize = 200;
+		page.scrollAmount = 200f;
+		Scenes.OnTap<WelfarePage>(page.prefabCatalogBtn.transform, p => p.OnClickCatalog(UIButton.current.gameObject));
+		Scenes.OnTap<WelfarePage>(Scenes.Button(page.bottom.gameObject, "CatLeftButton"), p => p.OnClickCatLeft());
+		Scenes.OnTap<WelfarePage>(Scenes.Button(page.bottom.gameObject, "CatRightButton"), p => p.OnClickCatRight());
 		Transform timeGroup = Asset("TimeGroup").transform;
 		timeGroup.SetParent(prefab.transform, false);
 		page.timeSlotLabel.transform.SetParent(timeGroup, false);
@@ -56,6 +70,25 @@ public static class WelfareScenes
 		page.catalogs.Add(exchange);
 		page.catalogs.Add(Sub<Welfare_DoubleExp>(page));
 		return prefab;
+	}
+
+	/// <summary>The wheel's page prefab (its spin buttons), set up on first use: its path.</summary>
+	public static string Wheel()
+	{
+		const string path = "Prefabs/Pages UI/Wheel/WheelPage";
+		WheelPage page = Resources.Load<GameObject>(path).GetComponent<WheelPage>();
+		if (page.transform.Find("SpinButton") != null) return path;
+		Scenes.OnTap<WheelPage>(Scenes.Button(page.gameObject, "SpinButton"), p => p.OnClick_Spin());
+		Scenes.OnTap<WheelPage>(Scenes.Button(page.gameObject, "MultiSpinButton"), p => p.OnClick_MultiSpin());
+		return path;
+	}
+
+	/// <summary>The wheel shop's page prefab (its list of packs), set up on first use: its path.</summary>
+	public static string WheelShop()
+	{
+		const string path = "Prefabs/Pages UI/Wheel/WheelShopPage";
+		ShopScenes.List(Resources.Load<GameObject>(path).GetComponent<WheelShopPage>().shopCellGroup, true);
+		return path;
 	}
 
 	/// <summary>The seven-day mission page's prefab, set up on first use.</summary>

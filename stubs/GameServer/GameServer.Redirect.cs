@@ -5,7 +5,7 @@
 // the game's GameSystem: 2 battle, 11 summon, 14 mall, 22 clock tower, 23 explore, 30 event shop...), the
 // sub-system and the entry: a battle (chapter/stage/battle ids and names) for the battle systems, else
 // {"id","stage_name"}; each with its "timeslot_settings" (type 1 daily, 2 weekly, 3 date range). The pets'
-// system (15) has its spirit recycle as sub-system 9.
+// system (15) has its spirit recycle as sub-system 9; the wheel of fortune (32) its shop as sub-system 2.
 using Newtonsoft.Json.Linq;
 
 public partial class GameServer
@@ -28,6 +28,10 @@ public partial class GameServer
       { ""type"": 3, ""regular_day"": 0, ""start_datetime"": ""2020-01-01 00:00:00"", ""end_datetime"": ""2099-12-30 00:00:00"", ""start_time"": ""00:00:00"", ""end_time"": ""00:00:00"" } ] } },
   { ""reward_type"": 3, ""reward_id"": ""1048"", ""system"": 15, ""sub_system"": ""9"", ""entry"": {
     ""id"": ""9"", ""stage_name"": ""spirit_recycle"", ""timeslot_settings"": [] } },
+  { ""reward_type"": 3, ""reward_id"": ""1012"", ""system"": 32, ""sub_system"": ""0"", ""entry"": {
+    ""id"": ""1"", ""stage_name"": ""wheel"", ""timeslot_settings"": [] } },
+  { ""reward_type"": 3, ""reward_id"": ""1001"", ""system"": 32, ""sub_system"": ""2"", ""entry"": {
+    ""id"": ""1"", ""stage_name"": ""wheel_shop"", ""timeslot_settings"": [] } },
   { ""reward_type"": 5, ""reward_id"": ""7"", ""system"": 14, ""sub_system"": ""1"", ""entry"": {
     ""id"": ""1"", ""stage_name"": """", ""timeslot_settings"": [] } },
   { ""reward_type"": 5, ""reward_id"": ""7"", ""system"": 23, ""sub_system"": ""0"", ""entry"": {

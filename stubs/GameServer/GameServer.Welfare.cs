@@ -116,7 +116,9 @@ public partial class GameServer
 					new JObject { ["id"] = "w1", ["asset_type"] = 1, ["asset_id"] = "gem", ["value"] = 5 },
 					new JObject { ["id"] = "w2", ["asset_type"] = 0, ["asset_id"] = "coin", ["value"] = 100 },
 					new JObject { ["id"] = "w3", ["asset_type"] = 23, ["asset_id"] = "chip", ["value"] = 1 }),
-				["shop"] = new JArray(new JObject { ["setting_id"] = "1", ["cost"] = 5 }),
+				["shop"] = new JArray(
+					new JObject { ["setting_id"] = "1", ["amount"] = 1, ["cost"] = 5, ["limit"] = 0 },
+					new JObject { ["setting_id"] = "2", ["amount"] = 10, ["cost"] = 40, ["limit"] = 1 }),
 			}),
 			["battle_banner"] = new JArray(
 				new JObject { ["id"] = "1", ["img_path"] = "banner_welfare.png", ["event_start_time"] = 1577836800, ["event_end_time"] = 4102358400, ["system"] = 27, ["sub_system_id"] = 0 },
@@ -466,17 +468,29 @@ public partial class GameServer
 		return new JObject { ["user_record"] = WelfareWheelRecord(SignedUser(req), req.Need("type")).DeepClone() };
 	}
 
-	/// <summary>Buys wheel coins with gems: amount coins for cost gems.</summary>
+	/// <summary>
+	/// Buys a pack of the wheel shop (the wheel of the type's pack of that amount and cost) with gems, up to
+	/// its limit: its wheel coins join the record, the purchase is counted (answered with the player's gems).
+	/// </summary>
 	[Api("wheel/purchase_token")]
 	JToken PurchaseWheelToken(Request req)
 	{
 		JObject user = SignedUser(req);
-		int amount = int.Parse(req.Need("amount")), cost = int.Parse(req.Need("cost"));
-		if (Gems(user) < cost) throw new ApiError(WelfareNotEnough, "Not enough gems");
-		user["gems"] = Gems(user) - cost;
-		JObject record = WelfareWheelRecord(user, req.Need("type"));
-		record["coin"] = (int)record["coin"] + amount;
-		return new JObject { ["user_record"] = record.DeepClone() };
+		string type = req.Need("type"), amount = req.Need("amount"), cost = req.Need("cost");
+		JToken ev = Welfare["wheel_event"].FirstOrDefault(e => (string)e["type"] == type);
+		JToken pack = ev?["shop"]?.FirstOrDefault(p => (string)p["amount"] == amount && (string)p["cost"] == cost);
+		if (pack == null) throw new ApiError(WelfareNoSuchEvent, "No such wheel pack");
+		JObject bought = Child(Child(WelfareOf(user), "wheel_purchase"), (string)ev["id"]);
+		JObject count = Child(bought, (string)pack["setting_id"]);
+		int times = (int?)count["purchase_count"] ?? 0, limit = (int?)pack["limit"] ?? 0;
+		if (limit > 0 && times >= limit) throw new ApiError(WelfareClaimed, "Bought up to its limit");
+		if (Gems(user) < (int)pack["cost"]) throw new ApiError(WelfareNotEnough, "Not enough gems");
+		user["gems"] = Gems(user) - (int)pack["cost"];
+		JObject record = WelfareWheelRecord(user, type);
+		record["coin"] = (int)record["coin"] + (int)pack["amount"];
+		count["setting_id"] = pack["setting_id"];
+		count["purchase_count"] = times + 1;
+		return new JObject { ["user_record"] = record.DeepClone(), ["gems"] = user["gems"] };
 	}
 
 	[Api("wheel/purchase_record")]

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIProgressBar: a value from 0 to 1 (in numberOfSteps steps when more than one) shown
-// by its foreground sprite's fill; onChange runs when the value changes.
+// by its foreground sprite's fill; onChange runs once at its start (its first value) and when the value changes.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +26,13 @@ public class UIProgressBar : MonoBehaviour
 		set { Set(value, true); }
 	}
 
+	// As NGUI's: the listeners learn the first value once.
+	protected void Start()
+	{
+		Notify();
+		ForceUpdate();
+	}
+
 	protected void Set(float input, bool notify)
 	{
 		float v = Mathf.Clamp01(input);
@@ -33,12 +40,15 @@ public class UIProgressBar : MonoBehaviour
 		float before = value;
 		mValue = v;
 		ForceUpdate();
-		if (notify && before != value && current == null)
-		{
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = null; }
-		}
+		if (notify && before != value) Notify();
+	}
+
+	void Notify()
+	{
+		if (current != null) return;
+		current = this;
+		try { EventDelegate.Execute(onChange); }
+		finally { current = null; }
 	}
 
 	// Shows the value on the foreground.

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIScrollView: scrolls the content under its panel by moving its own object and moving
 // the panel's clip offset back by as much, so the clipped view stays put while the content slides. Press and
-// drag messages (OnPress, OnDrag) scroll it along its movement and run the drag notifications.
+// drag messages (OnPress, OnDrag) scroll it along its movement and run the drag notifications; once content that
+// moved rests (not held, no spring gliding it), onStoppedMoving runs, as NGUI's does when its movement dies down.
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -31,6 +32,7 @@ public class UIScrollView : MonoBehaviour
 	Vector2 mStartOffset;
 	bool mPressed = false;
 	bool mDragStarted = false;
+	bool mMoved = false;
 
 	// The panel on the scroll view's object (added when missing, as the scroll view needs one).
 	public UIPanel panel
@@ -95,6 +97,7 @@ public class UIScrollView : MonoBehaviour
 		transform.localPosition += relative;
 		Vector2 co = panel.clipOffset;
 		panel.clipOffset = new Vector2(co.x - relative.x, co.y - relative.y);
+		mMoved = true;
 	}
 
 	// Moves the content by a distance given in world space.
@@ -137,8 +140,16 @@ public class UIScrollView : MonoBehaviour
 		{
 			mDragStarted = false;
 			if (onDragFinished != null) onDragFinished();
-			if (onStoppedMoving != null) onStoppedMoving();
 		}
+	}
+
+	void LateUpdate()
+	{
+		if (!mMoved || mPressed) return;
+		SpringPanel sp = NGUITools.Find<SpringPanel>(gameObject);
+		if (sp != null && sp.enabled) return;
+		mMoved = false;
+		if (onStoppedMoving != null) onStoppedMoving();
 	}
 
 	// Drags the content by `delta`, along the directions it may move in.

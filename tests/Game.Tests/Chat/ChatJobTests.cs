@@ -1,5 +1,5 @@
 // The chat's jobs through the host's main scene: a preset edited in the settings and sent from the chat panel, a
-// private chat with a friend of the friend list, the guild room of a guild's members.
+// private chat with a friend of the friend list, the guild room of two of a guild's members (the seed's Warden and Ally).
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -54,9 +54,7 @@ public class ChatJobTests : ChatTestBase
 	[Fact]
 	public void GuildRoom_ShowsTheMembersMessages_AndMarksANewOne()
 	{
-		// the player is in Ally's guild
-		lock (Server.Lock) Server.State["users"][0]["sections"]["guild/user"] = Server.State["users"][1]["sections"]["guild/user"].DeepClone();
-		EnterMain();
+		EnterMain("player3", "secret3");	// Warden, Ally's fellow member of Moonlit
 		using (OtherPlayer ally = new OtherPlayer(Server))
 		{
 			ChatGroupPage page = OpenChat();
@@ -69,11 +67,11 @@ public class ChatJobTests : ChatTestBase
 			// on the global tab a guild member's message lights the guild mark; the guild room shows it
 			Do("wait 1.1");
 			Tap("globalTab");
-			Assert.Equal(0, (int)ally.Api("guild/chat/send", "message=hi+Seeker")["code"]);
+			Assert.Equal(0, (int)ally.Api("guild/chat/send", "message=hi+Warden")["code"]);
 			Wait(() => page.newGuildMessageTips.activeSelf);
 			Do("wait 1.1");
 			Tap("guildTab");
-			Wait(() => Bubbles(page.guildChatRoopm).LastOrDefault() == "hi Seeker");
+			Wait(() => Bubbles(page.guildChatRoopm).LastOrDefault() == "hi Warden");
 			Assert.False(NavBar.shardedNavBar.hadNewGuildChatMessage);
 		}
 		lock (Server.Lock) Assert.Equal(3, ((JArray)Server.State["guild_chat"]["G1"]).Count);

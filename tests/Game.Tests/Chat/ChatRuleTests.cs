@@ -1,6 +1,7 @@
-// The rules the chat and co-op jobs rest on: the world channel's level, the preset key and the emoji token; the server's
-// guild chat kept to each guild's members, its room entry (password, a full or started room), its battle start (the
-// owner's, once the others are ready) and a battle's end posted once by each member.
+// The rules the chat and co-op jobs rest on: the world channel's level, its cooldown (the input takes no typing), the
+// preset key and the emoji token; the server's guild chat kept to each guild's members, its room entry (password, a
+// full or started room), its battle start (the owner's, once the others are ready) and a battle's end posted once by
+// each member.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -21,6 +22,18 @@ public class ChatRuleTests : ChatTestBase
 		Assert.Equal(0, MessagerControllerPanel.globaltalkCoolDownCount);
 		Do("wait 0.5");
 		Assert.Empty(Bubbles(page.chatRoom));
+	}
+
+	[Fact]
+	public void Input_DuringTheCooldown_TakesNoTyping()
+	{
+		EnterMain();
+		ChatGroupPage page = OpenChat();
+		Type("inputField", "one");
+		Wait(() => Bubbles(page.chatRoom).Count == 1);
+		Assert.EndsWith("(its collider is off)", Do("type inputField two").Trim());
+		Do("wait 0.5");
+		Assert.Equal(new[] { "one" }, Bubbles(page.chatRoom));
 	}
 
 	[Fact]

@@ -23,6 +23,18 @@ public class LoginJobTests : LoginTestBase
 	}
 
 	[Fact]
+	public void TheFirstSceneSchedulesTheDailyReminders()
+	{
+		UTNotifications.Manager notes = NotificationManager.UINM;
+		notes.SetNotificationsEnabled(true);
+		notes.Scheduled.Clear();
+		Engine.LoadScene(LoginScenes.Login);
+		Engine.Step();
+		// tomorrow's login (noon) and boss reminders, and the free draw's
+		Assert.Equal(new[] { 5, 12, 22 }, notes.Scheduled.Select(n => n.id).Where(id => id == 5 || id == 12 || id == 22).OrderBy(id => id));
+	}
+
+	[Fact]
 	public void ForcedUpdateBlocksUntilTapped()
 	{
 		lock (Server.Lock) Server.State["min_build"] = 200;

@@ -21,10 +21,10 @@ public abstract class MainTestBase : LoginTestBase
 
 	protected static PagesManager Pm { get { return MainGameController.RunningGame.pageManager; } }
 
-	/// <summary>Logs in to the main scene and waits for its main page.</summary>
-	protected void EnterMain()
+	/// <summary>Logs in (the seed's player1 unless told) to the main scene and waits for its main page.</summary>
+	protected void EnterMain(string user = "player1", string password = "secret1")
 	{
-		FormToQuickLogin();
+		FormToQuickLogin(user, password);
 		EnterGame();
 		Until(() => Msc != null && Pm != null && Pm._currentDisplayConetentLayer is MainPageController && !Pm.isChanging);
 		// the mail poll's wait is the scene's own (it carries over from scene to scene): it starts afresh here

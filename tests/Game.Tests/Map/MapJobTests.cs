@@ -137,6 +137,7 @@ public class MapJobTests : MapTestBase
 		Until(() => Find<ExpeditionPopupPage>()?.LimitNumlabel.text == " / 05");
 		ExpeditionPopupPage popup = Find<ExpeditionPopupPage>();
 		Assert.Equal("01", popup.CurrentNumlabel.text);
+		Assert.Equal("5", popup.ExpectAplabel.text);	// the first run's AP, before any change
 		Tap("AddBtn");
 		Assert.Equal("02", popup.CurrentNumlabel.text);
 		Assert.Equal("10", popup.ExpectAplabel.text);

@@ -94,6 +94,19 @@ public class WelfareJobTests : WelfareTestBase
 	}
 
 	[Fact]
+	public void Catalog_ATapOnANeighbourOrAnArrowStepsTheBar_AndShowsThatSubPage()
+	{
+		EnterMain();
+		WelfarePage page = OpenWelfare();
+		foreach (var step in new[] { Tuple.Create("BBtn", typeof(Welfare_GrowingPack)), Tuple.Create("CBtn", typeof(Welfare_DailyTopup)),
+			Tuple.Create("CatLeftButton", typeof(Welfare_GrowingPack)), Tuple.Create("ABtn", typeof(Welfare_FirstWeek)) })
+		{
+			Tap(step.Item1);
+			Until(() => page.which.GetType() == step.Item2 && page.catalogBox.enabled);
+		}
+	}
+
+	[Fact]
 	public void FirstWeek_SignsTheNextDay_OnceADay()
 	{
 		EnterMain();
@@ -334,20 +347,67 @@ public class WelfareJobTests : WelfareTestBase
 		Assert.Equal(15, ServerGems);
 	}
 
+	/// <summary>The where-to-get list of the pet's fragments (its detail from the team tab's pets): a tap on its one route, the page it opens.</summary>
+	T FollowPetsRoute<T>(string petId) where T : PageControllerBase
+	{
+		Until(() => RedirectSetting.SharedSetting.PetFragment.ContainsKey(petId));
+		Tap("TeamTab");
+		Until(() => Shown("SummonButton"));
+		Tap("SummonButton");
+		Until(() => Shown("PetIcon_" + petId));
+		Tap("PetIcon_" + petId);
+		Until(() => Shown("btn_getWay"));
+		Tap("btn_getWay");
+		Tap("[Z]");
+		T page = null;
+		Until(() => (page = Pm._currentDisplayConetentLayer as T) != null && !Pm.isChanging && !APIRequester.Instance.isCalling);
+		Tap("PetRedirectPopup/closeButton");
+		return page;
+	}
+
+	static bool Alerted(string text)
+	{
+		return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<PopupAlert>()).Any(a => a.label.text == text);
+	}
+
+	int ServerWheelCoins { get { lock (Server.Lock) return (int)User["welfare"]["wheel_record"]["1"]["coin"]; } }
+
 	[Fact]
-	public void Wheel_SpinTakesItsCost_AndAnswersTheRewards()
+	public void Wheel_ARouteOpensIt_ItsSpinsTakeTheirCoins_ASpinWithTooFewIsRefused()
 	{
 		EnterMain();
-		WheelEventSetting wheel = WheelEventManager.Instance.GetCurrentEvent();
-		Assert.Equal("1", wheel.id);
-		SpinResult? result = null;
-		WheelService.instance.Spin(false, int.Parse(wheel.id), wheel.cost).Subscribe(r => result = r);
-		Until(() => result.HasValue);
+		WheelPage wheel = FollowPetsRoute<WheelPage>("1012");
+		Assert.Equal("10", wheel.coinLabel.text);
+		Tap("SpinButton");
+		Until(() => wheel.coinLabel.text == "9");
+		Ok();	// the reward won
+		Tap("MultiSpinButton");
+		Until(() => wheel.coinLabel.text == "0");
+		Assert.Equal(10, Ok().Split('\n').Length);	// ten rewards
+		Tap("SpinButton");
+		Assert.True(Alerted("notEnough"));
+		lock (Server.Lock) Assert.Equal(11, (int)User["welfare"]["wheel_record"]["1"]["spin_count"]);
+	}
 
-		Assert.Single(result.Value.rewards);
-		Assert.Contains(result.Value.rewards[0], wheel.rewards.Keys);
-		Assert.Equal(9, result.Value.record.coin.Value);
-		Assert.Equal(1, result.Value.record.spinCount);
-		lock (Server.Lock) Assert.Equal(9, (int)User["welfare"]["wheel_record"]["1"]["coin"]);
+	[Fact]
+	public void WheelShop_ARouteOpensIt_APackIsBoughtWithGemsUpToItsLimit_TooFewGemsAreRefused()
+	{
+		lock (Server.Lock) User["gems"] = 42;
+		EnterMain();
+		WheelShopPage shop = FollowPetsRoute<WheelShopPage>("1001");
+		Until(() => Shown("Cell1"));
+		Tap("Cell1");	// 10 coins for 40 gems, once
+		Ok();
+		Until(() => shop.coinLabel.text == "20");
+		Assert.Equal(2, ServerGems);
+		Assert.Equal(2, Me.GemsAmount);
+		Assert.Equal(20, ServerWheelCoins);
+
+		Tap("Cell1");
+		Until(() => Alerted("sellout"));
+		Tap("Cell0");	// 1 coin for 5 gems
+		Ok();
+		Assert.Equal("gemNotEnough", Ok());
+		Assert.Equal(20, ServerWheelCoins);
 	}
 }
