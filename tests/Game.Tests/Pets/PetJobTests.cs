@@ -78,9 +78,9 @@ public class PetDetailJobTests : PetsTestBase
 		Tap("PetLimitBreakResultPopup/closeButton");
 		Until(() => LitStars(detail) == 3);
 		Assert.Equal(2, Me.PetList["3"].starSoul);
-		// its fragments' route at the first look: the summon
+		// its fragments' routes at the first look: the summon, the wheel
 		Tap("btn_getWay");
-		Assert.Equal(new[] { "[A]" }, Routes());
+		Assert.Equal(new[] { "[A]", "[Z]" }, Routes());
 		Tap("PetRedirectPopup/closeButton");
 
 		// too few fragments: where to get them (chapter 2's battle), and no star
@@ -89,7 +89,7 @@ public class PetDetailJobTests : PetsTestBase
 		Tap("PetIcon_1001");
 		Page<PetDetailPage_v2>();
 		Tap("btn_starUp");
-		Assert.Equal(new[] { "[N]020001000100002001" }, Routes());
+		Assert.Equal(new[] { "[N]020001000100002001", "[Z]" }, Routes());
 		Assert.False(APIRequester.Instance.isCalling);
 		Assert.Equal(3, (int)ServerPet("2")["star_id"]);
 	}
