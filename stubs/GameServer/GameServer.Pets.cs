@@ -140,7 +140,7 @@ public partial class GameServer
 
 	/// <summary>
 	/// The user's pets as the client reads them (the kind's fields, the owned pet's, its fragments and
-	/// stats: base * (1 + (level-1)/10) * (1 + star/5)); a kind held only as fragments is a row of
+	/// stats: base * (1 + (level-1)/10) * (1 + star/5) * (1 + quality/10)); a kind held only as fragments is a row of
 	/// serial "soul_" + pet_id and star -1. Each row names its owner (user_id, as a god's does). only:
 	/// the pet ids to answer (null: all).
 	/// </summary>
@@ -189,8 +189,8 @@ public partial class GameServer
 		row["pet_id"] = (string)owned["pet_id"];
 		row["star_soul"] = souls;
 		row["in_team"] = inTeam;
-		int level = (int?)owned["level"] ?? 1, star = Math.Max(0, (int?)owned["star_id"] ?? 0);
-		double grow = (1 + (level - 1) / 10.0) * (1 + star / 5.0);
+		int level = (int?)owned["level"] ?? 1, star = Math.Max(0, (int?)owned["star_id"] ?? 0), quality = (int?)owned["quality"] ?? 0;
+		double grow = (1 + (level - 1) / 10.0) * (1 + star / 5.0) * (1 + quality / 10.0);
 		row["attack"] = (int)(((int?)row["attack"] ?? 0) * grow);
 		row["hp"] = (int)(((int?)row["hp"] ?? 0) * grow);
 		row["full_hp"] = row["hp"];

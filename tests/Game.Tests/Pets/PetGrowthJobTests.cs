@@ -20,6 +20,7 @@ public class PetGrowthJobTests : PetsTestBase
 		Assert.Equal(2, (int)ServerPet("3")["quality"]);
 		Assert.Equal(0, ServerItem("7"));
 		Assert.Equal(2, Me.PetList["3"].QualityData.Id);
+		Assert.Equal("112", detail.info.atk.text);   // the detail under the popup shows the new stats
 		Assert.Equal("item_stone x4", quality.costLabel.text);
 		// the next step's 4 stones are not there: nothing is asked
 		Tap("QualityUpButton");
@@ -36,7 +37,7 @@ public class PetGrowthJobTests : PetsTestBase
 		Assert.Equal("5 / 20", levelUp.levelLabel.text);
 		// the detail under the popup shows the new level and stats
 		Assert.Equal("5", detail.info.levelCur.text);
-		Assert.Equal("100", detail.info.atk.text);
+		Assert.Equal("120", detail.info.atk.text);
 		Assert.Equal(0, Me.CoinsAmount);
 		// 500 coins for the next level are not there: nothing is asked
 		Tap("LevelUpButton");

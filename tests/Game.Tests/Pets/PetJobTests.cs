@@ -70,7 +70,7 @@ public class PetDetailJobTests : PetsTestBase
 		Idle();
 		Assert.Equal(2, (int)ServerPet("3")["star_id"]);
 		Until(() => Shown("PopupPetQualityResultPanel"));
-		Assert.Equal("93 > 109", GameObject.Find("PopupPetQualityResultPanel").GetComponent<PetQualityUpSuccessPage>().atkLabel.text);
+		Assert.Equal("102 > 120", GameObject.Find("PopupPetQualityResultPanel").GetComponent<PetQualityUpSuccessPage>().atkLabel.text);
 		Engine.Step();   // its close button is wired at its first frame
 		Tap("PopupPetQualityResultPanel/closeButton");
 		Until(() => Shown("PetLimitBreakResultPopup"));
