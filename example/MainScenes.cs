@@ -123,10 +123,11 @@ public static class MainScenes
 		Button(nav.navTopBar.gameObject, "ProfileButton", g => msc.ShowProfile());
 	}
 
-	// the main page's chapter button, its banner carousel, and the prefabs of the pages it opens
+	// the main page's chapter and PvP buttons, its banner carousel, and the prefabs of the pages it opens
 	static void MainPage(MainPageController main)
 	{
 		Scenes.OnTap<MainPageController>(main.chapterButton, p => p.OnChapterClicked(null));
+		Scenes.OnTap<MainPageController>(Scenes.Button(main.gameObject, "PVPButton"), p => p.OnPVPClicked(null));
 		UnityEngine.Object.Destroy(main.eventMarquee.gameObject);
 		main.eventMarquee = UnityEngine.Object.Instantiate(WelfareScenes.MainPageMarquee()).GetComponent<MainPageEventMarquee>();
 		main.eventMarquee.name = "EventMarquee";

@@ -31,7 +31,7 @@ public class BattleRunTests : MainTestBase
 	{
 		EnterMain();
 		if (settings != null) settings();
-		Call("MainPageController.OnChapterClicked");
+		Tap("chapterButton");
 		Until(() => Shown("StageIcon" + stage) && MainGameController.RunningGame.dict_Chapters.ContainsKey("1"), 20f);
 		Tap("StageIcon" + stage);
 		Until(() => Shown("Battle_" + battleId), 20f);
@@ -47,7 +47,7 @@ public class BattleRunTests : MainTestBase
 		Until(() => Find<TeamArrangementPage>() != null && !Pm.isChanging);
 		if (autoTeam)
 		{
-			Call("TeamArrangementPage.AutoSetTeam");
+			Tap("rightBtn");
 			Until(() => Shown("okButton"));
 			Tap("okButton");
 			Until(() => !Utility.IsLoading);   // the team is saved
@@ -153,7 +153,7 @@ public class BattleRunTests : MainTestBase
 	/// <summary>player1 on the helper page of battle 1001, from the main page through the chapter map and the stage.</summary>
 	void ToHelperPage()
 	{
-		Call("MainPageController.OnChapterClicked");
+		Tap("chapterButton");
 		Until(() => Shown("StageIcon1") && !Pm.isChanging, 20f);
 		Tap("StageIcon1");
 		Until(() => Shown("Battle_1001"), 20f);

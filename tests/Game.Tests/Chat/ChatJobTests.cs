@@ -15,7 +15,7 @@ public class ChatJobTests : ChatTestBase
 		EnterMain();
 		Tap("SettingButton");
 		Shows<SettingPage>();
-		Call("SettingPage.onChatTemplateClicked");
+		Tap("ChatTemplateButton");
 		Shows<ChatTemplatePage>();
 		Type("Phrase_3", "Ready when you are");
 		Do("back");

@@ -143,7 +143,7 @@ public class PetListJobTests : PetsTestBase
 	{
 		EnterWithPets();
 		Tap("ProfileButton");
-		Call("ProfileInfo.OnClick_Leader");
+		Tap("btnChangeLeader");
 		CharacterBackpackPage pick = Page<CharacterBackpackPage>();
 		Until(() => Shown("PetIcon_1012"));
 		Tap("PetIcon_1012");

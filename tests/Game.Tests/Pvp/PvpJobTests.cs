@@ -27,7 +27,7 @@ public class PvpJobTests : PvpTestBase
 	{
 		lock (Server.Lock) ((JObject)User["sections"]).Remove("death_match/season");
 		LoggedIn(level: 8);
-		Call("MainPageController.OnPVPClicked");
+		Tap("PVPButton");
 		PVPModeSelection mode = Popup<PVPModeSelection>();
 		Assert.True(mode.pvpTowerLockIcon.gameObject.activeSelf);
 		Assert.False(mode.deathMatchBtn.gameObject.activeSelf);   // no season scheduled
@@ -220,7 +220,7 @@ public class PvpJobTests : PvpTestBase
 
 		// the first reset of the day is free and leads back to the difficulty
 		TopAs<PVPTowerPage>();
-		Call("PVPTowerPage.ResetTowerBattle");
+		Tap("leftBtn");
 		ConfirmAlert();
 		TopAs<PVPTowerDifficultySelection>();
 		lock (Server.Lock)

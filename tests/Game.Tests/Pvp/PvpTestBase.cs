@@ -34,7 +34,7 @@ public abstract class PvpTestBase : MainTestBase
 	/// <summary>The main page's PvP button, then a mode's button on the mode selection.</summary>
 	protected static void Mode(string button)
 	{
-		Call("MainPageController.OnPVPClicked");
+		Tap("PVPButton");
 		Tap(button);
 		Settle();
 	}

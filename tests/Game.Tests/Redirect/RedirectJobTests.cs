@@ -14,7 +14,7 @@ public class RedirectJobTests : MapTestBase
 		EnterMain();
 		Until(() => RedirectSetting.SharedSetting.glyph.ContainsKey("3001"));
 		Tap("SettingButton");
-		Call("SettingPage.onItemBackpackClicked");
+		Tap("ItemBackpackButton");
 		Until(() => Shown("Tab2"));
 		Tap("Tab2");
 		Until(() => Shown("Glyph_gl1"));
