@@ -92,7 +92,7 @@ public partial class MainGameController : MonoBehaviour
     static void LoadProfileSettings()
     {
         // the routes ("where to get it") start loading with the profile: the pages read them at their first look
-        RedirectSetting routes = RedirectSetting.SharedSetting;
+        _ = RedirectSetting.SharedSetting;
         LoadForProfile(APIPath.GetWelfareSetting, (welfare) =>
         {
             ServerSettingManager.SharedManager.SetWelfareSettings(welfare);
