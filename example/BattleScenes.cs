@@ -90,6 +90,7 @@ public static class BattleScenes
 		EventDelegate.Set(core.ui.btnPause.onClick, core.OnPauseTapped);
 		EventDelegate.Set(core.ui.btnAuto.onClick, core.OnAutoTapped);
 		EventDelegate.Set(core.ui.btnSkipAni.onClick, core.OnClick_SkipAni);
+		core.ui.btnSkipAni.gameObject.SetActive(false);   // shown only during a god's cut scene
 		core.godball.gameObject.AddComponent<BoxCollider>();
 		EventDelegate.Set(Scenes.Button(core.godball.gameObject).onClick, core.OnGodBallTapped);
 		foreach (HpBar bar in new[] { core.ui.playerHpBar, core.ui.enemyHpBar })

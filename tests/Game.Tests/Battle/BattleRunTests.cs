@@ -227,9 +227,8 @@ public class BattleRunTests : MainTestBase
 		Assert.Equal(GameState.GAME_PAUSED, core._gameState);
 		Do("back");
 		Assert.Equal(GameState.GAME_PLAYING, core._gameState);
-		// no cut scene plays: the skip button has nothing to skip
-		Tap("btnSkipAni");
-		Assert.Equal(GameState.GAME_PLAYING, core._gameState);
+		// no cut scene plays: the skip button is hidden
+		Assert.False(Shown("btnSkipAni"));
 
 		// quitting from the pause page gives the battle up
 		Tap("btnPause");
