@@ -52,7 +52,7 @@ public class FriendSelectionPage : PageControllerBase
 
 	/// <summary>
 	/// Left without a battle (popped, or the stack replaced by a tab's page; the team page only covers it): the restore
-	/// set for this battle on the way in (StageSelectionLayer.enterBattle, a retry) ends, so the map does not open the
+	/// kept for this battle on the way in (the stage's, or a retry's pending one) ends, so the map does not open the
 	/// page again and the back key works.
 	/// </summary>
 	public override void didDisappear()

@@ -168,7 +168,6 @@ public class StageSelectionLayer : PageControllerBase
 			Hashtable info = new Hashtable();
 			info["stage"] = StageObj;
 			info["battle"] = battle;
-			MainGameController.RunningGame.RestorePageAction.PageId = RestorePageId.Story;
 			MainGameController.RunningGame.RestorePageAction.Info = info;
 			if (map != null && map.chapterData != null)
 			{

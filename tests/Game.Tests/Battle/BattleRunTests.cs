@@ -159,7 +159,6 @@ public class BattleRunTests : MainTestBase
 		Until(() => Shown("Battle_1001"), 20f);
 		Tap("Battle_1001/battleButton");
 		Until(() => Pm._currentDisplayConetentLayer is FriendSelectionPage && !Pm.isChanging);
-		Assert.Equal(RestorePageId.Story, MainGameController.RunningGame.RestorePageAction.PageId);
 	}
 
 	/// <summary>The page on screen once the pages have settled (a second more).</summary>
@@ -175,7 +174,7 @@ public class BattleRunTests : MainTestBase
 	{
 		EnterMain();
 		ToHelperPage();
-		Tap("navBackButton");
+		Do("back");
 		Assert.IsType<StageSelectionLayer>(Settled());
 		Assert.Equal(RestorePageId.None, MainGameController.RunningGame.RestorePageAction.PageId);
 		Tap("navBackButton");
@@ -183,8 +182,12 @@ public class BattleRunTests : MainTestBase
 		Do("back");
 		Assert.IsType<MainPageController>(Settled());
 
-		// left by a tab: the stack goes down to the map, which opens no helper page
+		// a retry's helper page (the restore for the battle pending) left by a tab: the stack goes down to the
+		// map, which opens no helper page
 		ToHelperPage();
+		PlayToResult(HelperToBattle(true));
+		Tap("retryButton");
+		Until(() => Shown("startButton") && ActiveScene == LoginScenes.Main, 20f);
 		Tap("MainTab");
 		Assert.IsAssignableFrom<ChapterMap>(Settled());
 		Assert.Null(Find<FriendSelectionPage>());
