@@ -31,12 +31,7 @@ public class BattleRunTests : MainTestBase
 	{
 		EnterMain();
 		if (settings != null) settings();
-		Tap("chapterButton");
-		Until(() => Shown("StageIcon" + stage) && MainGameController.RunningGame.dict_Chapters.ContainsKey("1"), 20f);
-		Tap("StageIcon" + stage);
-		Until(() => Shown("Battle_" + battleId), 20f);
-		Tap("Battle_" + battleId + "/battleButton");
-		Until(() => Shown("startButton"));
+		ToHelperPage(battleId, stage);
 		return HelperToBattle(true);
 	}
 
@@ -150,15 +145,15 @@ public class BattleRunTests : MainTestBase
 		Until(() => ActiveScene == LoginScenes.Main && Shown("Battle_1001"), 20f);
 	}
 
-	/// <summary>player1 on the helper page of battle 1001, from the main page through the chapter map and the stage.</summary>
-	void ToHelperPage()
+	/// <summary>player1 on the helper page of a battle, from the main page through the chapter map and the stage.</summary>
+	void ToHelperPage(string battleId = "1001", int stage = 1)
 	{
 		Tap("chapterButton");
-		Until(() => Shown("StageIcon1") && !Pm.isChanging, 20f);
-		Tap("StageIcon1");
-		Until(() => Shown("Battle_1001"), 20f);
-		Tap("Battle_1001/battleButton");
-		Until(() => Pm._currentDisplayConetentLayer is FriendSelectionPage && !Pm.isChanging);
+		Until(() => Shown("StageIcon" + stage) && MainGameController.RunningGame.dict_Chapters.ContainsKey("1") && !Pm.isChanging, 20f);
+		Tap("StageIcon" + stage);
+		Until(() => Shown("Battle_" + battleId), 20f);
+		Tap("Battle_" + battleId + "/battleButton");
+		Until(() => Pm._currentDisplayConetentLayer is FriendSelectionPage && !Pm.isChanging && Shown("startButton"));
 	}
 
 	/// <summary>The page on screen once the pages have settled (a second more).</summary>

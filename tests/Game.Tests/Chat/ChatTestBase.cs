@@ -48,11 +48,6 @@ public abstract class ChatTestBase : MainTestBase
 		return room.GetComponentsInChildren<ChatBubble_Room>().Select(b => b.message).ToList();
 	}
 
-	protected static bool Alerted(string text)
-	{
-		return Engine.Roots().Any(r => r.GetComponentsInChildren<PopupAlert>().Any(a => a.label.text == text));
-	}
-
 	/// <summary>The chat page, opened by the nav bar's chat button (its channels switch a second after).</summary>
 	protected ChatGroupPage OpenChat()
 	{

@@ -1,4 +1,5 @@
 // The main scene's tests: each logs in (the seed's account) to the main scene as the example builds it.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,12 @@ public abstract class MainTestBase : LoginTestBase
 	protected static MainSceneController Msc { get { return MainSceneController.Instance; } }
 
 	protected static PagesManager Pm { get { return MainGameController.RunningGame.pageManager; } }
+
+	/// <summary>Whether a popup alert with the text shows.</summary>
+	protected static bool Alerted(string text)
+	{
+		return Engine.Roots().Any(r => r.GetComponentsInChildren<PopupAlert>().Any(a => a.label.text == text));
+	}
 
 	/// <summary>Logs in (the seed's player1 unless told) to the main scene and waits for its main page.</summary>
 	protected void EnterMain(string user = "player1", string password = "secret1")

@@ -366,11 +366,6 @@ public class WelfareJobTests : WelfareTestBase
 		return page;
 	}
 
-	static bool Alerted(string text)
-	{
-		return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<PopupAlert>()).Any(a => a.label.text == text);
-	}
-
 	int ServerWheelCoins { get { lock (Server.Lock) return (int)User["welfare"]["wheel_record"]["1"]["coin"]; } }
 
 	[Fact]
