@@ -104,8 +104,8 @@ public static class Device
 	}
 
 	// The object a finger reaches at NAME (its name or path ends with NAME): of several, the last in the tree (the one
-	// on top) that takes a touch; null (and said why) when none.
-	static GameObject FindTouchable(string name)
+	// on top) that takes a touch; null (and said why, unless quiet) when none.
+	static GameObject FindTouchable(string name, bool quiet = false)
 	{
 		GameObject found = null, blocked = null;
 		foreach (GameObject go in AllActive())
@@ -114,7 +114,7 @@ public static class Device
 			if (Unreachable(go) == null) found = go;
 			else blocked = go;
 		}
-		if (found != null) return found;
+		if (found != null || quiet) return found;
 		if (blocked != null) Say("nothing to touch there: " + PathOf(blocked) + " (" + Unreachable(blocked) + ")");
 		else Say("no such object: " + name);
 		return null;
@@ -124,11 +124,33 @@ public static class Device
 
 	static void Tap(string name)
 	{
+		if (TapSlider(name)) return;
 		GameObject go = FindTouchable(name);
 		if (go == null) return;
 		Say("tapped " + PathOf(go));
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		Engine.Step();
+	}
+
+	// "tap NAME AT" on a slider: a finger pressed and lifted at AT (0 to 1) along it from its start, the point on the
+	// screen along its foreground widget (NGUI's OnPress, OnPress(false), OnClick there); false when NAME is no slider.
+	static bool TapSlider(string rest)
+	{
+		int space = rest.LastIndexOf(' ');
+		float at;
+		if (space < 0 || !float.TryParse(rest.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out at) || at < 0f || at > 1f)
+			return false;
+		GameObject go = FindTouchable(rest.Substring(0, space), true);
+		UISlider slider = go == null ? null : go.GetComponent<UISlider>();
+		if (slider == null || slider.foregroundWidget == null) return false;
+		UIWidget fg = slider.foregroundWidget;
+		UICamera.lastEventPosition = fg.transform.TransformPoint(new Vector3((at - fg.pivotOffset.x) * fg.width, 0f, 0f));
+		Say("tapped " + PathOf(go) + " at " + at.ToString(CultureInfo.InvariantCulture));
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+		return true;
 	}
 
 	// A finger pressed on A, drawn over B, C, .. and lifted (NGUI's OnPress, OnDragOver, OnPress(false)).

@@ -1,10 +1,11 @@
 // The host's settings and profile prefabs (prefab files are not rebuilt): their buttons, sliders and inputs wired to
 // the handlers the code has for them, as the prefabs have them. A prefab's wired handler runs on the copy its button
-// belongs to (Unity maps a serialized handler's target to the copy). The settings page: its buttons and volume
-// sliders, and a button for each handler with no field of its own (battle options, notifications, item backpack,
-// chat templates, volume reset, announcements, the game's web page); its account binding popup's icons and its
-// credit page's close; the gift code page's claim button; the profile's info popup (rename, close, leader, item
-// pack, progression) and rename popup (yes, confirm, no, random name, the name's rule on each edit).
+// belongs to (Unity maps a serialized handler's target to the copy). The settings page: its buttons, the fps switch's
+// sprite, its volume sliders (each with the foreground a finger moves it along), and a button for each handler with
+// no field of its own (battle options, notifications, item backpack, chat templates, volume reset, announcements, the
+// game's web page); its account binding popup's icons and its credit page's close; the gift code page's claim button;
+// the profile's info popup (rename, close, leader, item pack, progression) and rename popup (yes, confirm, no, random
+// name, the name's rule on each edit).
 using System;
 using UnityEngine;
 
@@ -25,6 +26,9 @@ public static class SettingScenes
 		Scenes.OnTap<SettingPage>(page.csButton, p => p.onCSClicked());
 		Scenes.OnTap<SettingPage>(page.userCenterButton, p => p.onUserCenterClicked());
 		Scenes.OnTap<SettingPage>(page.languageButton, p => p.OnClick_ChangeLanguage());
+		page.PerformanceBtn.gameObject.AddMissingComponent<UISprite>();
+		foreach (UISlider slider in new[] { page.MusicVolumeSlider, page.SoundVolumeSlider, page.voiceVolumeSlider })
+			slider.foregroundWidget = Child(slider.gameObject, "Foreground").gameObject.AddComponent<UISprite>();
 		EventDelegate.Set(page.MusicVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnBGMChanged());
 		EventDelegate.Set(page.SoundVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnSFXChanged());
 		EventDelegate.Set(page.voiceVolumeSlider.onChange, () => UIProgressBar.current.GetComponentInParent<SettingPage>(true).OnChange_Voice());

@@ -86,6 +86,7 @@ public static partial class Config
     {
         JSONNode node = new JSONClass();
         node[ConfigKey.kAssetVersion] = new JSONData(0);
+        node[ConfigKey.kLocalSettingFPS] = new JSONData(1);   // 60 fps, as targetFPS60 starts
         SetVolumes(node);
         return node;
     }

@@ -69,6 +69,9 @@ public class UIWidget : UIRect
 
 	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
 
+	// Where the pivot sits in the widget: x from its left (0) to its right (1), y from its bottom (0) to its top (1).
+	public Vector2 pivotOffset { get { return new Vector2((int)mPivot % 3 * 0.5f, 1f - (int)mPivot / 3 * 0.5f); } }
+
 	public void SetDimensions(int w, int h)
 	{
 		mWidth = Mathf.Max(2, w);

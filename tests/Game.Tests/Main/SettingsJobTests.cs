@@ -36,19 +36,18 @@ public class SettingsJobTests : MainTestBase
 		SettingPage page = OpenSettings();
 		Assert.True(Msc.isShowingSetting);
 
-		// the music follows the slider (as a finger drags it) at once; the setting is saved a second after the last change
-		page.MusicVolumeSlider.value = 0.25f;
-		Assert.Equal(0.25f, SoundManger.SharedInstance._bgmAudioSource.volume);
+		// a finger at 0.35 along the music slider: the music follows at once; the setting is saved a second after the
+		// last change (after the login's music fade, which ends at the volume it began with)
+		Engine.Run(1f);
+		Tap("MusicVolumeSlider 0.35");
+		Assert.Equal(0.35f, SoundManger.SharedInstance._bgmAudioSource.volume, 3);
 		Engine.Run(1.5f);
-		Assert.Equal(0.25f, SavedSetting[ConfigKey.kLocalSettingBGM].AsFloat, 3);
+		Assert.Equal(0.35f, SavedSetting[ConfigKey.kLocalSettingBGM].AsFloat, 3);
 
-		// 60 fps and 30 fps in turn
-		Config.CurrentSetting[ConfigKey.kLocalSettingFPS] = new JSONData(1);
+		// 60 fps (a new player's) and 30 fps in turn, the switch showing its side
 		Tap("PerformanceBtn");
 		Assert.Equal(30, Application.targetFrameRate);
-		Assert.Equal("Switch_L", page.PerformanceBtn.normalSprite);
-		Tap("PerformanceBtn");
-		Assert.Equal(60, Application.targetFrameRate);
+		Assert.Equal("Switch_L", page.PerformanceBtn.GetComponent<UISprite>().spriteName);
 
 		// the credits come over the page and go after their fade
 		Tap("creditButton");
@@ -63,6 +62,20 @@ public class SettingsJobTests : MainTestBase
 		Until(() => Pm._currentDisplayConetentLayer is ItemBackpackPage && !Pm.isChanging);
 		Do("back");
 		Until(() => Pm._currentDisplayConetentLayer == page);
+
+		// opened again the page shows both kept; a second tap, then the reset, turn the switch back; the reset's music
+		Tap("MainTab");
+		page = OpenSettings();
+		Assert.Equal(0.35f, page.MusicVolumeSlider.value, 3);
+		UISprite fps = page.PerformanceBtn.GetComponent<UISprite>();
+		Assert.Equal("Switch_L", fps.spriteName);
+		Tap("PerformanceBtn");
+		Assert.Equal("Switch_R", fps.spriteName);
+		Assert.Equal(60, Application.targetFrameRate);
+		Tap("PerformanceBtn");
+		Tap("ResetVolumeButton");
+		Assert.Equal("Switch_R", fps.spriteName);
+		Assert.Equal(0.8f, page.MusicVolumeSlider.value, 3);
 	}
 
 	[Fact]
