@@ -35,6 +35,18 @@ public class CharacterMenuControllerPage : PageControllerBase
 		TeamArrangementPage.PushPage(TeamArrangementPage.TeamPageMode.TeamEditor);
 	}
 
+	/// <summary>
+	/// Back from a battle for a pet (a route of its detail's where-to-get): the pet's list opens (the kinds held as
+	/// fragments for a pet not summoned), which opens the pet's detail; the loading screen goes.
+	/// </summary>
+	public override void restorePageActionImplementation()
+	{
+		RestorePageId id = MainGameController.RunningGame.RestorePageAction.PageId;
+		if (id == RestorePageId.PetDetail_nonSummoned) push(MainSceneController.Instance.GetNonSummonList());
+		else if (id == RestorePageId.PetDetail_Summoned || id == RestorePageId.Pet_QualityUp || id == RestorePageId.Pet_QualityUp_RedirectPopup) push(MainSceneController.Instance.GetSummonList());
+		SceneLoading.Close();
+	}
+
 	void push(GameObject page)
 	{
 		MainGameController.RunningGame.pageManager.PushNewNavPageLayer(page.GetComponent<PageControllerBase>(), MainSceneController.Instance._controllerContainer.transform, true);

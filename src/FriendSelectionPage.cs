@@ -51,9 +51,18 @@ public class FriendSelectionPage : PageControllerBase
 	}
 
 	/// <summary>
+	/// On screen: the restore info kept for this battle on the way in (the stage's, a route's, a retry's) stays for the
+	/// battle's end, which sets the page to come back to; none is pending (a retry's was), so the back key works.
+	/// </summary>
+	public override void didAppear()
+	{
+		base.didAppear();
+		MainGameController.RunningGame.RestorePageAction.PageId = RestorePageId.None;
+	}
+
+	/// <summary>
 	/// Left without a battle (popped, or the stack replaced by a tab's page; the team page only covers it): the restore
-	/// kept for this battle on the way in (the stage's, or a retry's pending one) ends, so the map does not open the
-	/// page again and the back key works.
+	/// info kept for this battle ends, so the map does not open the page again.
 	/// </summary>
 	public override void didDisappear()
 	{

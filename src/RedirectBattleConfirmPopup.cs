@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Asked before going from the "where to get it" list into a battle (the co-op list's variant is
 /// the same popup on its own prefab): the battle's number, name and AP cost; confirming checks AP,
-/// prepares the battle to come back to the redirect popup, and opens the helper choice.
+/// prepares the battle with the route's restore info (the page its end comes back to) and opens the helper choice.
 /// </summary>
 public class RedirectBattleConfirmPopup : PopupPageContainer
 {
@@ -33,7 +33,6 @@ public class RedirectBattleConfirmPopup : PopupPageContainer
 		{
 			if (MainGameController.RunningGame.playerInfo.APAmount < needAP) return;
 			Hashtable info = redirectInfo != null ? (Hashtable)redirectInfo.Clone() : new Hashtable();
-			MainGameController.RunningGame.RestorePageAction.PageId = RestorePageId.Pet_QualityUp_RedirectPopup;
 			MainGameController.RunningGame.RestorePageAction.Info = info;
 			BattleManager.PrepareBattle(battle, info);
 			OnClose();

@@ -270,10 +270,24 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
+		// As in Unity, the whole hierarchy hears OnDestroy before any of it is gone: an OnDestroy still reaches
+		// the parts of it told before.
 		static void DestroyTree(GameObject go)
 		{
+			TellTree(go);
+			GoneTree(go);
+		}
+
+		static void TellTree(GameObject go)
+		{
+			foreach (Component c in go.components.ToArray()) WillDestroy(c);
+			foreach (Transform child in go.transform.children.ToArray()) TellTree(child.gameObject);
+		}
+
+		static void GoneTree(GameObject go)
+		{
 			foreach (Component c in go.components.ToArray()) DestroyComponent(c);
-			foreach (Transform child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
+			foreach (Transform child in go.transform.children.ToArray()) GoneTree(child.gameObject);
 			go.destroyed = true;
 			go.transform.destroyed = true;
 			objects.Remove(go);
@@ -282,16 +296,22 @@ namespace UnityEngine
 		static void DestroyComponent(Component c)
 		{
 			if (c.destroyed) return;
+			WillDestroy(c);
 			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null)
-			{
-				Deactivate(mb);
-				StopCoroutines(mb, x => true);
-				CancelInvokes(mb, null);
-				if (mb.awoken) Messages.Call(mb, "OnDestroy");
-				behaviours.Remove(mb);
-			}
+			if (mb != null) behaviours.Remove(mb);
 			c.destroyed = true;
+		}
+
+		// OnDisable and OnDestroy, once; its coroutines and invokes end
+		static void WillDestroy(Component c)
+		{
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb == null || mb.destroying) return;
+			mb.destroying = true;
+			Deactivate(mb);
+			StopCoroutines(mb, x => true);
+			CancelInvokes(mb, null);
+			if (mb.awoken) Messages.Call(mb, "OnDestroy");
 		}
 
 		// ----- scenes -----

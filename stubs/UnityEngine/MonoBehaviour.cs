@@ -10,6 +10,8 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool started;
 		internal bool onEnableCalled;
+		// OnDestroy was sent (its object's hierarchy is going)
+		internal bool destroying;
 
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }

@@ -177,13 +177,14 @@ public class BattleRunTests : MainTestBase
 		Do("back");
 		Assert.IsType<MainPageController>(Settled());
 
-		// a retry's helper page (the restore for the battle pending) left by a tab: the stack goes down to the
-		// map, which opens no helper page
+		// a retry's helper page (the map opened it for the battle's restore) left by the back key: the map, which
+		// opens no helper page again
 		ToHelperPage();
 		PlayToResult(HelperToBattle(true));
 		Tap("retryButton");
 		Until(() => Shown("startButton") && ActiveScene == LoginScenes.Main, 20f);
-		Tap("MainTab");
+		Assert.IsType<FriendSelectionPage>(Settled());
+		Do("back");
 		Assert.IsAssignableFrom<ChapterMap>(Settled());
 		Assert.Null(Find<FriendSelectionPage>());
 	}

@@ -61,10 +61,10 @@ public abstract class MapTestBase : MainTestBase
 		Tap("okButton");
 	}
 
-	/// <summary>From a battle cell's battle button through the helper and team pages into the battle scene.</summary>
-	protected static GameSystem_LinkMatch EnterBattle(string cell)
+	/// <summary>From a battle cell's battle button (or the helper page on screen) through the helper and team pages into the battle scene.</summary>
+	protected static GameSystem_LinkMatch EnterBattle(string cell = null)
 	{
-		Tap(cell + "/battleButton");
+		if (cell != null) Tap(cell + "/battleButton");
 		Until(() => Shown("startButton"));
 		Tap("startButton");
 		Page<TeamArrangementPage>(p => true);

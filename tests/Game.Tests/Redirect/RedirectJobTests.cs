@@ -1,5 +1,6 @@
 // "Where to get it" typed through the main scene: the seed's glyph in the item backpack lists its routes (a battle,
-// the summon page, the mall in a closed time slot).
+// the summon page, the mall in a closed time slot); a pet's route to a battle comes back to the pet.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -37,5 +38,48 @@ public class RedirectJobTests : MapTestBase
 
 		Tap("[A]");
 		Page<SummonPageController>(p => true);
+	}
+
+	/// <summary>The where-to-get of the pet's detail on screen: its route to chapter 2's battle 2001, confirmed: the helper page.</summary>
+	static void RouteToHelperPage()
+	{
+		Tap("[N]020001000100002001");
+		Until(() => Find<RedirectBattleConfirmPopup>() != null);
+		Tap("RedirectBattleConfirmPopup/confirmButton");
+		Page<FriendSelectionPage>(p => true);
+	}
+
+	[Fact]
+	public void APetsRouteBattleComesBackToThePetsDetailWithItsDrop_TheBackKeyLeavesItsHelperPage()
+	{
+		EnterMain();
+		Tap("TeamTab");
+		Tap("SummonButton");
+		Until(() => Shown("PetIcon_1001"));
+		Tap("PetIcon_1001");
+		PetDetailPage_v2 detail = Page<PetDetailPage_v2>(p => true);
+		Assert.Equal("10/50", detail.info.fragmentCount.text);
+		Tap("btn_getWay");
+		RouteToHelperPage();
+		Do("back");
+		Assert.Same(detail, Page<PetDetailPage_v2>(p => true));
+
+		// its battle starts (the main scene goes with no exception) and is won: the pet's detail again, with the
+		// battle's fragments, the loading screen gone and the back key working
+		List<string> exceptions = new List<string>();
+		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+		Application.logMessageReceived += onLog;
+		try
+		{
+			RouteToHelperPage();
+			WinTheBattle(EnterBattle());
+		}
+		finally { Application.logMessageReceived -= onLog; }
+		Assert.Empty(exceptions);
+		detail = Page<PetDetailPage_v2>(p => true);
+		Assert.Equal("12/50", detail.info.fragmentCount.text);
+		Assert.False(SceneLoading.isShowLoading);
+		Do("back");
+		Page<CharacterBackpackPage>(p => true);
 	}
 }
