@@ -34,6 +34,10 @@ public static class ChatScenes
 		GameObject prefab = Resources.Load<GameObject>(ChatPath + "ChatGroupPage");
 		ChatGroupPage page = prefab.GetComponent<ChatGroupPage>();
 		if (page.channelTabs.Length > 0) return prefab;
+		// the guild room is a part of the global room's object and draws in its table: a tab's room clears the other's
+		GuildChatRoomPage guildRoom = page.chatRoom.gameObject.AddComponent<GuildChatRoomPage>();
+		Scenes.Set(guildRoom, "table", Scenes.Get<UITable>(page.chatRoom, "table"));
+		Scenes.Set(page, "guildChatRoopm", guildRoom);
 		Panel(page, page.guildChatRoopm).mode = MessagerControllerPanel.DisplayMode.Global;
 		page.globalTab.normalSprite = "tab_On";
 		page.guildTab.normalSprite = page.privateTab.normalSprite = "tab_Off";
@@ -44,7 +48,6 @@ public static class ChatScenes
 		foreach (GameObject tips in new[] { page.newGlobalMessageTips, page.newGuildMessageTips, page.newPrivateMessageTips }) tips.SetActive(false);
 		Room(page.chatRoom);
 		Bubbles(page.guildChatRoopm);
-		page.guildChatRoopm.gameObject.SetActive(false);
 		Bubbles(page.prviatePage);
 		Scenes.Set(page.prviatePage, "friendCellPrefab", Scenes.PrefabOf<UILabel>(ChatPath + "ChatFriendCell"));
 		page.prviatePage.gameObject.SetActive(false);

@@ -37,7 +37,12 @@ public class ChatBubble_Room : MonoBehaviour
 		foreach (ChatBubble_Room shown in table.GetComponentsInChildren<ChatBubble_Room>(true))
 		{
 			if (n < messages.Count) shown.SetupBubble(messages[n++]);
-			else Destroy(shown.gameObject);
+			else
+			{
+				// out of the table at once: a second draw in the same frame must not reuse a bubble that goes
+				shown.transform.parent = null;
+				Destroy(shown.gameObject);
+			}
 		}
 		for (; n < messages.Count; n++)
 		{

@@ -6,8 +6,9 @@ using UnityEngine;
 /// <summary>
 /// The guild's chat room. Its messages come from the server's guild chat log (not the chat
 /// socket); each has a log id, and currentChatID is the newest one shown, so that a send asks
-/// only for what came after it. They are drawn as chat bubbles (ChatBubble_Room, as in
-/// ChatRoomPage); a guild message told on the chat socket loads the ones after the newest.
+/// only for what came after it. They are drawn as chat bubbles (ChatBubble_Room) in the table of
+/// the global room (ChatRoomPage), whose object it shares: each room clears the other's bubbles as
+/// its tab shows; a guild message told on the chat socket loads the ones after the newest.
 /// </summary>
 public partial class GuildChatRoomPage : MonoBehaviour
 {
@@ -45,7 +46,6 @@ public partial class GuildChatRoomPage : MonoBehaviour
     public void Loading()
     {
         ClearBubbleList();
-        gameObject.SetActive(true);
         LoadAfterShown();
         MainSceneController main = MainSceneController.Instance;
         if (main != null) main.ReceviceCallBack = () => { if (!forceStopSetup) LoadAfterShown(); };

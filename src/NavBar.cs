@@ -110,6 +110,8 @@ public partial class NavBar : MonoBehaviour
 	{
 		if (navTitleBar == null) return;
 		navTitleBar.mode = mode;
+		// the sort button's label plays on the bar (playSortFilter) while the page sets up, before the bar slides in
+		if (mode == TtileBarUIMode._1SortFilterButton) navTitleBar.gameObject.SetActive(true);
 		navTitleBar.rightBtn.SetActive(mode == TtileBarUIMode.RightBtn);
 		navTitleBar.rightBtn.shouldShow = mode == TtileBarUIMode.RightBtn;
 		navTitleBar.sortBtn.SetActive(mode == TtileBarUIMode._1SortFilterButton);

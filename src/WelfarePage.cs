@@ -178,7 +178,7 @@ public class WelfarePage : PageControllerBase {
 		// versa, so the bar moves one slot instead of across the whole list.
 		if (showing == 0 && catalog.btnIndex == catalogButtons.Count - 1) {
 			this.catalogView.MoveAbsolute(new Vector3(scrollAmount, 0f));
-		} else if (showing == catalogButtons.Count - 1 && catalog.btnIndex == catalogButtons.Count - 1) {
+		} else if (showing == catalogButtons.Count - 1 && catalog.btnIndex == 0) {
 			this.catalogView.MoveAbsolute(new Vector3(-scrollAmount, 0f));
 		} else if(catalog.btnIndex < showing) {
 			this.catalogView.MoveAbsolute(new Vector3(scrollAmount, 0f));
@@ -266,7 +266,7 @@ public class WelfarePage : PageControllerBase {
 		
 		yield return new WaitForFixedUpdate();
 		
-		ShowCatalog(catalogButtons[index].which);
+		ShowCatalog(index);
 	}
 
 	public override void didDisappear ()

@@ -52,14 +52,18 @@ public class ChatJobTests : ChatTestBase
 	}
 
 	[Fact]
-	public void GuildRoom_ShowsTheMembersMessages_AndMarksANewOne()
+	public void GuildRoom_ShowsTheMembersMessagesAlone_AndMarksANewOne()
 	{
 		EnterMain("player3", "secret3");	// Warden, Ally's fellow member of Moonlit
 		using (OtherPlayer ally = new OtherPlayer(Server))
 		{
+			// each tab shows its own room alone
 			ChatGroupPage page = OpenChat();
+			Type("inputField", "hi all");
+			Wait(() => Bubbles(page).SequenceEqual(new[] { "hi all" }));
+			Do("wait 1.1");
 			Tap("guildTab");
-			Wait(() => Bubbles(page.guildChatRoopm).SequenceEqual(new[] { "Welcome to Moonlit!" }));
+			Wait(() => Bubbles(page).SequenceEqual(new[] { "Welcome to Moonlit!" }));
 			Type("inputField", "hello guild");
 			Wait(() => Bubbles(page.guildChatRoopm).Count == 2);
 			Assert.Equal("hello guild", Bubbles(page.guildChatRoopm)[1]);
@@ -67,6 +71,7 @@ public class ChatJobTests : ChatTestBase
 			// on the global tab a guild member's message lights the guild mark; the guild room shows it
 			Do("wait 1.1");
 			Tap("globalTab");
+			Wait(() => Bubbles(page).SequenceEqual(new[] { "hi all" }));
 			Assert.Equal(0, (int)ally.Api("guild/chat/send", "message=hi+Warden")["code"]);
 			Wait(() => page.newGuildMessageTips.activeSelf);
 			Do("wait 1.1");

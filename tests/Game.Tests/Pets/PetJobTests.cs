@@ -122,11 +122,18 @@ public class PetListJobTests : PetsTestBase
 		Tap("SummonedPetFilterPopup/closeButton");
 		Assert.Equal(new[] { "1001", "1012" }, Shown(list));
 
-		// another start: the sort is kept, the filters start full again
+		// another start (from the team page, whose title bar is hidden): the sort is kept, and its button names it
+		// with no error; the filters start full again
 		Tap("TeamTab");
-		list = FromTeamTab<CharacterBackpackPage>("SummonButton");
+		string error = null;
+		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) error = text; };
+		Application.logMessageReceived += onLog;
+		try { list = FromTeamTab<CharacterBackpackPage>("SummonButton"); }
+		finally { Application.logMessageReceived -= onLog; }
+		Assert.Null(error);
 		Until(() => Shown(list).Length == 3);
 		Assert.Equal(new[] { "1001", "1048", "1012" }, Shown(list));
+		Until(() => NavBar.shardedNavBar.navTitleBar.sortBtn.btnLabel.text == "sort_Rarity");
 
 		// the kinds held as a few fragments, each with its count; the gods
 		Tap("TeamTab");

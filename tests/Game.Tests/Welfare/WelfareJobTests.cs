@@ -94,11 +94,13 @@ public class WelfareJobTests : WelfareTestBase
 	}
 
 	[Fact]
-	public void Catalog_ATapOnANeighbourOrAnArrowStepsTheBar_AndShowsThatSubPage()
+	public void Catalog_ATapOnANeighbourOrAnArrowStepsTheBar_AcrossTheSeamToo_AndShowsThatSubPage()
 	{
 		EnterMain();
 		WelfarePage page = OpenWelfare();
-		foreach (var step in new[] { Tuple.Create("BBtn", typeof(Welfare_GrowingPack)), Tuple.Create("CBtn", typeof(Welfare_DailyTopup)),
+		// first the seam, from the first slot to the last (HBtn, the exchange's second button) and back
+		foreach (var step in new[] { Tuple.Create("HBtn", typeof(Welfare_ExchangeItem)), Tuple.Create("ABtn", typeof(Welfare_FirstWeek)),
+			Tuple.Create("BBtn", typeof(Welfare_GrowingPack)), Tuple.Create("CBtn", typeof(Welfare_DailyTopup)),
 			Tuple.Create("CatLeftButton", typeof(Welfare_GrowingPack)), Tuple.Create("ABtn", typeof(Welfare_FirstWeek)) })
 		{
 			Tap(step.Item1);
