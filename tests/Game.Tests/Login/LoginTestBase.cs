@@ -1,6 +1,7 @@
 // The login tests share one engine and one server stand-in, so they run one after the other (the "Login"
 // collection); each starts from an empty data folder, the server's seed and a reset engine.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -81,6 +82,17 @@ public abstract class LoginTestBase : IDisposable
 	{
 		string said = Do("type " + name + " " + text);
 		Assert.True(said.StartsWith("typed"), said);
+	}
+
+	/// <summary>What the engine logged of that type while the action ran.</summary>
+	protected static List<string> Logged(LogType logType, Action action)
+	{
+		List<string> texts = new List<string>();
+		Application.LogCallback onLog = (text, stack, type) => { if (type == logType) texts.Add(text); };
+		Application.logMessageReceived += onLog;
+		try { action(); }
+		finally { Application.logMessageReceived -= onLog; }
+		return texts;
 	}
 
 	protected JArray Logs(string path, string e = null)

@@ -125,12 +125,7 @@ public class PetListJobTests : PetsTestBase
 		// another start (from the team page, whose title bar is hidden): the sort is kept, and its button names it
 		// with no error; the filters start full again
 		Tap("TeamTab");
-		string error = null;
-		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) error = text; };
-		Application.logMessageReceived += onLog;
-		try { list = FromTeamTab<CharacterBackpackPage>("SummonButton"); }
-		finally { Application.logMessageReceived -= onLog; }
-		Assert.Null(error);
+		Assert.Empty(Logged(LogType.Error, () => list = FromTeamTab<CharacterBackpackPage>("SummonButton")));
 		Until(() => Shown(list).Length == 3);
 		Assert.Equal(new[] { "1001", "1048", "1012" }, Shown(list));
 		Until(() => NavBar.shardedNavBar.navTitleBar.sortBtn.btnLabel.text == "sort_Rarity");

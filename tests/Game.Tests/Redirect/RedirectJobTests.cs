@@ -1,6 +1,5 @@
 // "Where to get it" typed through the main scene: the seed's glyph in the item backpack lists its routes (a battle,
 // the summon page, the mall in a closed time slot); a pet's route to a battle comes back to the pet.
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -66,16 +65,11 @@ public class RedirectJobTests : MapTestBase
 
 		// its battle starts (the main scene goes with no exception) and is won: the pet's detail again, with the
 		// battle's fragments, the loading screen gone and the back key working
-		List<string> exceptions = new List<string>();
-		Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-		Application.logMessageReceived += onLog;
-		try
+		Assert.Empty(Logged(LogType.Exception, () =>
 		{
 			RouteToHelperPage();
 			WinTheBattle(EnterBattle());
-		}
-		finally { Application.logMessageReceived -= onLog; }
-		Assert.Empty(exceptions);
+		}));
 		detail = Page<PetDetailPage_v2>(p => true);
 		Assert.Equal("12/50", detail.info.fragmentCount.text);
 		Assert.False(SceneLoading.isShowLoading);
