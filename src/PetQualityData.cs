@@ -10,7 +10,6 @@ public class PetQualityData
 
     public PetQualityData(int id) { Id = id; }
 
-    /// <summary>The listed step of this id, or a step of just that id with no materials.</summary>
     /// <summary>A copy with its own list of materials.</summary>
     public PetQualityData Clone()
     {
@@ -19,6 +18,7 @@ public class PetQualityData
         return copy;
     }
 
+    /// <summary>The listed step of this id, or a step of just that id with no materials.</summary>
     public static PetQualityData Get(int id)
     {
         PetQualityData data;

@@ -80,7 +80,7 @@ public partial class GameServer
 			""glyphs"": [ { ""id"": ""3001"", ""name"": ""glyph_3001"", ""icon_path"": ""/glyph/3001.png"" } ],
 			""quality"": { ""0"": { ""items"": [ { ""item_id"": ""7"", ""count"": 1 } ], ""coins"": 200 }, ""1"": { ""items"": [ { ""item_id"": ""7"", ""count"": 2 } ], ""coins"": 500 },
 				""2"": { ""items"": [ { ""item_id"": ""7"", ""count"": 4 } ], ""coins"": 1000 }, ""3"": { ""items"": [ { ""item_id"": ""7"", ""count"": 8 } ], ""coins"": 2000 },
-				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 } },
+				""4"": { ""items"": [ { ""item_id"": ""7"", ""count"": 16 } ], ""coins"": 4000 }, ""5"": { ""items"": [], ""coins"": 0 } },
 			""limits"": { ""pet_star"": 6, ""god_star"": 6, ""pet_quality"": 5, ""item_use"": 10, ""ap_item_use"": 5, ""pvp_tower_team_min"": 3 }
 		}");
 	}

@@ -61,13 +61,20 @@ public abstract class MapTestBase : MainTestBase
 		Tap("okButton");
 	}
 
-	/// <summary>From a battle cell's battle button (or the helper page on screen) through the helper and team pages into the battle scene.</summary>
-	protected static GameSystem_LinkMatch EnterBattle(string cell = null)
+	/// <summary>From a battle cell's battle button (or the helper page on screen) through the helper and team pages (auto-team
+	/// first when asked) into the battle scene.</summary>
+	protected static GameSystem_LinkMatch EnterBattle(string cell = null, bool autoTeam = false)
 	{
 		if (cell != null) Tap(cell + "/battleButton");
 		Until(() => Shown("startButton"));
 		Tap("startButton");
 		Page<TeamArrangementPage>(p => true);
+		if (autoTeam)
+		{
+			Tap("rightBtn");
+			Confirm();
+			Until(() => !Utility.IsLoading);
+		}
 		Tap("btn_battle");
 		Until(() => ActiveScene == BattleScenes.Names[0]);
 		GameSystem_LinkMatch core = null;

@@ -76,4 +76,36 @@ public class RedirectJobTests : MapTestBase
 		Do("back");
 		Page<CharacterBackpackPage>(p => true);
 	}
+
+	[Fact]
+	public void APetHeldOnlyAsFragmentsOpensItsDetail_ItsRouteBattleComesBackToIt_TheBackKeyToItsList()
+	{
+		lock (Server.Lock) Server.MapSettings["battles"]["1003"]["waves"] = WeakWave;
+		Assert.Empty(Logged(LogType.Exception, () =>
+		{
+			// player2 holds no 1048: stage 1's battle 1003 drops its fragments
+			EnterMain("player2", "secret2");
+			Until(() => RedirectSetting.SharedSetting.Battle.ContainsKey("1003"));
+			Tap("chapterButton");
+			Page<ChapterMap>(m => m.chapterData != null);
+			OpenStage(1);
+			WinTheBattle(EnterBattle("Battle_1003", true));
+			Page<PageControllerBase>(p => true);
+			Tap("TeamTab");
+			Tap("NonSummonButton");
+			Until(() => Shown("PetIcon_1048"));
+			Tap("PetIcon_1048");
+			Assert.Equal("2/30", Page<PetDetailPage_v2>(p => true).info.fragmentCount.text);
+
+			Tap("btn_getWay");
+			Tap("[N]010001000300001003");
+			Until(() => Find<RedirectBattleConfirmPopup>() != null);
+			Tap("RedirectBattleConfirmPopup/confirmButton");
+			WinTheBattle(EnterBattle());
+			Assert.Equal("4/30", Page<PetDetailPage_v2>(p => true).info.fragmentCount.text);
+		}));
+		Do("back");
+		Page<CharacterBackpackPage>(p => true);
+		Assert.Equal("nonSummonedPet", GameObject.Find("navTitleBar/titleLabel").GetComponent<UILabel>().text);
+	}
 }
