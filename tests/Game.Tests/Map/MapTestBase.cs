@@ -20,9 +20,9 @@ public abstract class MapTestBase : MainTestBase
 	}
 
 	/// <summary>Logs in (where each reward can be earned known) and opens chapter 1's map from the main page.</summary>
-	protected ChapterMap OpenMap()
+	protected ChapterMap OpenMap(string user = "player1", string password = "secret1")
 	{
-		EnterMain();
+		EnterMain(user, password);
 		Until(() => RedirectSetting.SharedSetting.Battle.ContainsKey("1003"));
 		Tap("chapterButton");
 		return Page<ChapterMap>(m => m.chapterData != null);

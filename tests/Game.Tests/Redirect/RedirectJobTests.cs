@@ -39,10 +39,11 @@ public class RedirectJobTests : MapTestBase
 		Page<SummonPageController>(p => true);
 	}
 
-	/// <summary>The where-to-get of the pet's detail on screen: its route to chapter 2's battle 2001, confirmed: the helper page.</summary>
-	static void RouteToHelperPage()
+	/// <summary>The where-to-get of the pet's detail on screen: its route to a battle (1001's to chapter 2's battle 2001),
+	/// confirmed: the helper page.</summary>
+	static void RouteToHelperPage(string route = "[N]020001000100002001")
 	{
-		Tap("[N]020001000100002001");
+		Tap(route);
 		Until(() => Find<RedirectBattleConfirmPopup>() != null);
 		Tap("RedirectBattleConfirmPopup/confirmButton");
 		Page<FriendSelectionPage>(p => true);
@@ -84,10 +85,7 @@ public class RedirectJobTests : MapTestBase
 		Assert.Empty(Logged(LogType.Exception, () =>
 		{
 			// player2 holds no 1048: stage 1's battle 1003 drops its fragments
-			EnterMain("player2", "secret2");
-			Until(() => RedirectSetting.SharedSetting.Battle.ContainsKey("1003"));
-			Tap("chapterButton");
-			Page<ChapterMap>(m => m.chapterData != null);
+			OpenMap("player2", "secret2");
 			OpenStage(1);
 			WinTheBattle(EnterBattle("Battle_1003", true));
 			Page<PageControllerBase>(p => true);
@@ -98,9 +96,7 @@ public class RedirectJobTests : MapTestBase
 			Assert.Equal("2/30", Page<PetDetailPage_v2>(p => true).info.fragmentCount.text);
 
 			Tap("btn_getWay");
-			Tap("[N]010001000300001003");
-			Until(() => Find<RedirectBattleConfirmPopup>() != null);
-			Tap("RedirectBattleConfirmPopup/confirmButton");
+			RouteToHelperPage("[N]010001000300001003");
 			WinTheBattle(EnterBattle());
 			Assert.Equal("4/30", Page<PetDetailPage_v2>(p => true).info.fragmentCount.text);
 		}));
