@@ -410,7 +410,7 @@ public class BattleSelectionCell : MonoBehaviour {
 
                 // With no rules of either kind, a single NoRestriction entry is added so the
                 // description panel isn't blank.
-                if (teamRestrictions.Count == 0 && stageRestrictions.Count == 0) {
+                if (teamRestrictions.Count == 0 && stageRestrictions.Count == 0 && PetRestrictionDescriptionPrefeb != null && PetRestrictionDescriptionGrid != null) {
                     PetRestrictionDescription newRestrictionDescription = Instantiate(PetRestrictionDescriptionPrefeb, PetRestrictionDescriptionGrid.transform);
                     newRestrictionDescription.setRestriction(new PetRestriction(PetRestrictionType.NoRestriction));
                 }
