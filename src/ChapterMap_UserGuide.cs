@@ -198,7 +198,7 @@ public class ChapterMap_UserGuide: ChapterMap
 			StopCoroutine(coroutine);
 			coroutine = null;
 			_isChangingScene = true;
-			StartCoroutine (enterBattleAfterDelay (2.5f));
+			coroutine = StartCoroutine (enterBattleAfterDelay (2.5f));
 		}
 	}
 
