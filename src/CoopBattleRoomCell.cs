@@ -52,6 +52,8 @@ public class CoopBattleRoomCell : MonoBehaviour
 	[SerializeField]
 	private UISprite _starSprite;
 
+	private List<GameObject> starClones = new List<GameObject>();
+
 
 	/// <summary>
 	/// Fills every label from the node, and the star, reward and member displays are rebuilt on
@@ -66,9 +68,15 @@ public class CoopBattleRoomCell : MonoBehaviour
 
 		// Starts at 1, so a difficulty of N adds N-1 clones to the stars already in the grid; for
 		// example, difficulty 3 adds two.
+		foreach(GameObject oldStar in starClones)
+		{
+			if(oldStar != null) UnityEngine.Object.Destroy(oldStar);
+		}
+		starClones.Clear();
 		for(int i=1 ; i<BattleObject.Meta.Difficulty ; i++)
 		{
 			GameObject g = UnityEngine.Object.Instantiate(_starSprite.gameObject) as GameObject;
+			starClones.Add(g);
 			g.transform.parent = DifficultGrid.transform;
 			g.transform.localPosition = Vector3.zero;
 			g.transform.localScale = Vector3.one;

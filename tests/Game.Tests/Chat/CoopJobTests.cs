@@ -88,6 +88,9 @@ public class CoopJobTests : ChatTestBase
 			Do("back");
 			Wait(() => Top<CoopLobbyNavPage>() == lobby && Listed(lobby).Count == 1 && GameObject.Find("Cell0") != null);
 			lock (Server.Lock) Assert.Single(Server.State["coop_rooms"][0]["members"]);
+			// listed again in the same cell, the room's difficulty 2 still shows one star beside the cell's own
+			Do("wait 0.1");
+			Assert.Equal(1, GameObject.Find("Cell0").GetComponent<CoopBattleRoomCell>().DifficultGrid.transform.childCount);
 		}
 	}
 
