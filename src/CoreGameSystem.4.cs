@@ -125,7 +125,7 @@ public partial class CoreGameSystem : MonoBehaviour {
         }
         foreach (GameEngine_Pet.Skill.BuffChaseAttack i in pet.GetAllBuffs<GameEngine_Pet.Skill.BuffChaseAttack>(true, true, true)) {
             haveChase |= i.hitAgain;
-            if (i.hitAgain) {
+            if (i.hitAgain && pet.CurrentNormalAttack != null) {
                 extraChaseDamage += i.GetChaseDamage(pet.CurrentNormalAttack.x);
             }
         }
