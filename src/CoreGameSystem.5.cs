@@ -238,11 +238,11 @@ public partial class CoreGameSystem : MonoBehaviour {
                                     }
                                 }
 
-                                // Any mission of this battle whose serial id is not in
-                                // missionBefore is flagged as newly completed. If missionBefore is
-                                // null, every mission counts as new.
+                                // On a normal-mode win, any mission met in this battle whose serial
+                                // id is not in missionBefore is flagged as newly completed. If
+                                // missionBefore is null, every met mission counts as new.
                                 foreach (var m in _currentBattle.Meta.Missions) {
-                                    if (!beforeList.Contains(m.SerialId)) {
+                                    if (isWin && Mode is BattleMode_Normal && modeNormal.missionMarker.IsComplete(m.MissionId) && !beforeList.Contains(m.SerialId)) {
                                         // add this mission to new completion missions
                                         _newCompletionMissions[m.MissionId] = 1;
                                     }
