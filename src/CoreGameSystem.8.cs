@@ -25,7 +25,7 @@ public partial class CoreGameSystem : MonoBehaviour
 			able.RemoveAt(index);
 		}
 		WaitForSeconds delay = new WaitForSeconds(1f);
-		for (int j = 0; j < count; j++)
+		for (int j = 0; j < count && pl.Count > 0; j++)
 		{
 			yield return delay;
 			purifyBlock(pl[0], true, blockType1, blockType2);
@@ -223,9 +223,9 @@ public partial class CoreGameSystem : MonoBehaviour
 		}
 		WaitForSeconds delay = new WaitForSeconds(1f);
 		// The coroutine waits one second before each replacement and once after the last, so it
-		// runs count+1 seconds. Each step lowers swapCount, refreshes the tip and sends the new
-		// count to coop.
-		for (int j = 0; j < count; j++)
+		// runs one second per picked block plus one. Each step lowers swapCount, refreshes the tip
+		// and sends the new count to coop.
+		for (int j = 0; j < count && list.Count > 0; j++)
 		{
 			yield return delay;
 			// The replacement type comes from the swapToBlockType field, not from the type
@@ -406,7 +406,7 @@ public partial class CoreGameSystem : MonoBehaviour
 			{
 				(statusLimit as GameEngine_Pet.Skill.BuffSelfDamage.Down).typeOnly = BlockType.COLOR_BLUE;
 			}
-			else if (b == 23 || b == PET_HOLDER_LAYER)
+			else if (b == 23 || b == 27)
 			{
 				(statusLimit as GameEngine_Pet.Skill.BuffSelfDamage.Down).typeOnly = BlockType.COLOR_GREEN;
 			}
