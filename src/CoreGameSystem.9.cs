@@ -232,7 +232,7 @@ public partial class CoreGameSystem : MonoBehaviour
       case 97 :
         return new BuffChaseAttack();
       case 111 :
-        return new BuffPositive.Restrict();
+        return new BuffNegative.Penalty();
     }
     // This second switch holds the negative codes. Each one checks the matching immunity flag on
     // the target, shows a text over it and returns null, so the target must not be null for these
