@@ -296,7 +296,7 @@ public partial class CoreGameSystem : MonoBehaviour
 
 				Mode.moveTotal++;
 				Mode.actionTotal++;
-				var ends1 = GetAllBuffs<GameEngine_Pet.Skill.Status_Buff>(pet.IsPlayer, !pet.IsPlayer, true, true, true,
+				var ends1 = GetAllBuffs<GameEngine_Pet.Skill.Status_Buff>(isPlayerFirst, !isPlayerFirst, true, true, true,
 					true);
 				foreach (var buff in ends1)
 				{
@@ -335,7 +335,7 @@ public partial class CoreGameSystem : MonoBehaviour
 
 				Mode.moveTotal++;
 				Mode.actionTotal++;
-				var ends = GetAllBuffs<GameEngine_Pet.Skill.Status_Buff>(pet.IsPlayer, !pet.IsPlayer, true, true, true,
+				var ends = GetAllBuffs<GameEngine_Pet.Skill.Status_Buff>(!isPlayerFirst, isPlayerFirst, true, true, true,
 					true);
 				foreach (var buff in ends)
 				{
@@ -531,9 +531,9 @@ public partial class CoreGameSystem : MonoBehaviour
 				Mode.actionTotal++;
 
 				this.AttackTurnLogEnd(turn);
-				
-				petIndex++;
 			}
+
+			petIndex++;
 		}
 	}
 
@@ -568,9 +568,9 @@ public partial class CoreGameSystem : MonoBehaviour
 				Mode.actionTotal++;
 
 				this.AttackTurnLogEnd(turn);
-				
-				petIndex++;
 			}
+
+			petIndex++;
 		}
 	}
 
