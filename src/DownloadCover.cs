@@ -45,7 +45,8 @@ public class DownloadCover : MonoBehaviour {
         showIdx = (int)Time.realtimeSinceStartup % count;
         // Steps right until a pet with a loaded picture is found; the first step past the last pet
         // wraps to index 0.
-        while (petImage.tex == null && showIdx < petList.Count) {
+        int tries = 0;
+        while (petImage.tex == null && tries++ < count) {
             OnClick_Right();
         }
     }
