@@ -258,9 +258,12 @@ public class ExpeditionMapIcon : MonoBehaviour {
 		
 		ExpeditonResultPage resultPage = pagePrefab.GetComponent<ExpeditonResultPage>();
 		
-		// Needs the battle from FindBattle; if that reply has not arrived, battleObj is null here.
-		resultPage.StageNumberLabel.text = battleObj.BattleNumber;
-		resultPage.StageNameLabel.text = battleObj.BattleName;
+		// Needs the battle from FindBattle; if that reply has not arrived, the stage labels are left as they are.
+		if(battleObj != null)
+		{
+			resultPage.StageNumberLabel.text = battleObj.BattleNumber;
+			resultPage.StageNameLabel.text = battleObj.BattleName;
+		}
 		resultPage.rewards = otherRewardList;
 		resultPage.oldAP = oldAP;
 		resultPage.oldCurrentAP = oldCurrentAP;
