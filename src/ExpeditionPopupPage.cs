@@ -112,6 +112,7 @@ public class ExpeditionPopupPage : PopupPageContainer {
 		// turned back on.
 		StartCoroutine(SetCellData(cell));
 		
+		UpdateSweepItemHold();
 		SetUpExpeditionData();
 	}
 	
@@ -225,6 +226,7 @@ public class ExpeditionPopupPage : PopupPageContainer {
 				},
 				delegate(WWW www, APIError apiError) {
 					Utility.hideHalfLoadingIndicator();
+					onCloseDelegate = null;
 				});
 			
 			// Assigned after the request is sent; it is in place before the reply because the

@@ -164,6 +164,27 @@ public class MapJobTests : MapTestBase
 	}
 
 	[Fact]
+	public void TheExpeditionPopupShowsTheSweepTicketsHeld_AndAStartTheServerRefusesOpensNoStatusOnClose()
+	{
+		OpenMap();
+		OpenStage(1);
+		Tap("Battle_1002/AddCountButton");
+		Until(() => Find<ExpeditionPopupPage>()?.LimitNumlabel.text == " / 05");
+		ExpeditionPopupPage popup = Find<ExpeditionPopupPage>();
+		Assert.Equal(" / 12", popup.itemValueLabel.text);
+		Assert.NotEqual(Color.red, popup.costValueLabel.color);
+
+		lock (Server.Lock) User["ap"] = 0;	// spent elsewhere: the server refuses the start
+		Tap("confirmButton");
+		Confirm();
+		Assert.False(Me.IsExpedition);
+		Tap("closeButton");
+		Engine.Run(0.5f);
+		Assert.Null(Find<ExpeditionPopupPage>());
+		Assert.Null(Find<ExpeditionStatusPopupPage>());
+	}
+
+	[Fact]
 	public void AnExpeditionRunningAtLoginShowsItsIconWhichShowsItsStatus()
 	{
 		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
