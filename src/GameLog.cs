@@ -53,6 +53,12 @@ public class GameLog : MonoBehaviour
     /// </summary>
     public int errorLimit = 5;
 
+    void Awake()
+    {
+        fileException = Application.persistentDataPath + "/exception.log";
+        fileLog = Application.persistentDataPath + "/execute.log";
+    }
+
     IEnumerator Start()
     {
         DontDestroyOnLoad(gameObject);
