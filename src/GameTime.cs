@@ -110,7 +110,7 @@ public class GameTime : MonoBehaviour
         // Skipped until a server time is stored, so the first sync never sets nextDayLogin.
         if (serverLocal != 0)
         {
-            nextDayLogin = IsNextDay(newTime, serverLocal);
+            nextDayLogin = IsNextDay(serverLocal, newTime);
         }
     }
 

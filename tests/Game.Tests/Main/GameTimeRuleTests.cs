@@ -19,8 +19,10 @@ public class GameTimeRuleTests : LoginTestBase
 		GameTime.ServerUnix = Unix(new DateTime(2024, 5, 5, 3, 0, 0));
 		Assert.Equal("02:00:00", GameTime.GetResetTime());
 
-		// a sync on another date than the last one is a new day; one later the same day is not
+		// a sync past 05:00 after one before it is a new day, as is one on another date; one later the same day is not
 		GameTime.ServerUnix = Unix(new DateTime(2024, 5, 5, 6, 0, 0));
+		Assert.True(GameTime.Instance.nextDayLogin);
+		GameTime.ServerUnix = Unix(new DateTime(2024, 5, 5, 7, 0, 0));
 		Assert.False(GameTime.Instance.nextDayLogin);
 		GameTime.ServerUnix = Unix(new DateTime(2024, 5, 6, 6, 0, 0));
 		Assert.True(GameTime.Instance.nextDayLogin);
