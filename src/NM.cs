@@ -23,10 +23,9 @@ public static class NM
         {
             long CurrentUnixTime = Utility.CurrentUnixTime(false, true);
             int APAmountDelta = data.APMaxLimit - data.APAmount;
-            // The division happens in integer arithmetic before the float cast, so a partial regen
-            // unit is dropped. With a delta of 25, a unit of 10 and a time of 300, the result is 2
-            // * 300 = 600 seconds, not 750.
-            int time = Mathf.CeilToInt((float)(APAmountDelta / ServerSettingManager.SharedManager.APRegenUnit * ServerSettingManager.SharedManager.APRegenTime));
+            // A partial regen unit still takes a whole tick. With a delta of 25, a unit of 10 and a
+            // time of 300, the result is 3 * 300 = 900 seconds.
+            int time = Mathf.CeilToInt((float)APAmountDelta / ServerSettingManager.SharedManager.APRegenUnit) * ServerSettingManager.SharedManager.APRegenTime;
             // Seconds elapsed since the last regen tick are subtracted, because that partial
             // interval already counts toward the next point.
             int second = System.Convert.ToInt32(CurrentUnixTime - data.APLastTime);
