@@ -85,17 +85,17 @@ public class NotificationManager : MonoBehaviour
 	
 	private void Update()
 	{
-		// Runs only while a notice is pending and the game clock has not passed nextTime.
-		if(!float.IsInfinity(nextTime) && Time.time <= nextTime)
+		// Runs only while a notice is pending and the game clock has reached nextTime.
+		if(!float.IsInfinity(nextTime) && Time.time >= nextTime)
 		{
 			notices.Sort((x, y) => { return x.time.CompareTo(y.time); });
 			// now and note.time are both Unix seconds, compared directly.
 			long now = Utility.CurrentUnixTime(false, true);
 			foreach(InGameNotification note in notices)
 			{
-				// Fires for each notice whose time is still ahead, on every frame that passes the
-				// check above. Only AP has an event, so other types fire nothing.
-				if(now <= note.time)
+				// Fires for each notice whose time has arrived, once, as fired notices are removed
+				// below. Only AP has an event, so other types fire nothing.
+				if(now >= note.time)
 				{
 					UnityEngine.Events.UnityEvent<InGameNotification> e = null;
 					switch(note.type)
@@ -106,6 +106,8 @@ public class NotificationManager : MonoBehaviour
 					if(e != null) { e.Invoke(note); }
 				}
 			}
+			notices.RemoveAll(n => now >= n.time);
+			FindNext();
 		}
 	}
 	
