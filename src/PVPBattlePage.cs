@@ -336,7 +336,11 @@ public class PVPBattlePage : MonoBehaviour
         yield return this.StartCoroutine(APIRequester.WaitAPIFinish());
 
         Utility.showLoadingIndicator();
-        APIRequest.APICall(APIPath.PVP_battle_record, NetworkHandler.HTTP_METHOD_GET, null, (node) => RecordUpdateCallBack(node), null);
+        APIRequest.APICall(APIPath.PVP_battle_record, NetworkHandler.HTTP_METHOD_GET, null, (node) =>
+        {
+            RecordUpdateCallBack(node);
+            Utility.hideHalfLoadingIndicator();
+        }, Utility.hideHalfLoadingIndicator);
 
         yield return this.StartCoroutine(APIRequester.WaitAPIFinish());
 
