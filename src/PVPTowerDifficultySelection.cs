@@ -48,8 +48,7 @@ public class PVPTowerDifficultySelection : PageControllerBase
 	private void CheckHardBtnState()
 	{
 		bool flag = true;
-		// When neither condition holds nothing is reset, so the page relies on the prefab's
-		// default unlocked state.
+		// When neither condition holds the lock is cleared and the hard button is shown again.
 		if (PVPTowerManager.instance.challengableLevel == PVPTowerDifficulty.Normal || MainGameController.RunningGame.playerInfo.Level < ServerSettingManager.SharedManager.pvpTowerHardUnlockLevel)
 		{
 			if (flag)
@@ -67,6 +66,13 @@ public class PVPTowerDifficultySelection : PageControllerBase
 				this.hardUnlockLabel.text = Localization.Format("tipsStringFormat_rank", ServerSettingManager.SharedManager.pvpTowerHardUnlockLevel.ToString());
 			}
 			this.hardButton.gameObject.SetActive(!flag);
+		}
+		else
+		{
+			this.hardBanner.color = Color.white;
+			this.hardLockLayer.SetActive(false);
+			this.hardUnlockLabel.gameObject.SetActive(false);
+			this.hardButton.gameObject.SetActive(true);
 		}
 	}
 
