@@ -527,9 +527,9 @@ public class PetDetailPage_v2 : PageControllerBase
 			}
 			else if (KizunaManager.Has(this.petID))
 			{
-				// The bond popup is gated by the PetLevelUp blocker type, paired with the Kizuna
+				// The bond popup is gated by the Kizuna blocker type, paired with the Kizuna
 				// blocker's tip.
-				if (!this.ClickCheck(GameSystemBlocker.BlockedSystemType.PetLevelUp, this.kizunaBlocker))
+				if (!this.ClickCheck(GameSystemBlocker.BlockedSystemType.Kizuna, this.kizunaBlocker))
 				{
 					return;
 				}
@@ -1010,16 +1010,16 @@ public class PetDetailPage_v2 : PageControllerBase
 								}
 							}
 						}
-						// The pvp ids from the config fill the pve list, and the pve ids fill the
+						// The pve ids from the config fill the pve list, and the pvp ids fill the
 						// pvp list.
-						foreach (string key in list2)
+						foreach (string key in list)
 						{
 							if (jsonnode3[key] != null)
 							{
 								this.pve.skills.Add(new GameEngine_Pet.Skill.SkillInfo_v2(jsonnode3[key], num));
 							}
 						}
-						foreach (string key2 in list)
+						foreach (string key2 in list2)
 						{
 							if (jsonnode3[key2] != null)
 							{
@@ -1339,8 +1339,6 @@ public class PetDetailPage_v2 : PageControllerBase
 			this.battlePower.gameObject.SetActive(false);
 			break;
 		}
-		// Runs after the switch, so the battle power icon ends hidden in every mode.
-		battlePower.gameObject.SetActive(false);
 		this.startupUIMode = ((this.mode != PetDetailPage_v2.DisplayMode.Summoning) ? NavBar.NavBarMode._NoBars : NavBar.NavBarMode._6FullScreen);
 		if (this.right_btn_group != null)
 		{
