@@ -103,6 +103,6 @@ public class PlaySFX : MonoBehaviour
     {
         isPause = false;
         foreach (AudioSource s in sources)
-            s.Play();
+            s.UnPause();
     }
 }

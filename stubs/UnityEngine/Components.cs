@@ -89,6 +89,7 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { playing = false; paused = false; }
 		public void Pause() { if (playing) paused = true; }
+		public void UnPause() { paused = false; }
 	}
 
 	public class Animator : Behaviour
