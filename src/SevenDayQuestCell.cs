@@ -142,14 +142,14 @@ public class SevenDayQuestCell : MonoBehaviour
                 break;
             case GameSystem.Mall:
                 {
-                    MainPageController.instance.onMailClick(null);
+                    controller.OnClick_PageShop();
                 }
                 break;
             case GameSystem.Pet:
                 {
-                    // Opens summon only when the blocker dictionary contains PetLevelUp; otherwise
-                    // it shows the unlock requirement alert.
-                    if (MainGameController.RunningGame.dict_blockSysGuide.ContainsKey(GameSystemBlocker.BlockedSystemType.PetLevelUp))
+                    // Opens summon only when the blocker dictionary does not contain PetLevelUp;
+                    // otherwise it shows the unlock requirement alert.
+                    if (!MainGameController.RunningGame.dict_blockSysGuide.ContainsKey(GameSystemBlocker.BlockedSystemType.PetLevelUp))
                     {
                         controller.pageTeam.GetComponent<CharacterMenuControllerPage>().OnClick_Summon();
                     }
