@@ -119,7 +119,10 @@ public class ShopItemCell : MonoBehaviour
 		priceLabel.gameObject.SetActive(_itemData.itemPayment == ShopItemData.ItemPayment.Cash);
 		pointLabel.gameObject.SetActive(!(_itemData.itemPayment == ShopItemData.ItemPayment.Cash));
 		
-		m_AssetIcon.gameObject.SetActive(_itemData.itemPayment == ShopItemData.ItemPayment.GuildPoint || _itemData.itemPayment == ShopItemData.ItemPayment.PvPPoint );
+		m_AssetIcon.gameObject.SetActive(_itemData.itemPayment == ShopItemData.ItemPayment.GuildPoint || _itemData.itemPayment == ShopItemData.ItemPayment.PvPPoint
+			|| _itemData.itemPayment == ShopItemData.ItemPayment.Gem || _itemData.itemPayment == ShopItemData.ItemPayment.SpiritPoint
+			|| _itemData.itemPayment == ShopItemData.ItemPayment.GodSpiritPoint || _itemData.itemPayment == ShopItemData.ItemPayment.PVPTowerPoint
+			|| _itemData.itemPayment == ShopItemData.ItemPayment.WheelCoin || _itemData.itemPayment == ShopItemData.ItemPayment.DeathMatchPoint );
 		pointIcon.gameObject.SetActive(false);
 		PlayerData playerData = MainGameController.RunningGame.playerInfo;
 		// Sold out only applies to limited items; with no limit, currentAmount is never checked.

@@ -223,6 +223,10 @@ public class ItemAndRecycleJobTests : PetsTestBase
 		Until(() => cells.dataList != null);
 		ShopItemData[] goods = cells.dataList.Cast<ShopItemData>().ToArray();
 		Assert.All(goods, g => Assert.Equal(ShopItemData.ItemPayment.SpiritPoint, g.itemPayment));
+		// each price shows its points' icon
+		ShopItemCell cell = GameObject.Find("grid/Cell0").GetComponent<ShopItemCell>();
+		Assert.True(cell.m_AssetIcon.gameObject.activeInHierarchy);
+		Assert.Equal(RewardType.SpiritPoint, cell.m_AssetIcon.AssetType);
 
 		Tap("grid/Cell0");	// 5 fragments of 1012 for 20
 		Until(() => Shown("UIAlert"));
