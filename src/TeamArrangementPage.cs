@@ -726,8 +726,13 @@ public class TeamArrangementPage : PageControllerBase
         if (!isGoingBattle)
         {
             isGoingBattle = true;
-            this.StartCoroutine(GoBattle());
+            this.StartCoroutine(RunGoBattle());
         }
+    }
+
+    private IEnumerator RunGoBattle()
+    {
+        yield return StartCoroutine(GoBattle());
         isGoingBattle = false;
     }
 
@@ -834,12 +839,12 @@ public class TeamArrangementPage : PageControllerBase
     {
         PlayerData me = MainGameController.RunningGame.playerInfo;
 
-        // Every swapped team is posted, then the coroutine waits until wait is cleared by a
+        // Every swapped team is posted, then the coroutine waits until each request has had a
         // success or failure callback. A failure is only logged, and the battle still goes ahead.
         if (this.teamController.IsSwaped)
         {
             Utility.showLoadingIndicator(false, 0f);
-            bool wait = true;
+            int wait = 0;
 
             foreach (int i in this.teamController.swapedTeamList)
             {
@@ -858,14 +863,15 @@ public class TeamArrangementPage : PageControllerBase
                 par.Add("pet_team", petTeamSerialIds);
                 APIRequest apiRequest = new APIRequest(APIPath.UpdateTeam, NetworkHandler.HTTP_METHOD_POST, par);
 
+                wait++;
                 APIRequester.Instance.SendAPIRequestWithResponse(
                     apiRequest,
-                    delegate (SimpleJSON.JSONNode responseJSONNode) { wait = false; },
-                    (www, apiError) => { Utility.Trace("Update team fail!!!!!"); wait = false; }
+                    delegate (SimpleJSON.JSONNode responseJSONNode) { wait--; },
+                    (www, apiError) => { Utility.Trace("Update team fail!!!!!"); wait--; }
                 );
             }
 
-            while (wait)
+            while (wait > 0)
             {
                 yield return null;
             }
