@@ -97,7 +97,9 @@ public class TutorialManager {
 	public void SetTutorialStep(TutorialStepID step, string value, Action<bool> callback = null) {
 		JSONNode current;
 		
-		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null) {
+		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null
+		    || string.IsNullOrEmpty(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value)
+		    || m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value.Equals("null")) {
 			current = JSON.Parse("{}");
 		} else {
 			current = JSON.Parse(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY]);
@@ -132,7 +134,9 @@ public class TutorialManager {
 	public void UpdateTutorialStep(TutorialStepID step) {
 		JSONNode current;
 		
-		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null) {
+		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null
+		    || string.IsNullOrEmpty(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value)
+		    || m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value.Equals("null")) {
 			current = JSON.Parse("{}");
 		} else {
 			current = JSON.Parse(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY]);
