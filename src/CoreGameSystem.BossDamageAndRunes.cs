@@ -888,7 +888,7 @@ public partial class CoreGameSystem : MonoBehaviour
             // blocks. For example, with a seed of 10 and 4 blocks, the first pick is index 10 % 4
             // = 2. The second step adds 0*3 + 1*17 + 1*3 = 20, so the seed is 22, and 22 % 3 = 1
             // of the 3 blocks left.
-            int seed = (int)Mode.moveTotal * 2 + (count * PET_HOLDER_LAYER) + (able.Count / 5);
+            int seed = (int)Mode.moveTotal * 2 + (count * PICK_SEED_FACTOR) + (able.Count / 5);
             List<Block> rs = new List<Block>();
             for (int i = 0; i < count && able.Count > 0; i++)
             {

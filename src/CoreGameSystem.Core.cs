@@ -17,8 +17,8 @@ using GameEngine_Pet.Skill;
 /// </summary>
 public partial class CoreGameSystem : MonoBehaviour
 {
-    /// <summary>The pause key (KeyCode 27, Escape), also a seed factor of the automatic picks.</summary>
-    protected const int PET_HOLDER_LAYER = 27;
+    /// <summary>A seed factor of the automatic picks.</summary>
+    protected const int PICK_SEED_FACTOR = 27;
 
     #region battle and mode
 

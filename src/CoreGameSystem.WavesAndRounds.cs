@@ -989,7 +989,7 @@ public partial class CoreGameSystem : MonoBehaviour
         // The pause key does nothing while a story or loading screen is shown. In the tutorial it
         // toggles the game explanation unless a guide dialog is open, and in co-op it does
         // nothing.
-        if (Input.GetKeyDown((KeyCode)PET_HOLDER_LAYER) && !StoryPlayer.isShow && !Utility.IsLoading)
+        if (Input.GetKeyDown(KeyCode.Escape) && !StoryPlayer.isShow && !Utility.IsLoading)
         {
             if (isGuide)
             {
