@@ -54,7 +54,7 @@ public partial class CharacterBackpackPage
     /// summon them for the pet list, the kinds held as fewer fragments for the fragment list, only
     /// summoned pets for picks, the gods held for the god modes (whose banners it builds).
     /// </summary>
-    protected IEnumerator ccj()
+    protected IEnumerator setupOriginData()
     {
         dict_originData.Clear();
         _petScrollModule.grid = petTable;
@@ -145,7 +145,7 @@ public partial class CharacterBackpackPage
     }
 
     /// <summary>The groups of pets one after the other, each in its own order (a pet id seen once).</summary>
-    protected Dictionary<string, CharacterBaseInfo_v2> MergeChatDictionary(List<Dictionary<string, CharacterBaseInfo_v2>> groups)
+    protected Dictionary<string, CharacterBaseInfo_v2> MergeDictionaries(List<Dictionary<string, CharacterBaseInfo_v2>> groups)
     {
         Dictionary<string, CharacterBaseInfo_v2> merged = new Dictionary<string, CharacterBaseInfo_v2>();
         foreach (Dictionary<string, CharacterBaseInfo_v2> group in groups)

@@ -516,7 +516,7 @@ public partial class CharacterBackpackPage : PageControllerBase
             bgLoader.LoadTex();
         }
 
-		yield return StartCoroutine(ccj());
+		yield return StartCoroutine(setupOriginData());
         NavBar.shardedNavBar.navBackButton.Visible(true, true);
 		string defaultSortName = string.Empty;
 

@@ -84,14 +84,14 @@ public partial class CharacterBackpackPage : PageControllerBase {
 
             //store the data in order
             List<Dictionary<string, CharacterBaseInfo_v2>> list_dictionary = new List<Dictionary<string, CharacterBaseInfo_v2>>();
-            // The order of these Add calls sets the group order handed to MergeChatDictionary:
+            // The order of these Add calls sets the group order handed to MergeDictionaries:
             // unsummoned, leader, team, then normal.
             list_dictionary.Add(dict_unsummoned);
             list_dictionary.Add(dict_primaryPet);
             list_dictionary.Add(dict_teamPet);
             list_dictionary.Add(dict_normalPet);
 
-            dict_sortedPetInfo = MergeChatDictionary(list_dictionary);
+            dict_sortedPetInfo = MergeDictionaries(list_dictionary);
 
         } else if ( mode == CharacterBackpackMode.PetBackpack_nonSummoned) {
             Dictionary<string, CharacterBaseInfo_v2> dict_unlocked = new Dictionary<string, CharacterBaseInfo_v2>();
