@@ -643,7 +643,7 @@ public partial class CoreGameSystem : MonoBehaviour
             activateEnemyHPBar(false); 
             activatePlayerHPBar(false);
          
-            ((MonoBehaviour)god).transform.parent.gameObject.SetActive(true);
+            god.transform.parent.gameObject.SetActive(true);
         }
         obj["affect"] = affectLog;
         AttackTurnLogEnd(obj);

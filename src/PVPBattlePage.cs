@@ -276,7 +276,7 @@ public class PVPBattlePage : MonoBehaviour
 
         if (responseJSONNode["quarter_end_time"] != null)
         {
-            long unixEndTime = (long)responseJSONNode["quarter_end_time"].AsLong;
+            long unixEndTime = responseJSONNode["quarter_end_time"].AsLong;
             seasonEndTime = Utility.UnixtimeToDateTime(unixEndTime, true);
         }
 

@@ -55,13 +55,13 @@ public class PVPTowerManager
         this.hasRecord = ((node["difficulty"] != null && node["my_team"] != null) && node["waves"] != null);
         if (node["difficulty"] != null)
         {
-            this.difficulty = (PVPTowerDifficulty) ((int) node["difficulty"].AsInt);
+            this.difficulty = (PVPTowerDifficulty) node["difficulty"].AsInt;
 
             // The server sends the last completed level, so the current one is the next; for
             // example completed_level 2 gives currentLevel 3, and a missing field reads as 0 and
             // gives 1.
-            this.currentLevel = (int) (node["completed_level"].AsInt + 1);
-            this.resetCount = (int) node["reset_count"].AsInt;
+            this.currentLevel = node["completed_level"].AsInt + 1;
+            this.resetCount = node["reset_count"].AsInt;
 
             // playerTeam starts non-null and is never set to null here, so the update branch is
             // the one normally taken.
@@ -102,7 +102,7 @@ public class PVPTowerManager
             
             if (node["eligible_difficulty"] != null)
             {
-                this.challengableLevel = (PVPTowerDifficulty) ((int) node["eligible_difficulty"].AsInt);
+                this.challengableLevel = (PVPTowerDifficulty) node["eligible_difficulty"].AsInt;
             }
 
             string godId = node["previous_pet_god"].Value;

@@ -263,8 +263,7 @@ public static partial class Utility
 		else if (cost.RewardType == RewardType.Gem) held = me.GemsAmount;
 		if (held < cost.Value)
 			return ShowAlertMessageBox(Localization.Get("notice"), Localization.Format("asset_not_enough", cost.Value - held));
-		UIAlert alert = ShowConfirmDialog(buttonText, message + " (" + held + "/" + cost.Value + ")", onConfirmed, null);
-		return alert;
+		return ShowConfirmDialog(buttonText, message + " (" + held + "/" + cost.Value + ")", onConfirmed, null);
 	}
 
 	/// <summary>
