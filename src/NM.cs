@@ -33,7 +33,7 @@ public static class NM
             NotificationManager nmGlobal = NotificationManager.Instance;
             UTNotifications.Manager nm = NotificationManager.UINM;
             nm.SetNotificationsEnabled(true);
-            int NOTIFY_ID = 1;
+            int NOTIFY_ID = (int)UTNotifications.NotificationId.AP_FULL;
             // The old reminder and its in-game mirror are removed first so only one AP entry
             // exists at a time.
             nm.CancelNotification(NOTIFY_ID);
@@ -59,7 +59,7 @@ public static class NM
         PlayerData data = MainGameController.RunningGame.playerInfo;
         // Ids 11-17 are reserved here, and all seven are cancelled whether or not the setting is
         // on, so turning it off clears old reminders.
-        int NOTIFY_ID = 11;
+        int NOTIFY_ID = (int)UTNotifications.NotificationId.DailyLogginBangDream;
         for (int i = 0; i < 7; i++)
         {
             nm.CancelNotification(NOTIFY_ID + i);
@@ -105,7 +105,7 @@ public static class NM
         PlayerData data = MainGameController.RunningGame.playerInfo;
         // Ids 21-27 belong to the guild boss reminder. The 0.875-day offset gives 21:00 local
         // time.
-        int NOTIFY_ID = 21;
+        int NOTIFY_ID = (int)UTNotifications.NotificationId.GuildBossBangDream;
         for (int i = 0; i < 7; i++)
         {
             nm.CancelNotification(NOTIFY_ID + i);
@@ -131,7 +131,7 @@ public static class NM
     {
         NotificationManager nmGlobal = NotificationManager.Instance; UTNotifications.Manager nm = NotificationManager.UINM;
         PlayerData data = MainGameController.RunningGame.playerInfo;
-        int NOTIFY_ID = 5;
+        int NOTIFY_ID = (int)UTNotifications.NotificationId.FreeGachaReminder;
         nm.CancelNotification(NOTIFY_ID);
         if (Config.Notification_FREE_GACHA)
         {
@@ -154,7 +154,7 @@ public static class NM
             // the case where it rounds to zero.
             int spend = Mathf.CeilToInt(data.ExpeditionRecord.endTime - GameTime.ServerUnixForCountDown);
             NotificationManager nmGlobal = NotificationManager.Instance; UTNotifications.Manager nm = NotificationManager.UINM;
-            int NOTIFY_ID = 28;
+            int NOTIFY_ID = (int)UTNotifications.NotificationId.ExpeditionEnd;
             nm.CancelNotification(NOTIFY_ID);
             nmGlobal.RemoveInGame(NotificationManager.NotifyType.ExpeditionEnd);
             string badge = Localization.Get("expeditonNotifyTitle");
@@ -173,7 +173,7 @@ public static class NM
         if (Config.Notification_END_EXPEDITION)
         {
             NotificationManager nmGlobal = NotificationManager.Instance; UTNotifications.Manager nm = NotificationManager.UINM;
-            int NOTIFY_ID = 28;
+            int NOTIFY_ID = (int)UTNotifications.NotificationId.ExpeditionEnd;
             nm.CancelNotification(NOTIFY_ID);
             nmGlobal.RemoveInGame(NotificationManager.NotifyType.ExpeditionEnd);
         }

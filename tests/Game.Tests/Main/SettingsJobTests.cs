@@ -188,11 +188,11 @@ public class SettingsJobTests : MainTestBase
 		Tap("btnConfirm");
 		Until(() => NavBar.shardedNavBar.navTopBar.playerName.text == name);
 		Assert.Equal(name, profile.info.playerName.text);
-		Assert.Equal(gems - 100, MainGameController.RunningGame.playerInfo.GemsAmount);
+		Assert.Equal(gems - GameServer.RenameCost, MainGameController.RunningGame.playerInfo.GemsAmount);
 		lock (Server.Lock)
 		{
 			Assert.Equal(name, (string)SeedUser["display_name"]);
-			Assert.Equal(gems - 100, (int)SeedUser["gems"]);
+			Assert.Equal(gems - GameServer.RenameCost, (int)SeedUser["gems"]);
 		}
 
 		// the profile opened again says the new name, and a second rename starts at its edit step
