@@ -90,20 +90,27 @@ public class TutorialManager {
 	
 	
 	/// <summary>
+	/// The stored step record; a missing, empty or literal "null" record is read as an empty
+	/// object, which holds no steps.
+	/// </summary>
+	JSONNode StepRecord() {
+		string val = string.Empty;
+		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] != null) {
+			val = m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value;
+		}
+		if (string.IsNullOrEmpty(val) || val.Equals("null")) {
+			val = "{}";
+		}
+		return JSON.Parse(val);
+	}
+	
+	/// <summary>
 	/// 更新玩家教學段落 
 	/// @step :戰鬥中的教學
 	/// @value :教學前所要設置的戰鬥ＩＤ
 	/// </summary>
 	public void SetTutorialStep(TutorialStepID step, string value, Action<bool> callback = null) {
-		JSONNode current;
-		
-		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null
-		    || string.IsNullOrEmpty(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value)
-		    || m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value.Equals("null")) {
-			current = JSON.Parse("{}");
-		} else {
-			current = JSON.Parse(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY]);
-		}
+		JSONNode current = StepRecord();
 		
 		// The key is the enum name, so renaming a TutorialStepID member orphans its saved
 		// progress.
@@ -132,15 +139,7 @@ public class TutorialManager {
 	/// @step :戰鬥中的教學
 	/// </summary>
 	public void UpdateTutorialStep(TutorialStepID step) {
-		JSONNode current;
-		
-		if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] == null
-		    || string.IsNullOrEmpty(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value)
-		    || m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value.Equals("null")) {
-			current = JSON.Parse("{}");
-		} else {
-			current = JSON.Parse(m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY]);
-		}
+		JSONNode current = StepRecord();
 		
 		// Stored as the string "True" so that bool.TryParse in TutorialStepValue.AsBool reads it
 		// back as true.
@@ -191,16 +190,7 @@ public class TutorialManager {
 				}
 				break;
 			default:
-				string val = string.Empty;
-				if (m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY] != null) {
-					val = m_playerInfo.MetaNode[PlayerMetaKey.TUTORIAL_STEP_RECORD_KEY].Value;
-				}
-				// Treats a missing, empty or literal "null" record as an empty object so parsing
-				// yields no steps.
-				if (string.IsNullOrEmpty(val) || val.Equals("null")) {
-					val = "{}";
-				}
-				JSONNode dict = JSON.Parse(val);
+				JSONNode dict = StepRecord();
 				
 				// 一般使用的時候
 				resultValue = new TutorialStepValue(dict[step.ToString()].Value);
