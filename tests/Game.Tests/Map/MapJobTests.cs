@@ -127,15 +127,21 @@ public class MapJobTests : MapTestBase
 		lock (Server.Lock) Assert.Null(User["event_battles"]["1004"]);
 	}
 
-	[Fact]
-	public void AnExpeditionOfTwoRunsIsStartedFromThePopupItsIconShowsAtOnceAndItIsClaimedWhenOver()
+	// stage 1's battle 1002's expedition popup, once it shows its limit of five runs
+	ExpeditionPopupPage OpenExpedition()
 	{
-		lock (Server.Lock) Server.MapSettings["expedition_time_per_ap"] = 0;   // over as soon as it starts
 		OpenMap();
 		OpenStage(1);
 		Tap("Battle_1002/AddCountButton");
 		Until(() => Find<ExpeditionPopupPage>()?.LimitNumlabel.text == " / 05");
-		ExpeditionPopupPage popup = Find<ExpeditionPopupPage>();
+		return Find<ExpeditionPopupPage>();
+	}
+
+	[Fact]
+	public void AnExpeditionOfTwoRunsIsStartedFromThePopupItsIconShowsAtOnceAndItIsClaimedWhenOver()
+	{
+		lock (Server.Lock) Server.MapSettings["expedition_time_per_ap"] = 0;   // over as soon as it starts
+		ExpeditionPopupPage popup = OpenExpedition();
 		Assert.Equal("01", popup.CurrentNumlabel.text);
 		Assert.Equal("5", popup.ExpectAplabel.text);	// the first run's AP, before any change
 		Tap("AddBtn");
@@ -166,11 +172,7 @@ public class MapJobTests : MapTestBase
 	[Fact]
 	public void TheExpeditionPopupShowsTheSweepTicketsHeld_AndAStartTheServerRefusesOpensNoStatusOnClose()
 	{
-		OpenMap();
-		OpenStage(1);
-		Tap("Battle_1002/AddCountButton");
-		Until(() => Find<ExpeditionPopupPage>()?.LimitNumlabel.text == " / 05");
-		ExpeditionPopupPage popup = Find<ExpeditionPopupPage>();
+		ExpeditionPopupPage popup = OpenExpedition();
 		Assert.Equal(" / 12", popup.itemValueLabel.text);
 		Assert.NotEqual(Color.red, popup.costValueLabel.color);
 
