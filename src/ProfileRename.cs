@@ -118,10 +118,13 @@ public class ProfileRename : MonoBehaviour {
 	{
 		SoundManger.PlaySound(SoundManger.SoundEffectType.btn_confirm);
 		Utility.showLoadingIndicator(false, 0f);
-		// An oversized name leaves final as it was. On the first try that is empty, so the request
-		// is sent with the previous or empty value.
+		// An oversized name is not sent: the popup goes back to its edit step.
 		if(!Config.isOverSize(inputField.value)){
 			final = inputField.value;
+		}else{
+			Utility.hideHalfLoadingIndicator();
+			OnClick_No();
+			return;
 		}
 		
 		StartCoroutine(Rename(final));

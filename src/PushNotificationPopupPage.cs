@@ -139,6 +139,12 @@ public class PushNotificationPopupPage : PopupPageContainer
 			nm.RemoveInGame (NotificationManager.NotifyType.ExpeditionEnd);
 		}
 
+		if (!Config.Notification_END_EXPLORE)
+			{
+			utm.CancelNotification ((int)NotificationManager.NotifyType.ExploreEnd);
+			nm.RemoveInGame (NotificationManager.NotifyType.ExploreEnd);
+		}
+
 
 	}
 

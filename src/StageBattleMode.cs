@@ -397,17 +397,19 @@ public class StageBattleMode : MonoBehaviour
 			var gs = GlobalSocket.Instance;
 			var socket = gs.socket;
 
-			// Turns on auto-connect and waits half a second before registering. It then polls each
-			// frame until registration completes, with no timeout.
+			// Turns on auto-connect and waits half a second before registering. It then waits for
+			// the registration (at most 10 s); without it quick join fails with its alert.
 			if (!gs.isRegistered)
 			{
 				socket.autoConnect = true;
 				yield return new WaitForSeconds(.5f);
-				gs.Register();
+				yield return StartCoroutine(GlobalSocket.WaitSocket());
 
-				while (!GlobalSocket.Instance.isRegistered)
+				if (!GlobalSocket.Instance.isRegistered)
 				{
-					yield return eof;
+					Utility.hideHalfLoadingIndicator();
+					Utility.ShowAlertMessageBox(string.Empty, Localization.Get("quickjoin_fail"));
+					yield break;
 				}
 			}
 		#endregion

@@ -48,7 +48,7 @@ public class StageSelectionIcon : StageSelectionIconBase
 			}
 			else if (value == StageSelectionStatus.StatusCurrent)
 			{
-				// Enabled keeps the cursor and leader markers as they are; only Cleared hides
+				// Current keeps the cursor and leader markers as they are; only Cleared hides
 				// them.
 				_iconSprite.spriteName = " ";
 

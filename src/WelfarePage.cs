@@ -247,8 +247,8 @@ public class WelfarePage : PageControllerBase {
 		// show default catalog
 		if (showIndex == -1 && showing == -1) {
 			StartCoroutine(showPage(0));
-		} else {
-			// On a return with nothing new, showIndex is -1 and showPage is called with it.
+		} else if (showIndex != -1) {
+			// On a return with nothing new the bar stays on the page it shows.
 			StartCoroutine(showPage(showIndex));
 		}
 
@@ -288,6 +288,7 @@ public class WelfarePage : PageControllerBase {
 		UICenterOnChild UC = catalogGrid.GetComponent<UICenterOnChild>();
 		
 		if (UC != null) {
+			showing = UC.centeredObject.GetComponent<WelfareCatalog>().btnIndex;
 			ShowCatalog(UC.centeredObject.GetComponent<WelfareCatalog>().which);
 		} else {
 			int count = catalogButtons.Count;

@@ -86,18 +86,21 @@ public class SettingsJobTests : MainTestBase
 		UTNotifications.Manager m = NotificationManager.UINM;
 		Config.Notification_FREE_GACHA = true;
 		Config.Notification_DAILY_LOGIN = true;
+		Config.Notification_END_EXPLORE = true;
 		m.Cancelled.Clear();
 		Engine.Run(2.1f);	// the page's popups open two seconds apart at most
 
-		// the free draw reminders off: saved, and their three reminders cancelled
+		// the free draw and explore reminders off: saved, and their reminders cancelled
 		Tap("NotificationButton");
 		PushNotificationPopupPage notify = Popup<PushNotificationPopupPage>();
 		Tap(notify._freeDrawSwitch.name);
+		Tap(notify._exploreSwitch.name);
 		Tap("closeButton");
 		Engine.Step();
 		Assert.False(Config.Notification_FREE_GACHA);
 		Assert.False(SavedSetting["notification_free_gacha"].AsBool);
 		Assert.Equal(new[] { 5, 6, 7 }, m.Cancelled.Where(id => id >= 5 && id <= 7).Take(3));
+		Assert.Contains(29, m.Cancelled);	// the explore reminder's id
 		// the reminder keeper starts: the daily ones are scheduled, the free draw's is not
 		Engine.Step();
 		Assert.Contains(m.Scheduled, n => n.id >= 11 && n.id <= 17);
@@ -156,7 +159,7 @@ public class SettingsJobTests : MainTestBase
 	}
 
 	[Fact]
-	public void TheProfileShowsThePlayerAndRenamesWithARandomNameButNotAnEmptyOne()
+	public void TheProfileShowsThePlayerAndRenamesWithARandomNameButNotAnEmptyOrOversizedOne()
 	{
 		EnterMain();
 		int gems = MainGameController.RunningGame.playerInfo.GemsAmount;
@@ -204,6 +207,14 @@ public class SettingsJobTests : MainTestBase
 		Assert.Equal(name, rename.inputField.value);
 		Assert.True(Shown("btnRename"));
 		Assert.False(Shown("btnConfirm"));
+
+		// a name too long is not sent (not the earlier name again, for its gems): back to the edit step
+		Type("inputField", "ABCDEFGHIJKLMNOPQ");
+		Tap("btnRename");
+		Tap("btnConfirm");
+		Engine.Step();
+		Assert.True(rename.panelRename.gameObject.activeSelf);
+		lock (Server.Lock) Assert.Equal(gems - GameServer.RenameCost, (int)SeedUser["gems"]);
 	}
 
 	[Fact]
